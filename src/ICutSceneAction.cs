@@ -1,0 +1,6 @@
+public interface ICutSceneAction
+{
+    float timeForAction { get; set; }
+
+    void DoAction();
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using Valdavio;
+
+public interface IWeaponWithHidableCrosshair {
+	/// <summary>
+	/// Both getter and setter belong to the contract, so implementers must support toggling.
+	/// </summary>
+	bool crosshairIsVisible{get;set;}
+}

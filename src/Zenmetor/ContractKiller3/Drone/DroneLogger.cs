@@ -1,0 +1,18 @@
+using Zenmetor.ContractKiller3.Drone;
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.ContractKiller3.Model.Modules;
+using Zenmetor.ContractKiller3.StatisticsModel;
+using UnityEngine;
+
+namespace Zenmetor.ContractKiller3.Drone
+{
+    /// <summary>
+    /// Logger for drone code, under the name AppLogger.DroneLogger.
+    /// </summary>
+    public class DroneLogger : LoggerSingleton<DroneLogger>
+    {
+        public DroneLogger() {
+            SetLoggerName("AppLogger.DroneLogger");
+        }
+    }
+}

@@ -1,0 +1,2 @@
+namespace Zenmetor.ContractKiller3.Model{
+}

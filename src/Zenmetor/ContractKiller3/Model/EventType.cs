@@ -1,0 +1,10 @@
+namespace Zenmetor.ContractKiller3.Model{
+    /// <summary>
+    /// Kinds of timed events.
+    /// </summary>
+    public enum EventType{
+        PVPEvent,
+        PVPBracketEvent,
+        ClanWarsSeasonEvent,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Zenmetor.ContractKiller3.Model{
+    /// <summary>
+    /// How a weapon fires.
+    /// </summary>
+    public enum FireType{
+        auto,
+        burst,
+        charge,
+    }
+}

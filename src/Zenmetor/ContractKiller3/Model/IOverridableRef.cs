@@ -1,0 +1,8 @@
+namespace Zenmetor.ContractKiller3.Model{
+    /// <summary>
+    /// Refresh rereads the overridden values.
+    /// </summary>
+    public interface IOverridableRef{
+        void Refresh();
+    }
+}

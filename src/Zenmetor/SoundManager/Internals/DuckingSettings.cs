@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Zenmetor.SoundManager.Internals
+{
+	[System.Serializable]
+	public class DuckingSettings
+	{
+		public DuckingType duckingEffect;
+		public float DuckingDelay;
+	}
+}
