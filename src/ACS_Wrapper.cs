@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using zenmetor.Gluon;
 using zenmetor.Downloader;
-using zenmetor.Localization;
 using zenmetor.PolyMail;
 
 using Engine.Common;

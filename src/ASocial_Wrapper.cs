@@ -2,7 +2,6 @@ using UnityEngine;
 using Zenmetor.Plugins.ASocial;
 using zenmetor.Gluon;
 using zenmetor.Downloader;
-using zenmetor.Localization;
 using zenmetor.PolyMail;
 
 using Engine.Analytics;

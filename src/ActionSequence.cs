@@ -142,4 +142,6 @@ public partial class ActionSequence : GameAction
 	}
 
 	protected int curActionPtr { get; private set; }
+
+	private List<GameAction> _childActions;
 }

@@ -5,10 +5,9 @@ using System.IO;
 using System.Reflection;
 using Zenmetor.AOps;
 using Zenmetor.AOps.Coroutines;
-using Zenmetor.AOps.General;
-using Zenmetor.AOps.Transformations;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
+using UnityEngine;
 
 /// <summary>
 /// Reads the binary config. The layout is a header, then a class count, and for each class: its

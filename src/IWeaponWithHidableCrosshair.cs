@@ -1,5 +1,4 @@
 using UnityEngine;
-using Valdavio;
 
 public interface IWeaponWithHidableCrosshair {
 	/// <summary>

@@ -1,6 +1,6 @@
 using System;
 
-using Zenmetor.ContractKiller3.Message;
+using static Zenmetor.ContractKiller3.Message;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3;
 using Zenmetor;

@@ -5,7 +5,6 @@ using Zenmetor.UIAnimation;
 using NGUIControlsLibrary;
 using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
-using Zenmetor.UIAnimation.Interpolators;
 
 namespace Zenmetor.ContractKiller3 {
     /// <summary>

@@ -4,7 +4,7 @@ using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 using Zenmetor.UIAnimation;
-using Zenmetor.UIAnimation.Interpolators;
+using EasingType = Zenmetor.UIAnimation.Interpolators.EasingType;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,6 @@ using System.Linq;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 using Zenmetor.UIAnimation;
-using Zenmetor.UIAnimation.Interpolators;
 using NGUIControlsLibrary;
 using UnityEngine;
 using EasingType = Zenmetor.UIAnimation.Interpolators.EasingType;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Zenmetor.ContractKiller3.HUD;
-using Zenmetor.ContractKiller3.Utils;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

@@ -139,6 +139,7 @@ namespace Zenmetor.ContractKiller3
 			}
 		}
 
+        [SerializeField]
         TextAsset _defaultOfflineConfig;
 		public TextAsset DefaultOfflineConfig
 		{

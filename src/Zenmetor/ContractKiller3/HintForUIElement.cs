@@ -19,7 +19,7 @@ public class HintForUIElement : UIElement
 	public Place place;
 	public UIWidget container;
 	public LabelLocalization hint;
-	public UIAnimation player;
+	public UIAnimation.UIAnimation player;
 	public UIWidget bg;
 
 	private Vector3 _initialPosition;

@@ -2,7 +2,7 @@ using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 using Zenmetor.SoundManager;
 using Zenmetor.UIAnimation;
-using Zenmetor.UIAnimation.Interpolators;
+using EasingType = Zenmetor.UIAnimation.Interpolators.EasingType;
 using System;
 using System.Collections;
 using System.Collections.Generic;

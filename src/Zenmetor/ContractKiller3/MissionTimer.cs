@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using Message = Zenmetor.Messages.Message;
+using Message = Zenmetor.ContractKiller3.Message;
 
 namespace Zenmetor.ContractKiller3
 {

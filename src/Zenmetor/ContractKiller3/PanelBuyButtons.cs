@@ -5,7 +5,7 @@ using NGUIControlsLibrary;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.UIAnimation;
-using Zenmetor.UIAnimation.Interpolators;
+using EasingType = Zenmetor.UIAnimation.Interpolators.EasingType;
 using Zenmetor.Localization;
 
 namespace Zenmetor.ContractKiller3

@@ -8,7 +8,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Message;
+using static Zenmetor.ContractKiller3.Message;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -2,9 +2,7 @@ using System;
 using Zenmetor.Localization;
 using UnityEngine;
 using Zenmetor.UIAnimation;
-using Zenmetor.UIAnimation.Interpolators;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Utils;
 using Services;
 
 namespace Zenmetor.ContractKiller3

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.UIAnimation;
-using Zenmetor.UIAnimation.Interpolators;
+using EasingType = Zenmetor.UIAnimation.Interpolators.EasingType;
 using UnityEngine;
 using Zenmetor.ContractKiller3.Analytics;
 

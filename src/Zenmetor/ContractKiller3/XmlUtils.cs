@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using Debug = Zenmetor.ContractKiller3.Debug;
 
 namespace Zenmetor.ContractKiller3
 {

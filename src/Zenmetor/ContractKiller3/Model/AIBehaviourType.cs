@@ -6,6 +6,7 @@ namespace Zenmetor.ContractKiller3.Model{
 		normal,
 		sniper,
 		rocketeer,
-		juggernaut
+		juggernaut,
+		guard
 	}
 }

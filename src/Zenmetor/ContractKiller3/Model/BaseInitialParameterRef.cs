@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.ContractKiller3.Game;
-using Zenmetor.ContractKiller3.MiniJSON;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3.Model

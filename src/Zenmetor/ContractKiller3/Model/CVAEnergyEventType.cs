@@ -6,5 +6,6 @@ namespace Zenmetor.ContractKiller3.Model{
         None = 0,
         FullLost = 1,
         EveryTime = 2,
+        NoEnergyAtStart = 3,
     }
 }

@@ -5,6 +5,7 @@ namespace Zenmetor.ContractKiller3.Model {
     public enum CVAMissionResultType{
         None,
         Fail,
+        Failed = Fail,
         Success
     }
 }

@@ -20,5 +20,7 @@ namespace Zenmetor.ContractKiller3.Model{
         time, //time - special case (countdown)
         distinct_by_id, //distinct_by_id - flag that we need to track only distinct party of countable
         fc, //fuscurrency
+        ef, //full energy refill
+        ep, //one energy point refill
     }
 }

@@ -85,6 +85,11 @@ namespace Zenmetor.ContractKiller3.Model
 			return this.reference.GetOverrideOrDefault<List<string>>(this.id, propertyName, defaultValue);
 		}
 
+		protected T GetOverrideOrDefault<T>(string propertyName, T defaultValue)
+		{
+			return this.reference.GetOverrideOrDefault<T>(this.id, propertyName, defaultValue);
+		}
+
 		/// <summary>
 		/// Subclasses call this first so that reference is set before they resolve their links.
 		/// </summary>

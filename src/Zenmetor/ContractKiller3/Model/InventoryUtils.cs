@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Zenmetor.ContractKiller3.Game.Server;
-using Zenmetor.Mission;
 
 namespace Zenmetor.ContractKiller3.Model
 {
@@ -51,7 +50,7 @@ namespace Zenmetor.ContractKiller3.Model
         /// further up, so a parameter upgrade that sits under a tier node still finds its earlier
         /// step.
         /// </summary>
-        public static BaseUpgradeRef GetBaseUpgradeParent( BaseUpgradeRef upgradeRef )
+        public static BaseUpgradeRef GetBaseUpgradeParent( this BaseUpgradeRef upgradeRef )
         {
             foreach ( TreeNodeRef parentRef in upgradeRef.Parents )
             {

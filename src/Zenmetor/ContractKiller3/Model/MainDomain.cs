@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
-using Model.MissionElements;
-using Model.Scripting;
 using Zenmetor.ContractKiller3.Game.Server;
-using Model.ScriptElements.Colliders;
 using Zenmetor.ContractKiller3.Model.ClanWars;
 
 /*

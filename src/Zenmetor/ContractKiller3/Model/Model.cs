@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Zenmetor.ContractKiller3.Details;
-using Zenmetor.Plugins.AManaGeR.Utils;
-using SimpleJSON;
-using Logger = Zenmetor.Plugins.AManaGeR.Utils.Logger;
 
 namespace Zenmetor.ContractKiller3.Model
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using System.Linq;
 using System.Reflection;
-using MiniJSON;
 using UnityEngine;
 using Zenmetor.ContractKiller3.Game.Server;
 
@@ -72,7 +71,7 @@ namespace Zenmetor.ContractKiller3.Model{
 
 		#region Primitive types
 
-		public static string GetString( IReference reference, string id )
+		public static string GetString( this IReference reference, string id )
 		{
 			// Get on CommonRef is used here and Find in the OrDefault variant; the override lookup
 			// then replaces the stored value when one exists.
@@ -80,7 +79,7 @@ namespace Zenmetor.ContractKiller3.Model{
 			return reference.GetOverrideOrDefault( id, "value", commonRef.value );
 		}
 
-		public static string GetStringOrDefault( IReference reference, string id, string defaultValue )
+		public static string GetStringOrDefault( this IReference reference, string id, string defaultValue = null )
 		{
 			CommonRef commonRef = reference.Find< CommonRef >( id );
 			var value = commonRef == null ? defaultValue : commonRef.value;
@@ -92,7 +91,7 @@ namespace Zenmetor.ContractKiller3.Model{
 			return Single.Parse( GetString( reference, id ) );
 		}
 
-		public static float GetFloatOrDefault( IReference reference, string id, float defaultValue )
+		public static float GetFloatOrDefault( this IReference reference, string id, float defaultValue )
 		{
 			var value = GetStringOrDefault( reference, id, null );
 			// Three outcomes: a missing id gives defaultValue, an empty string gives 0, and
@@ -100,13 +99,13 @@ namespace Zenmetor.ContractKiller3.Model{
 			return value != null ? value.Length > 0 ? Single.Parse( value ) : 0f : defaultValue;
 		}
 
-		public static int GetInt( IReference reference, string id )
+		public static int GetInt( this IReference reference, string id )
 		{
 			var value = GetString( reference, id );
 			return value.Length > 0 ? Int32.Parse( value ) : 0;
 		}
 
-		public static int GetIntOrDefault( IReference reference, string id, int defaultValue )
+		public static int GetIntOrDefault( this IReference reference, string id, int defaultValue = 0 )
 		{
 			var value = GetStringOrDefault( reference, id, null );
 			// Same rule as the float variant: missing gives the default, empty gives 0.
@@ -130,7 +129,7 @@ namespace Zenmetor.ContractKiller3.Model{
 			return Boolean.Parse( GetString( reference, id ) );
 		}
 
-		public static bool GetBoolOrDefault( IReference reference, string id, bool defaultValue )
+		public static bool GetBoolOrDefault( this IReference reference, string id, bool defaultValue )
 		{
 			string valueAsString = GetStringOrDefault( reference, id, null );
 			// Unlike the numeric variants, an empty string is not mapped to a value and goes
@@ -375,7 +374,7 @@ namespace Zenmetor.ContractKiller3.Model{
 		/// <summary>
 		/// Indexing throws when the current group has no room sets.
 		/// </summary>
-		public static string GetRandomBaseRoomSetId(IReference reference, UpgradesData baseUpgrades)
+		public static string GetRandomBaseRoomSetId(this IReference reference, UpgradesData baseUpgrades)
 		{
 			string currentGroupId = GetCurrentBaseRoomSetGroupId(reference, baseUpgrades);
 			var roomsOfGroup = reference.GetAll<BaseRoomSetRef>().FindAll(r => r.group_id.Equals(currentGroupId));

@@ -24,8 +24,8 @@ namespace Zenmetor.ContractKiller3.ClanWars.Visual
 
     private FogState _fogState;
 
-    private UIAnimation _turnOn;
-    private UIAnimation _turnOff;
+    private UIAnimation.UIAnimation _turnOn;
+    private UIAnimation.UIAnimation _turnOff;
 
     public void Init(Coord coord)
     {

@@ -1,0 +1,25 @@
+namespace Services
+{
+	/// <summary>
+	/// The base of every service that Env creates: Env calls StartUp once in creation order, Update every frame,
+	/// OnApplicationPause when the application is paused or resumed, and ShutDown when the game quits.
+	/// </summary>
+	public abstract class Service
+	{
+		public virtual void StartUp()
+		{
+		}
+
+		public virtual void Update()
+		{
+		}
+
+		public virtual void OnApplicationPause(bool pause)
+		{
+		}
+
+		public virtual void ShutDown()
+		{
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace Zenmetor.ContractKiller3{
+    /// <summary>
+    /// A record that stands for one level of something.
+    /// </summary>
+    public interface ILevelRef{
+        int level { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using Zenmetor.Destructible;
+
+namespace Zenmetor.ContractKiller3
+{
+	public class MessageUnitDamaged : Message
+	{
+		public interface ISubscriber : Message.ISubscriber
+		{
+			void OnUnitDamaged(Unit unit, IWeapon weapon, DamageDescription damage, Hitable hitable);
+		}
+
+		public void Send(Unit unit, IWeapon weapon, DamageDescription damage, Hitable hitable)
+		{
+			// Each subscriber must implement ISubscriber, or the call throws.
+			SendAll((Message.ISubscriber m) => { (m as ISubscriber).OnUnitDamaged(unit, weapon, damage, hitable); });
+		}
+	}
+}

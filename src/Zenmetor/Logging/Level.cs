@@ -1,0 +1,10 @@
+namespace Zenmetor.Logging
+{
+	/// <summary>
+	/// Level of a Logger; MemoryFiller sets its logger to DEBUG.
+	/// </summary>
+	public enum Level
+	{
+		DEBUG,
+	}
+}

@@ -1,0 +1,88 @@
+// Stand-in for the Android Java tools plugin: no Google or Amazon store build, this machine's locale, an external
+// files folder under the game's data folder, no network, and the signature check of a build that was not signed
+// for a store. Only the calls that the game makes.
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+public static class AJavaTools
+{
+	public static class Properties
+	{
+		public static bool IsBuildAmazon()
+		{
+			return false;
+		}
+
+		public static bool IsBuildGoogle()
+		{
+			return false;
+		}
+
+		public static string GetBuildType()
+		{
+			return "development";
+		}
+
+		/// <summary>The manifest's meta-data properties: none in this build.</summary>
+		public static Dictionary<string, string> GetProperties()
+		{
+			return new Dictionary<string, string>();
+		}
+
+		public static string GetProperty(string key, string defaultValue)
+		{
+			string value;
+			return GetProperties().TryGetValue(key, out value) ? value : defaultValue;
+		}
+	}
+
+	public static class GameInfo
+	{
+		public static string GetExternalFilesPath()
+		{
+			return Path.Combine(Application.persistentDataPath, "Android/data/com.zenmetor.contractkiller3/files");
+		}
+	}
+
+	public static class DeviceInfo
+	{
+		/// <summary>Language and country without a separator, lower case ("enus"), as the device reports it.</summary>
+		public static string GetDeviceLocale()
+		{
+			return CultureInfo.CurrentCulture.Name.Replace("-", string.Empty).ToLowerInvariant();
+		}
+
+		public static string GetAndroidID()
+		{
+			return SystemInfo.deviceUniqueIdentifier;
+		}
+	}
+
+	public static class Internet
+	{
+		public static NetworkReachability GetNetworkReachability()
+		{
+			return NetworkReachability.NotReachable;
+		}
+	}
+
+	public static class Util
+	{
+		/// <summary>A build that no store signed: the check fails and says so.</summary>
+		public static bool VerifySignature()
+		{
+			Debug.LogWarning("AJavaTools: the package signature is not a store signature");
+			return false;
+		}
+
+		public static void LogEventOBB()
+		{
+		}
+
+		public static void LogEventDataRestored()
+		{
+		}
+	}
+}

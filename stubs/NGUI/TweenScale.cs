@@ -1,0 +1,39 @@
+// Part of the NGUI stand-in: a tween of the object's local scale.
+using UnityEngine;
+
+public class TweenScale : UITweener
+{
+	public Vector3 from = Vector3.one;
+	public Vector3 to = Vector3.one;
+
+	/// <summary>
+	/// The object's local scale.
+	/// </summary>
+	public Vector3 value
+	{
+		get { return transform.localScale; }
+		set { transform.localScale = value; }
+	}
+
+	protected override void OnUpdate(float factor, bool isFinished)
+	{
+		value = from + (to - from) * factor;
+	}
+
+	/// <summary>
+	/// Tweens go's scale from its current scale to `scale` over `duration` seconds; at once when the
+	/// duration is 0 or less.
+	/// </summary>
+	public static TweenScale Begin(GameObject go, float duration, Vector3 scale)
+	{
+		TweenScale comp = Begin<TweenScale>(go, duration);
+		comp.from = comp.value;
+		comp.to = scale;
+		if (duration <= 0f)
+		{
+			comp.Sample(1f, true);
+			comp.enabled = false;
+		}
+		return comp;
+	}
+}
