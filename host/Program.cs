@@ -1,6 +1,6 @@
 // The host example: it plays the engine's part and no more. It puts the game's start object, EnvComponent, on a new
 // GameObject and runs frames: as many as the first argument says, or until the game asks to quit. The game's log
-// goes to the console through the engine stand-in's Debug.
+// goes to the console through the engine stand-in's Debug. It exits with 1 when a script threw.
 using System;
 using UnityEngine;
 using Zenmetor.ContractKiller3;
@@ -23,7 +23,7 @@ static class Program
 		}
 		EngineHost.Quit();
 
-		Console.WriteLine("host: " + Time.frameCount + " frames run");
-		return 0;
+		Console.WriteLine("host: " + Time.frameCount + " frames run, " + EngineHost.ExceptionCount + " exceptions");
+		return EngineHost.ExceptionCount == 0 ? 0 : 1;
 	}
 }

@@ -109,6 +109,12 @@ public static partial class Env
 		flags.Reset(EnvFlags.EnvRunning);
 	}
 
+	/// <summary>Play calls this when a reference has been assigned.</summary>
+	public static void OnReferenceAssigned()
+	{
+		referenceAssigned.InvokeEvent();
+	}
+
 	static T Add<T>(T service) where T : Service
 	{
 		_services.Add(service);

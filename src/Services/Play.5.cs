@@ -11,8 +11,6 @@ namespace Services
 {
     public partial class Play : Service, IClanInventoryListener, IPlayRulesCallbackReceiver
     {
-        public IClientRuntimeReference reference;
-        public PlayRules rules;
         public bool collectingSupplyInProcess { get; private set; }
 
         #region Store

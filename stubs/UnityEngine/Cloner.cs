@@ -131,8 +131,20 @@ namespace UnityEngine
 		static bool IsSerialized(FieldInfo f)
 		{
 			if (f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
-			if (f.IsPublic) return true;
-			return f.IsDefined(typeof(SerializeField), false);
+			if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) return false;
+			return IsSerializableType(f.FieldType);
+		}
+
+		// what the engine keeps in a saved object: simple values, object references, its own structs,
+		// [Serializable] classes and structs, and arrays and lists of those
+		static bool IsSerializableType(Type type)
+		{
+			if (type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type)) return true;
+			if (type.IsArray) return type.GetArrayRank() == 1 && IsSerializableType(type.GetElementType());
+			if (type.IsGenericType) return type.GetGenericTypeDefinition() == typeof(List<>) && IsSerializableType(type.GetGenericArguments()[0]);
+			if (type.Assembly == typeof(Object).Assembly) return type.IsValueType || type == typeof(AnimationCurve);
+			if (type.Assembly == typeof(object).Assembly || typeof(Delegate).IsAssignableFrom(type)) return false;
+			return type.IsDefined(typeof(SerializableAttribute), false);
 		}
 
 		static object CopyValue(object value, Dictionary<object, object> map)
@@ -162,6 +174,21 @@ namespace UnityEngine
 				map[value] = list;
 				foreach (object item in (IList)value) list.Add(CopyValue(item, map));
 				return list;
+			}
+			AnimationCurve curve = value as AnimationCurve;
+			if (curve != null)
+			{
+				AnimationCurve copy = new AnimationCurve(curve.keys);
+				copy.preWrapMode = curve.preWrapMode;
+				copy.postWrapMode = curve.postWrapMode;
+				map[value] = copy;
+				return copy;
+			}
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(Dictionary<,>))
+			{
+				object copy = Activator.CreateInstance(type, value);
+				map[value] = copy;
+				return copy;
 			}
 			if (type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(type) && type.Assembly != typeof(object).Assembly)
 			{

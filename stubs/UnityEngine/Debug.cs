@@ -59,12 +59,13 @@ namespace UnityEngine
 
 		public static void LogException(Exception exception)
 		{
+			EngineHost.ExceptionCount++;
 			Write("EXCEPTION: ", exception);
 		}
 
 		public static void LogException(Exception exception, Object context)
 		{
-			Write("EXCEPTION: ", exception);
+			LogException(exception);
 		}
 
 		public static void DrawRay(Vector3 start, Vector3 dir)

@@ -40,6 +40,9 @@ namespace UnityEngine
 		/// <summary>Set by Application.Quit().</summary>
 		public static bool QuitRequested { get; internal set; }
 
+		/// <summary>How many exceptions the game's scripts have thrown (each is logged, and the frame goes on).</summary>
+		public static int ExceptionCount { get; internal set; }
+
 		/// <summary>The folder Resources.Load reads from (default: "Resources" beside the binaries).</summary>
 		public static string ResourcesPath
 		{
@@ -235,6 +238,7 @@ namespace UnityEngine
 			_levelPending = false;
 			_pendingLevelName = null;
 			QuitRequested = false;
+			ExceptionCount = 0;
 			_resourcesPath = null;
 			_persistentDataPath = null;
 			Time.ResetState();
