@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using zenmetor.Gluon;
-using zenmetor.Downloader;
-using zenmetor.PolyMail;
 
 using Engine.Common;
 using Zenmetor.Plugins.ACustomerSupport;

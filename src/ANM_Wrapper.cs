@@ -1,8 +1,6 @@
 using UnityEngine;
 using Zenmetor.Plugins.ANotificationManager;
 using zenmetor.Gluon;
-using zenmetor.Downloader;
-using zenmetor.PolyMail;
 using Engine.Common;
 
 public class ANM_Wrapper {

@@ -1,10 +1,7 @@
 using UnityEngine;
 using Zenmetor.Plugins.ASocial;
 using zenmetor.Gluon;
-using zenmetor.Downloader;
-using zenmetor.PolyMail;
 
-using Engine.Analytics;
 using Engine.Common;
 
 public class ASocial_Wrapper {

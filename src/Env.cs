@@ -81,9 +81,10 @@ public static partial class Env
 
 	public static void Update()
 	{
-		for (int i = 0; i < _services.Count; i++)
+		// A service may add or remove services while it updates.
+		foreach (Service service in _services.ToArray())
 		{
-			_services[i].Update();
+			service.Update();
 		}
 	}
 

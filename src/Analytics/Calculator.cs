@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;
-using Zenmetor.Plugins.AStatistics;
 using Zenmetor.ContractKiller3;
 using zenmetor;
 using Zenmetor.ContractKiller3.Model;

@@ -1,10 +1,5 @@
 using System;
 using Zenmetor.AssetBundles;
-using Zenmetor.AssetBundles.Http;
-using Zenmetor.AssetBundles.InternalInstaller;
-using Zenmetor.AssetBundles.OPS;
-using Zenmetor.AssetBundles.Operations;
-using Zenmetor.AssetBundles.Utils;
 using Zenmetor.ContractKiller3;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -38,7 +33,8 @@ namespace DLC
       Unloaded,
       UpToDate,
 
-      Loading
+      Loading,
+      None
     } ;
 
     private IAssetBundlePackData _data;

@@ -176,7 +176,7 @@ namespace DLC
         /// With needTryCache set, the single pack tries the cache first even if it is not in the
         /// downloaded list.
         /// </summary>
-        public void Load(string packId, Action onCompleteAction, bool unloadAfterLoad = false, bool temporarily = false, bool needTryCache = false)
+        public void Load(string packId, Action onCompleteAction = null, bool unloadAfterLoad = false, bool temporarily = false, bool needTryCache = false)
         {
             Load(
                 new[] { packId },

@@ -14,7 +14,6 @@ using Zenmetor.Plugins.AStats;
 using Zenmetor.ZenmetorAnalytic.Facebook;
 using Zenmetor.AssetBundles;
 
-using SummaryItem = Zenmetor.ContractKiller3.Model.RewardRef.SummaryItem;
 using Zenmetor.DynamicContentPipeline;
 
 namespace Services
@@ -509,7 +508,7 @@ namespace Services
             LogItemSourceEvent("support_drone", 1, d, EventSource.Game, null);
         }
 
-        public void ECO__CHALLENGES_ITEM_SOURCE(StoreItemRef storeItemRef, EventSource eventSource, string sourceOverride)
+        public void ECO__CHALLENGES_ITEM_SOURCE(StoreItemRef storeItemRef, EventSource eventSource, string sourceOverride = null)
         {
             EconomyContext context = new EconomyContext();
             context.storeItemRef = storeItemRef;
@@ -635,7 +634,7 @@ namespace Services
         /// The ad GUID is keyed by the currency's name and cleared right after reading. A currency
         /// receipt is therefore tied to at most one prior ad view.
         /// </summary>
-        public void ECO__CURRENCY_ACQUIRED(long amount, CountableItemType currency, EventSource source, StoreItemRef storeItemRef, string sourceOverride)
+        public void ECO__CURRENCY_ACQUIRED(long amount, CountableItemType currency, EventSource source, StoreItemRef storeItemRef, string sourceOverride = null)
         {
             EconomyContext economyContext = new EconomyContext();
             economyContext.currencyAmount = amount;

@@ -522,7 +522,7 @@ namespace Services
 				this.ConfirmAndroidReceipt(productId);
 				string currency;
 				this._currencyItemsRecieved.TryGetValue(productId, out currency);
-				Adjust.TrackRevenueInUsd(Convert.ToDecimal(iap.Get_default_price()));
+				Zenmetor.Plugins.AStats.Adjust.TrackRevenueInUsd(Convert.ToDecimal(iap.Get_default_price()));
 				double valueToSum = Convert.ToDouble(iap.Get_default_price().ToString());
 				Facebook.LogPurchase(valueToSum, currency);
 				Analytics.IAPContext context = new Analytics.IAPContext
@@ -642,7 +642,7 @@ namespace Services
 				decimal price;
 				string currency;
 				global::Services.IAPs.GetPriceAndCurrency(iapRef, productId, out price, out currency);
-				Adjust.TrackRevenueInUsd(Convert.ToDecimal(iapRef.Get_default_price()));
+				Zenmetor.Plugins.AStats.Adjust.TrackRevenueInUsd(Convert.ToDecimal(iapRef.Get_default_price()));
 				Analytics.IAPContext context = new Analytics.IAPContext
 				{
 					iap = iapRef,

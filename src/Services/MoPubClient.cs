@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zenmetor.AsyncOperations;
-using Zenmetor.AsyncOperations.Coroutines;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.MoPub;

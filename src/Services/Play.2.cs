@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Analytics;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
-using ZenmetorCore;
 
 namespace Services
 {

@@ -9,10 +9,8 @@ namespace Services
 	using UnityEngine;
 
 	using Object = UnityEngine.Object;
-	using Core;
 
 	using FuseItem = Zenmetor.ContractKiller3.Game.Server.FuseItemData;
-	using FuseSourceInstance = Zenmetor.ContractKiller3.Game.Server.FusionSourceTable.FusionSourceInstance;
 
 	public partial class Play : Service, IClanInventoryListener, IPlayRulesCallbackReceiver
 	{
@@ -424,7 +422,7 @@ namespace Services
 	    public void TryToBuy(
 			StoreItemRef sItem, CountableItemType currency, long price, bool askForConversion,
 			Action<StoreItemRef, CountableItemType, long, bool> buy, Action onFail,
-			bool findingOpponent)
+			bool findingOpponent = false)
 	    {
 			// The store item's own item serves as both the buying item and the main item. A null
 			// store item passes null for both, which gives tier 1.
@@ -435,8 +433,8 @@ namespace Services
 	    }
 		
 		public void TryToBuy(EntityRef buyingItem, EntityRef mainItem, StoreItemRef sItem, CountableItemType currency, long price, bool askForConversion,
-			Action<StoreItemRef, CountableItemType, long, bool> buy, Action onFail,
-			bool findingOpponent)
+			Action<StoreItemRef, CountableItemType, long, bool> buy, Action onFail = null,
+			bool findingOpponent = false)
 	    {
 			if (NeedHcConfirmDialog(currency))
 			{

@@ -5,7 +5,6 @@ using UnityEngine;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Game.Achievements;
 using Zenmetor.ContractKiller3.Game.Gameplay;
 using Zenmetor.Localization;
 
@@ -636,7 +635,7 @@ namespace Services
         #endregion
 
         #region PVP Event
-        private void AddPVPEventRewardToList(string rewardId, long rank, string eventId, bool isClanEvent)
+        private void AddPVPEventRewardToList(string rewardId, long rank, string eventId, bool isClanEvent = false)
         {
             string rewardsIdsList = PlayerPrefs.GetString(PVP_EVENT_REWARDS_FOR_SHOW);
             // The same format as the clan wars list with an extra isClanEvent field. It has to

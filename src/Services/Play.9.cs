@@ -2,7 +2,6 @@ using zenmetor.Gluon;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.Facebook;
 using Zenmetor.Plugins.ASocial;
 using LZ4Sharp;
 using System;

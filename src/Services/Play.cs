@@ -14,15 +14,8 @@ using Zenmetor.SoundManager;
 using Zenmetor.Localization;
 using AJavaTools;
 using Zenmetor.JSON;
-using Zenmetor.GameCenter;
 
-using Zenmetor.ContractKiller3.GameplayController;
-using Zenmetor.ContractKiller3.UI;
-using Zenmetor.ContractKiller3.Upgrade;
 using Zenmetor.ContractKiller3.Game.Store;
-using Zenmetor.ContractKiller3.MainMenu;
-using Zenmetor.ContractKiller3.ModalDialog;
-using Zenmetor.ContractKiller3.BonusStore;
 
 namespace Services
 {
@@ -493,7 +486,7 @@ namespace Services
             DialogWait.ShowModal();
             
             // Store objective result before doing anything
-            ObjectiveResult objectiveResult = ObjectiveController.Objective.Result;
+            ObjectiveResult objectiveResult = GameplayController.ObjectiveController.Objective.Result;
             PlayerPrefs.SetInt("LastMissionObjectiveResult", (int)objectiveResult);
             bool missionForfeited = objectiveResult == ObjectiveResult.Forfeit;
             CVAOfferRef offer = rules.GetCVAOffer(missionResult.win);

@@ -402,7 +402,7 @@ namespace Services
                     }
                     catch (Exception ex)
                     {
-                        Crittercism.LogHandledException(ex);
+                        Zenmetor.Crittercism.Crittercism.LogHandledException(ex);
                     }
                 }
             }
@@ -487,7 +487,7 @@ namespace Services
                     }
                     catch (Exception ex)
                     {
-                        Crittercism.LogHandledException(ex);
+                        Zenmetor.Crittercism.Crittercism.LogHandledException(ex);
                     }
                 }
             }

@@ -6,8 +6,14 @@ namespace Services
 	/// </summary>
 	public abstract class Service
 	{
+		/// <summary>
+		/// Running from StartUp to ShutDown, for the subclasses that call the base methods.
+		/// </summary>
+		public SrvState srvState { get; private set; }
+
 		public virtual void StartUp()
 		{
+			srvState = SrvState.Running;
 		}
 
 		public virtual void Update()
@@ -20,6 +26,7 @@ namespace Services
 
 		public virtual void ShutDown()
 		{
+			srvState = SrvState.Stopped;
 		}
 	}
 }

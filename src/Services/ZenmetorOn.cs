@@ -5,6 +5,7 @@ using System.Diagnostics;
 using zenmetor.Gluon;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.AOps;
+using Zenmetor.ContractKiller3.Game.Server;
 using UnityEngine;
 
 namespace Services

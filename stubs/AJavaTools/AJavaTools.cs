@@ -1,12 +1,12 @@
 // Stand-in for the Android Java tools plugin: no Google or Amazon store build, this machine's locale, an external
 // files folder under the game's data folder, no network, and the signature check of a build that was not signed
-// for a store. Only the calls that the game makes.
+// for a store, no Android string resources and no native progress indicator. Only the calls that the game makes.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using UnityEngine;
 
-public static class AJavaTools
+namespace AJavaTools
 {
 	public static class Properties
 	{
@@ -23,6 +23,12 @@ public static class AJavaTools
 		public static string GetBuildType()
 		{
 			return "development";
+		}
+
+		/// <summary>The build system's tag of this build: none, it was not made by the build system.</summary>
+		public static string GetBuildTag()
+		{
+			return string.Empty;
 		}
 
 		/// <summary>The manifest's meta-data properties: none in this build.</summary>
@@ -82,6 +88,29 @@ public static class AJavaTools
 		}
 
 		public static void LogEventDataRestored()
+		{
+		}
+
+		/// <summary>Android restarts the app after the delay; the process can't restart itself here, so the game quits.</summary>
+		public static void RelaunchGame(int delayMillis)
+		{
+			Application.Quit();
+		}
+	}
+
+	public static class UI
+	{
+		/// <summary>The Android string resource named key; there are none here, so defaultValue.</summary>
+		public static string GetString(string key, string defaultValue)
+		{
+			return defaultValue;
+		}
+
+		public static void StartIndeterminateProgress(int style)
+		{
+		}
+
+		public static void StopIndeterminateProgress()
 		{
 		}
 	}

@@ -127,10 +127,42 @@ namespace UnityEngine
 				AddRequired(require.m_Type2);
 			}
 			Component component = (Component)Activator.CreateInstance(componentType, true);
+			CreateSerializedFields(component, 0);
 			component._gameObject = this;
 			_components.Add(component);
 			EngineHost.OnComponentAdded(component);
 			return component;
+		}
+
+		// As the engine's serializer does, a new component's serialized fields of serializable classes, lists and arrays
+		// hold empty values rather than null (to the serializer's depth limit).
+		static void CreateSerializedFields(object target, int depth)
+		{
+			if (depth > 7) return;
+			for (Type type = target.GetType(); type != null && type != typeof(Object); type = type.BaseType)
+			{
+				foreach (System.Reflection.FieldInfo field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					if (field.IsInitOnly || field.IsNotSerialized || field.GetValue(target) != null) continue;
+					if (!field.IsPublic && !field.IsDefined(typeof(SerializeField), true)) continue;
+					Type fieldType = field.FieldType;
+					if (fieldType.IsArray)
+					{
+						field.SetValue(target, Array.CreateInstance(fieldType.GetElementType(), 0));
+					}
+					else if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>))
+					{
+						field.SetValue(target, Activator.CreateInstance(fieldType));
+					}
+					else if (fieldType.IsClass && !fieldType.IsAbstract && !fieldType.IsGenericType && fieldType.IsSerializable && !typeof(Object).IsAssignableFrom(fieldType)
+						&& !typeof(Delegate).IsAssignableFrom(fieldType) && fieldType != typeof(string) && fieldType.GetConstructor(Type.EmptyTypes) != null)
+					{
+						object value = Activator.CreateInstance(fieldType);
+						CreateSerializedFields(value, depth + 1);
+						field.SetValue(target, value);
+					}
+				}
+			}
 		}
 
 		void AddRequired(Type type)

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using CharacterActor = Zenmetor.CharacterActor;
-using EnemyAI = Zenmetor.EnemyAI;
 using ContractKiller = Zenmetor.ContractKiller3;
 
 namespace Zenmetor.Actor

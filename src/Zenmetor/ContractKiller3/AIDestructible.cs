@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Zenmetor.ContractKiller3
 {
-    public class AIDestructible : Destructible
+    public class AIDestructible : Zenmetor.Destructible.Destructible
     {
         public Hitable HeadHitable;
 

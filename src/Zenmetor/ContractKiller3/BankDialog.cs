@@ -3,14 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.Platform.Networking;
-using Zenmetor.Plugins.AAds.FreeApps;
+using Zenmetor.Platform;
+using static Zenmetor.Platform.Networking;
 using Zenmetor.Plugins.AAds.IAPs;
 using Zenmetor.IAP;
 using Zenmetor.Localization;
 using NGUIControlsLibrary;
 using UnityEngine;
-using Zenmetor.Plugins.SponsorPay;
 
 namespace Zenmetor.ContractKiller3
 {
@@ -203,7 +202,7 @@ namespace Zenmetor.ContractKiller3
 			}
 			else
 			{
-				Env.play.PurchaseIAP(iapRef);
+				Env.play.PurchaseIAP(iapRef, false, null);
 			}
 
 		}

@@ -1,11 +1,6 @@
-using Zenmetor.ContractKiller3.Commands.Client;
-using Zenmetor.ContractKiller3.Commands.Server.BuyUpgrade;
-using Zenmetor.ContractKiller3.Commands.Server.Evolve;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.DeepLink;
 using Zenmetor.UIAnimation;
-using JsonFx.Json;
 
 
 using UnityEngine;

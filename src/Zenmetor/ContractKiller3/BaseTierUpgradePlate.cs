@@ -29,7 +29,7 @@ namespace Zenmetor.ContractKiller3 {
             _buyButtons.Init(this);
         }
 
-        public void Init(UpgradesScreen screen, UpgradeRef upgrade)
+        public void Init(UpgradesScreen screen, UpgradeRef upgrade = null)
         {
             _upgradeRef = upgrade;
             _screen = screen;

@@ -1,6 +1,6 @@
 using UnityEngine;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Analytics;
+using Analytics;
 
 namespace Zenmetor.ContractKiller3
 {

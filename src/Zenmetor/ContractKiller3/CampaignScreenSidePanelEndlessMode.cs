@@ -24,7 +24,9 @@ namespace Zenmetor.ContractKiller3
 			EQUIP_SKIN,
 			READY_TO_PLAY,
 			WAIT_FOR_COOLDOWN,
-			CHOOSE_TICKET
+			CHOOSE_TICKET,
+			NEED_ITEM,
+			OPEN_SOON
 		}
 		
 		private const string PREFAB_PATH = "GUI/Menu/Prefabs/Map/CampaignScreenSidePanelEndlessMode";
@@ -234,7 +236,7 @@ namespace Zenmetor.ContractKiller3
 			bool hasEnough = Env.play.rules.HasEnoughCurrency(CountableItemType.hc, ticket.price);
 			if (!hasEnough)
 			{
-				Env.play.ShowInsufficiencyOf(CountableItemType.hc);
+				Env.play.ShowInsufficiencyOf(CountableItemType.hc, false);
 				return;
 			}
 
@@ -304,7 +306,7 @@ namespace Zenmetor.ContractKiller3
 			}
 			else
 			{
-				Env.play.ShowInsufficiencyOf(CountableItemType.hc);
+				Env.play.ShowInsufficiencyOf(CountableItemType.hc, false);
 			}
 		}
 
@@ -335,7 +337,7 @@ namespace Zenmetor.ContractKiller3
 		/// </summary>
 		void SetSizeforTopStrips()
 		{
-			var width = Utils.GetWidth();
+			var width = (int)Utils.GetWidth();
         
 			foreach (var strip in leftStrips)
 			{

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Zenmetor.UIAnimation;
-using NGUI.Meet.Animations;
 
 namespace Zenmetor.ContractKiller3
 {

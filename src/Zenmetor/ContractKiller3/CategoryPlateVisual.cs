@@ -63,7 +63,7 @@ namespace Zenmetor.ContractKiller3
 			_appearAnimations.ForEach( a => a.duration /= 1.6f );
 		}
 
-		public void RefreshBadge( string lidBadge, string badgeColor, string textColor )
+		public void RefreshBadge( string lidBadge, string badgeColor = null, string textColor = null )
 		{
 			Badge.Refresh( Zenmetor.Localization.Strings.GetString( lidBadge ), badgeColor, textColor );
 		}

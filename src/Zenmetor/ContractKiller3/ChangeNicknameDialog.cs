@@ -80,7 +80,7 @@ namespace Zenmetor.ContractKiller3
 			}
 			else
 			{
-				Env.play.ShowInsufficiencyOf(CountableItemType.hc);
+				Env.play.ShowInsufficiencyOf(CountableItemType.hc, false);
 			}
 		}
 		

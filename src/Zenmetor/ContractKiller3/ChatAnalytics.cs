@@ -42,7 +42,7 @@ namespace Zenmetor.ContractKiller3
 
         private void ProcessChatEvent(string eventName, Type chatType)
         {
-            string customData = Env.gameAnalytics.MergeDataForSOCEvents(string.Empty, string.Empty);
+            var customData = Env.gameAnalytics.MergeDataForSOCEvents(string.Empty, string.Empty);
             // The third argument is the chat type label and the fourth repeats the event name; the
             // level comes from the last played mission.
             Env.gameAnalytics.LogEvent("SOC", eventName, TypeStr[chatType], eventName, null,

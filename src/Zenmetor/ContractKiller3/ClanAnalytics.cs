@@ -101,7 +101,7 @@ namespace Zenmetor.ContractKiller3
         /// </summary>
         private void ProcessEvent(string st2, string st3, string name)
         {   
-            string customData = Env.gameAnalytics.MergeDataForSOCEvents(string.Empty, string.Empty);
+            var customData = Env.gameAnalytics.MergeDataForSOCEvents(string.Empty, string.Empty);
             Env.gameAnalytics.LogEvent("SOC", st2, st3, name, null,
                                         Analytics.Calculator.GetLastPlayedMissionLevel(),
                                         customData);

@@ -1,7 +1,6 @@
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.UnityClient.App.GUI.Store;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

@@ -27,6 +27,15 @@ namespace Zenmetor.ContractKiller3
 		public List<ColorGroup> colorGroups;
 		
 		public List<WidgetGroup> widgetGroups;
+
+		/// <summary>
+		/// Colours the first widget group from the first colour group. There is no colour tween
+		/// here, so the colour is set at once whether or not animate is asked for.
+		/// </summary>
+		public void ApplyColor(int colorIndex, bool animate)
+		{
+			ApplyColor(0, colorIndex, 0, false);
+		}
 		
 		public void ApplyColor(int colorGroupIndex, int colorIndex, int widgetGroupIndex, bool preserveAlpha)
 		{

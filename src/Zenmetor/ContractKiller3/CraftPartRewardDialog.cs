@@ -28,7 +28,7 @@ namespace Zenmetor.ContractKiller3
         /// everything else takes the weapon path. The cast throws if the item is not a
         /// CraftPartRef.
         /// </summary>
-        public static CraftPartRewardDialog Create(StoreItemRef item, bool goToCraftButton, Action onClose)
+        public static CraftPartRewardDialog Create(StoreItemRef item, bool goToCraftButton, Action onClose = null)
         {
             if ((item.item as CraftPartRef).IsBodySkinPart())
                 return CreateSkinPart(item, item.amount, goToCraftButton, onClose);

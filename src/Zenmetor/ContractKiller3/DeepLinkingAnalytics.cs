@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Analytics = Reporting.Analytics;
 
 namespace Zenmetor.ContractKiller3
 {

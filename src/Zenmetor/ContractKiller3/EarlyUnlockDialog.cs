@@ -68,7 +68,7 @@ namespace Zenmetor.ContractKiller3
             }
         }
 
-        public static EarlyUnlockDialog Create(ChapterRef chapter, Action onDestroyAction, bool isRecommendedDialog)
+        public static EarlyUnlockDialog Create(ChapterRef chapter, Action onDestroyAction = null, bool isRecommendedDialog = true)
         {
             var earlyUnlockDialog = ModalDialog.CreateFrom(RESOURCE_PATH) as EarlyUnlockDialog;
             earlyUnlockDialog._isRecommendedDialog = isRecommendedDialog;

@@ -1,9 +1,7 @@
 using System;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Model.Rules;
 using Zenmetor.Localization;
 using UnityEngine;
-using plus.UnityUI.Buttons;
 
 namespace Zenmetor.ContractKiller3
 {

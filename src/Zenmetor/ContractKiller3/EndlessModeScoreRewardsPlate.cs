@@ -3,7 +3,6 @@ using System.Linq;
 using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
 using Zenmetor.Localization;
-using plus.UnityUI.Buttons;
 
 
 namespace Zenmetor.ContractKiller3

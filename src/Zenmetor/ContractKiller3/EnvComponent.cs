@@ -24,11 +24,16 @@ namespace Zenmetor.ContractKiller3
 		void Update()
 		{
 			Env.Update();
+			UpdatePlatform();
 		}
 
 		void OnApplicationPause(bool pause)
 		{
 			Env.OnApplicationPause(pause);
+			if (!pause)
+			{
+				ResumePlatform();
+			}
 		}
 
 		void OnApplicationQuit()
@@ -36,9 +41,21 @@ namespace Zenmetor.ContractKiller3
 			Env.ShutDown();
 		}
 
+		void OnDestroy()
+		{
+			DestroyPlatform();
+		}
+
 		public void QuitGame()
 		{
 			Application.Quit();
 		}
+
+		/// <summary>The platform's part (EnvComponent.*.cs): each frame, on resume and when the component goes.</summary>
+		partial void UpdatePlatform();
+
+		partial void ResumePlatform();
+
+		partial void DestroyPlatform();
 	}
 }

@@ -3,7 +3,6 @@ using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.AOps;
 using System.Collections;
 using System.Collections.Generic;
-using Zenmetor.ContractKiller3.Analytics;
 using Zenmetor.ContractKiller3.EndlessMode;
 using PrototypeGame = Zenmetor.ContractKiller3.PrototypeGame;
 using Zenmetor.ContractKiller3.Game.Server;

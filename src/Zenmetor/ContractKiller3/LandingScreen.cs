@@ -420,7 +420,7 @@ namespace Zenmetor.ContractKiller3
             if (enable)
             {
                 string str = Strings.GetString(storeItemWithBadgeInStore.Get_lid_store_badge_text());
-                this.SkinStoreBadge.Refresh(str, new UnityEngine.Color?(storeItemWithBadgeInStore.Get_category_badge_color()), new UnityEngine.Color?(storeItemWithBadgeInStore.Get_category_badge_text_color()));
+                this.SkinStoreBadge.Refresh(str, storeItemWithBadgeInStore.Get_category_badge_color(), storeItemWithBadgeInStore.Get_category_badge_text_color());
             }
             else
             {

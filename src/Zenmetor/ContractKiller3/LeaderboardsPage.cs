@@ -83,7 +83,7 @@ namespace Zenmetor.ContractKiller3
         /// Must run before the page is enabled with data; UpdateLeaderBoards does nothing while _id
         /// is null or empty.
         /// </summary>
-        public void Init(string id, int maxEntries, string platePrefabPath, UIScrollView scrollView, UIGrid uiGrid, int initialScrollViewBottomOffset, Action<RankedLeaderboardEntry> onLeaderboardPlayerEntryReceived)
+        public void Init(string id, int maxEntries, string platePrefabPath, UIScrollView scrollView, UIGrid uiGrid, int initialScrollViewBottomOffset, Action<RankedLeaderboardEntry> onLeaderboardPlayerEntryReceived = null)
         {
             _id = id;
             _maxEntries = maxEntries;

@@ -592,7 +592,7 @@ namespace Zenmetor.ContractKiller3
 			foreach (RoomWaveSet waveSet in waveSets)
 			{
 				RoomRef room = reference.Get<RoomRef>(waveSet.Room);
-				List<string> roomNavMeshes = room.GetNavMeshes();
+				IEnumerable<string> roomNavMeshes = room.GetNavMeshes();
 				foreach (string navmesh in roomNavMeshes)
 				{
 					if (!nav_meshes.Contains(navmesh))

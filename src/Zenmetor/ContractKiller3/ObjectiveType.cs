@@ -20,7 +20,15 @@ namespace Zenmetor.ContractKiller3{
         WrongTargetKilled,
         WrongWayKilled,
         BombExploded,
-        WrongObjectDestroyed
+        WrongObjectDestroyed,
+        /// <summary>
+        /// Still being played: the same as None.
+        /// </summary>
+        Incomplete = None,
+        /// <summary>
+        /// Lost: the player died.
+        /// </summary>
+        Failed = PlayerDied
     }
 
     /// <summary>

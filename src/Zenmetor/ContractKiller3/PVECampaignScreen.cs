@@ -5,7 +5,6 @@ using System.Linq;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using UnityEngine;
-using i2.Infrastructure.LocalizationFramework;
 
 namespace Zenmetor.ContractKiller3
 {

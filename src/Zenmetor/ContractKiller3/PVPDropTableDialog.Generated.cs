@@ -1,20 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Zenmetor.CastleGame.Controls;
-using Zenmetor.CastleGame.Materials;
-using Zenmetor.CastleGame.Materials.Blend;
-using Zenmetor.CastleGame.Materials.MaterialAnimations;
-using Zenmetor.CastleGame.Materials.MaterialModifiers;
-using Zenmetor.CastleGame.Materials.Shimmer;
-using Zenmetor.CastleGame.Math;
-using Zenmetor.CastleGame.Particles;
-using Zenmetor.CastleGame.UI;
-using Zenmetor.ContractKiller3.DropSystem;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.UI;
 using Zenmetor.Diagnostics;
-using Zenmetor.IEnumeratorBased;
 using Zenmetor.Localization;
 using UnityEngine;
 

@@ -15,7 +15,8 @@ namespace Zenmetor.ContractKiller3
         {
             GLOBAL = 0,
             BRACKET = 1,
-            CLAN = 2
+            CLAN = 2,
+            PLAYER = GLOBAL
         }
 
 		public LabelLocalization Places;

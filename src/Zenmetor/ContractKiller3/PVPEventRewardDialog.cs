@@ -26,7 +26,7 @@ namespace Zenmetor.ContractKiller3
 		private static PVPEventRewardRef _placeReward;
 		private static bool _isShown = false;
 
-		public static void CreatePopupsForReward(PVPEventRewardRef rewardRef, long? rank, Action onClaimTapped, EventType eventType, bool isClanEvent)
+		public static void CreatePopupsForReward(PVPEventRewardRef rewardRef, long? rank, Action onClaimTapped, EventType eventType, bool isClanEvent = false, bool isResultDialog = true)
 		{
 			List<string> itemIds = rewardRef.store_item_ids.ToList();
 			var items = itemIds.Select(s => Env.play.reference.Get<StoreItemRef>(s));

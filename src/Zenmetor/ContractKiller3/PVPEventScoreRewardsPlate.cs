@@ -80,7 +80,7 @@ namespace Zenmetor.ContractKiller3
 		/// </summary>
 		public void OnRulesButtonTap()
 		{
-			Zenmetor.ContractKiller3.Model.PVPEventRef evt = Zenmetor.ContractKiller3.Env.leaderboards.GetCurrentEventRef<Zenmetor.ContractKiller3.Model.PVPEventRef>(_eventType);
+			Zenmetor.ContractKiller3.Model.PVPEventRef evt = Env.leaderboards.GetCurrentEventRef<Zenmetor.ContractKiller3.Model.PVPEventRef>(_eventType);
 			if (evt != null)
 			{
 				PVPEventRulesDialog.Create(evt, false);

@@ -3,7 +3,7 @@ using System.Linq;
 
 using UnityEngine;
 
-using Zenmetor.ContractKiller3.Analytics;
+using Analytics;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;

@@ -76,7 +76,7 @@ namespace Zenmetor.ContractKiller3
 		private void AddSound(Sound sound, string paramName)
 		{
 			string soundPath = PlayerRef.GetString(Env.play.reference, paramName);
-			_sounds[sound] = SoundManager.Instance.GetEffectInstance(soundPath);
+			_sounds[sound] = SoundManager.SoundManager.Instance.GetEffectInstance(soundPath);
 		}
 	}
 }

@@ -10,7 +10,7 @@ namespace Zenmetor.ContractKiller3
     /// then runs arrival handling and fires the checkpoint message when the player passes a
     /// checkpoint node on the way.
     /// </summary>
-    public class PlayerTravelingBehaviour : NodePlacingBehaviour, Zenmetor.Actor.ITravelingBehaviour
+    public class PlayerTravelingBehaviour : NodePlacingBehaviour, ITravelingBehaviour
     {
         private CoveringBehaviour _coveringBehaviour;
         private Zenmetor.Actor.IRootMotion _rootMotion;
@@ -72,7 +72,7 @@ namespace Zenmetor.ContractKiller3
             }
         }
 
-        public override void PlaceOnNode(Zenmetor.Actor.UnitNode node)
+        public override void PlaceOnNode(UnitNode node)
         {
             _currentNode = _targetNode = node;
 
@@ -88,7 +88,7 @@ namespace Zenmetor.ContractKiller3
         /// current node, corners then holds only the target position. Without one, corners stays
         /// empty.
         /// </summary>
-        private bool AnalysePath(Zenmetor.Actor.UnitNode targetNode, out List<Vector3> corners, out bool useNavMesh, out PlayerNodeLink mainLink, out UnitNode checkPointCorner)
+        private bool AnalysePath(UnitNode targetNode, out List<Vector3> corners, out bool useNavMesh, out PlayerNodeLink mainLink, out UnitNode checkPointCorner)
         {
             bool success = true;
 
@@ -126,7 +126,7 @@ namespace Zenmetor.ContractKiller3
         /// useNavMesh stays true only if every link on the found chain allows it. checkPointCorner
         /// is the last checkpoint node visited by the search.
         /// </summary>
-        private bool AnalysePathLink(Zenmetor.Actor.UnitNode targetNode, UnitNodeLink link, ref List<Vector3> corners, ref bool useNavMesh, ref UnitNode checkPointCorner)
+        private bool AnalysePathLink(UnitNode targetNode, UnitNodeLink link, ref List<Vector3> corners, ref bool useNavMesh, ref UnitNode checkPointCorner)
         {
             var node = (PlayerNode)link.LinkedNode;
             if ((node == targetNode) || (node.Links.Count == 0) || (!node.IsTransitional))
@@ -172,7 +172,7 @@ namespace Zenmetor.ContractKiller3
         /// <summary>
         /// The path is analysed now, but movement starts only in the leave-node callback.
         /// </summary>
-        public void MoveToNode(Zenmetor.Actor.UnitNode targetNode, float speed)
+        public void MoveToNode(UnitNode targetNode, float speed)
         {
             _targetNode = targetNode;
             _motionBehaviour.moveSpeed = speed;
@@ -199,7 +199,7 @@ namespace Zenmetor.ContractKiller3
 
                 // Trajectory
                 var room = ((IActorInRoom)actor).roomBehaviour.CurrentRoom;
-                var nav = new Zenmetor.Actor.Navigation(room.RoomToNav, room.NavToRoom);
+                var nav = new Navigation(room.RoomToNav, room.NavToRoom);
                 var targetCorners = new List<Vector3>(nav.CalculatePath(corners.ToArray(), useNavMesh));
 
                 // The node position is appended so the trajectory always ends exactly on the node.

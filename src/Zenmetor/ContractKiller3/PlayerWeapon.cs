@@ -1,7 +1,5 @@
 using Game;
 using Game.Assets;
-using Game.Exhaust;
-using Game.Flow;
 using Game.UI;
 using Zenmetor.Destructible;
 using System;
@@ -10,7 +8,6 @@ using UnityEngine;
 using Zenmetor.SoundManager;
 using System.Collections;
 using Zenmetor.ContractKiller3.Model;
-using TouchScript;
 
 namespace Zenmetor.ContractKiller3
 {

@@ -20,7 +20,7 @@ namespace Zenmetor.ContractKiller3
 		Action<bool> _onBuy;
 
 
-		public void Init (StoreItemRef itemRef, int level, Action<bool> onBuy)
+		public void Init (StoreItemRef itemRef, int level = -1, Action<bool> onBuy = null)
 		{
 			base.Init (itemRef, level);
 			_onBuy = onBuy;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 
-using Zenmetor.ContractKiller3.Analytics;
+using Analytics;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.Localization;
 using zenmetor.Gluon;

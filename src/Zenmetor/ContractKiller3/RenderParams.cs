@@ -1,5 +1,4 @@
 using UnityEngine;
-using Zenmetor.GameBase;
 
 namespace Zenmetor.ContractKiller3
 {

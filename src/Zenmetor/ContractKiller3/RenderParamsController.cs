@@ -1,4 +1,3 @@
-using Zenmetor.GameBase;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3

@@ -1,6 +1,5 @@
 using Zenmetor.ContractKiller3.Game;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Social;
 using Zenmetor.SoundManager;
 using Zenmetor.Localization;
 using System;
@@ -208,6 +207,11 @@ namespace Zenmetor.ContractKiller3
 		public void SwitchTo<T>(Action<BaseScreen> onInit, Action<BaseScreen> onPostInit) where T : BaseScreen
 		{
 			SwitchTo<T>(onInit, false, false, false, onPostInit);
+		}
+
+		public void SwitchTo<T>(Action<BaseScreen> callback = null, Action<BaseScreen> actionAfterShow = null, bool dontAnimate = false) where T : BaseScreen
+		{
+			SwitchTo<T>(callback, !dontAnimate, false, false, actionAfterShow);
 		}
 
 		public void SwitchTo<T>(Action<BaseScreen> onInit, bool withTransition, bool preserveBackButton = false, bool onlyInClanTransition = false, Action<BaseScreen> onPostInit = null) where T : BaseScreen

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Zenmetor.AOps;
 using Zenmetor.ContractKiller3.Model;
-using SoundManager;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 

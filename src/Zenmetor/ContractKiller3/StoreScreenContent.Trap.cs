@@ -398,7 +398,7 @@ namespace Zenmetor.ContractKiller3
 		/// </summary>
 		private void GenerateBuyButtons(EvolveRef evolveRef)
 		{
-			PlayRules rules = Env.play.rules;
+			Game.Server.PlayRules rules = Env.play.rules;
 
 			if (TutorialProps.DoNotShowBuyButtons)
 			{

@@ -71,6 +71,12 @@ namespace Zenmetor.ContractKiller3
 			}
 		}
 
+		protected StoreItemRef StoreItem => _item;
+
+		protected StoreItemRef _storeItem => _item;
+
+		protected StoreItemRef storeItem => _item;
+
 		public void Init(StoreItemRef item, AssetBundlePack.Status status, Action onRefreshInvoked, Action<StoreItemRef> onReopenInvoked)
 		{
 			Clear(item);

@@ -155,7 +155,7 @@ namespace Zenmetor.ContractKiller3
 		{
 			// _purchasedItem may be a craft part rather than the map itself, so buying can be
 			// aimed at the missing part.
-			Env.play.TryToBuy(_purchasedItem, currency, price, withConversion: true, Buy);
+			Env.play.TryToBuy(_purchasedItem, currency, price, true, Buy);
 		}
 
 		protected void Buy(StoreItemRef storeItem, CountableItemType currency, long price, bool withConversion)
@@ -346,7 +346,7 @@ namespace Zenmetor.ContractKiller3
 			else if (Env.store.CanItemBeEquipped(itemId, storeItem.inventoryIndex))
 			{
 				EquipButton.SetActive(value: true);
-				SetButtonEnabled(EquipButton, isEnabled: true);
+				SetButtonEnabled(EquipButton, true);
 			}
 		}
 
@@ -360,11 +360,11 @@ namespace Zenmetor.ContractKiller3
 		{
 			EquippedPlate.SetActive(value: false);
 			LockedPlate.SetActive(value: false);
-			SetButtonEnabled(CraftButton, isEnabled: false);
-			SetButtonEnabled(EquipButton, isEnabled: false);
+			SetButtonEnabled(CraftButton, false);
+			SetButtonEnabled(EquipButton, false);
 			_buyButtons.ForEach(delegate(StoreBuyButton b)
 			{
-				b.SetEnabled(value: false);
+				b.SetEnabled(false);
 			});
 		}
 

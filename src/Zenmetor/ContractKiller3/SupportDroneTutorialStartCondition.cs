@@ -90,7 +90,7 @@ namespace Zenmetor.ContractKiller3
 
 		private bool HaveAnyDialogs()
 		{
-			return global::Singleton.Instance.AreAnyDialogs();
+			return Singleton.Instance.AreAnyDialogs();
 		}
 
 		private bool OnCampaignScreenAndItAnimates()

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
@@ -396,6 +397,76 @@ namespace Zenmetor.ContractKiller3
 				BuyBlock.SetActive(false);
 				SetupButton(FuseButton, !fullLevel);
 			}
+		}
+
+		/// <summary>
+		/// The same flow as the drone's own fuse screen: a second press during the animation is
+		/// ignored, the queued items fly into the XP label one by one while the bars fill, and the
+		/// fuse is applied only at the end, after which the screen is rebuilt with no items.
+		/// </summary>
+		private IEnumerator FuseAnimationCoroutine(bool hc, bool conversion)
+		{
+			if (_isAnimating)
+			{
+				yield break;
+			}
+			_isAnimating = true;
+			Blocker.SetActive(true);
+			ScreensManager.Instance.IsSwitchEnabled = false;
+			InitProgressBars(0L, 0f);
+			yield return new WaitForSeconds(0.3f);
+			long xpGain = 0L;
+			foreach (AddFuseItemButton fuseButton in _fuseButtons)
+			{
+				if (fuseButton.FuseItem == null)
+				{
+					continue;
+				}
+				GameObject flyingGo = fuseButton.IconOffset.gameObject;
+				flyingGo.transform.parent = FuseItemsContainer.transform;
+				Vector3 positionTo = flyingGo.transform.InverseTransformPoint(XpLevelLabel.transform.position) + fuseButton.IconOffset.transform.localPosition;
+				flyingGo.AddComponent<UIAnimationMoveAbsolute>().Setup(flyingGo.transform.localPosition, positionTo, 0.1f, 0.3f, Interpolators.EasingType.ExponentialOut).Play();
+				flyingGo.AddComponent<UIAnimationScaleAbsolute>().Setup(1.25f, 1f, 0.1f, 0.3f, Interpolators.EasingType.CircularOut).Play();
+				flyingGo.AddComponent<UIAnimationAlpha>().Setup(0f, 1f, 0f, 0.15f, Interpolators.EasingType.Linear).Play();
+				UIAnimation.UIAnimation final = flyingGo.AddComponent<UIAnimationAlpha>().Setup(1f, 0f, 0f, 0.2f, Interpolators.EasingType.Linear).SetDelayBeforeStart(0.3f).Play();
+				AddFuseItemButton button = fuseButton;
+				fuseButton.gameObject.AddComponent<UIAnimationAlpha>().Setup(1f, 0f, 0f, 0.15f, Interpolators.EasingType.Linear).SetOnFinish(delegate
+				{
+					UnityEngine.Object.Destroy(button.gameObject);
+				}).Play();
+				while (final.isPlaying)
+				{
+					yield return new WaitForEndOfFrame();
+				}
+				UnityEngine.Object.Destroy(flyingGo);
+				// The item's XP is shown in steps: the bar fills to one short of each level
+				// threshold it crosses, then steps by 1 across it, then fills the rest.
+				long xpNow = Env.play.rules.GetUpgradableLevelItemXP(_weapon, _weaponInventoryIndex) + xpGain;
+				long xpEnd = xpNow + Env.play.rules.GetItemsFuseXp(_weapon, new List<FuseItemData> { fuseButton.FuseItem });
+				SupportDroneWeaponLevelRef nextLevel = Env.play.rules.GetUpgradableLevelNext(Env.play.rules.GetUpgradableLevelForXP<SupportDroneWeaponLevelRef>(_weapon, xpNow));
+				List<long> gains = new List<long>();
+				while (nextLevel != null && nextLevel.xp_req <= xpEnd)
+				{
+					gains.Add(nextLevel.xp_req - 1L - xpNow);
+					gains.Add(1L);
+					xpNow = nextLevel.xp_req;
+					nextLevel = Env.play.rules.GetUpgradableLevelNext(nextLevel);
+				}
+				gains.Add(xpEnd - xpNow);
+				foreach (long gain in gains)
+				{
+					float animLength = (gain > 1L) ? 0.2f : 0.03f;
+					xpGain += gain;
+					InitProgressBars(xpGain, animLength);
+					yield return new WaitForSeconds(animLength);
+					yield return new WaitForEndOfFrame();
+				}
+			}
+			Env.play.FuseToItem(_weapon, _weaponInventoryIndex, _fuseItems, hc, conversion);
+			Init(_weapon, _weaponInventoryIndex);
+			_isAnimating = false;
+			Blocker.SetActive(false);
+			ScreensManager.Instance.IsSwitchEnabled = true;
 		}
 
 		private void BuyTcWithConversion()

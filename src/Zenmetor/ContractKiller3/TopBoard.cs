@@ -326,7 +326,7 @@ namespace Zenmetor.ContractKiller3
 			// The bar is the amount divided by the vault maximum, e.g. 300 of 1200 gives 0.25. A
 			// maximum of zero would make the bar value infinite or NaN.
 			UIAnimationPresets.SetValueAndAnimate(ThirdCurrencyBar, amount / (float) Env.supplyCollector.maxVaultForSupply, 0.3f, 1f);
-			UIAnimationPresets.SetCountAndAnimate(ThirdCurrencyMaxLabel, Env.supplyCollector.maxVaultForSupply, 0.3f, 1f, f => UIUtil.ToShortString((long)f));
+			UIAnimationPresets.SetCountAndAnimate(ThirdCurrencyMaxLabel, (float) Env.supplyCollector.maxVaultForSupply, 0.3f, 1f, f => UIUtil.ToShortString((long)f));
 		}
 
 		private void UpdateFC(long amount)

@@ -5,6 +5,8 @@ namespace Zenmetor.ContractKiller3{
     public enum TreeNodePlateState{
         LOCKED,
         AVAILABLE,
-        EARNED
+        EARNED,
+        TOO_FAR,
+        Active = AVAILABLE
     }
 }

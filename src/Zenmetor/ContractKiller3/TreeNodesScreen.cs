@@ -59,6 +59,26 @@ namespace Zenmetor.ContractKiller3
 			SelectionChangedEvent = null;
 		}
 
+		/// <summary>
+		/// Walks the tree from the given nodes down through their children, level by level. A node
+		/// with several parents is passed to CreatePlate once; the walk goes on below nodes that
+		/// get no plate of their own.
+		/// </summary>
+		private void CreatePlates(List<TreeNodeRef> nodeRefs)
+		{
+			HashSet<TreeNodeRef> visited = new HashSet<TreeNodeRef>();
+			Queue<TreeNodeRef> queue = new Queue<TreeNodeRef>(nodeRefs);
+			while (queue.Count > 0)
+			{
+				TreeNodeRef nodeRef = queue.Dequeue();
+				if (visited.Add(nodeRef))
+				{
+					CreatePlate(nodeRef);
+					nodeRef.Children.ForEach(queue.Enqueue);
+				}
+			}
+		}
+
 		protected virtual TreeNodePlate CreatePlate(TreeNodeRef nodeRef)
 		{
 			TreeNodePlate plate = UnityEngine.Object.Instantiate(NodePlatePrefab) as TreeNodePlate;

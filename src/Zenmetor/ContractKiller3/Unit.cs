@@ -2,11 +2,8 @@ using UnityEngine;
 using System;
 
 using Zenmetor.Destructible;
-using DestructibleEx;
 
 using Zenmetor.Actor;
-using Zenmetor.CollisionManager;
-using Zenmetor.StateMachine;
 using Zenmetor.AI;
 
 using Zenmetor.ContractKiller3.Model;

@@ -62,7 +62,7 @@ namespace Zenmetor.ContractKiller3 {
 			// Shows the increase over the parent upgrade: a value of 15 with a parent at 10 shows
 			// 5. With no parent the full value is shown. Refs that are not BaseUpgradeRef are
 			// treated as weapon upgrades.
-			UpgradeRef upgradeParent = upgradeRef is BaseUpgradeRef ? InventoryUtils.GetBaseUpgradeParent(upgradeRef as BaseUpgradeRef) : InventoryUtils.GetWeaponUpgradeParent(upgradeRef as WeaponUpgradeRef);
+			UpgradeRef upgradeParent = upgradeRef is BaseUpgradeRef ? (UpgradeRef)InventoryUtils.GetBaseUpgradeParent(upgradeRef as BaseUpgradeRef) : InventoryUtils.GetWeaponUpgradeParent(upgradeRef as WeaponUpgradeRef);
             if (upgradeParent != null) {
                 upgradeValue -= upgradeParent.parameter_value;
             }

@@ -6,7 +6,7 @@ using Zenmetor.ContractKiller3.Model;
 using Zenmetor.UIAnimation;
 using EasingType = Zenmetor.UIAnimation.Interpolators.EasingType;
 using UnityEngine;
-using Zenmetor.ContractKiller3.Analytics;
+using Analytics;
 
 namespace Zenmetor.ContractKiller3
 {

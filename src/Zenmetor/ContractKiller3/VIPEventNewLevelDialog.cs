@@ -55,7 +55,7 @@ namespace Zenmetor.ContractKiller3
                 Congrats.nonLocalizedText = Strings.GetStringFormat("LID_NEW_VIP_LEVEL", rewardRef.lid_level.GetString());
             }
             
-            var storeItem = Env.play.reference.Get<StoreItemRef>(rewardRef.store_item_ids[0]);
+            var storeItem = Env.play.reference.Get<Model.StoreItemRef>(rewardRef.store_item_ids[0]);
             var weapon = storeItem.item as Model.PlayerWeaponRef;
 
             UIUtil.InitItemIconWithStoreItem(Icon, storeItem);

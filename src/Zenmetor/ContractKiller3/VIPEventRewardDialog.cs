@@ -43,7 +43,7 @@ namespace Zenmetor.ContractKiller3
             // that weapon.
             if (_storeItemIds.Count == 1)
             {
-                var storeItem = Env.play.reference.Get<StoreItemRef>(_storeItemIds[0]);
+                var storeItem = Env.play.reference.Get<Model.StoreItemRef>(_storeItemIds[0]);
                 var weapon = storeItem.item as Model.PlayerWeaponRef;
                 if (weapon != null && _shouldRedirect)
                 {

@@ -11,7 +11,6 @@ using zenmetor.Gluon.Internal;
 using GD = System.Diagnostics.GlobalDebug;
 
 
-using Facebook.MiniJSON;
 
 using zenmetor.CGS;
 using zenmetor.CGS.Internal;

@@ -43,7 +43,7 @@ namespace Zenmetor.Localization
 			}
 		}
 
-		public static string GetString(string id)
+		public static string GetString(this string id)
 		{
 			if (string.IsNullOrEmpty(id))
 			{

@@ -1,7 +1,5 @@
 using Zenmetor.ContractKiller3.Drone;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Model.Modules;
-using Zenmetor.ContractKiller3.StatisticsModel;
 using UnityEngine;
 
 namespace Zenmetor.ContractKiller3.Drone

@@ -1,16 +1,10 @@
 using System;
 
-using Zenmetor.ContractKiller3.Analytics;
 using Zenmetor.ContractKiller3.Controllers;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Modes;
-using Zenmetor.ContractKiller3.Views;
 
 using Zenmetor.Crittercism;
-using Zenmetor.Events;
-using Zenmetor.Facebook;
 using Zenmetor.Localization;
-using Zenmetor.Scenarios;
 
 namespace Zenmetor.ContractKiller3.Facebook
 {
@@ -57,7 +51,7 @@ namespace Zenmetor.ContractKiller3.Facebook
 			}
 			catch (Exception ex)
 			{
-				Crittercism.LogHandledException(ex);
+				Crittercism.Crittercism.LogHandledException(ex);
 			}
 
 			return null;
@@ -86,7 +80,7 @@ namespace Zenmetor.ContractKiller3.Facebook
 			}
 			catch (Exception ex)
 			{
-				Crittercism.LogHandledException(ex);
+				Crittercism.Crittercism.LogHandledException(ex);
 			}
 
 			return null;
@@ -113,7 +107,7 @@ namespace Zenmetor.ContractKiller3.Facebook
 			}
 			catch (Exception ex)
 			{
-				Crittercism.LogHandledException(ex);
+				Crittercism.Crittercism.LogHandledException(ex);
 			}
 
 			return null;
@@ -162,7 +156,7 @@ namespace Zenmetor.ContractKiller3.Facebook
 			}
 			catch (Exception ex)
 			{
-				Crittercism.LogHandledException(ex);
+				Crittercism.Crittercism.LogHandledException(ex);
 			}
 
 			return null;
@@ -188,7 +182,7 @@ namespace Zenmetor.ContractKiller3.Facebook
 			}
 			catch (Exception ex)
 			{
-				Crittercism.LogHandledException(ex);
+				Crittercism.Crittercism.LogHandledException(ex);
 			}
 
 			return null;

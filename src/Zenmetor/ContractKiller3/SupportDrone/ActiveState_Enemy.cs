@@ -1,5 +1,4 @@
 using System.Collections;
-using Zenmetor.ContractKiller3.SupportDrone.Actions;
 using UnityEngine;
 
 

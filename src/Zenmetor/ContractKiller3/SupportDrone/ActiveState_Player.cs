@@ -1,13 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
-using Zenmetor.ContractKiller3.SupportDrone.Actions;
 using Zenmetor.Actor;
 using StateMachine = Zenmetor.ContractKiller3.StateMachine;
 using SupportDrone = Zenmetor.ContractKiller3.SupportDrone;
 using Zenmetor.ContractKiller3.AI.Humanoid;
 using UnityEngine;
-
-using Zenmetor.ContractKiller3.Weapon;
 
 namespace Zenmetor.ContractKiller3.SupportDrone
 {

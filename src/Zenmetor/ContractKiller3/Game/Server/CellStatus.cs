@@ -8,6 +8,8 @@ namespace Zenmetor.ContractKiller3.Game.Server{
         Available,
         Fight,
         Win,
-        Lose
+        Lose,
+        Open,
+        Won
     }
 }

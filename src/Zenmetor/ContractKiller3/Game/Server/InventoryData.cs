@@ -395,7 +395,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 			this.AddCountableItem(id, amount);
 		}
 
-		public void AddCountableItem(string id, long amount)
+		public void AddCountableItem(string id, long amount = 1)
 		{
 			if (this._countableItems64.ContainsKey(id))
 			{

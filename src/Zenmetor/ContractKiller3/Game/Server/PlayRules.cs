@@ -1581,7 +1581,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
             _callbackReceiver.OnDronePowerChanged();
         }
 
-        public void AddBoughtSupportDroneWeapon(StoreItemRef storeItem, bool withAnalytic, EventSource eventSource, string sourceOverride)
+        public void AddBoughtSupportDroneWeapon(StoreItemRef storeItem, bool withAnalytic, EventSource eventSource, string sourceOverride = null)
         {
             var id = storeItem.item.id;
             
@@ -1593,7 +1593,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
         #endregion
 
         #region Upgradable items
-        public long GetUpgradableLevelItemXP(EntityRef item, int inventoryIndex)
+        public long GetUpgradableLevelItemXP(EntityRef item, int inventoryIndex = 0)
         {
             if (!gameState.Inventory.HasItem(item.id, inventoryIndex))
                 return 0;
@@ -1627,7 +1627,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
             return 0;
         }
 
-        public T GetCurrentUpgradableLevel<T>(EntityRef item, int inventoryIndex)
+        public T GetCurrentUpgradableLevel<T>(EntityRef item, int inventoryIndex = 0)
             where T : EntityRef, IUpgradableLevelRef
         {
             return GetUpgradableLevelForXP<T>(item, GetUpgradableLevelItemXP(item, inventoryIndex));
@@ -2335,7 +2335,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
                 Env.gameAnalytics.ECO__ITEM_SOURCE(storeItem, EventSource.Store, sourceOverride);
         }
 
-        public void AddBoughtArmor(StoreItemRef storeItem, bool withAnalytic, EventSource eventSource, string sourceOverride)
+        public void AddBoughtArmor(StoreItemRef storeItem, bool withAnalytic, EventSource eventSource, string sourceOverride = null)
         {
             gameState.Inventory.AddArmor(CreateArmorData(storeItem.item.id));
 
@@ -2343,7 +2343,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
                 Env.gameAnalytics.ECO__ITEM_SOURCE(storeItem, eventSource, sourceOverride);
         }
 
-        public void AddBoughtWeapon(StoreItemRef storeItem, bool withAnalytic, EventSource eventSource, string sourceOverride)
+        public void AddBoughtWeapon(StoreItemRef storeItem, bool withAnalytic, EventSource eventSource, string sourceOverride = null)
         {
             var id = storeItem.item.id;
             gameState.Inventory.AddWeapon(id);
@@ -2361,7 +2361,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
                 Env.gameAnalytics.ECO__ITEM_SOURCE(storeItem, EventSource.Game);
         }
 
-        public void AddBoughtCountable(StoreItemRef storeItem, bool withAnalytic, EventSource eventSource, string sourceOverride)
+        public void AddBoughtCountable(StoreItemRef storeItem, bool withAnalytic, EventSource eventSource, string sourceOverride = null)
         {
             var id = storeItem.item.id;
             AddCountable(id, storeItem.Get_amount());
@@ -2822,7 +2822,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
             }
         }
 
-        public void ConsumeCurrency(CountableItemType currency, long amount, bool withConversion)
+        public void ConsumeCurrency(CountableItemType currency, long amount, bool withConversion = false)
         {
             var coeffs = GetCoeffsByTier(1.0f);
             ConsumeCurrency(null, currency, amount, withConversion, coeffs);
@@ -3153,7 +3153,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
             }
         }
 
-        public List<PVPEventRewardRef> GetRewardsForEvent(string eventId, bool clanEvent)
+        public List<PVPEventRewardRef> GetRewardsForEvent(string eventId, bool clanEvent = false)
         {
             if (!string.IsNullOrEmpty(eventId))
             {
@@ -3791,7 +3791,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
         #endregion
         #region Body Skin
-        public void AddBoughtBodySkin(StoreItemRef storeItem, bool withAnalytic, EventSource eventSource, string sourceOverride)
+        public void AddBoughtBodySkin(StoreItemRef storeItem, bool withAnalytic, EventSource eventSource, string sourceOverride = null)
         {
             var id = storeItem.item.id;
             gameState.Inventory.AddBodySkin(id);

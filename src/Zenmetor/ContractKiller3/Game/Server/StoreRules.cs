@@ -96,7 +96,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
         /// <summary>
         /// The item is passed as both the buying item and the main item.
         /// </summary>
-        public bool CanBeBought(Zenmetor.ContractKiller3.Model.StoreItemRef sItem, bool shouldCheckLevel)
+        public bool CanBeBought(Zenmetor.ContractKiller3.Model.StoreItemRef sItem, bool shouldCheckLevel = true)
         {
             return CanBeBought(sItem.item, sItem.item, sItem, shouldCheckLevel);
         }

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Zenmetor.ContractKiller3.Service;
-using Zenmetor.ContractKiller3.Manager.Gameplay;
 using System;
 using Zenmetor.ContractKiller3.AI.Humanoid;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Zenmetor.ContractKiller3.Model;
-using Zenmetor.ContractKiller3.Game.Server.ClanWars.Visual;
 using Logger = Zenmetor.Debugging.Logger;
 
 namespace Zenmetor.ContractKiller3.Game.Server.ClanWars.Utils{

@@ -1,0 +1,166 @@
+using System;
+using Services;
+using UnityEngine;
+using Zenmetor.AOps;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+
+/// <summary>
+/// The boot of the game itself: the services in the order their StartUps need, then the reference and the game
+/// state, the services that read them, the packs, and the first screen.
+/// </summary>
+public static partial class Env
+{
+	static partial void CreateGameServices()
+	{
+		CustomAndroidUtils.Init();
+
+		crittercism = Add(new Services.Crittercism());
+		serverTime = Add(new ServerTime());
+		playTime = Add(new PlayTime());
+		overrides = Add(new Overrides());
+		qualitySettings = Add(new QualitySettingsService());
+		resourcesManager = Add(new ResourcesManager());
+		gameAnalytics = Add(new GameAnalytics());
+		achievements = Add(new Achievements());
+
+		networkWatchdog = Add(new NetworkWatchdog());
+		netflow = Add(new Netflow());
+		cgs = Add(new CGS());
+		serverPushes = Add(new ServerPushes());
+		watchdog = Add(new Watchdog());
+		localWatchdog = Add(new LocalWatchdog());
+
+		play = Add(new Play());
+		staticData = Add(new StaticData());
+		player = Add(new Services.Player());
+		offers = Add(new Offers());
+		events = Add(new Events());
+		rateMe = Add(new RateMe());
+
+		fb = Add(new FacebookService());
+		fbWrapper = fb;
+		gluon = Add(flags.Has(EnvFlags.UsesOfflineProxy) ? new ZenmetorOnOffline() : new ZenmetorOn());
+		leaderboards = Add(new Leaderboards());
+		mail = Add(flags.Has(EnvFlags.UsesOfflineProxy) ? new MailOffline() : new Mail());
+		localMail = Add(new LocalMail());
+		notifications = Add(new Notifications());
+		deepLinking = Add(new DeepLinking());
+
+		clan = Add(new ClanService());
+		chat = Add(new ChatService());
+		rewardEvents = Add(new RewardEvents());
+
+		dlc = Add(new DLCFlow());
+		playhaven = Add(new Playhaven());
+		videoAds = Add(new VideoAds());
+		Add(new MoPubClient());
+		Add(new Services.Adjust());
+		contextualTutorial = Add(new ContextualTutorial());
+	}
+
+	/// <summary>
+	/// Loads the offline reference, then the game state, then starts the services that read them.
+	/// </summary>
+	static partial void StartGame()
+	{
+		gluon.Initialize(ids.cgsCode, ids.gameCode, null);
+		gluon.Connect();
+
+		play.AssignReference(ReferenceReader.ReadDefaultOffline())
+			.Chain(_ => play.CacheAllReferences())
+			.Chain(_ => play.RefreshAllReferences())
+			.Finally(op =>
+			{
+				if (op.exception != null)
+				{
+					Debug.LogException(op.exception);
+					return;
+				}
+				OnReferenceLoaded();
+			});
+	}
+
+	static void OnReferenceLoaded()
+	{
+		play.reference.ParsePatchingSchedule(ReferenceReader.ReadDefaultOfflineOverride());
+
+		// The offline build has no server that keeps the player's state: each start begins a new one.
+		store = new StoreRules();
+		play.AssignGameState(GameStateFactory.CreateInitial(play.reference));
+		player.Init(play.reference, play.rules.gameState);
+		flags.Set(EnvFlags.PlayStateLoaded);
+
+		Start(supplyCollector = new SupplyCollector());
+		Start(iaps = new IAPs());
+		Start(freeItems = new FreeItems());
+		Start(fyber = new Services.Fyber());
+		Start(doMobVideo = new Services.DoMobVideo());
+		Start(new Services.DoMobAds());
+		Start(helpShift = new Services.HelpShift());
+		if (play.rules.gameState.TutorialData.InProgress() && !flags.Has(EnvFlags.SkipTutorial))
+		{
+			Start(tutorial = new Services.Tutorial());
+		}
+		UpdateSupportDroneTutorialService();
+		flags.Set(EnvFlags.GameServicesStarted);
+
+		if (flags.Has(EnvFlags.GameAfterSoftRestart))
+		{
+			dlc.StartGameAfterSoftRestart(OnGameStateSequenceCompleted);
+		}
+		else
+		{
+			dlc.StartGame(false, OnGameStateSequenceCompleted);
+		}
+	}
+
+	/// <summary>
+	/// The packs are ready: the game starts on the menu, which the menu scene's ScreensManager opens.
+	/// </summary>
+	static void OnGameStateSequenceCompleted()
+	{
+		flags.Set(EnvFlags.GameStarted);
+		Debug.Log("Env: game started");
+		new GameObject("ScreensManager").AddComponent<ScreensManager>();
+	}
+
+	static void Start(Service service)
+	{
+		Add(service).StartUp();
+	}
+
+	/// <summary>
+	/// Restarts the game softly: the services are shut down and made anew, and the game state is loaded again.
+	/// </summary>
+	public static void Restart()
+	{
+		ShutDown();
+		flags = new FlagsWrapper<EnvFlags>(EnvFlags.GameAfterSoftRestart);
+		StartUp();
+	}
+
+	/// <summary>The video ad networks may have paid currency since the last check.</summary>
+	public static void CheckCurrency()
+	{
+		videoAds.CheckCurrency();
+	}
+
+	/// <summary>
+	/// The support drone tutorial runs as a service of its own until the game state says it is completed.
+	/// </summary>
+	public static void UpdateSupportDroneTutorialService()
+	{
+		bool completed = play.rules.gameState.SupportDroneTutorialCompleted;
+		if (supportDroneTutorial == null && !completed)
+		{
+			Start(supportDroneTutorial = new Services.SupportDroneTutorial());
+		}
+		else if (supportDroneTutorial != null && completed)
+		{
+			supportDroneTutorial.ShutDown();
+			_services.Remove(supportDroneTutorial);
+			supportDroneTutorial = null;
+		}
+	}
+}

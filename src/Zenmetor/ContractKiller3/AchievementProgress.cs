@@ -1,0 +1,42 @@
+using System;
+using UnityEngine;
+
+namespace Zenmetor.ContractKiller3
+{
+	/// <summary>
+	/// The stored progress of one achievement type (AchievementsData keeps them in PlayerPrefs as
+	/// JSON, each with its class name): what the game events reported, and how far that goes
+	/// towards an achievement's parameter.
+	/// </summary>
+	[Serializable]
+	public abstract class AchievementProgress
+	{
+		[SerializeField]
+		private AchievementType _type;
+
+		/// <summary>
+		/// The progress of a type that has none yet.
+		/// </summary>
+		public static AchievementProgress Create(AchievementType type)
+		{
+			AchievementProgress progress = new AchievementProgress_String();
+			progress._type = type;
+			return progress;
+		}
+
+		public AchievementType Type()
+		{
+			return _type;
+		}
+
+		/// <summary>
+		/// Records one event's data.
+		/// </summary>
+		public abstract void Update(string data);
+
+		/// <summary>
+		/// How far the progress goes towards the achievement's parameter, in percent.
+		/// </summary>
+		public abstract float GetPercentage(string achievementParameter);
+	}
+}

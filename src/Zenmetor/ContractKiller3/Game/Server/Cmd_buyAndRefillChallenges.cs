@@ -1,0 +1,58 @@
+using Zenmetor.JSON;
+using System;
+using Zenmetor.ContractKiller3.Model;
+
+namespace Zenmetor.ContractKiller3.Game.Server
+{
+    /// <summary>
+    /// Tells the server that the player bought a refill of the day's challenges; the client has already taken the currency
+    /// and added the item, so the default reply is "OK".
+    /// </summary>
+    public class Cmd_buyAndRefillChallenges : Cmd
+    {
+        public Action<Cmd_buyAndRefillChallenges.Response> OnResponse;
+
+        public Cmd_buyAndRefillChallenges(Cmd_buyAndRefillChallenges.Request.Parameters args)
+        { Request request = new Request(); request.parameters = args; BuildRequest(request); }
+
+        public class Request: CmdRequest
+        {
+            public Request.Parameters parameters;
+            public override string command { get { return "buyAndRefillChallenges"; } }
+
+            public class Parameters: Cmd.Parameters
+            {
+                public string itemId;
+
+                public CountableItemType currencyType;
+
+                /// <summary>
+                /// The price paid, after any conversion.
+                /// </summary>
+                public long currencyAmount;
+
+                /// <summary>
+                /// Whether the missing currency was bought with hc.
+                /// </summary>
+                public bool withConversion;
+            }
+        }
+
+        public class Response: BaseResponse
+        {
+            public string result;
+        }
+
+        protected override CmdFlow GetFlow()
+        { return CmdFlow.Directive; }
+
+        protected override object BuildResponse(string response)
+        { return JSONCodec.Decode<Cmd_buyAndRefillChallenges.Response>(response, "Zenmetor.ContractKiller3.Game.Server."); }
+
+        protected override void HandleResponse()
+        { if(OnResponse != null) OnResponse((Cmd_buyAndRefillChallenges.Response) response); }
+
+        protected override void HandleDefaultResponse()
+        { if(OnResponse != null) OnResponse(new Cmd_buyAndRefillChallenges.Response() { result = "OK" }); }
+    }
+}

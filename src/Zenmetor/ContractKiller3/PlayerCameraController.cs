@@ -1,0 +1,67 @@
+using UnityEngine;
+
+namespace Zenmetor.ContractKiller3
+{
+	/// <summary>
+	/// The player's cameras: the world camera and the first-person camera that sits in the hands
+	/// (which hang under HandsRoot). While control is off, the player's look does not move them (in
+	/// cutscenes and at the end of a mission).
+	/// </summary>
+	public class PlayerCameraController : MonoBehaviour
+	{
+		const string HANDS_ROOT_NAME = "HandsRoot";
+		const string FIRST_PERSON_CAMERA_NAME = "FirstPersonCamera";
+
+		public Camera Camera;
+		public Camera FirstPersonCamera;
+		public Transform HandsRoot;
+
+		public bool isControlled { get; private set; }
+
+		void Awake()
+		{
+			if (Camera == null)
+				Camera = GetComponentInChildren<Camera>() ?? NewChild("WorldCamera").AddComponent<Camera>();
+			if (FirstPersonCamera == null)
+				FirstPersonCamera = NewChild(FIRST_PERSON_CAMERA_NAME).AddComponent<Camera>();
+			if (HandsRoot == null)
+				HandsRoot = NewChild(HANDS_ROOT_NAME).transform;
+			isControlled = true;
+		}
+
+		public void SetControl(bool control)
+		{
+			isControlled = control;
+		}
+
+		GameObject NewChild(string childName)
+		{
+			var child = new GameObject(childName);
+			child.transform.parent = transform;
+			child.transform.localPosition = Vector3.zero;
+			child.transform.localRotation = Quaternion.identity;
+			return child;
+		}
+	}
+
+	/// <summary>
+	/// The first-person hands: their animation, where the camera sits in them and where the weapon is
+	/// held.
+	/// </summary>
+	public class PlayerHands : MonoBehaviour
+	{
+		public Animation Animation;
+		public Transform CameraMountTransform;
+		public Transform WeaponMountTransform;
+
+		void Awake()
+		{
+			if (Animation == null)
+				Animation = GetComponentInChildren<Animation>() ?? gameObject.AddComponent<Animation>();
+			if (CameraMountTransform == null)
+				CameraMountTransform = transform;
+			if (WeaponMountTransform == null)
+				WeaponMountTransform = transform;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+namespace Zenmetor.ContractKiller3
+{
+	/// <summary>
+	/// Leads to the campaign screen for the second mission.
+	/// </summary>
+	public class TutorialStep_After_Mission_001_Finish : TutorialStep_BottomBoardButton
+	{
+		public TutorialStep_After_Mission_001_Finish()
+			: base(TutorialBottomBoard.Button.Campaign, typeof(PVECampaignScreen), "LID_TUT_TO_CAMPAIGN")
+		{
+		}
+	}
+}

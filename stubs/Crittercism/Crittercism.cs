@@ -1,0 +1,31 @@
+// Stand-in for the maker's Crittercism (Apteligent) crash-reporting plugin, Zenmetor.Crittercism. There is no crash
+// service here: nothing is sent; handled exceptions go to the engine's log. Only the calls that the game makes.
+using System;
+using UnityEngine;
+
+namespace Zenmetor.Crittercism
+{
+	public static class Crittercism
+	{
+		public static void Init(string appId)
+		{
+		}
+
+		public static void SetValue(string value, string key)
+		{
+		}
+
+		public static void SetUsername(string username)
+		{
+		}
+
+		public static void LeaveBreadcrumb(string breadcrumb)
+		{
+		}
+
+		public static void LogHandledException(Exception e)
+		{
+			Debug.LogWarning("Crittercism: handled exception: " + e);
+		}
+	}
+}
