@@ -14,6 +14,8 @@ public static partial class Env
 	static partial void CreateGameServices()
 	{
 		CustomAndroidUtils.Init();
+		// The game's global host lives from the start; its Awake starts the sound manager.
+		Singleton host = Singleton.Instance;
 
 		crittercism = Add(new Services.Crittercism());
 		serverTime = Add(new ServerTime());
@@ -32,7 +34,6 @@ public static partial class Env
 		localWatchdog = Add(new LocalWatchdog());
 
 		play = Add(new Play());
-		staticData = Add(new StaticData());
 		player = Add(new Services.Player());
 		offers = Add(new Offers());
 		events = Add(new Events());
@@ -87,10 +88,12 @@ public static partial class Env
 
 		// The offline build has no server that keeps the player's state: each start begins a new one.
 		store = new StoreRules();
+		GameStateFactory.GameStateVersion = GameStateVersioning.VERSION_5_0_2;
 		play.AssignGameState(GameStateFactory.CreateInitial(play.reference));
 		player.Init(play.reference, play.rules.gameState);
 		flags.Set(EnvFlags.PlayStateLoaded);
 
+		Start(staticData = new StaticData());
 		Start(supplyCollector = new SupplyCollector());
 		Start(iaps = new IAPs());
 		Start(freeItems = new FreeItems());
@@ -116,13 +119,13 @@ public static partial class Env
 	}
 
 	/// <summary>
-	/// The packs are ready: the game starts on the menu, which the menu scene's ScreensManager opens.
+	/// The packs are ready: the game starts on the menu scene, whose ScreensManager opens the first screen.
 	/// </summary>
 	static void OnGameStateSequenceCompleted()
 	{
 		flags.Set(EnvFlags.GameStarted);
 		Debug.Log("Env: game started");
-		new GameObject("ScreensManager").AddComponent<ScreensManager>();
+		LevelLoader.LoadMenu();
 	}
 
 	static void Start(Service service)

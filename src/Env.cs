@@ -62,6 +62,8 @@ public static partial class Env
 		// An offline build plays against the game's own offline proxy instead of the server.
 		flags.Set(EnvFlags.UsesOfflineProxy, !Online);
 		ids = new IDs();
+		// With no server there is no A/B-tested reference: the one in use is the offline config.
+		ids.abTestingReferenceURL = props.DefaultOfflineConfigPath;
 
 		coroutineStarter = new CoroutineStarter();
 		callbackPump = new CoroutineCallbackPump(coroutineStarter);

@@ -12,7 +12,7 @@ public class IDs
 	public string gameCode;
 	public string cgsCode;
 	public string gluonStore;
-	public string abTestingReferenceURL = string.Empty;
+	public string abTestingReferenceURL;
 	public string leaderboardReferenceName;
 	public string adColonyMoreGamesZoneID;
 	public string DoMobAdsPublisherId;

@@ -59,7 +59,16 @@ namespace UnityEngine
 			return so;
 		}
 
-		static Type FindType(string name)
+		/// <summary>The prefab being read: a reference written "#child/path" is found inside it.</summary>
+		[ThreadStatic] internal static GameObject PrefabRoot;
+
+		internal static void Populate(object target, JToken json)
+		{
+			using (JsonReader reader = json.CreateReader())
+				_serializer.Populate(reader, target);
+		}
+
+		internal static Type FindType(string name)
 		{
 			Type type = Type.GetType(name, false);
 			if (type != null) return type;
@@ -117,6 +126,8 @@ namespace UnityEngine
 			public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
 			{
 				if (reader.TokenType == JsonToken.Null) return null;
+				if (reader.TokenType == JsonToken.String && ((string)reader.Value).StartsWith("#") && (object)PrefabRoot != null)
+					return Prefab.Find(PrefabRoot, ((string)reader.Value).Substring(1), objectType);
 				if (reader.TokenType == JsonToken.String) return Resources.Load((string)reader.Value, objectType);
 				if (reader.TokenType == JsonToken.StartObject && typeof(ScriptableObject).IsAssignableFrom(objectType) && !objectType.IsAbstract)
 				{

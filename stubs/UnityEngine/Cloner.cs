@@ -30,7 +30,7 @@ namespace UnityEngine
 			{
 				Dictionary<object, object> map = new Dictionary<object, object>(ReferenceComparer.Instance);
 				GameObject copy = CopyHierarchy(go, null, map);
-				foreach (KeyValuePair<object, object> pair in map)
+				foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(map))
 				{
 					Component src = pair.Key as Component;
 					if ((object)src != null) CopyFields(src, pair.Value, map);

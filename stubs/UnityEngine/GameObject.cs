@@ -26,6 +26,15 @@ namespace UnityEngine
 			EngineHost.Register(this);
 		}
 
+		// a prefab's object: an asset, outside the scene, whose scripts don't run (Prefab.cs)
+		internal GameObject(string name, bool asset)
+		{
+			this.name = name;
+			_transform = new Transform();
+			_transform._gameObject = this;
+			_components.Add(_transform);
+		}
+
 		public GameObject(string name, params Type[] components) : this(name)
 		{
 			if (components == null) return;
@@ -136,7 +145,7 @@ namespace UnityEngine
 
 		// As the engine's serializer does, a new component's serialized fields of serializable classes, lists and arrays
 		// hold empty values rather than null (to the serializer's depth limit).
-		static void CreateSerializedFields(object target, int depth)
+		internal static void CreateSerializedFields(object target, int depth)
 		{
 			if (depth > 7) return;
 			for (Type type = target.GetType(); type != null && type != typeof(Object); type = type.BaseType)

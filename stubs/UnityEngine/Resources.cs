@@ -75,11 +75,23 @@ namespace UnityEngine
 			bool wantsScriptable = typeof(ScriptableObject).IsAssignableFrom(type);
 			bool wantsText = type == typeof(TextAsset);
 			bool untyped = type == typeof(Object);
-			if (!wantsScriptable && !wantsText && !untyped) return null;
+			bool wantsPrefab = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
+			if (!wantsScriptable && !wantsText && !untyped && !wantsPrefab) return null;
 
 			List<string> files = FindFiles(path);
 			if (files.Count == 0) return null;
 			string name = Path.GetFileName(path.TrimEnd('/'));
+
+			if (wantsPrefab || untyped)
+			{
+				foreach (string file in files)
+				{
+					if (!Path.GetExtension(file).Equals(".prefab", StringComparison.OrdinalIgnoreCase)) continue;
+					GameObject prefab = Prefab.Load(File.ReadAllText(file), name);
+					return type == typeof(GameObject) || untyped ? (Object)prefab : prefab.GetComponent(type);
+				}
+				if (wantsPrefab) return null;
+			}
 
 			if (wantsScriptable || untyped)
 			{

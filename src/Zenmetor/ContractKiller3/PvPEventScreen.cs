@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using Analytics;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.Localization;
 using zenmetor.Gluon;
