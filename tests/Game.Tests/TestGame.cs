@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Zenmetor.ContractKiller3;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Starts the game as the host does, on a fresh engine scene and a data folder of the test's own.
+	/// </summary>
+	static class TestGame
+	{
+		/// <summary>A fresh scene, time and saved-data folder; Env's flags cleared.</summary>
+		public static void Reset()
+		{
+			EngineHost.Reset();
+			EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+			Env.flags = new FlagsWrapper<EnvFlags>();
+		}
+
+		/// <summary>Boots the game and runs frames until it has started (the reference, the game state and the packs loaded).</summary>
+		public static void Boot()
+		{
+			Reset();
+			new GameObject("Env").AddComponent<EnvComponent>();
+			RunUntil(() => Env.flags.Has(EnvFlags.GameStarted), 600);
+		}
+
+		/// <summary>Runs frames until the condition holds; fails after maxFrames.</summary>
+		public static void RunUntil(Func<bool> condition, int maxFrames)
+		{
+			for (int frame = 0; !condition(); frame++)
+			{
+				if (frame == maxFrames)
+				{
+					throw new TimeoutException("not reached in " + maxFrames + " frames");
+				}
+				EngineHost.RunFrame();
+			}
+		}
+
+		/// <summary>Quits the game and clears the scene.</summary>
+		public static void Quit()
+		{
+			EngineHost.Quit();
+			EngineHost.Reset();
+		}
+	}
+}
