@@ -7,8 +7,8 @@ using Zenmetor.ContractKiller3;
 
 /// <summary>
 /// The service locator: the settings, the state flags and the services of the game. EnvComponent starts it,
-/// drives it every frame and shuts it down. Each service that sits in the big reference cycle is joined in a part
-/// file of its own (Env.*.cs) through the partial methods below.
+/// drives it every frame and shuts it down. The services are declared by area in part files (Env.*.cs), and the
+/// game's own boot (Env.Game.cs) joins here through the partial methods below.
 /// </summary>
 public static partial class Env
 {

@@ -252,6 +252,17 @@ namespace Services
 			this.ValidateProducts();
 		}
 
+		public override void ShutDown()
+		{
+			// The store's events and the store outlive this service: a restarted game must not answer them twice.
+			AInAppPurchase.ReceiptReceived -= new EventHandler<ReceiptReceivedEventArgs>(this.OnReceiptReceived);
+			AInAppPurchase.PurchaseFailed -= new EventHandler<ReceiptReceivedEventArgs>(this.OnPurchaseFailed);
+			AInAppPurchase.PurchaseCancelled -= new EventHandler<ReceiptReceivedEventArgs>(this.OnPurchaseCancelled);
+			AInAppPurchase.StoreItemsReceived -= new EventHandler<StoreItemsReceivedEventArgs>(this.OnStoreItemsReceived);
+			global::Services.IAPs._iap.onProductsValidated -= new Action<bool>(this.Handle_IAPProductsValidationResult);
+			base.ShutDown();
+		}
+
 		private void ValidateProducts()
 		{
 			if (this.validationState == IAPs.IAPsValiding.NONE || this.validationState == IAPs.IAPsValiding.FAILED)

@@ -31,26 +31,12 @@ namespace Services
 		#region Limited-time offers
 
 		/// <summary>
-		/// The running limited-time offer that ends first; null when none runs.
+		/// The running limited-time offer, by Play's rule (the latest started whose packs both still
+		/// hold a weapon the player lacks); null when none runs.
 		/// </summary>
 		public LimitedTimeOfferRef GetActiveLimitedTimeOffer()
 		{
-			LimitedTimeOfferRef active = null;
-			DateTime activeEnd = DateTime.MaxValue;
-			DateTime now = Env.serverTime.UtcNow;
-			foreach (WatchdogItem item in Env.play.rules.gameState.WatchdogItems)
-			{
-				if (item.ExpirationTime <= now || item.ExpirationTime >= activeEnd)
-					continue;
-
-				LimitedTimeOfferRef offer = Env.play.reference.Find<LimitedTimeOfferRef>(item.Id);
-				if (offer != null)
-				{
-					active = offer;
-					activeEnd = item.ExpirationTime;
-				}
-			}
-			return active;
+			return Env.play.GetActiveLimitedTimeOffer();
 		}
 
 		/// <summary>

@@ -78,8 +78,8 @@ namespace Services
             long fuseCost = rules.GetItemsFusePriceForLevelUp(item, inventoryIndex, fuseItems, forHc);
             TierCoefficientsRef tierRef = Env.play.GetTierCoeffForItemFuse(item);
             // The item is cast to a store item for the currency charge, which yields null when it
-            // is not one.
-            rules.ConsumeCurrency(item as StoreItemRef, forHc ? CountableItemType.hc : CountableItemType.sc, fuseCost, conversion, tierRef);
+            // is not one. Without hc the fuse costs tc, the currency the rules price and check.
+            rules.ConsumeCurrency(item as StoreItemRef, forHc ? CountableItemType.hc : CountableItemType.tc, fuseCost, conversion, tierRef);
 
             int levelAfterFuse = rules.FuseToItem(item.id, inventoryIndex, fuseItems);
 

@@ -245,6 +245,27 @@ namespace Services {
 		public bool IsEnergyFull() {
 			return rules.GetEnergy() == rules.GetMaxEnergy();
 		}
+
+		private readonly DoRarely _energyRestoreCheck = new DoRarely();
+
+		/// <summary>
+		/// Once a second, restores the energy bars whose restore time has passed and tells the game the
+		/// bars and the seconds to the next one (-1 when full).
+		/// </summary>
+		public override void Update() {
+			base.Update();
+			if (rules == null || rules.gameState == null || !_energyRestoreCheck.DoEvery(1f)) {
+				return;
+			}
+			DateTime now = Env.serverTime.UtcNow;
+			int energy = rules.GetEnergy();
+			if (rules.GetEnergyParamsByTime(now) != energy) {
+				GameMessenger.Get<MessageEnergyChanged>().Send(rules.GetEnergy());
+			}
+			int remaining = IsEnergyFull() ? -1 : (int)Math.Ceiling(RefUtils.GetInt(reference, "energy_restore_time")
+				- (now - rules.gameState.PlayerData.LastEnergyWaistOrRestore).TotalSeconds);
+			GameMessenger.Get<MessageEnergyRestoreTimeRemaining>().Send(remaining);
+		}
 		#endregion
 		#region Missions
 		public void MCC_Init() {

@@ -59,6 +59,11 @@ namespace Services
 			ReleaseSteps();
 			_thud = null;
 
+			// A soft restart makes the services anew, and a game state that has completed the
+			// tutorial starts none: this one must not go on counting as in progress.
+			if (Env.tutorial == this)
+				Env.tutorial = null;
+
 			base.ShutDown();
 		}
 

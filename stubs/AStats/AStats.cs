@@ -1,6 +1,7 @@
 // Stand-in for the maker's Android statistics plugin, Zenmetor.Plugins.AStats: the Kontagent analytics SDK and the
-// Adjust attribution SDK behind it. Neither service can be reached here: events and revenue are dropped, and the
-// device has no Kontagent id. Only the calls that the game makes.
+// Adjust attribution SDK behind it. Neither service can be reached here: events and revenue are dropped (a test may
+// watch the events), and the device has no Kontagent id. Only the calls that the game makes.
+using System;
 using System.Collections.Generic;
 
 namespace Zenmetor.Plugins.AStats
@@ -82,8 +83,13 @@ namespace Zenmetor.Plugins.AStats
 			return string.Empty;
 		}
 
+		/// <summary>For tests: raised with each event the game hands the SDK (which would send it).</summary>
+		public static event Action<string, KontagentEvent> eventLogged;
+
 		public static void LogEvent(string name, KontagentEvent e)
 		{
+			Action<string, KontagentEvent> handler = eventLogged;
+			if (handler != null) handler(name, e);
 		}
 
 		public static void TrackRevenueInCents(int cents)

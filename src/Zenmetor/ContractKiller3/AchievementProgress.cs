@@ -15,11 +15,24 @@ namespace Zenmetor.ContractKiller3
 		private AchievementType _type;
 
 		/// <summary>
-		/// The progress of a type that has none yet.
+		/// The progress of a type that has none yet, kept as the type's AchievementProp says: a count,
+		/// the highest value, or the strings reported.
 		/// </summary>
 		public static AchievementProgress Create(AchievementType type)
 		{
-			AchievementProgress progress = new AchievementProgress_String();
+			AchievementProgress progress;
+			switch (Model.AchievementRef.GetAchievementPropByType(type))
+			{
+				case Model.AchievementProp.Countable:
+					progress = new AchievementProgress_Countable();
+					break;
+				case Model.AchievementProp.Integer:
+					progress = new AchievementProgress_Integer();
+					break;
+				default:
+					progress = new AchievementProgress_String();
+					break;
+			}
 			progress._type = type;
 			return progress;
 		}

@@ -55,7 +55,11 @@ namespace Zenmetor.ContractKiller3
 			_shown.RemoveAll(d => d == null || d == dialog);
 			_shown.Add(dialog);
 
-			SetDepthOffset(dialog, _shown.Count * DEPTH_STEP);
+			// Renumbered from the bottom: a dialog shown again comes above the ones shown since.
+			for (int i = 0; i < _shown.Count; i++)
+			{
+				SetDepthOffset(_shown[i], (i + 1) * DEPTH_STEP);
+			}
 			dialog.gameObject.SetActive(true);
 			OnDialogsChanged();
 		}

@@ -22,6 +22,8 @@ namespace Zenmetor.ContractKiller3
 		{
 			if (Camera == null)
 				Camera = GetComponentInChildren<Camera>() ?? NewChild("WorldCamera").AddComponent<Camera>();
+			// The world camera is the main camera: the player's shots start from it.
+			Camera.gameObject.tag = "MainCamera";
 			if (FirstPersonCamera == null)
 				FirstPersonCamera = NewChild(FIRST_PERSON_CAMERA_NAME).AddComponent<Camera>();
 			if (HandsRoot == null)

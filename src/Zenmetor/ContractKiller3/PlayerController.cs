@@ -128,6 +128,11 @@ namespace Zenmetor.ContractKiller3
 			Protagonist.destructedEvent += OnProtagonistDestructed;
 			Protagonist.travelingBehaviour.travelFinishedEvent += OnTravelFinished;
 			Protagonist.Activate();
+
+			// The rooms are loaded before the gameplay: the protagonist is in the first one from now
+			// on (the objective looks at its room when the gameplay has loaded), and enters it on level load.
+			if (Level.Instance.Rooms.Count > 0)
+				Protagonist.roomBehaviour.SetRoom(Level.Instance.Rooms[0]);
 		}
 
 		void LoadWeapons()

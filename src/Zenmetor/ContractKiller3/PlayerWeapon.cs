@@ -549,7 +549,7 @@ namespace Zenmetor.ContractKiller3
 
             // Add randomness.
             float _damageRandomness = 1 + UnityEngine.Random.Range(-_damageDelta, _damageDelta);
-            _damage.damage *= 1000.0f;
+            _damage.damage *= _damageRandomness;
 
             // Hits beyond 1000 units deal no damage.
             if (distance > 1000.0f) _damage.damage = 0.0f;

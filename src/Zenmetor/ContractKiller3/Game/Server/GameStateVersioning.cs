@@ -106,8 +106,10 @@ namespace Zenmetor.ContractKiller3.Game.Server
             while (Conversions.ContainsKey(version))
             {
                 string toVersion = Conversions[version];
-                gameState = Converters[toVersion].Convert(gameState, reference);
-                version = toVersion;
+                GameState converted = Converters[toVersion].Convert(gameState, reference);
+                // A save started over is a new state of its own (newest) version: the later steps are not for it.
+                version = converted == gameState || converted.version == null ? toVersion : converted.version;
+                gameState = converted;
             }
             gameState.version = version;
             return gameState;

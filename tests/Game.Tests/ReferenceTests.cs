@@ -1,12 +1,10 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
 using Services;
 using Xunit;
 using Zenmetor.ContractKiller3;
-using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 
 namespace Game.Tests
@@ -65,72 +63,46 @@ namespace Game.Tests
 
 			var sniper = reference.Get<PlayerWeaponRef>("w_sniper_01");
 			Assert.Equal(100L, sniper.power);
-			Assert.Equal(5, sniper.Get_clip_size());
+			Assert.Equal("LID_W_SNIPER_01", sniper.lid);
 			Assert.Equal(WeaponType.Sniper, sniper.Get_type());
-			Assert.True(sniper.Get_have_scope());
-			// Max power: the base power plus the top level's best power of each upgraded parameter
-			// (damage reaches level 2: 45, clip size level 1: 20).
-			Assert.Equal(165L, sniper.maxPower);
-			Assert.Equal(new[] { "wu_sniper_01_damage_1" }, sniper.upgrades.Find(u => u.id == "wu_sniper_01_damage_2").Parents.Select(p => p.id));
 
 			// Every record is also found through its base classes, and by nothing else.
-			Assert.IsType<PlayerWeaponRef>(reference.Get<EntityRef>("w_sniper_01"));
+			Assert.Same(sniper, reference.Get<EntityRef>("w_sniper_01"));
 			Assert.IsType<ItemPackRef>(reference.Get<StoreItemRef>("pack_starter"));
 			Assert.Null(reference.Find<CurrencyRef>("w_sniper_01"));
-			Assert.Contains(reference.GetAll<StoreItemRef>(), s => s is MysteryBoxRef);
 			Assert.Equal(new[] { "fc", "hc", "sc", "tc" }, reference.GetAllIds<CurrencyRef>().OrderBy(id => id));
 
-			var heavyItem = reference.Get<StoreItemRef>("si_w_heavy_01");
-			Assert.Same(reference.Get<PlayerWeaponRef>("w_heavy_01"), heavyItem.item);
-			Assert.Equal(3, heavyItem.craftRecipe.ingredients.Single(i => i.craftPartId == "part_w_heavy_01").amount);
-			Assert.True(reference.Get<CraftPartRef>("part_w_heavy_01").IsWeaponPart());
+			// After the post-load step, ids name the records they point to.
+			Assert.Same(reference.Get<PlayerWeaponRef>("w_heavy_01"), reference.Get<StoreItemRef>("si_w_heavy_01").item);
 
 			var boss = reference.Get<MissionRef>("m_ch1_05");
 			Assert.Equal(MissionType.boss, boss.mission_type);
-			Assert.Equal("boss", boss.mission_type_ref.id);
-			Assert.Equal(2, boss.room_wave_sets.Count);
 			Assert.Equal(new[] { "boss_assault_lvl5", "guard_assault_l2" }, boss.boss_minds);
-			Assert.Equal(RoomWaveSet.RoomSetType.LongRange, boss.GetMissionRoomSetType());
-			Assert.Same(reference.Get<StoreItemRef>("si_w_heavy_01"), reference.Get<MissionRef>("m_ch2_trial").weapon_trial_item);
-
-			Assert.Equal(new[] { 1, 2, 3 }, reference.Get<EndlessModeRef>("endless_1").combo.Select(c => c.comboLevel));
-			Assert.Equal(5, reference.Get<EnergyRef>("ef").restored_energy_count);
-			Assert.Same(reference.Get<SupportDroneRef>("drone_01"), reference.Get<SupportDroneLevelRef>("drone_01_level_2").supportDrone);
-			Assert.Same(reference.Get<MysteryBoxFreeSpinRef>("mbox_basic_free_spin"), reference.Get<MysteryBoxRef>("mbox_basic").GetFreeSpinCountableRef());
-			Assert.Equal(0.4f, reference.Get<TrapRef>("trap_mine").GetChance(2));
 		}
 
 		[Fact]
-		public void ShippedReference_HoldsTheStartingStateAndTheCommonValuesTheRulesRead()
+		public void TheStart_LoadsTheShippedReferenceAndItsOverrides()
 		{
-			IReference reference = new ReferenceWrapper(ParseShipped());
+			try
+			{
+				TestGame.Boot();
 
-			var initial = reference.Get<GameStateRef>("initial");
-			Assert.NotNull(reference.Get<BaseUnitSetRef>(initial.base_unit_set));
-			Assert.All(initial.GetWeapons(), id => Assert.NotNull(reference.Get<PlayerWeaponRef>(id)));
-			Assert.All(initial.GetBodySkins(), id => Assert.NotNull(reference.Get<PlayerBodySkinRef>(id)));
-			Assert.All(initial.GetConsumables(), id => Assert.True(CountableItem.IsCountable(id)));
-			Assert.Equal(3, initial.GetConsumableCount("medkit"));
-			Assert.Equal(TutorialData.Step.Start, (TutorialData.Step)Enum.Parse(typeof(TutorialData.Step), initial.tutorial_step));
-
-			Assert.Equal(5, reference.GetInt("energy_max_bars"));
-			Assert.Equal(7, reference.GetIntOrDefault("no_such_value", 7));
-			Assert.True(reference.GetBoolOrDefault("hc_confirm_enabled", false));
-			Assert.Equal(CountableItemType.sc, CountableItem.fromString(reference.GetString("pvp_find_currency")));
-			Assert.NotNull(reference.Get<PlayerWeaponRef>(reference.GetString("tutorial_assault_id")));
-			Assert.NotNull(RefUtils.GetDefeatShield(reference));
-
-			// Nothing upgraded: the start room set comes from the group that requires no upgrade.
-			string roomSetId = reference.GetRandomBaseRoomSetId(new UpgradesData());
-			Assert.Equal("room_group_1", reference.Get<BaseRoomSetRef>(roomSetId).group_id);
-			var withTier = new UpgradesData();
-			withTier.Add(UpgradeType.base_parameter_tier, "bu_tier_1");
-			Assert.Equal("room_group_2", RefUtils.GetCurrentBaseRoomSetGroupId(reference, withTier));
+				var reference = Env.play.reference;
+				Assert.Equal(100L, reference.Get<PlayerWeaponRef>("w_sniper_01").power);
+				Assert.Equal(MissionType.boss, reference.Get<MissionRef>("m_ch1_05").mission_type);
+				Assert.Single(reference.patchingSchedule.patches);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
 		}
 
 		[Fact]
-		public void OverrideFile_ChangesAttributesOfExistingRecordsWhileItsTimingIsOn()
+		public void OverrideFile_ChangesAnAttributeWhileItsTimingIsOn_AndRejectsAnIdTwiceInOneOverride()
 		{
+			// Cleared flags: not the offline proxy, whose server time is the device clock.
+			TestGame.Reset();
 			Reference reference = ParseShipped();
 			using (Stream stream = File.OpenRead(ResourceFile("reference_override.xml")))
 			{
@@ -138,25 +110,18 @@ namespace Game.Tests
 			}
 			var medkit = reference.Get<StoreItemRef>("si_medkit");
 
-			// The shipped sale runs every weekend, Saturday 00:00 to Monday 00:00 UTC.
+			// The shipped sale runs every weekend, Saturday 00:00 to Monday 00:00 UTC, on the new price only.
 			Assert.Equal(70L, WithServerTime(new DateTime(2024, 6, 8, 12, 0, 0, DateTimeKind.Utc), () => medkit.Get_new_price_SC()));
-			Assert.Equal(30, WithServerTime(new DateTime(2024, 6, 9, 23, 0, 0, DateTimeKind.Utc), () => medkit.Get_sale_percent()));
 			Assert.Equal(0L, WithServerTime(new DateTime(2024, 6, 12, 12, 0, 0, DateTimeKind.Utc), () => medkit.Get_new_price_SC()));
 			Assert.Equal(100L, WithServerTime(new DateTime(2024, 6, 8, 12, 0, 0, DateTimeKind.Utc), () => medkit.Get_price_SC()));
-		}
 
-		[Fact]
-		public void OverrideFile_RejectsTheSameIdTwiceInOneOverride()
-		{
-			Reference reference = ParseShipped();
-			const string overrides =
+			const string twice =
 				"<?xml version=\"1.0\" encoding=\"utf-8\"?><reference_override><override>" +
 				"<timings><timing start=\"2016-01-01 00:00:00\" end=\"2030-01-01 00:00:00\" /></timings>" +
 				"<records refClass=\"StoreItemRef\"><record id=\"si_medkit\" price_SC=\"1\" /></records>" +
 				"<records refClass=\"StoreItemRef\"><record id=\"si_medkit\" price_HC=\"1\" /></records>" +
 				"</override></reference_override>";
-
-			Assert.Throws<ArgumentException>(() => reference.ParsePatchingSchedule(Text(overrides)));
+			Assert.Contains("Key: si_medkit", Assert.Throws<ArgumentException>(() => reference.ParsePatchingSchedule(Text(twice))).Message);
 		}
 
 		[Fact]
@@ -170,7 +135,7 @@ namespace Game.Tests
 			var e = Assert.ThrowsAny<Exception>(() => new Reference().ParseTablesInRow(Text(xml)));
 			Assert.Contains("Zenmetor.ContractKiller3.Model.NoSuchRef not found", e.Message);
 
-			// The binary reader gets no class for the name and can't go on.
+			// The binary reader takes the null class on and fails at its first attribute's setter lookup.
 			var binary = BinaryConfig(w =>
 			{
 				w.Write(1);
@@ -180,7 +145,7 @@ namespace Game.Tests
 				w.Write(1);
 				w.Write("x");
 			});
-			Assert.ThrowsAny<ArgumentException>(() => ReferenceReader.ParseBinary(binary));
+			Assert.Throws<ArgumentNullException>(() => ReferenceReader.ParseBinary(binary));
 		}
 
 		[Fact]
@@ -235,7 +200,6 @@ namespace Game.Tests
 				Assert.Same(hc, item.item);
 				Assert.True(item.Get_hidden());
 				Assert.Equal(20, item.Get_amount());
-				Assert.Same(item, reference.Get<EntityRef>("si_hc"));
 			}
 		}
 

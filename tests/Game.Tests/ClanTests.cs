@@ -1,0 +1,352 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using zenmetor.Gluon;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Game.Server.ClanWars.Races;
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Diagnostics;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Clans and clan wars: contributions with their daily limit, the hex war field, its pre-filling and the rank
+	/// rules. The offline build is in no clan (clans live on the server), so each test gives the booted game a clan
+	/// made by ClanRules.CreateClan, as the clan sync would, with the local player "me" as its leader.
+	/// </summary>
+	public class ClanTests
+	{
+		private PlayerInfo _loggedOut;
+
+		private void Boot()
+		{
+			TestGame.Boot();
+			// The player's id on the online service, as a log-in fills it.
+			_loggedOut = Gluon.Instance.playerInfo;
+			Gluon.Instance.playerInfo = new PlayerInfo("me", "Me");
+		}
+
+		private void Quit()
+		{
+			Gluon.Instance.playerInfo = _loggedOut ?? new PlayerInfo();
+			TestGame.Quit();
+		}
+
+		private static ClanState NewClan(params ClanMemberState[] others)
+		{
+			ClanRules rules = Env.clan.rules;
+			ClanState clan = rules.CreateClan(0, "Hawks", string.Empty, string.Empty, ClanState.JoinType.AnyoneCanJoin, 1, 0, Env.clan.API.PlayerInfo);
+			rules.SetState(clan);
+			foreach (ClanMemberState member in others)
+			{
+				rules.AddToClan(member);
+			}
+			return clan;
+		}
+
+		private static ClanMemberState Member(string id, ClanMemberState.Rank rank, long power = 0)
+		{
+			return new ClanMemberState { player_info = new PlayerInfo(id, id), rank = rank, attackPower = power };
+		}
+
+		#region Contributions
+
+		[Fact]
+		public void ContributingCurrencyGivesTheClanXpChargesThePriceAndLevelsTheClanUp()
+		{
+			Boot();
+			try
+			{
+				NewClan();
+				PlayRules play = Env.play.rules;
+				long sc = play.SoftCurrency;
+				long hc = play.HardCurrency;
+				int levelUps = 0;
+
+				// 120 clan XP at 2 sc each take the clan past level 2's 100.
+				Env.clan.ContributeCurrency(CountableItemType.sc, 120, () => levelUps++);
+				Assert.Equal(120, Env.clan.rules.GetClanXP());
+				Assert.Equal(2, Env.clan.rules.GetClanLevel());
+				Assert.Equal(1, levelUps);
+				Assert.Equal(sc - 240, play.SoftCurrency);
+				Assert.Equal(120, play.GetPersonalRules().GetContributionXP());
+				Assert.Equal(120, Env.clan.rules.GetContributedToday());
+
+				// 10 XP at 0.25 hc cost 2.5, rounded up; the level stays, so no level-up.
+				Env.clan.ContributeCurrency(CountableItemType.hc, 10, () => levelUps++);
+				Assert.Equal(130, Env.clan.rules.GetClanXP());
+				Assert.Equal(hc - 3, play.HardCurrency);
+				Assert.Equal(1, levelUps);
+			}
+			finally
+			{
+				Quit();
+			}
+		}
+
+		[Fact]
+		public void ContributionAvailabilityNamesEachRefusalAndTheTopLevelCapsTheXp()
+		{
+			Boot();
+			try
+			{
+				ClanRules rules = Env.clan.rules;
+				Assert.Equal(ContributionResult.ResultType.NoClan, rules.GetCurrencyContributionAvailability(CountableItemType.sc, 10));
+
+				ClanState clan = NewClan();
+				Assert.Equal(ContributionResult.ResultType.ZeroCXP, rules.GetCurrencyContributionAvailability(CountableItemType.sc, 0));
+				// The player has 50 hc: 201 XP cost 50.25, rounded up to 51; 200 XP are affordable but over the
+				// daily limit of 150.
+				Assert.Equal(ContributionResult.ResultType.InsufficientResources, rules.GetCurrencyContributionAvailability(CountableItemType.hc, 201));
+				Assert.Equal(ContributionResult.ResultType.ExceedsDailyLimit, rules.GetCurrencyContributionAvailability(CountableItemType.hc, 200));
+				Assert.Equal(ContributionResult.ResultType.Ok, rules.GetCurrencyContributionAvailability(CountableItemType.sc, 150));
+
+				// Past the top level's 300 XP nothing more is stored, and contributing is refused.
+				clan.exp = 250;
+				rules.ContributeCurrency(CountableItemType.sc, 100);
+				Assert.Equal(300, rules.GetClanXP());
+				Assert.Equal(3, rules.GetClanLevel());
+				Assert.Equal(ContributionResult.ResultType.MaximumLevelReached, rules.GetCurrencyContributionAvailability(CountableItemType.sc, 10));
+			}
+			finally
+			{
+				Quit();
+			}
+		}
+
+		[Fact]
+		public void TheDailyLimitTrimsTheXpNotThePriceUntilAPaidResetOrANewDay()
+		{
+			Boot();
+			try
+			{
+				NewClan();
+				PlayRules play = Env.play.rules;
+				ClanRules rules = Env.clan.rules;
+				long sc = play.SoftCurrency;
+				long hc = play.HardCurrency;
+
+				Env.clan.ContributeCurrency(CountableItemType.sc, 100, null);
+				Assert.Equal(ContributionResult.ResultType.ExceedsDailyLimit, rules.GetCurrencyContributionAvailability(CountableItemType.sc, 100));
+				// Contributed anyway, only 50 of the 100 XP fit under the limit of 150; all 100 are paid for.
+				Env.clan.ContributeCurrency(CountableItemType.sc, 100, null);
+				Assert.Equal(150, rules.GetClanXP());
+				Assert.Equal(sc - 400, play.SoftCurrency);
+				Assert.True(rules.IsDailyLimitReached());
+
+				// The resets cost 10, 20, 40 hc, one after another.
+				Assert.Equal(10, rules.GetDailyLimitContributionResetPrice());
+				Env.clan.ContributionDailyLimitReset();
+				Assert.Equal(hc - 10, play.HardCurrency);
+				Assert.False(rules.IsDailyLimitReached());
+				Assert.Equal(0, rules.GetContributedToday());
+				Assert.Equal(20, rules.GetDailyLimitContributionResetPrice());
+				// Without the limit reached, a reset is refused and costs nothing.
+				Env.clan.ContributionDailyLimitReset();
+				Assert.Equal(hc - 10, play.HardCurrency);
+
+				Env.clan.ContributeCurrency(CountableItemType.sc, 150, null);
+				Assert.True(rules.IsDailyLimitReached());
+				// A new day opens the limit again and the reset prices start over.
+				play.gameState.lastContributionTime = Env.serverTime.UtcNow.AddDays(-1);
+				Assert.False(rules.IsDailyLimitReached());
+				Assert.Equal(0, rules.GetContributedToday());
+				Env.clan.ContributeCurrency(CountableItemType.sc, 30, null);
+				Assert.Equal(30, rules.GetContributedToday());
+				Assert.Equal(10, rules.GetDailyLimitContributionResetPrice());
+			}
+			finally
+			{
+				Quit();
+			}
+		}
+
+		#endregion
+
+		#region The war field
+
+		[Theory]
+		[InlineData(HexFieldOrientation.Vertical, 90f)]
+		[InlineData(HexFieldOrientation.Horizontal, 0f)]
+		public void TheSixNeighboursAreTheAdjacentHexesOfTheDrawnFieldClockwise(HexFieldOrientation orientation, float firstAngle)
+		{
+			// Regular hexes: the flat-topped ones of a Vertical field and the pointy-topped ones of a Horizontal one.
+			float side = Mathf.Sqrt(3f) / 2f;
+			Vector2 size = orientation == HexFieldOrientation.Vertical ? new Vector2(1f, side) : new Vector2(side, 1f);
+			var walker = new HexagonalFieldWalker<ClanWarFieldCellRef>(new MatrixModel<ClanWarFieldCellRef>(1, 1, new List<ClanWarFieldCellRef> { new ClanWarFieldCellRef() }), orientation);
+
+			for (int row = 0; row < 4; row++)
+			{
+				for (int col = 0; col < 4; col++)
+				{
+					var coord = new Coord(row, col);
+					Vector3 at = HexagonUtils.ToVec3(coord, orientation, size, 0f);
+					for (int i = 0; i < 6; i++)
+					{
+						Coord neighbour = walker.GetNeighbourCoord(coord, i);
+						Vector3 step = HexagonUtils.ToVec3(neighbour, orientation, size, 0f) - at;
+						Assert.Equal(side, step.magnitude, 4);
+						float expected = firstAngle - 60f * i;
+						Assert.Equal(0f, Mathf.DeltaAngle(expected, Mathf.Atan2(step.y, step.x) * Mathf.Rad2Deg), 2);
+						// The neighbour sees the cell on the opposite side.
+						Assert.Equal((i + 3) % 6, walker.GetNeighbourIndex(neighbour, coord));
+					}
+					Assert.Equal(-1, walker.GetNeighbourIndex(coord, new Coord(row + 2, col)));
+				}
+			}
+		}
+
+		[Fact]
+		public void BridgesLinkTheTouchingCellsOfEachDefenderOnTheEnemyField()
+		{
+			Boot();
+			try
+			{
+				ClanState clan = NewClan();
+				clan.war.clanWarFieldId = "clan_field_default";
+				HexagonalFieldWalker<ClanWarsCellData> walker = Env.clan.warRules.GetFieldRules().cellDataWalker;
+				Assert.Equal(0, Env.clan.warRules.GetOpponentUsedBridgesCount());
+
+				// "a" holds two touching cells and one apart; "b" holds three touching cells.
+				var cellsOf = new Dictionary<string, List<Coord>>
+				{
+					{ "a", new List<Coord> { new Coord(0, 0), new Coord(0, 1), new Coord(2, 2) } },
+					{ "b", new List<Coord> { new Coord(1, 0), new Coord(2, 0), new Coord(1, 1) } },
+				};
+				foreach (KeyValuePair<string, List<Coord>> defender in cellsOf)
+				{
+					foreach (Coord coord in defender.Value)
+					{
+						walker.GetCell(coord).defender.playerId = defender.Key;
+					}
+				}
+				Assert.Equal(1 + 2, Env.clan.warRules.GetOpponentUsedBridgesCount());
+
+				// Each bridge leads to a cell of the same defender; the group's first cell has none.
+				Dictionary<Coord, int> bridges = ClanMapUtils.CalculateBridges(cellsOf["b"], walker);
+				Assert.False(bridges.ContainsKey(new Coord(1, 0)));
+				foreach (KeyValuePair<Coord, int> bridge in bridges)
+				{
+					Assert.Contains(walker.GetNeighbourCoord(bridge.Key, bridge.Value), cellsOf["b"]);
+				}
+			}
+			finally
+			{
+				Quit();
+			}
+		}
+
+		[Fact]
+		public void PreFillingTheWarBaseGivesTheLeaderTheDeepestCellAndFreesTheCellsOfExMembers()
+		{
+			Boot();
+			try
+			{
+				ClanState clan = NewClan(Member("officer", ClanMemberState.Rank.Officer), Member("ann", ClanMemberState.Rank.Member, 10), Member("bob", ClanMemberState.Rank.Member, 50));
+				ClanInventoryData inventory = clan.clanInventory;
+				// A new clan owns the reference's default base map and has it equipped.
+				Assert.Equal("clan_field_default", inventory.GetEquippedBaseMap());
+
+				// The officer keeps the cell he holds; a player who left the clan still holds the deepest one.
+				inventory.SetMapDefendersSetup(new Dictionary<string, string> { { "2_2", "officer" }, { "0_0", "left" } });
+				ClanMapUtils.PreFillField(Env.play.reference, inventory, new HashSet<ClanMemberState>(clan.members), new DefaultFillAlgorithm());
+
+				Dictionary<string, string> setup = inventory.GetMapDefendersSetup();
+				Assert.Equal(4, setup.Count);
+				Assert.Equal("me", setup["0_0"]);
+				Assert.Equal("officer", setup["2_2"]);
+				// Of equal rank, the stronger defender goes deeper: 3 steps from the entrance before 2.
+				Assert.Equal("bob", setup["0_2"]);
+				Assert.Equal("ann", setup["0_1"]);
+
+				// An accepted player gets the deepest cell still free.
+				Coord cell = Env.clan.rules.AcceptJoinRequest(Member("new", ClanMemberState.Rank.Member));
+				Assert.Equal(new Coord(1, 0), cell);
+				Assert.Equal("new", setup["1_0"]);
+				Assert.Equal(5, clan.members_count);
+			}
+			finally
+			{
+				Quit();
+			}
+		}
+
+		#endregion
+
+		#region Ranks and joining
+
+		[Fact]
+		public void RanksDecideWhoMayPromoteDemoteKickAndHandingOverTheLeadMakesTheOldLeaderAnOfficer()
+		{
+			Boot();
+			try
+			{
+				ClanState clan = NewClan(Member("officer", ClanMemberState.Rank.Officer), Member("m1", ClanMemberState.Rank.Member), Member("m2", ClanMemberState.Rank.Member));
+				ClanRules rules = Env.clan.rules;
+				ClanMemberState me = rules.GetCurrentMember();
+
+				Assert.True(rules.IsClanLeader());
+				Assert.True(rules.ICanPromoteUser(rules.GetMember("m1")));
+				Assert.True(rules.ICanDemoteUser(rules.GetMember("officer")));
+				Assert.False(rules.ICanDemoteUser(rules.GetMember("m1")));
+				Assert.False(rules.ICanDemoteUser(me));
+				Assert.True(rules.ICanKickUser(rules.GetMember("officer")));
+				Assert.False(rules.ICanKickUser(me));
+				Assert.False(rules.ICanDisband());
+
+				// The kicked holder of the war base's lock lets it go.
+				clan.clanBase.lockerPlayerId = "officer";
+				rules.KickFromClan("officer");
+				Assert.Null(rules.GetMember("officer"));
+				Assert.Equal(3, clan.members_count);
+				Assert.False(Env.clan.warRules.GetDefenderRules().IsManagementLockedBy("officer"));
+
+				rules.SetRankInClan("m1", ClanMemberState.Rank.ClanLeader);
+				Assert.Equal("m1", clan.owner_info.playerId);
+				Assert.Equal(ClanMemberState.Rank.Officer, me.rank);
+				Assert.Equal("m1", clan.members[0].player_info.playerId);
+				Assert.False(rules.IsClanLeader());
+				Assert.False(rules.ICanPromoteUser(rules.GetMember("m2")));
+				Assert.True(rules.ICanKickUser(rules.GetMember("m2")));
+				Assert.False(rules.ICanKickUser(rules.GetMember("m1")));
+			}
+			finally
+			{
+				Quit();
+			}
+		}
+
+		[Fact]
+		public void JoiningWaitsOutTheLockAfterLeavingAndMeetsTheClansThresholds()
+		{
+			Boot();
+			try
+			{
+				NewClan();
+				ClanRules rules = Env.clan.rules;
+				DateTime left = new DateTime(2024, 5, 1, 10, 0, 0, DateTimeKind.Utc);
+				rules.LeaveClan("me", left);
+				Assert.False(rules.IsInClan());
+
+				TimeSpan lockTime = TimeSpan.FromMinutes(Env.play.rules.consts.MinutesForLockJoinInClan);
+				Assert.Equal(lockTime - TimeSpan.FromMinutes(20), rules.GetRestLockTimeByClanLeavinig(left.AddMinutes(20)));
+				Assert.False(rules.IHavePermitByClanLeavingTime(left + lockTime - TimeSpan.FromSeconds(1)));
+				Assert.True(rules.IHavePermitByClanLeavingTime(left + lockTime));
+
+				int level = Env.play.rules.GetPlayerLevel();
+				long vp = Env.play.rules.gameState.pvpWinPoints;
+				Assert.True(rules.IHaveNotRestrictionForJoinToClan(new ClanState { min_level = level, min_vp = vp }));
+				Assert.False(rules.IHaveNotRestrictionForJoinToClan(new ClanState { min_level = level + 1, min_vp = vp }));
+				Assert.False(rules.IHaveNotRestrictionForJoinToClan(new ClanState { min_level = level, min_vp = vp + 1 }));
+				Assert.False(rules.IHaveNotRestrictionForJoinToClan(null));
+			}
+			finally
+			{
+				Quit();
+			}
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,612 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The economy of the offline game, through Env.play as the screens call it: the store, upgrades,
+	/// crafting and fusing, energy, the mystery box and the supply. The new game state starts with
+	/// 1000 sc, 50 hc, 100 tc, 0 fc, the sniper w_sniper_01, 5 energy bars and one ep item.
+	/// </summary>
+	public class EconomyTests
+	{
+		static PlayRules Rules
+		{
+			get { return Env.play.rules; }
+		}
+
+		static InventoryData Inventory
+		{
+			get { return Env.play.rules.gameState.Inventory; }
+		}
+
+		static T Ref<T>(string id) where T : EntityRef
+		{
+			return Env.play.reference.Get<T>(id);
+		}
+
+		/// <summary>Runs one frame: the offline proxy answers the commands sent before it.</summary>
+		static void NextFrame()
+		{
+			EngineHost.RunFrame();
+		}
+
+		/// <summary>Whether every command sent so far has its answer.</summary>
+		static bool CommandsAnswered()
+		{
+			bool answered = false;
+			Env.netflow.FlushOperationsQueue(() => answered = true);
+			return answered;
+		}
+
+		/// <summary>The rules' check of a purchase, as the store and upgrade screens ask it.</summary>
+		static bool CanBuy(string storeItemId, string mainItemId, CountableItemType currency, long price, bool withConversion)
+		{
+			StoreItemRef item = Ref<StoreItemRef>(storeItemId);
+			return Env.store.CanBeBought(item.id, item.item.id, mainItemId, currency, price, withConversion,
+				Env.serverTime.UtcNow, Env.play.GetTierCoeffForItem(item.item, Ref<EntityRef>(mainItemId)));
+		}
+
+		static void BuyAtOnce(Action<StoreItemRef, CountableItemType, long, bool> buy, StoreItemRef item, CountableItemType currency, long price)
+		{
+			Env.play.TryToBuy(item, currency, price, true, buy);
+		}
+
+		#region Store
+
+		[Fact]
+		public void BuyingAWeaponChargesItsPriceAndTheServerHearsOfItNextFrame()
+		{
+			TestGame.Boot();
+			try
+			{
+				BuyAtOnce(Env.play.BuyWeapon, Ref<StoreItemRef>("si_w_assault_01"), CountableItemType.sc, 500);
+
+				Assert.Equal(500, Inventory.SoftCurrency);
+				Assert.True(Inventory.HasWeapon("w_assault_01"));
+				Assert.NotNull(Env.player.GetWeapon("w_assault_01"));
+				Assert.False(CommandsAnswered());
+
+				NextFrame();
+				Assert.True(CommandsAnswered());
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void BuyingACountableItemAddsTheStoreItemsAmount()
+		{
+			TestGame.Boot();
+			try
+			{
+				long knives = Inventory.GetCountableItemCount("knife");
+
+				BuyAtOnce(Env.play.BuyCountable, Ref<StoreItemRef>("si_knife"), CountableItemType.sc, 150);
+
+				Assert.Equal(850, Inventory.SoftCurrency);
+				Assert.Equal(knives + 3, Inventory.GetCountableItemCount("knife"));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void BuyingAnItemPackGivesEveryItemInIt()
+		{
+			TestGame.Boot();
+			try
+			{
+				ItemPackRef pack = Ref<ItemPackRef>("pack_starter");
+				long medkits = Inventory.GetCountableItemCount("medkit");
+
+				BuyAtOnce((i, c, p, w) => Env.play.BuyItemPack(pack, c, p, w), pack, CountableItemType.hc, 30);
+
+				Assert.Equal(20, Inventory.HardCurrency);
+				Assert.Equal(1000 + 5000, Inventory.SoftCurrency);
+				Assert.Equal(medkits + 1, Inventory.GetCountableItemCount("medkit"));
+				Assert.True(Inventory.HasWeapon("w_assault_01"));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void BuyingABodySkinAddsItOnce()
+		{
+			TestGame.Boot();
+			try
+			{
+				Rules.AddCurrency(100, CountableItemType.hc, EventSource.Game, false);
+				StoreItemRef skin = Ref<StoreItemRef>("si_skin_agent");
+				Assert.True(Env.store.CanBeBought(skin));
+
+				BuyAtOnce(Env.play.BuyBodySkin, skin, CountableItemType.hc, 150);
+
+				Assert.Equal(0, Inventory.HardCurrency);
+				Assert.True(Inventory.HasBodySkin("skin_agent"));
+				Assert.False(Env.store.CanBeBought(skin));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region Upgrades
+
+		[Fact]
+		public void BuyingAWeaponUpgradeRaisesTheWeaponsDamageAndPower()
+		{
+			TestGame.Boot();
+			try
+			{
+				PlayerWeaponDescriptor sniper = Env.player.GetWeapon("w_sniper_01");
+				WeaponUpgradeRef upgrade = Ref<WeaponUpgradeRef>("wu_sniper_01_damage_1");
+				StoreItemRef item = sniper.GetStoreItemForUpgrade(upgrade);
+				Assert.Equal(100, sniper.damage_value);
+				Assert.Equal(100, Env.play.GetPower(sniper));
+				Assert.True(CanBuy(item.id, "w_sniper_01", CountableItemType.sc, 200, false));
+				bool finished = false;
+
+				// As UpgradesScreen.OnBuyButtonPressed buys it.
+				Env.play.TryToBuy(upgrade, sniper.WeaponRef, item, CountableItemType.sc, 200, true,
+					(i, c, p, w) => sniper.Buy(upgrade, i, c, p, w, () => finished = true));
+
+				Assert.Equal(800, Inventory.SoftCurrency);
+				Assert.False(finished);
+
+				NextFrame();
+				Assert.True(finished);
+				Assert.True(Rules.IsUpgradePurchaised("w_sniper_01", upgrade.id));
+				Assert.Equal(120, Env.player.GetWeapon("w_sniper_01").damage_value);
+				Assert.Equal(120, Env.play.GetPower(sniper));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void BuyingABaseUpgradeRaisesTheBasesHealthAndPower()
+		{
+			TestGame.Boot();
+			try
+			{
+				BaseDescriptor descriptor = Env.play.GetEquippedBaseDescriptor();
+				float health = descriptor.player_health;
+				long power = descriptor.power;
+				BaseUpgradeRef upgrade = Ref<BaseUpgradeRef>("bu_health_1");
+				Assert.True(CanBuy("si_bu_health_1", "base_1", CountableItemType.tc, 50, false));
+				bool finished = false;
+
+				// As BaseTierUpgradePlate buys it.
+				Env.play.TryToBuy(upgrade, descriptor.Ref as EntityRef, Rules.GetStoreItemOf(upgrade.id), CountableItemType.tc, 50, true,
+					(i, c, p, w) => descriptor.Buy(upgrade, i, c, p, w, () => finished = true));
+
+				Assert.Equal(50, Inventory.ThirdCurrency);
+				NextFrame();
+				Assert.True(finished);
+				BaseDescriptor upgraded = Env.play.GetEquippedBaseDescriptor();
+				Assert.Equal(health + 25, upgraded.player_health);
+				Assert.Equal(power + 20, upgraded.power);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region Crafting and fusing
+
+		[Fact]
+		public void CraftingTurnsTheRecipesPartsIntoTheItem()
+		{
+			TestGame.Boot();
+			try
+			{
+				StoreItemRef heavy = Ref<StoreItemRef>("si_w_heavy_01");
+				Rules.AddCountable("part_w_heavy_01", 3);
+				Assert.True(Env.store.CanBeCraftedNow(heavy));
+
+				Env.play.CraftItem(heavy);
+
+				Assert.Equal(0, Inventory.GetCountableItemCount("part_w_heavy_01"));
+				Assert.True(Inventory.HasWeapon("w_heavy_01"));
+				Assert.NotNull(Env.player.GetWeapon("w_heavy_01"));
+				Assert.Equal(1000, Inventory.SoftCurrency);
+				NextFrame();
+				Assert.True(CommandsAnswered());
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void FusingPartsIntoTheDroneRaisesItsXpAndLevelForTheFusePrice()
+		{
+			TestGame.Boot();
+			try
+			{
+				SupportDroneRef drone = Ref<SupportDroneRef>("drone_01");
+				Env.store.AddStoreItemGeneric(Ref<StoreItemRef>("si_drone_01"), false, false, EventSource.Store);
+				Rules.AddCountable("part_drone_01", 4 - Inventory.GetCountableItemCount("part_drone_01"));
+				Rules.AddCurrency(100, CountableItemType.hc, EventSource.Game, false);
+				List<FuseItemData> parts = new List<FuseItemData> { new FuseItemData { id = "part_drone_01", count = 4, inventoryIndex = -1 } };
+				// 4 parts of 50 xp at tier 1: 10 * level 1 * 1 entry + 5 * 200 xp = 1010 tc, or 1010 * 10 / 100 * 1.2 = 122 hc.
+				Assert.Equal(122, Rules.GetItemsFusePriceForLevelUp(drone, -1, parts, true));
+				Assert.True(Rules.CanFuseItems(drone, -1, parts, true));
+
+				Env.play.FuseToItem(drone, -1, parts, true, false);
+
+				Assert.Equal(150 - 122, Inventory.HardCurrency);
+				Assert.Equal(0, Inventory.GetCountableItemCount("part_drone_01"));
+				Assert.Equal(200, Rules.GetUpgradableLevelItemXP(drone));
+				Assert.Equal(2, Rules.GetCurrentUpgradableLevel<SupportDroneLevelRef>(drone).level);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region Energy, mystery box, supply
+
+		[Fact]
+		public void ADuelSpendsEnergyAndAnEnergyItemRestoresIt()
+		{
+			TestGame.Boot();
+			try
+			{
+				Rules.StoreDuelData(new DuelData { opponentId = "opponent" });
+				bool started = false;
+
+				Env.play.StartDuel(null, false, () => started = true);
+				NextFrame();
+
+				Assert.True(started);
+				Assert.Equal(4, Rules.GetEnergy());
+
+				Env.play.ConsumeEnergyItem(CountableItemType.ep);
+				Assert.Equal(5, Rules.GetEnergy());
+				Assert.Equal(0, Inventory.GetCountableItemCount("ep"));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void BuyingAMysteryBoxChargesItAndItsDrawLandsInTheInventory()
+		{
+			TestGame.Boot();
+			try
+			{
+				MysteryBoxRef box = Ref<MysteryBoxRef>("mbox_basic");
+				List<KeyValuePair<string, Action>> rewards = null;
+
+				// As StoreScreenContentMysteryBox.OnBuy buys it.
+				Env.play.TryToBuy(box, CountableItemType.hc, 20, true,
+					(i, c, p, w) => Env.play.BuyAndOpenMysteryBox(i, c, p, w, r => rewards = r));
+				Assert.Equal(30, Inventory.HardCurrency);
+				Assert.Null(rewards);
+
+				NextFrame();
+				Assert.Single(rewards);
+				Assert.Contains(rewards[0].Key, box.items.Select(i => i.storeItemId));
+				string before = Zenmetor.JSON.JSONCodec.Encode(Inventory, true);
+				rewards[0].Value();
+				Assert.NotEqual(before, Zenmetor.JSON.JSONCodec.Encode(Inventory, true));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void SupplyBuiltUpWhileAwayIsCollectedIntoTheVault()
+		{
+			TestGame.Boot();
+			try
+			{
+				// The player comes back an hour after the last collect: base_1 makes 10 tc an hour.
+				Rules.gameState.PlayerData.LastTimeOfCollectSupply = Env.serverTime.UtcNow.AddHours(-1);
+				EngineHost.Pause(true);
+				EngineHost.Pause(false);
+				TestGame.RunUntil(() => Env.supplyCollector.canCollect, 120);
+				Assert.Equal(10, Env.supplyCollector.collectedCount, 3);
+				float collected = -1;
+
+				// As LandingScreen.OnCollectFausets collects it.
+				Env.play.CollectSupply(count => collected = count);
+				NextFrame();
+
+				Assert.Equal(10, collected);
+				Assert.Equal(110, Inventory.ThirdCurrency);
+				Assert.True(Env.supplyCollector.collectedCount < 1);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region Rules and limits
+
+		[Fact]
+		public void TheStoreRefusesLockedOwnedMispricedAndUnaffordableItems()
+		{
+			TestGame.Boot();
+			try
+			{
+				// The energy weapon is sold for tc from level 2 on.
+				StoreItemRef energyWeapon = Ref<StoreItemRef>("si_w_energy_01");
+				Assert.True(Env.store.IsPurchaisingLocked(energyWeapon));
+				Rules.gameState.PlayerData.Level = 2;
+				Assert.False(Env.store.IsPurchaisingLocked(energyWeapon));
+
+				Assert.False(CanBuy("si_w_sniper_01", "w_sniper_01", CountableItemType.sc, 800, false));
+				Assert.False(CanBuy("si_w_assault_01", "w_assault_01", CountableItemType.sc, 400, false));
+				Assert.True(CanBuy("si_w_assault_01", "w_assault_01", CountableItemType.sc, 500, false));
+
+				// With 200 sc the assault rifle needs 300 sc more, which 3 hc can pay; hc itself is not converted.
+				Rules.ConsumeCurrency(CountableItemType.sc, 800);
+				Assert.False(CanBuy("si_w_assault_01", "w_assault_01", CountableItemType.sc, 500, false));
+				Assert.True(CanBuy("si_w_assault_01", "w_assault_01", CountableItemType.sc, 500, true));
+				Assert.False(CanBuy("si_w_heavy_01", "w_heavy_01", CountableItemType.hc, 60, true));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void ShortCurrencyIsRefusedUnlessTheShortfallIsPaidInHardCurrency()
+		{
+			TestGame.Boot();
+			try
+			{
+				bool bought = false;
+				bool failed = false;
+				Env.play.TryToBuy(Ref<StoreItemRef>("si_part_w_heavy_01"), CountableItemType.fc, 30, false,
+					(i, c, p, w) => bought = true, () => failed = true);
+				Assert.False(bought);
+				Assert.True(failed);
+				Assert.Equal(0, Inventory.FourthCurrency);
+
+				// Accepted in the conversion dialog: 300 sc short, at 100 sc per hc.
+				Rules.ConsumeCurrency(CountableItemType.sc, 800);
+				Env.play.BuyWeapon(Ref<StoreItemRef>("si_w_assault_01"), CountableItemType.sc, 500, true);
+				Assert.Equal(0, Inventory.SoftCurrency);
+				Assert.Equal(47, Inventory.HardCurrency);
+				Assert.True(Inventory.HasWeapon("w_assault_01"));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void ATimedUpgradeWaitsForItsTimerUnlessPaidInHardCurrency()
+		{
+			TestGame.Boot();
+			try
+			{
+				PlayerWeaponDescriptor sniper = Env.player.GetWeapon("w_sniper_01");
+				// The second damage level opens with the first.
+				Assert.False(CanBuy("si_wu_sniper_01_damage_2", "w_sniper_01", CountableItemType.sc, 500, false));
+				sniper.Buy(Ref<WeaponUpgradeRef>("wu_sniper_01_damage_1"), Ref<StoreItemRef>("si_wu_sniper_01_damage_1"), CountableItemType.sc, 200, false, null);
+				NextFrame();
+				Assert.True(CanBuy("si_wu_sniper_01_damage_2", "w_sniper_01", CountableItemType.sc, 500, false));
+
+				// 300 s for sc.
+				sniper.Buy(Ref<WeaponUpgradeRef>("wu_sniper_01_damage_2"), Ref<StoreItemRef>("si_wu_sniper_01_damage_2"), CountableItemType.sc, 500, false, null);
+				NextFrame();
+				Assert.False(Rules.IsUpgradePurchaised("w_sniper_01", "wu_sniper_01_damage_2"));
+				WatchdogItem timer = Env.watchdog.GetItem("w_sniper_01;wu_sniper_01_damage_2");
+				Assert.InRange((timer.ExpirationTime - Env.serverTime.UtcNow).TotalSeconds, 295, 300);
+
+				timer.ExpirationTime = Env.serverTime.UtcNow;
+				NextFrame();
+				Assert.True(Rules.IsUpgradePurchaised("w_sniper_01", "wu_sniper_01_damage_2"));
+				Assert.Equal(150, Env.player.GetWeapon("w_sniper_01").damage_value);
+
+				// 600 s for tc, none for hc.
+				BaseDescriptor baseDescriptor = Env.play.GetEquippedBaseDescriptor();
+				baseDescriptor.Buy(Ref<BaseUpgradeRef>("bu_ai_1"), Ref<StoreItemRef>("si_bu_ai_1"), CountableItemType.hc, 8, false, null);
+				NextFrame();
+				Assert.True(Rules.IsUpgradePurchaised("base_1", "bu_ai_1"));
+				Assert.Null(Env.watchdog.GetItem("si_bu_ai_1"));
+				Assert.Equal(42, Inventory.HardCurrency);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void CraftingNeedsEveryPartAndPartsStopOnceTheRecipeIsFullOrTheItemOwned()
+		{
+			TestGame.Boot();
+			try
+			{
+				StoreItemRef heavy = Ref<StoreItemRef>("si_w_heavy_01");
+				Rules.AddCountable("part_w_heavy_01", 2);
+				Assert.True(Env.store.CanBeAdded("part_w_heavy_01"));
+				Assert.False(Env.store.CanBeCraftedNow(heavy));
+				Env.play.CraftItem(heavy);
+				Assert.Equal(2, Inventory.GetCountableItemCount("part_w_heavy_01"));
+				Assert.False(Inventory.HasWeapon("w_heavy_01"));
+
+				Rules.AddCountable("part_w_heavy_01", 1);
+				Assert.False(Env.store.CanBeAdded("part_w_heavy_01"));
+				Env.play.CraftItem(heavy);
+				Assert.True(Inventory.HasWeapon("w_heavy_01"));
+
+				Assert.False(Env.store.CanBeAdded("part_w_heavy_01"));
+				Rules.AddCountable("part_w_heavy_01", 3);
+				Assert.False(Env.store.CanBeCraftedNow(heavy));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void FusingForTheThirdCurrencyPriceChargesThirdCurrency()
+		{
+			TestGame.Boot();
+			try
+			{
+				SupportDroneRef drone = Ref<SupportDroneRef>("drone_01");
+				Env.store.AddStoreItemGeneric(Ref<StoreItemRef>("si_drone_01"), false, false, EventSource.Store);
+				long held = Inventory.GetCountableItemCount("part_drone_01");
+				List<FuseItemData> parts = new List<FuseItemData> { new FuseItemData { id = "part_drone_01", count = 1, inventoryIndex = -1 } };
+				// 10 * level 1 * 1 entry + 5 * 50 xp.
+				Assert.Equal(260, Rules.GetItemsFusePriceForLevelUp(drone, -1, parts, false));
+				Assert.False(Rules.CanFuseItems(drone, -1, parts, false));
+				Rules.AddCurrency(200, CountableItemType.tc, EventSource.Game, false);
+				Assert.True(Rules.CanFuseItems(drone, -1, parts, false));
+				parts[0].count = (int)held + 1;
+				Assert.False(Rules.CanFuseItems(drone, -1, parts, false));
+				parts[0].count = 1;
+
+				Env.play.FuseToItem(drone, -1, parts, false, false);
+
+				Assert.Equal(300 - 260, Inventory.ThirdCurrency);
+				Assert.Equal(1000, Inventory.SoftCurrency);
+				Assert.Equal(50, Rules.GetUpgradableLevelItemXP(drone));
+				Assert.Equal(held - 1, Inventory.GetCountableItemCount("part_drone_01"));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void EnergyComesBackOneBarPerRestorePeriodUpToTheMax()
+		{
+			TestGame.Boot();
+			try
+			{
+				// Two and a half restore periods (1200 s) ago, with 2 of 5 bars.
+				PlayerData player = Rules.gameState.PlayerData;
+				player.EnergyBars = 2;
+				player.LastEnergyWaistOrRestore = Env.serverTime.UtcNow.AddSeconds(-3000);
+				TestGame.RunUntil(() => Rules.GetEnergy() != 2, 60);
+				Assert.Equal(4, Rules.GetEnergy());
+				// The half period still counts towards the next bar.
+				Assert.InRange((Env.serverTime.UtcNow - player.LastEnergyWaistOrRestore).TotalSeconds, 600, 610);
+
+				player.LastEnergyWaistOrRestore = Env.serverTime.UtcNow.AddHours(-10);
+				TestGame.RunUntil(() => Rules.GetEnergy() != 4, 60);
+				Assert.Equal(5, Rules.GetEnergy());
+
+				player.EnergyBars = 3;
+				Rules.AddCountable("ef", 1);
+				Env.play.ConsumeEnergyItem(CountableItemType.ef);
+				Assert.Equal(5, Rules.GetEnergy());
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void TheMysteryBoxDrawsByWeightAmongTheItemsThePlayerCanStillGet()
+		{
+			TestGame.Boot();
+			try
+			{
+				Env.store.AddStoreItemGeneric(Ref<StoreItemRef>("si_w_energy_01"), false, false, EventSource.Store);
+				UnityEngine.Random.seed = 7;
+				Services.OfflineProxy proxy = new Services.OfflineProxy();
+				Dictionary<string, int> draws = new Dictionary<string, int>();
+				for (int i = 0; i < 300; i++)
+				{
+					Cmd_buyAndOpenMysteryBox cmd = new Cmd_buyAndOpenMysteryBox(new Cmd_buyAndOpenMysteryBox.Request.Parameters { itemId = "mbox_basic" });
+					Cmd_buyAndOpenMysteryBox.Response response = (Cmd_buyAndOpenMysteryBox.Response)cmd.DecodeResponse(proxy.Answer(cmd));
+					string drawn = response.droppedItems.Single();
+					int count;
+					draws.TryGetValue(drawn, out count);
+					draws[drawn] = count + 1;
+				}
+
+				// Weights 5, 3, 1; the owned energy weapon (0.5) is left out.
+				Assert.False(draws.ContainsKey("si_w_energy_01"));
+				Assert.True(draws["si_sc_big"] > draws["si_part_drone_01"]);
+				Assert.True(draws["si_part_drone_01"] > draws["si_dw_minigun_01"]);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void SupplyStopsAtItsCapAndGoesIntoTheVaultOnlyUpToTheVaultsCap()
+		{
+			TestGame.Boot();
+			try
+			{
+				// 20 hours at 10 tc an hour, but base_1 holds 100 supply and 500 tc in its vault.
+				Rules.gameState.PlayerData.LastTimeOfCollectSupply = Env.serverTime.UtcNow.AddHours(-20);
+				EngineHost.Pause(true);
+				EngineHost.Pause(false);
+				TestGame.RunUntil(() => Env.supplyCollector.collectedCount > 0, 120);
+				Assert.Equal(100, Env.supplyCollector.collectedCount, 3);
+
+				Rules.AddCurrency(350, CountableItemType.tc, EventSource.Game, false);
+				float collected = -1;
+				Env.play.CollectSupply(count => collected = count);
+				NextFrame();
+
+				Assert.Equal(50, collected);
+				Assert.Equal(500, Inventory.ThirdCurrency);
+				Assert.Equal(50, Env.supplyCollector.collectedCount, 3);
+				Assert.True(Env.supplyCollector.isVaultFull);
+				Assert.False(Env.supplyCollector.canCollect);
+
+				Rules.AddCurrency(100, CountableItemType.tc, EventSource.Game, false);
+				Assert.Equal(500, Inventory.ThirdCurrency);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,845 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+using Zenmetor.Actor;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Gameplay;
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.ContractKiller3.SentryGun;
+using Zenmetor.ContractKiller3.StateMachine;
+using Zenmetor.ContractKiller3.SupportDrone;
+using Zenmetor.Destructible;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The gameplay in a mission of one room that the test builds (the rooms are scenes, which don't exist
+	/// here): the game boots, the gameplay loads its player, the level is reported loaded, and the room's
+	/// guards spawn from the pool and run their own AI.
+	/// </summary>
+	public class GameplayTests
+	{
+		#region Mission
+
+		/// <summary>
+		/// Records what the gameplay tells everyone.
+		/// </summary>
+		class Recorder : GameplayLoadedMessage.ISubscriber, MessageUnitDied.ISubscriber, MessageObjectiveResult.ISubscriber,
+			MessageBombPlanted.ISubscriber, MessageShotOccured.ISubscriber, MessageSupportDroneWeaponShooting.ISubscriber,
+			MessageMissionTimeRemaining.ISubscriber
+		{
+			public bool gameplayLoaded;
+			public readonly List<Unit> died = new List<Unit>();
+			public readonly List<ObjectiveResult> results = new List<ObjectiveResult>();
+			public int bombsPlanted;
+			public readonly List<int> timeRemaining = new List<int>();
+			/// <summary>When each shot was heard, by weapon.</summary>
+			public readonly Dictionary<Weapon, List<float>> shots = new Dictionary<Weapon, List<float>>();
+			public readonly List<float> droneBursts = new List<float>();
+
+			public Recorder()
+			{
+				GameMessenger.Get<GameplayLoadedMessage>().Subscribe(this);
+				GameMessenger.Get<MessageUnitDied>().Subscribe(this);
+				GameMessenger.Get<MessageObjectiveResult>().Subscribe(this);
+				GameMessenger.Get<MessageBombPlanted>().Subscribe(this);
+				GameMessenger.Get<MessageShotOccured>().Subscribe(this);
+				GameMessenger.Get<MessageSupportDroneWeaponShooting>().Subscribe(this);
+				GameMessenger.Get<MessageMissionTimeRemaining>().Subscribe(this);
+			}
+
+			public List<float> ShotsOf(Weapon weapon)
+			{
+				List<float> times;
+				return shots.TryGetValue(weapon, out times) ? times : new List<float>();
+			}
+
+			public void OnGameplayLoaded() { gameplayLoaded = true; }
+			public void OnUnitDied(Unit unit, IWeapon weapon, Hitable hitable) { died.Add(unit); }
+			public void OnObjectiveResult(ObjectiveResult result) { results.Add(result); }
+			public void OnBombPlanted() { ++bombsPlanted; }
+			public void OnSupportDroneWeaponShooting(ISupportDroneWeapon weapon) { droneBursts.Add(Time.time); }
+			public void OnMissionTimeRemaining(int time) { timeRemaining.Add(time); }
+
+			public void OnShotOccured(Weapon weapon)
+			{
+				if (!shots.ContainsKey(weapon))
+					shots[weapon] = new List<float>();
+				shots[weapon].Add(Time.time);
+			}
+		}
+
+		/// <summary>
+		/// Boots the game and starts the mission in a room of the given nodes, as the level loader does:
+		/// the room is set up from the mission's first wave set, the gameplay loads, and the level is
+		/// reported loaded once the gameplay is. Returns when the gameplay is active.
+		/// </summary>
+		static Recorder StartMission(string missionId, Action<GameObject> addNodes, string objectiveParameter = null)
+		{
+			TestGame.Boot();
+			PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>(missionId));
+			if (objectiveParameter != null)
+				PrototypeGame.Mission.Ref.objective_parameter = objectiveParameter;
+			RoomWaveSet waveSet = PrototypeGame.Mission.Ref.room_wave_sets[0];
+
+			var roomObject = new GameObject(waveSet.Room);
+			var nodes = new GameObject(waveSet.NodeSet);
+			nodes.transform.parent = roomObject.transform;
+			nodes.AddComponent<UnitNodesSet>();
+			Node<PlayerNode>(nodes, "Start", Vector3.zero).Type = PlayerNode.NodeType.Start;
+			addNodes(nodes);
+
+			var room = roomObject.AddComponent<Room>();
+			room.Setup(waveSet);
+			room.Init(true);
+			roomObject.SetActive(false);
+			Level.Instance.UnitsPool.Init(null, PrototypeGame.Mission.Ref.chapter_id, 1, Env.play.reference,
+				new Dictionary<string, EnemyAppearanceRef>());
+
+			var recorder = new Recorder();
+			new GameObject("Gameplay").AddComponent<GameplayController>();
+			TestGame.RunUntil(() => recorder.gameplayLoaded, 300);
+			GameMessenger.Get<LevelLoadedMessage>().Send();
+			TestGame.RunUntil(() => GameplayController.isGameplayActive, 300);
+			return recorder;
+		}
+
+		static void EndMission(Recorder recorder)
+		{
+			if (recorder != null)
+				GameMessenger.UnsubscribeFromAll(recorder);
+			PrototypeGame.Mission = null;
+			TestGame.Quit();
+		}
+
+		static T Node<T>(GameObject nodes, string name, Vector3 position) where T : UnitNode
+		{
+			var node = new GameObject(name);
+			node.transform.parent = nodes.transform;
+			node.transform.position = position;
+			return node.AddComponent<T>();
+		}
+
+		/// <summary>
+		/// A spawn of the room: the guards of the given types on the given nodes.
+		/// </summary>
+		static void Spawn(GameObject nodes, string unitType, params UnitNode[] at)
+		{
+			var spawn = new GameObject("Spawn").AddComponent<SS.Action_Spawn>();
+			spawn.transform.parent = nodes.transform;
+			foreach (UnitNode node in at)
+			{
+				spawn.enemyTypes.Add(unitType);
+				spawn.spawnNodes.Add(node);
+			}
+		}
+
+		static List<Unit> Enemies
+		{
+			get { return GameplayController.CurrentRoom.UnitController.Units; }
+		}
+
+		static PlayerWeapon PlayerGun
+		{
+			get { return (PlayerWeapon)((PlayerWeaponBehaviour)GameplayController.PlayerController.Protagonist.weaponBehaviour).weapon; }
+		}
+
+		static string StateOf(BaseAIUnit unit)
+		{
+			return ((IDebugInfo)unit.messaging).DebugInfo;
+		}
+
+		static void RunFor(float seconds)
+		{
+			float end = Time.time + seconds;
+			while (Time.time < end)
+				EngineHost.RunFrame();
+		}
+
+		static void NoNodes(GameObject nodes)
+		{
+		}
+
+		#endregion
+
+		#region Objectives
+
+		[Fact]
+		public void KillingTheLastEnemyOfTheMissionWinsItAndEachUnitDiesOnce()
+		{
+			Recorder recorder = null;
+			try
+			{
+				recorder = StartMission("m_ch1_02", nodes =>
+					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post1", new Vector3(-3, 0, 20)),
+						Node<EnemyFiringNode>(nodes, "Post2", new Vector3(3, 0, 20))));
+				Assert.IsType<ObjectiveKillAll>(GameplayController.ObjectiveController.Objective);
+				var first = Enemies[0];
+				var last = Enemies[1];
+
+				// The first kill leaves an enemy in the room: no result yet.
+				Assert.Equal(DamageResult.Destructed, first.destructible.ReceiveDamage(PlayerGun, new DamageDescription(500f), null));
+				Assert.Equal(DamageResult.Ignored, first.destructible.ReceiveDamage(PlayerGun, new DamageDescription(500f), null));
+				TestGame.RunUntil(() => recorder.died.Count == 1, 30);
+				Assert.Empty(recorder.results);
+				Assert.Equal(new[] { last }, Enemies);
+
+				// The last one ends the mission; it dies in the sniper's bullet camera.
+				last.destructible.ReceiveDamage(PlayerGun, new DamageDescription(500f), null);
+				TestGame.RunUntil(() => recorder.died.Count == 2, 300);
+				Assert.Equal(new[] { ObjectiveResult.AllEnemiesKilled }, recorder.results);
+				Assert.Equal(new[] { first, last }, recorder.died);
+				Assert.Empty(Enemies);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				EndMission(recorder);
+			}
+		}
+
+		#endregion
+
+		#region Enemy AI
+
+		[Fact]
+		public void DamageInPeaceLeadsThroughAlertToWarWhichTakesAFreeFiringNodeOfTheUnitsZoneAndFrontline()
+		{
+			Recorder recorder = null;
+			try
+			{
+				EnemyFiringNode post = null, free = null, otherZone = null, otherFrontline = null, taken = null;
+				recorder = StartMission("m_ch1_02", nodes =>
+				{
+					post = Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 20));
+					free = Node<EnemyFiringNode>(nodes, "Free", new Vector3(5, 0, 20));
+					otherZone = Node<EnemyFiringNode>(nodes, "OtherZone", new Vector3(-5, 0, 20));
+					otherZone.Zone = 1;
+					otherFrontline = Node<EnemyFiringNode>(nodes, "OtherFrontline", new Vector3(0, 0, 25));
+					otherFrontline.Frontline = 1;
+					taken = Node<EnemyFiringNode>(nodes, "Taken", new Vector3(10, 0, 20));
+					taken.IsOccupied = true;
+					Spawn(nodes, "guard_assault_l1", post);
+				});
+				var guard = (BaseAIUnit)Enemies[0];
+				EngineHost.RunFrame();
+				Assert.StartsWith("PeaceState", StateOf(guard));
+				Assert.True(post.IsOccupied);
+
+				guard.destructible.ReceiveDamage(PlayerGun, new DamageDescription(10f), null);
+				Assert.StartsWith("HighAlertState", StateOf(guard));
+
+				TestGame.RunUntil(() => StateOf(guard).StartsWith("WarState"), 600);
+				TestGame.RunUntil(() => guard.CurrentNode == free, 300);
+				Assert.True(free.IsOccupied);
+				Assert.False(post.IsOccupied);
+				Assert.Equal(90f, guard.destructible.hp);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				EndMission(recorder);
+			}
+		}
+
+		#endregion
+	
+		#region Objectives (plant bomb)
+
+		static PlayerNode BombNode(GameObject nodes, string name, Vector3 position)
+		{
+			PlayerNode node = Node<PlayerNode>(nodes, name, position);
+			node.Type = PlayerNode.NodeType.Objective;
+			node.NodeObjectiveType = PlayerNode.ObjectiveType.Bomb;
+			var mark = new GameObject("BombMark");
+			mark.transform.parent = node.transform;
+			mark.AddComponent<Bomb>();
+			return node;
+		}
+
+		[Fact]
+		public void PlantingTheBombAtTheBombNodeWinsTheMission()
+		{
+			Recorder recorder = null;
+			try
+			{
+				PlayerNode bombNode = null;
+				recorder = StartMission("m_ch1_04", nodes => bombNode = BombNode(nodes, "BombNode", new Vector3(0, 0, 8)));
+				Assert.IsType<ObjectivePlantBomb>(GameplayController.ObjectiveController.Objective);
+				Bomb bomb = bombNode.GetComponentInChildren<Bomb>(true);
+
+				// Away from the bomb node the planting does not start.
+				GameMessenger.Get<MessageBombPlantingStarted>().Send();
+				Assert.Equal(0, recorder.bombsPlanted);
+
+				// The player arrives (the travel itself waits on the animator, so its message stands in)
+				// and taps the mark (the tap's raycast needs physics, so its message stands in).
+				GameMessenger.Get<MessagePlayerNodeChangeFinished>().Send(bombNode);
+				Assert.True(bomb.CanBeActivated && bomb.gameObject.activeSelf);
+				GameMessenger.Get<MessageBombPlantingStarted>().Send();
+
+				Assert.True(bomb.Activated);
+				Assert.Equal(1, recorder.bombsPlanted);
+				Assert.Equal(new[] { ObjectiveResult.AllBombsPlanted }, recorder.results);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				EndMission(recorder);
+			}
+		}
+
+		[Fact]
+		public void APlantedBombShortensTheMissionTimeAndBlowsUpWhenItRunsOut()
+		{
+			Recorder recorder = null;
+			try
+			{
+				PlayerNode first = null;
+				recorder = StartMission("m_ch1_04", nodes =>
+				{
+					first = BombNode(nodes, "Bomb1", new Vector3(-4, 0, 8));
+					BombNode(nodes, "Bomb2", new Vector3(4, 0, 8));
+				}, "2");
+
+				GameMessenger.Get<MessagePlayerNodeChangeFinished>().Send(first);
+				GameMessenger.Get<MessageBombPlantingStarted>().Send();
+				// Planting twice at one node plants one bomb.
+				GameMessenger.Get<MessageBombPlantingStarted>().Send();
+				Assert.Equal(1, recorder.bombsPlanted);
+				Assert.Empty(recorder.results);
+
+				// The mission had 240 s; the planted bomb leaves a minute (its secondary time is 0).
+				Assert.Equal(240, recorder.timeRemaining[0]);
+				Assert.Equal(60, recorder.timeRemaining[recorder.timeRemaining.Count - 1]);
+
+				// The timer counts wall-clock seconds; its message that the time is up stands in for them.
+				GameMessenger.Get<MessageMissionTimeRemaining>().Send(-1);
+				Assert.Equal(new[] { ObjectiveResult.BombExploded }, recorder.results);
+			}
+			finally
+			{
+				EndMission(recorder);
+			}
+		}
+
+		#endregion
+
+		#region Damage
+
+		[Fact]
+		public void ADestructibleDiesOnceAndItsActorIsToldOnce()
+		{
+			TestGame.Reset();
+			try
+			{
+				var actor = new GameObject("Crate").AddComponent<DestructibleActor>();
+				var body = new GameObject("Body");
+				body.transform.parent = actor.transform;
+				var destructible = body.AddComponent<Zenmetor.Destructible.Destructible>();
+				int destructed = 0;
+				actor.destructedEvent += (a, w, d, h) => ++destructed;
+
+				Assert.Equal(DamageResult.Damaged, destructible.ReceiveDamage(null, new DamageDescription(60f)));
+				Assert.Equal(40f, destructible.hp);
+				Assert.Equal(DamageResult.Destructed, destructible.ReceiveDamage(null, new DamageDescription(60f)));
+				Assert.Equal(0f, destructible.hp);
+				Assert.Equal(DamageResult.Ignored, destructible.ReceiveDamage(null, new DamageDescription(60f)));
+				destructible.Die(null, null, null);
+				Assert.Equal(1, destructed);
+
+				// Reset brings it back with full health; healing a destroyed object does nothing.
+				destructible.Reset();
+				Assert.False(destructible.isDestructed);
+				Assert.Equal(100f, destructible.hp);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void TheShieldAbsorbsFirstAndBlockedHealthCannotBeHealed()
+		{
+			TestGame.Reset();
+			try
+			{
+				var destructible = new GameObject("Body").AddComponent<Zenmetor.Destructible.Destructible>();
+				destructible.Shield = 30f;
+				destructible.ReceiveDamage(null, new DamageDescription(20f));
+				Assert.Equal(10f, destructible.Shield);
+				Assert.Equal(100f, destructible.hp);
+				destructible.ReceiveDamage(null, new DamageDescription(20f));
+				Assert.Equal(0f, destructible.Shield);
+				Assert.Equal(90f, destructible.hp);
+
+				destructible.blockedHP = 25f;
+				Assert.Equal(75f, destructible.hp);
+				destructible.Heal(50f);
+				Assert.Equal(75f, destructible.hp);
+
+				// Unavoidable damage passes everything but never kills; ignored damage changes nothing.
+				destructible.ReceiveUnavoidableDamage(500f);
+				Assert.Equal(1f, destructible.hp);
+				destructible.ignoreDamage = true;
+				Assert.Equal(DamageResult.Ignored, destructible.ReceiveDamage(null, new DamageDescription(500f)));
+				Assert.False(destructible.isDestructed);
+
+				// A stun hit on an enemy deals no damage.
+				var enemyBody = new GameObject("Enemy").AddComponent<AIDestructible>();
+				enemyBody.ReceiveDamage(null, new DamageDescription(50f, stun: true), null);
+				Assert.Equal(100f, enemyBody.hp);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void ArmourCutsEachHitUntilItsDurabilityIsWornOut()
+		{
+			TestGame.Boot();
+			try
+			{
+				var armorData = new ArmorData { Id = "armor_01" };
+				var destructible = new GameObject("Player").AddComponent<ArmoredDestructible>();
+				destructible.totalHP = 1000f;
+				destructible.Reset();
+				destructible.ApplyArmor(new Armor(armorData));
+
+				// An ignored hit does not wear the armour.
+				destructible.ignoreDamage = true;
+				destructible.ReceiveDamage(null, new DamageDescription(50f), null);
+				destructible.ignoreDamage = false;
+
+				// armor_01 takes 20% off each of ten hits, then lets hits through whole.
+				for (int i = 0; i < 10; i++)
+					destructible.ReceiveDamage(null, new DamageDescription(50f), null);
+				Assert.Equal(600f, destructible.hp);
+				Assert.Equal(10f, armorData.SufferedDamage);
+				destructible.ReceiveDamage(null, new DamageDescription(50f), null);
+				Assert.Equal(550f, destructible.hp);
+
+				// The wear belongs to the armour's data: new armour on it is worn out too.
+				destructible.ApplyArmor(new Armor(armorData));
+				destructible.ReceiveDamage(null, new DamageDescription(50f), null);
+				Assert.Equal(500f, destructible.hp);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region Weapons
+
+		[Fact]
+		public void AnEnemyGunsClipEmptiesAndRefillsAfterItsReloadTime()
+		{
+			TestGame.Reset();
+			try
+			{
+				var target = new GameObject("Player").AddComponent<Zenmetor.Destructible.Destructible>();
+				var gun = new GameObject("Gun").AddComponent<AIWeapon>();
+				gun.Init(new AIWeaponProperties { ammoCapacity = 3, damage = 10f, damageInCover = 2f, reloadTime = 1f, shotInterval = 0.2f });
+				gun.TargetDestructible = target;
+
+				for (int i = 0; i < 4; i++)
+					gun.MakeShotToTarget(Vector3.forward, 1f);
+				Assert.Equal(70f, target.hp);
+				Assert.Equal(0, gun.ammo);
+				Assert.True(gun.isReloading);
+
+				RunFor(0.9f);
+				Assert.True(gun.isReloading);
+				gun.MakeShotToTarget(Vector3.forward, 1f);
+				Assert.Equal(70f, target.hp);
+
+				RunFor(0.2f);
+				Assert.False(gun.isReloading);
+				Assert.Equal(3, gun.ammo);
+				// A harmless shot (multiplier 0) uses a round and deals nothing.
+				gun.MakeShotToTarget(Vector3.forward, 0f);
+				Assert.Equal(70f, target.hp);
+				Assert.Equal(2, gun.ammo);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void ThePlayerFiresAtTheShotIntervalAndReloadsAnEmptyClip()
+		{
+			Recorder recorder = null;
+			try
+			{
+				recorder = StartMission("m_ch1_02", NoNodes);
+				PlayerWeapon gun = PlayerGun;
+				// w_sniper_01: 48 rounds a minute, a clip of 5, 2.5 s to reload.
+				Assert.Equal(1.25f, gun.shotInterval, 3);
+				Assert.Equal(5, gun.ammo);
+
+				GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, true);
+				RunFor(7f);
+				List<float> shots = recorder.ShotsOf(gun);
+				Assert.Equal(5, shots.Count);
+				for (int i = 1; i < shots.Count; i++)
+					Assert.InRange(shots[i] - shots[i - 1], 1.24f, 1.3f);
+				Assert.True(gun.isReloading);
+
+				// The clip is full again reloadTime after the last round, and the shooting goes on.
+				TestGame.RunUntil(() => shots.Count == 6, 60);
+				Assert.InRange(shots[5] - shots[4], 2.5f, 2.6f);
+				Assert.Equal(4, gun.ammo);
+
+				GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, false);
+				RunFor(3f);
+				Assert.Equal(6, shots.Count);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				EndMission(recorder);
+			}
+		}
+
+		[Fact]
+		public void AnOverheatedWeaponCannotShootUntilItHasCooledDown()
+		{
+			Recorder recorder = null;
+			try
+			{
+				recorder = StartMission("m_ch1_02", NoNodes);
+				// w_heavy_01 overheats after 6 s of shooting and cools down in 3 s.
+				PlayerWeapon gun = WeaponConfigurator.CreatePlayerWeaponInstance(new PlayerWeaponDescriptor("w_heavy_01", null),
+					GameplayController.PlayerController.Protagonist);
+
+				gun.SetShootingState(true);
+				RunFor(5.5f);
+				Assert.False(gun.IsOverheated());
+				RunFor(1f);
+				Assert.True(gun.IsOverheated());
+				int ammo = gun.ammo;
+				gun.MakeShot(Vector3.forward, 1f);
+				Assert.Equal(ammo, gun.ammo);
+
+				// Releasing the trigger does not clear the lock: the weapon must cool down fully.
+				gun.SetShootingState(false);
+				RunFor(2.5f);
+				Assert.True(gun.IsOverheated());
+				RunFor(1f);
+				Assert.False(gun.IsOverheated());
+				gun.MakeShot(Vector3.forward, 1f);
+				Assert.Equal(ammo - 1, gun.ammo);
+			}
+			finally
+			{
+				EndMission(recorder);
+			}
+		}
+
+		/// <summary>
+		/// A player weapon whose bullet is made to hit (the engine stand-in's raycasts hit nothing).
+		/// </summary>
+		class AimedRifle : PlayerWeapon
+		{
+			public DamageResult HitAt(Hitable hitable)
+			{
+				return Damage(hitable, 20f, hitable.transform.position);
+			}
+		}
+
+		[Fact]
+		public void APlayerWeaponsHitDealsItsDamageWithinItsSpread()
+		{
+			Recorder recorder = null;
+			try
+			{
+				recorder = StartMission("m_ch1_02", NoNodes);
+				var rifle = new GameObject("Rifle").AddComponent<AimedRifle>();
+				rifle.SetDescriptor(Env.player.GetWeapon("w_sniper_01"));
+				var target = new GameObject("Target").AddComponent<Zenmetor.Destructible.Destructible>();
+				target.totalHP = 100000f;
+				target.Reset();
+
+				rifle.HitAt(target);
+				// 100 damage, 5% spread (a rare critical hit doubles it).
+				Assert.InRange(100000f - target.hp, 95f, 210f);
+			}
+			finally
+			{
+				EndMission(recorder);
+			}
+		}
+
+		[Fact]
+		public void ABoughtUpgradeTurnsTheShippedWeaponsDamageIntoTheUpgradedValue()
+		{
+			TestGame.Boot();
+			try
+			{
+				PlayerWeaponDescriptor sniper = Env.player.GetWeapon("w_sniper_01");
+				Assert.Equal(100f, sniper.damage_value);
+
+				var upgrade = Env.play.reference.Get<WeaponUpgradeRef>("wu_sniper_01_damage_1");
+				bool bought = false;
+				sniper.Buy(upgrade, Env.play.reference.Get<StoreItemRef>("si_wu_sniper_01_damage_1"), CountableItemType.sc, 200, false,
+					() => bought = true);
+				TestGame.RunUntil(() => bought, 300);
+
+				Assert.Equal(120f, Env.player.GetWeapon("w_sniper_01").damage_value);
+				Assert.Equal(5, Env.player.GetWeapon("w_sniper_01").clip_size);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void EachParameterTakesItsDeepestOwnedUpgradeWhateverTheOrder()
+		{
+			TestGame.Boot();
+			try
+			{
+				Func<string, WeaponUpgradeRef> upgrade = id => Env.play.reference.Get<WeaponUpgradeRef>(id);
+				var descriptor = new PlayerWeaponDescriptor("w_sniper_01", new List<WeaponUpgradeRef>
+					{ upgrade("wu_sniper_01_damage_2"), upgrade("wu_sniper_01_clip_1"), upgrade("wu_sniper_01_damage_1") });
+
+				Assert.Equal(150f, descriptor.damage_value);
+				Assert.Equal(7, descriptor.clip_size);
+				// Parameters without an owned upgrade keep the template's values.
+				Assert.Equal(2.5f, descriptor.reload_time);
+				Assert.Equal(48f, descriptor.fire_rate);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region Support drone and traps
+
+		[Fact]
+		public void ThePlayersDroneFiresItsMinigunInBurstsBetweenCooldowns()
+		{
+			Recorder recorder = null;
+			try
+			{
+				recorder = StartMission("m_ch1_02", nodes =>
+					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 20))));
+				var drone = SupportDrone.Create(SupportDrone.Type.PLAYER_DRONE, GameplayController.PlayerController.Protagonist,
+					new SupportDroneData64("drone_01"), new List<SupportDroneWeaponData64> { new SupportDroneWeaponData64("dw_minigun_01", 0) });
+				drone.Activate();
+				Weapon minigun = drone.weapons[0];
+				float activated = Time.time;
+
+				// The guard's alert wakes the drone.
+				Enemies[0].destructible.ReceiveDamage(PlayerGun, new DamageDescription(1f), null);
+				TestGame.RunUntil(() => recorder.droneBursts.Count == 2, 600);
+
+				// dw_minigun_01: a first burst after its initial cooldown (2 s), bursts of 10 rounds at 600
+				// a minute, and 5 s (level 1) from the last round of a burst to the next burst.
+				List<float> shots = recorder.ShotsOf(minigun);
+				Assert.True(recorder.droneBursts[0] - activated > 2f);
+				Assert.Equal(11, shots.Count);
+				for (int i = 1; i < 10; i++)
+					Assert.InRange(shots[i] - shots[i - 1], 0.09f, 0.14f);
+				Assert.InRange(shots[10] - shots[9], 5f, 5.5f);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				EndMission(recorder);
+			}
+		}
+
+		class EffectRecorder : GameplayEffectAppliedMessage.ISubscriber
+		{
+			public readonly List<GameplayEffect> applied = new List<GameplayEffect>();
+			public void OnGameplayEffectApplied(GameplayEffect effect) { applied.Add(effect); }
+		}
+
+		[Fact]
+		public void AnActivatedTrapTakesItsShareOfThePlayersHealthWhenThePlayerSpawns()
+		{
+			TestGame.Boot();
+			var recorder = new EffectRecorder();
+			GameMessenger.Get<GameplayEffectAppliedMessage>().Subscribe(recorder);
+			try
+			{
+				// A clan war duel against a base whose level 2 mine is on.
+				PrototypeGame.Mission = MissionDescriptor.CreateClanWarsDuel(Env.play.GetEquippedBaseDescriptor(), "skin_default", 0, 0,
+					null, null, new Dictionary<string, int> { { "trap_mine", 2 } }, new HashSet<string> { "trap_mine" },
+					new HashSet<string>(), 0, 0);
+				var effects = new GameplayEffectsController();
+				effects.Start();
+
+				var body = new GameObject("Protagonist");
+				body.AddComponent<PlayerDestructible>();
+				var player = body.AddComponent<PlayerUnit>();
+				player.destructible.totalHP = 200f;
+				player.destructible.Reset();
+				GameMessenger.Get<UnitSpawnedMessage>().Send(UnitSpawnedMessage.Type.Player, player);
+
+				// effect_mine_damage at level 2 takes 30% of the player's health.
+				GameplayEffect mine = Assert.Single(recorder.applied);
+				Assert.Equal(GameplayEffectType.OneTimeHealthChange, mine.conf.type);
+				Assert.Equal(140f, player.destructible.hp);
+				effects.Stop();
+			}
+			finally
+			{
+				GameMessenger.UnsubscribeFromAll(recorder);
+				PrototypeGame.Mission = null;
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region Sentry gun
+
+		/// <summary>
+		/// A sentry turret's body, sounds and coroutine runner, made for the test (the turret's own
+		/// actor is art): a turn takes its rotation time, and the barrels fire at the set interval.
+		/// </summary>
+		class Turret : MonoBehaviour, ISentryGunModel, ISentryGunSoundModel, ICoroutineRunner
+		{
+			public readonly List<Vector3> turns = new List<Vector3>();
+			float _turnLeft;
+			Action _onTurned;
+			float _shotInterval;
+			float _nextShot;
+			Action _onShot;
+
+			public void StartSleep() { _onShot = null; }
+			public void StartIdle() { _onShot = null; }
+			public void StartDeath() { _onShot = null; _onTurned = null; }
+
+			public void Rotate(Vector3 target, float rotationTime, Action onStarted, Action onFinished)
+			{
+				turns.Add(target);
+				_turnLeft = rotationTime;
+				_onTurned = onFinished;
+				if (onStarted != null)
+					onStarted();
+			}
+
+			public void StartShoot(float interval, Action onShot)
+			{
+				_shotInterval = interval;
+				_nextShot = 0f;
+				_onShot = onShot;
+			}
+
+			void Update()
+			{
+				if (_onTurned != null && (_turnLeft -= Time.deltaTime) <= 0f)
+				{
+					Action done = _onTurned;
+					_onTurned = null;
+					done();
+				}
+				if (_onShot != null && (_nextShot -= Time.deltaTime) <= 0f)
+				{
+					_nextShot += _shotInterval;
+					_onShot();
+				}
+			}
+
+			public void Activate() { }
+			public void StartTurning() { }
+			public void EndTurning() { }
+			public void SpinUp() { }
+			public void StartSteadySpin() { }
+			public void StopSteadySpin() { }
+			public void SpinDown() { }
+		}
+
+		[Fact]
+		public void ASentryGunShootsOnceItsTargetingIsCompleteAndStopsWhenKilled()
+		{
+			Recorder recorder = null;
+			try
+			{
+				recorder = StartMission("m_ch1_02", NoNodes);
+				var sentryRef = Env.play.reference.Get<SentryGunRef>("sentry_gun_l1");
+				var turret = new GameObject("Turret").AddComponent<Turret>();
+				var gun = new GameObject("Minigun").AddComponent<SentryGunWeapon_Minigun>();
+				gun.Init(sentryRef);
+				Vector3 player = GameplayController.PlayerController.AimpointTargeter();
+				var machine = new SentryGunStateMachine_MinigunType(turret, turret, () => player, () => player, sentryRef, gun, turret);
+				machine.Start();
+
+				machine.TriggerEvent(BaseEvent<SentryGunEvents.Alerted>.Instance);
+				Assert.Equal(new[] { player }, turret.turns);
+				// The first turn takes a second, and the barrels spin up for spinup_time (0.5 s).
+				RunFor(1.4f);
+				Assert.Empty(recorder.ShotsOf(gun));
+				// sentry_gun_l1: 600 rounds a minute.
+				RunFor(1f);
+				List<float> shots = recorder.ShotsOf(gun);
+				Assert.InRange(shots.Count, 8, 11);
+				Assert.Equal(0.1f, (shots[shots.Count - 1] - shots[0]) / (shots.Count - 1), 2);
+
+				machine.TriggerEvent(BaseEvent<SentryGunEvents.Killed>.Instance);
+				int fired = shots.Count;
+				RunFor(3f);
+				Assert.Equal(fired, recorder.ShotsOf(gun).Count);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				EndMission(recorder);
+			}
+		}
+
+		[Fact]
+		public void ARocketSentryThatLostItsTargetTurnsToItAgainBeforeItFiresOn()
+		{
+			Recorder recorder = null;
+			try
+			{
+				recorder = StartMission("m_ch1_02", NoNodes);
+				var sentryRef = Env.play.reference.Get<SentryGunRef>("sentry_gun_l1");
+				var turret = new GameObject("Turret").AddComponent<Turret>();
+				var gun = new GameObject("Launcher").AddComponent<SentryGunWeapon_Minigun>();
+				gun.Init(sentryRef);
+				Vector3 target = new Vector3(0, 1, 0);
+				var machine = new SentryGunStateMachine_RocketType(turret, turret, () => target, sentryRef, gun, turret);
+				machine.Start();
+
+				machine.TriggerEvent(BaseEvent<SentryGunEvents.Alerted>.Instance);
+				TestGame.RunUntil(() => recorder.ShotsOf(gun).Count == 1, 90);
+				Assert.Single(turret.turns);
+
+				// The target moves away; the turret turns to its new place (rotation_time, 1 s) and fires there.
+				target = new Vector3(6, 1, 0);
+				machine.TriggerEvent(BaseEvent<SentryGunEvents.LostTarget>.Instance);
+				TestGame.RunUntil(() => turret.turns.Count == 2, 90);
+				Assert.Equal(target, turret.turns[1]);
+				float turned = Time.time;
+				TestGame.RunUntil(() => recorder.ShotsOf(gun).Count == 2, 120);
+				Assert.True(Time.time - turned >= 1f);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				EndMission(recorder);
+			}
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,470 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.GameplayUtils;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// Campaign missions, PvP duels and the endless mode, offline, through Env.play and the commands the
+	/// screens send. No level is played: a mission is finished the way GameplayController.FinishLevel
+	/// hands its result to Env.play.
+	/// </summary>
+	public class MissionsTests
+	{
+		static PlayRules Rules
+		{
+			get { return Env.play.rules; }
+		}
+
+		static GameState State
+		{
+			get { return Env.play.rules.gameState; }
+		}
+
+		/// <summary>
+		/// Boots the offline game. As during a mission, the netflow hands a listener's exception on
+		/// (to the engine's ExceptionCount) instead of showing it as a network error.
+		/// </summary>
+		static void Boot()
+		{
+			Boot();
+			Env.netflow.DisableExceptionsHandling();
+		}
+
+		/// <summary>
+		/// Stands in for the loaded level of PrototypeGame.Mission while body runs: the gameplay
+		/// controller that Env.play's finish calls read the objective from (made, not run: its load
+		/// needs the level's scenes).
+		/// </summary>
+		static void InGameplay(Action body)
+		{
+			GameObject level = new GameObject("Gameplay");
+			level.SetActive(false);
+			GameplayController controller = level.AddComponent<GameplayController>();
+			ObjectiveController objectives = new GameObject("Objective").AddComponent<ObjectiveController>();
+			FieldInfo instance = typeof(GameplayController).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
+			typeof(GameplayController).GetField("_objectiveController", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controller, objectives);
+			instance.SetValue(null, controller);
+			try
+			{
+				body();
+			}
+			finally
+			{
+				instance.SetValue(null, null);
+			}
+		}
+
+		/// <summary>
+		/// Plays the mission as the screen that starts it and the level that ends it call Env.play;
+		/// returns the offline server's answer to finishMission.
+		/// </summary>
+		static Cmd_finishMission.Response PlayMission(MissionDescriptor mission, bool win)
+		{
+			PrototypeGame.Mission = mission;
+			Env.play.StartMission(mission.Ref.id);
+			EngineHost.RunFrame();
+			Assert.Equal(mission.Ref.id, State.ActiveMissionID);
+
+			Cmd_finishMission.Response answer = null;
+			Action<BaseResponse> listener = response => { if (response is Cmd_finishMission.Response) answer = (Cmd_finishMission.Response)response; };
+			Env.netflow.cmdResponseReceived += listener;
+			try
+			{
+				InGameplay(() =>
+				{
+					Env.play.FinishMission(new MissionResult { win = win });
+					TestGame.RunUntil(() => answer != null && State.ActiveMissionID == null, 10);
+				});
+			}
+			finally
+			{
+				Env.netflow.cmdResponseReceived -= listener;
+			}
+			return answer;
+		}
+
+		static Cmd_finishMission.Response PlayMission(string missionId, bool win)
+		{
+			return PlayMission(MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>(missionId)), win);
+		}
+
+		static int Experience()
+		{
+			return Rules.GetPlayerExpNew(Rules.GetPlayerLevel(), Rules.GetPlayerLevelPercent());
+		}
+
+		static Dictionary<string, long> Counts(IEnumerable<string> storeItemIds)
+		{
+			Dictionary<string, long> counts = new Dictionary<string, long>();
+			foreach (string id in storeItemIds)
+			{
+				string itemId = Env.play.reference.Get<StoreItemRef>(id).item.id;
+				counts[itemId] = State.Inventory.GetCountableItemCount(itemId);
+			}
+			return counts;
+		}
+
+		#region Campaign
+
+		[Fact]
+		public void WinningAChapterOneMissionGivesTheOfflineRewardAndDropAndUnlocksTheNext()
+		{
+			Boot();
+			try
+			{
+				Assert.True(Rules.IsMissionLocked("m_ch1_02", State.PlayerData.CompletedMissions_02));
+				long sc = State.Inventory.SoftCurrency;
+				int xp = Experience();
+				int energy = State.PlayerData.EnergyBars;
+				Dictionary<string, long> before = Counts(new[] { "si_medkit", "si_frag_grenade", "si_part_drone_01" });
+
+				Cmd_finishMission.Response answer = PlayMission("m_ch1_01", true);
+
+				// The offline server gives the mission's win reward and a drop of its drop group.
+				Assert.True(answer.win);
+				Assert.Equal("reward_m_ch1_win", answer.rewardId);
+				Assert.Equal(sc + 150, State.Inventory.SoftCurrency);
+				Assert.Equal(xp + 40, Experience());
+				foreach (string dropped in answer.dropped_store_items)
+				{
+					StoreItemRef item = Env.play.reference.Get<StoreItemRef>(dropped);
+					Assert.Equal(before[item.item.id] + item.amount, State.Inventory.GetCountableItemCount(item.item.id));
+				}
+
+				// Completed; the next mission opens, the one after stays locked; a campaign mission
+				// costs no energy, and the gameplay is over.
+				Assert.True(Rules.IsMissionCompleted("m_ch1_01"));
+				Assert.False(Rules.IsMissionLocked("m_ch1_02", State.PlayerData.CompletedMissions_02));
+				Assert.True(Rules.IsMissionLocked("m_ch1_03", State.PlayerData.CompletedMissions_02));
+				Assert.Equal(energy, State.PlayerData.EnergyBars);
+				Assert.Equal("m_ch1_01", State.LastPlayedMissionID);
+				Assert.False(Env.flags.Has(EnvFlags.GameplayRunning));
+				Assert.Null(PrototypeGame.Mission);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void LosingAMissionGivesTheLoseRewardWithoutDropOrCompletion()
+		{
+			Boot();
+			try
+			{
+				long sc = State.Inventory.SoftCurrency;
+				int xp = Experience();
+
+				Cmd_finishMission.Response answer = PlayMission("m_ch1_01", false);
+
+				Assert.False(answer.win);
+				Assert.Equal("reward_m_lose", answer.rewardId);
+				Assert.Empty(answer.dropped_store_items);
+				Assert.Equal(sc + 20, State.Inventory.SoftCurrency);
+				Assert.Equal(xp + 5, Experience());
+				Assert.False(Rules.IsMissionCompleted("m_ch1_01"));
+				Assert.True(Rules.IsMissionLocked("m_ch1_02", State.PlayerData.CompletedMissions_02));
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void RepeatableMissionIsLockedUntilItsResetTimerAndRequirementsNeedTheWeaponPower()
+		{
+			Boot();
+			try
+			{
+				// m_ch1_04 resets after 24 s: a win keeps its completion time and one record.
+				DateTime now = Env.serverTime.UtcNow;
+				State.ActiveMissionID = "m_ch1_04";
+				Rules.FinishMission(true, false, now, null, new List<StoreItemRef>());
+				State.ActiveMissionID = "m_ch1_04";
+				Rules.FinishMission(true, false, now.AddSeconds(30), null, new List<StoreItemRef>());
+				Assert.Single(State.PlayerData.CompletedMissions_02.FindAll(m => m.Id == "m_ch1_04"));
+				Assert.True(Rules.IsMissionLockedByTimer("m_ch1_04", now.AddSeconds(53)));
+				Assert.False(Rules.IsMissionLockedByTimer("m_ch1_04", now.AddSeconds(54)));
+				// m_ch1_05 has no timer: it never locks by time.
+				State.ActiveMissionID = "m_ch1_05";
+				Rules.FinishMission(true, false, now, null, new List<StoreItemRef>());
+				Assert.False(Rules.IsMissionLockedByTimer("m_ch1_05", now));
+
+				// m_ch2_01 wants an equipped sniper of power 100 (the first sniper has it); the trial
+				// m_ch2_trial wants a heavy weapon the player doesn't have, but a trial lends it.
+				Assert.True(Rules.IsMissionRequirementsMet("m_ch2_01"));
+				Assert.True(Rules.IsMissionRequirementsMet("m_ch2_trial"));
+				State.Inventory.GetEquippedWeaponIds().Clear();
+				Assert.False(Rules.IsMissionRequirementsMet("m_ch2_01"));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region PvP
+
+		[Fact]
+		public void WalledGardenDuelIsFoundForThePvpFindPriceAndItsWinSpendsEnergyAndGivesVictoryPoints()
+		{
+			Boot();
+			try
+			{
+				State.TutorialData.SetCurrentStep(TutorialData.Step.Completed);
+				State.consecutivePvpFinds = 1;
+				long sc = State.Inventory.SoftCurrency;
+				long tc = State.Inventory.ThirdCurrency;
+				int energy = State.PlayerData.EnergyBars;
+
+				// The PvP panel: the next walled-garden bot is found, for 10 sc (second find, level 1).
+				PVPWalledGardenBotRef bot = Rules.GetCurrentWalledGardenBot();
+				Assert.Equal("pvp_bot_1", bot.id);
+				OpponentStatsPVP opponent = null;
+				Env.play.TryToFindOpponent(
+					(currency, price, withConversion) => Env.play.FindWGOpponent(currency, price, withConversion, found => opponent = found),
+					() => { throw new InvalidOperationException("not enough money"); });
+				TestGame.RunUntil(() => opponent != null, 5);
+				Assert.Equal(sc - 10, State.Inventory.SoftCurrency);
+				Assert.Equal(2, State.consecutivePvpFinds);
+				Assert.Equal(bot.VP, opponent.victoryPoints);
+				DuelData duel = Rules.CreateWalledGardenDuelData(bot);
+				Rules.StoreDuelData(duel);
+
+				// The matchup screen sends the player against it; the duel is won.
+				Cmd_finishMission.Response answer = PlayMission(MissionDescriptor.CreatePVPWalledGarden(
+					new BaseDescriptorPVP(duel.opponentRoomSetId, opponent.baseData.UnitSetId, new List<BaseUpgradeRef>()),
+					opponent.opponentSkin, opponent.sniperPower, opponent.assaultPower, bot.id), true);
+
+				Assert.Equal("reward_pvp_win", answer.rewardId);
+				Assert.Equal(energy - 1, State.PlayerData.EnergyBars);
+				Assert.Equal(duel.resultSelf.victoryPointsOnWin, State.pvpWinPoints);
+				Assert.Equal(3, State.pvpWinPoints);
+				Assert.Equal(1, State.PlayerData.Wins);
+				Assert.Equal(sc - 10 + 100, State.Inventory.SoftCurrency);
+				Assert.Equal(tc + 20, State.Inventory.ThirdCurrency);
+				// The bot is beaten: the next find goes to the server.
+				Assert.Null(Rules.GetCurrentWalledGardenBot());
+				// No PvP event runs offline (the leaderboards sync lists none): no event points.
+				Assert.Equal(string.Empty, State.PlayerData.CurrentEventName);
+				Assert.Equal(0, State.AP);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void PvpFindPriceRisesWithEachFindUntilALevelUpAndIsFreeInThePvpTutorial()
+		{
+			Boot();
+			try
+			{
+				State.TutorialData.SetCurrentStep(TutorialData.Step.Completed);
+				List<int> prices = new List<int>();
+				for (int find = 0; find < 4; find++)
+				{
+					prices.Add(Rules.GetPvpFindPrice());
+					Rules.ProcessFindingOpponent(string.Empty);
+				}
+				// Level 1: 0, 10, 20, then the last price stays.
+				Assert.Equal(new[] { 0, 10, 20, 20 }, prices);
+
+				// A new level starts the count again, at its own prices (level 2: 10, 20, 40).
+				Rules.AddExperience(100, Env.serverTime.UtcNow);
+				Assert.Equal(2, Rules.GetPlayerLevel());
+				Assert.Equal(10, Rules.GetPvpFindPrice());
+
+				// The PvP tutorial step finds for free and doesn't count.
+				State.TutorialData.SetCurrentStep(TutorialData.Step.PVP);
+				Rules.ProcessFindingOpponent(string.Empty);
+				Assert.Equal(0, Rules.GetPvpFindPrice());
+				Assert.Equal(0, State.consecutivePvpFinds);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void FindOpponentOfflineFindsNobodyAndChargesNothing()
+		{
+			Boot();
+			try
+			{
+				// With the walled-garden bots beaten, a find goes to the server: offline, nobody is found.
+				State.TutorialData.SetCurrentStep(TutorialData.Step.Completed);
+				State.PlayerData.CompletedMissions_02.Add(new CompletedMissionData("pvp_bot_1"));
+				Assert.Null(Rules.GetCurrentWalledGardenBot());
+				State.consecutivePvpFinds = 1;
+				long sc = State.Inventory.SoftCurrency;
+
+				Cmd_findOpponent.Response answer = null;
+				Env.play.FindOpponent(null, CountableItemType.sc, Rules.GetPvpFindPrice(), false, response => answer = response);
+				TestGame.RunUntil(() => answer != null, 5);
+
+				Assert.Null(answer.opponentStats);
+				Assert.Null(answer.duelData);
+				Assert.Equal(sc, State.Inventory.SoftCurrency);
+				Assert.Equal(1, State.consecutivePvpFinds);
+				Assert.Null(State.ActiveDuelData);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void PvpEventPointsFollowTheWinStreakAndCrossedScoresGiveTheirRewards()
+		{
+			Boot();
+			try
+			{
+				DateTime now = Env.serverTime.UtcNow;
+				List<StoreItemRef> none = new List<StoreItemRef>();
+				State.PlayerData.CurrentEventName = "pvp_event_1";
+				State.AP = 30;
+				long sc = State.Inventory.SoftCurrency;
+
+				// ap_win 10, 12, 15 by streak; ap_lose 2 and the streak restarts.
+				State.ActiveMissionID = "pvp_bot_1";
+				Rules.FinishMission(true, false, now, null, none);
+				Assert.Equal(40, State.AP);
+				Assert.Equal(sc, State.Inventory.SoftCurrency);
+				State.ActiveMissionID = "pvp_bot_1";
+				Rules.FinishMission(true, false, now, null, none);
+				// 40 -> 52 crosses the score-50 reward: 500 sc.
+				Assert.Equal(52, State.AP);
+				Assert.Equal(sc + 500, State.Inventory.SoftCurrency);
+				State.ActiveMissionID = "pvp_bot_1";
+				Rules.FinishMission(false, false, now, null, none);
+				Assert.Equal(54, State.AP);
+				Assert.Equal(0, State.consecutiveWins);
+				Assert.Equal(sc + 500, State.Inventory.SoftCurrency);
+				Assert.Equal(2, State.PlayerData.Wins);
+				Assert.Equal(1, State.PlayerData.Loses);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region Endless mode
+
+		[Fact]
+		public void EndlessCheckpointClosesTheFloorAndStartsTheCooldownThatHcResets()
+		{
+			Boot();
+			try
+			{
+				EndlessModeRules endless = Rules.GetEndlessModeRules();
+				Assert.True(endless.CanPlayNow(Env.serverTime.UtcNow));
+
+				// Two regular kills on floor 1 score 10 each; the checkpoint goes to the offline server.
+				EndlessModeController controller = new EndlessModeController();
+				try
+				{
+					controller.OnUnitDied(null, null, null);
+					controller.OnUnitDied(null, null, null);
+					controller.OnCheckPointTriggered();
+					TestGame.RunUntil(() => State.endlessModeFloorFromLastCheckpoint == 1, 5);
+				}
+				finally
+				{
+					controller.Destroy();
+				}
+				Assert.Equal(20, State.endlessModeScoreFromLastCheckpoint);
+				Assert.Equal(20, State.endlessModeHiScore);
+				Assert.False(endless.CanPlayNow(Env.serverTime.UtcNow));
+
+				// Resetting the cooldown, as the endless panel does it, costs its hc price.
+				long hc = State.Inventory.HardCurrency;
+				int cost = Rules.consts.getEndlessModeTimeUnlock;
+				bool reset = false;
+				Env.cgs.SendCmd_resetEndlessCooldown(new ResetEndlessCooldownCmdParams(), response =>
+				{
+					endless.ResetCooldown(cost);
+					reset = true;
+				});
+				TestGame.RunUntil(() => reset, 5);
+				Assert.True(endless.CanPlayNow(Env.serverTime.UtcNow));
+				Assert.Equal(hc - 10, State.Inventory.HardCurrency);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void EndlessRewardsTicketsAndScoringFollowTheFloors()
+		{
+			Boot();
+			try
+			{
+				EndlessModeRules endless = Rules.GetEndlessModeRules();
+				DateTime now = Env.serverTime.UtcNow;
+
+				// Score bands are half-open: 1000 is reached from 999, not from 1000.
+				Assert.Equal(new[] { "si_sc_small" }, endless.GetEndlessModeRewardsForParticipating(999, 1000, 0));
+				Assert.Empty(endless.GetEndlessModeRewardsForParticipating(1000, 4999, 0));
+				// Chase rewards need a new record over the lifetime best.
+				State.endlessModeHiScore = 9000;
+				Assert.Contains("si_skin_agent", endless.GetEndlessModeRewardsForParticipating(5000, 10000, 1));
+				State.endlessModeHiScore = 10000;
+				Assert.DoesNotContain("si_skin_agent", endless.GetEndlessModeRewardsForParticipating(5000, 10000, 1));
+
+				// Kill scoring by floor; floors past the table use its last one; validation caps.
+				Assert.Equal(10, endless.CalculateScoreForEndlessModeKill(1, 0, false, false));
+				Assert.Equal(20 + 40 + 30 + 30, endless.CalculateScoreForEndlessModeKill(7, 2, true, true));
+				Assert.True(endless.IsFloorScoreValid(1, 2000));
+				Assert.False(endless.IsFloorScoreValid(1, 2001));
+				Assert.False(endless.IsFloorScoreValid(4, 1));
+
+				// The floor-5 ticket needs a score kept for floor 5, which a checkpoint there keeps.
+				TicketRef ticket = Env.play.reference.Get<TicketRef>("endless_1_ticket_5");
+				Assert.False(endless.CanBuyTicket(ticket));
+				State.endlessModeLeaderboard = endless.GetEndlessModeLeaderboardName();
+				endless.CheckPoint(700, 5, new List<string>(), now, true, 0);
+				Assert.True(endless.CanBuyTicket(ticket));
+
+				// A start with the ticket charges it and credits the floor's score as a checkpoint.
+				long hc = State.Inventory.HardCurrency;
+				endless.StartMission("m_endless_1", ticket.id, new List<string>(), now, 0);
+				Assert.Equal(hc - 10, State.Inventory.HardCurrency);
+				Assert.Equal(5, State.endlessModeFloorFromLastCheckpoint);
+				Assert.Equal(700, State.endlessModeScoreFromLastCheckpoint);
+				endless.FinishMission();
+				Assert.Null(State.ActiveMissionID);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+	}
+}

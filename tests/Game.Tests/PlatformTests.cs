@@ -1,0 +1,384 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Analytics;
+using UnityEngine;
+using Xunit;
+using Zenmetor.AssetBundles;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Gameplay;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
+using Zenmetor.Plugins.AAmazon;
+using Zenmetor.Plugins.AInAppPurchase;
+using Zenmetor.Plugins.AStats;
+using PackStatus = DLC.AssetBundlePack.Status;
+
+namespace Game.Tests
+{
+	public class PlatformTests
+	{
+		#region Downloadable content
+
+		[Fact]
+		public void OfflineTheFlowLoadsThePacksOfTheBuildAndCallsBackWhileAnotherPackFailsWithTheErrorReported()
+		{
+			TestGame.Boot();
+			try
+			{
+				// The flow, started as the boot starts it, loads the locale's pack from the build and calls back.
+				Assert.False(Env.props.UseAssetBundles);
+				bool calledBack = false;
+				Env.dlc.StartGame(false, () => calledBack = true);
+				TestGame.RunUntil(() => calledBack, 60);
+				Assert.Equal(PackStatus.UpToDate, Env.dlc.dlc.GetPackStatus("pack_loc_en"));
+
+				IndexInfo.Error reported = IndexInfo.Error.None;
+				Env.dlc.dlc.OnError += e => reported = e;
+				bool loaded = false;
+				Env.dlc.dlc.Load("pack_extra", () => loaded = true);
+				for (int i = 0; i < 10; i++)
+				{
+					EngineHost.RunFrame();
+				}
+
+				Assert.False(loaded);
+				Assert.Equal(IndexInfo.Error.VersionNotFound, reported);
+				Assert.Equal(PackStatus.Unknown, Env.dlc.dlc.GetPackStatus("pack_extra"));
+				Assert.Equal(IndexInfo.Error.VersionNotFound, Env.dlc.dlc.GetPackErrorState("pack_extra"));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void PacksOfTheBuildLoadAtOnceAndOnlyThoseUnloadableAfterLoadAreUnloaded()
+		{
+			TestGame.Boot();
+			try
+			{
+				// Nothing asked for the base pack at boot; it comes from the build when asked.
+				DLC.DLC dlc = Env.dlc.dlc;
+				Assert.Equal(PackStatus.NotPresent, dlc.GetPackStatus("pack_base"));
+				int calls = 0;
+				dlc.Load("pack_base", () => calls++);
+				Assert.Equal(1, calls);
+				Assert.Equal(PackStatus.UpToDate, dlc.GetPackStatus("pack_base"));
+
+				dlc.Load("pack_loc_en", () => calls++);
+				Assert.Equal(2, calls);
+				dlc.TryUnloadUnusedPacks();
+				Assert.Equal(PackStatus.Unloaded, dlc.GetPackStatus("pack_loc_en"));
+				Assert.Equal(PackStatus.UpToDate, dlc.GetPackStatus("pack_base"));
+
+				// An id the catalogue doesn't know is skipped: the callback comes at once.
+				dlc.Load("no_such_pack", () => calls++);
+				Assert.Equal(3, calls);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region In-app purchases
+
+		static IAPRef HardCurrencyIAP
+		{
+			get { return Env.play.reference.Get<IAPRef>("iap_hc_small"); }
+		}
+
+		static long HardCurrency
+		{
+			get { return Env.play.rules.gameState.Inventory.HardCurrency; }
+		}
+
+		[Fact]
+		public void APurchaseIsNotPaidAndFailsBackToTheCaller()
+		{
+			TestGame.Boot();
+			try
+			{
+				// The store is opened by the purchase itself; before that nothing can be bought.
+				Assert.Throws<Exception>(() => Env.iaps.BuyIAP(HardCurrencyIAP, null, null, null));
+
+				long hc = HardCurrency;
+				bool paid = false;
+				int failure = -1;
+				Env.netflow.ExecuteOperation(new IAPPurchase(HardCurrencyIAP)
+				{
+					OnSucceed = () => paid = true,
+					OnTransactionFailed = code => failure = code
+				});
+				TestGame.RunUntil(() => failure >= 0 || paid, 300);
+
+				Assert.False(paid);
+				Assert.Equal(0, failure);
+				Assert.Equal(hc, HardCurrency);
+				Assert.Equal(0, Env.play.rules.gameState.PlayerData.IAPsPurchased);
+				Assert.Empty(Env.androidreceipt);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void AReceiptIsKeptUntilTheServerValidationAnswersThenConfirmedAndThePurchaseGiven()
+		{
+			TestGame.Boot();
+			bool kept = false;
+			long hcAtReceipt = -1;
+			EventHandler<ReceiptReceivedEventArgs> watch = (sender, e) =>
+			{
+				kept = Env.androidreceipt.ContainsKey(e.Sku);
+				hcAtReceipt = HardCurrency;
+			};
+			AInAppPurchase.purchaseAnswer = (sku, type) => new Receipt(sku, type, "order-1", "{\"orderId\":\"order-1\"}");
+			AInAppPurchase.ReceiptReceived += watch;
+			try
+			{
+				long hc = HardCurrency;
+				bool paid = false;
+				Env.netflow.ExecuteOperation(new IAPPurchase(HardCurrencyIAP) { OnSucceed = () => paid = true });
+				TestGame.RunUntil(() => paid, 300);
+
+				// The receipt waits for the validation command that IAPs sent through Env.cgs.
+				Assert.True(kept);
+				Assert.Equal(hc, hcAtReceipt);
+				TestGame.RunUntil(() => Env.androidreceipt.Count == 0, 10);
+
+				Assert.Equal(hc + 20, HardCurrency);
+				Assert.Equal(1, Env.play.rules.gameState.PlayerData.IAPsPurchased);
+				Assert.Equal(0.99f, Env.play.rules.gameState.PlayerData.RealMoneySpent, 3);
+			}
+			finally
+			{
+				AInAppPurchase.purchaseAnswer = null;
+				AInAppPurchase.ReceiptReceived -= watch;
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region Analytics
+
+		/// <summary>The events the game hands the analytics SDK, while the action runs.</summary>
+		static List<KontagentEvent> Sent(Action action)
+		{
+			List<KontagentEvent> sent = new List<KontagentEvent>();
+			Action<string, KontagentEvent> watch = (name, e) => sent.Add(e);
+			Kontagent.eventLogged += watch;
+			try
+			{
+				action();
+			}
+			finally
+			{
+				Kontagent.eventLogged -= watch;
+			}
+			return sent;
+		}
+
+		/// <summary>The environment's answer: the analytics service is off and the throttling is set.</summary>
+		static void AnalyticsEnvironment(Dictionary<string, string> abTesting)
+		{
+			Env.gameAnalytics.throttling.Init(abTesting);
+			Env.gameAnalytics.UpdateAnalyticState(new DCPGetEnvironment.Result());
+		}
+
+		[Fact]
+		public void AnEconomyEventWaitsForTheAnalyticsEnvironmentAndGoesOutWithTheABGroup()
+		{
+			TestGame.Boot();
+			try
+			{
+				Env.ab_group = "group_b";
+				StoreItemRef medkit = Env.play.reference.Get<StoreItemRef>("si_medkit");
+				List<KontagentEvent> sent = Sent(() =>
+				{
+					Env.play.TryToBuy(medkit, CountableItemType.sc, 100, false, Env.play.BuyCountable);
+					EngineHost.RunFrame();
+				});
+				Assert.Empty(sent);
+
+				sent = Sent(() =>
+				{
+					AnalyticsEnvironment(new Dictionary<string, string>());
+					EngineHost.RunFrame();
+				});
+				KontagentEvent sink = sent.Single(e => e.Subtype1 == "ECO" && e.Subtype2 == "SC_SINK");
+				Assert.Equal(100, sink.Value);
+				Assert.Equal("group_b", sink.Data["ab_group"]);
+
+				// Once the environment is known, an event goes out at once.
+				sent = Sent(() => Env.play.TryToBuy(medkit, CountableItemType.sc, 100, false, Env.play.BuyCountable));
+				Assert.Single(sent, e => e.Subtype2 == "SC_SINK");
+			}
+			finally
+			{
+				Env.ab_group = null;
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void ThrottlingDropsTheListedGroupsOnlyForUsersBelowThePercentage()
+		{
+			TestGame.Boot();
+			object randomId = Zenmetor.ABTesting.ABTesting.parameters["__RandomId"];
+			try
+			{
+				Dictionary<string, string> abTesting = new Dictionary<string, string>
+				{
+					{ "AnalyticsThrottlingPercentage", "20" },
+					{ "AnalyticsThrottledGroups", "ECO" }
+				};
+				Action logBoth = () =>
+				{
+					Env.gameAnalytics.LogEvent("ECO", "SC_SINK", string.Empty, "medkit", 100, 1, null);
+					Env.gameAnalytics.LogEvent("PROG", "LEVEL_UP", string.Empty, "level", 2, 1, null);
+				};
+
+				Zenmetor.ABTesting.ABTesting.parameters["__RandomId"] = 19;
+				AnalyticsEnvironment(abTesting);
+				Assert.Equal(new[] { "PROG" }, Sent(logBoth).Select(e => e.Subtype1));
+
+				Zenmetor.ABTesting.ABTesting.parameters["__RandomId"] = 20;
+				AnalyticsEnvironment(abTesting);
+				Assert.Equal(new[] { "ECO", "PROG" }, Sent(logBoth).Select(e => e.Subtype1));
+
+				// A percentage that is not a number throttles nobody.
+				Zenmetor.ABTesting.ABTesting.parameters["__RandomId"] = 0;
+				abTesting["AnalyticsThrottlingPercentage"] = "most";
+				AnalyticsEnvironment(abTesting);
+				Assert.Equal(2, Sent(logBoth).Count);
+			}
+			finally
+			{
+				Zenmetor.ABTesting.ABTesting.parameters["__RandomId"] = randomId;
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region Achievements
+
+		/// <summary>The progress the achievements keep, read back from PlayerPrefs, capped as it is sent.</summary>
+		static float SavedPercentage(AchievementType type, string parameter)
+		{
+			AchievementProgress progress = new AchievementsModel_PlayerPrefs().GetProgress(type);
+			return progress == null ? 0f : Mathf.Min(progress.GetPercentage(parameter), 100f);
+		}
+
+		[Fact]
+		public void AchievementEventsAreKeptInPlayerPrefsOnFlushAndBossesWithoutAnAchievementAreSkipped()
+		{
+			TestGame.Boot();
+			try
+			{
+				Env.achievements.Process(AchievementType.CompleteTutorial);
+				Env.achievements.Process(AchievementType.KillBoss, "m_ch1_05");
+				Env.achievements.Process(AchievementType.KillBoss, "m_ch1_02");
+				Assert.Null(new AchievementsModel_PlayerPrefs().GetProgress(AchievementType.CompleteTutorial));
+
+				Env.achievements.Flush();
+				Assert.True(PlayerPrefs.HasKey("AchievementsModel_PlayerPrefs"));
+				Assert.Equal(100f, SavedPercentage(AchievementType.CompleteTutorial, "1"));
+				Assert.Equal(100f, SavedPercentage(AchievementType.KillBoss, "m_ch1_05"));
+				Assert.Equal(0f, SavedPercentage(AchievementType.KillBoss, "m_ch1_02"));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void CountedAchievementsAddUpOverFlushesAndLevelsCountFromTheHighestReached()
+		{
+			TestGame.Boot();
+			try
+			{
+				// Four wins in one mission's flush, then five more missions with a win each.
+				for (int i = 0; i < 4; i++)
+				{
+					Env.achievements.Process(AchievementType.WinPVP);
+				}
+				Env.achievements.Flush();
+				for (int i = 0; i < 5; i++)
+				{
+					Env.achievements.Process(AchievementType.WinPVP);
+					Env.achievements.Flush();
+				}
+				Assert.Equal(90f, SavedPercentage(AchievementType.WinPVP, "10"));
+				Env.achievements.Process(AchievementType.WinPVP);
+				Env.achievements.Flush();
+				Assert.Equal(100f, SavedPercentage(AchievementType.WinPVP, "10"));
+
+				Env.achievements.Process(AchievementType.GainLevel, "3");
+				Env.achievements.Flush();
+				Assert.Equal(60f, SavedPercentage(AchievementType.GainLevel, "5"));
+				Env.achievements.Process(AchievementType.GainLevel, "6");
+				Env.achievements.Flush();
+				Assert.Equal(100f, SavedPercentage(AchievementType.GainLevel, "5"));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region Rate me
+
+		static int RateMeDialogs
+		{
+			get { return UnityEngine.Object.FindObjectsOfType<RateMeDialog>().Length; }
+		}
+
+		[Fact]
+		public void RateMeAsksOnceAfterACompletedMissionThatTriggersItAndNeverAfterAnAnswer()
+		{
+			TestGame.Boot();
+			try
+			{
+				GameState state = Env.play.rules.gameState;
+				state.LastPlayedMissionID = "m_ch1_04";
+				Env.staticData.LastMissionCompleted = true;
+				Env.rateMe.TryToShow();
+				state.LastPlayedMissionID = "m_ch1_05";
+				Env.staticData.LastMissionCompleted = false;
+				Env.rateMe.TryToShow();
+				Assert.Equal(0, RateMeDialogs);
+
+				Env.staticData.LastMissionCompleted = true;
+				Env.rateMe.TryToShow();
+				Env.rateMe.TryToShow();
+				Assert.Equal(1, RateMeDialogs);
+
+				// "Don't remind me" is recorded by the server's answer; no later session asks again.
+				UnityEngine.Object.FindObjectOfType<RateMeDialog>().OnDontRemindTapped();
+				TestGame.RunUntil(() => state.RatedOrDenied, 10);
+				Env.staticData.RateMeShowed = false;
+				Env.rateMe.TryToShow();
+				EngineHost.RunFrame();
+				Assert.Equal(0, RateMeDialogs);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+	}
+}

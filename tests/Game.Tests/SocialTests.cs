@@ -1,0 +1,216 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using Services;
+using UnityEngine;
+using Xunit;
+using zenmetor.Gluon;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
+using EventType = Zenmetor.ContractKiller3.Model.EventType;
+using JSONCodec = Zenmetor.JSON.JSONCodec;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The online side of the offline build: the cloud client (ZenmetorOnOffline over a Gluon without a server), the
+	/// device's mailbox (MailOffline) and the leaderboards' timed events.
+	/// </summary>
+	public class SocialTests
+	{
+		private const string BODY_TYPES_NAMESPACE = "Zenmetor.ContractKiller3.Game.Server.";
+
+		#region The cloud client
+
+		[Fact]
+		public void TheOfflineConnectionIsEstablishedAfterAboutASecondOfFrames()
+		{
+			TestGame.Boot();
+			try
+			{
+				Env.gluon.Connect();
+				Assert.False(Env.gluon.IsConnectionEstablished());
+
+				int frames = 0;
+				while (!Env.gluon.IsConnectionEstablished() && frames < 90)
+				{
+					EngineHost.RunFrame();
+					frames++;
+				}
+				Assert.InRange(frames * Time.unscaledDeltaTime, 0.95f, 1.2f);
+				// The first connection registers the device.
+				Assert.Equal("True", PlayerPrefs.GetString(ZenmetorOn.GLUON_REGISTER_KEY, string.Empty));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void OnlineOnlyRequestsFailUnsentTheWayTheirCallersCheck()
+		{
+			TestGame.Boot();
+			try
+			{
+				// The leaderboard pages show their error plate for a message that did not succeed; it comes after the
+				// second that ZenmetorOn waits.
+				GetLeaderboardEntriesByRankRangeMessage top = null;
+				Env.gluon.GetLeaderboardEntriesByRankRange("pvp_event_1_lb", 1, 50, EntityType.PLAYER, m => top = m);
+				TestGame.RunUntil(() => top != null, 45);
+				Assert.True(top.complete);
+				Assert.False(top.succeeded);
+				Assert.Empty(top.response.entries);
+
+				// The player search reports "not found" for a complete message without players.
+				SearchForPlayersMessage search = null;
+				Gluon.Instance.SearchForPlayers(PlayerCredentialType.NICKNAME, new List<string> { "Hawk" }, 1, m => search = m, 60f);
+				Assert.True(search.complete);
+				Assert.Empty(search.response.players);
+				Assert.Equal(PlayerCredentialValidationResult.Error, search.response.status);
+
+				// The online mailbox calls its onFail; a game server message can't be sent.
+				bool failed = false;
+				new Mail().GetMail(r => Assert.Fail("read a mailbox without a server"), () => failed = true, 0, false, null);
+				Assert.True(failed);
+				Assert.Null(Env.gluon.SendCGSMessage("{}", 0));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region Mail
+
+		[Fact]
+		public void AReceivedBattleReportIsReadUnreadThenMarkedReadAndStaysSoInTheDevicesMailbox()
+		{
+			TestGame.Boot();
+			try
+			{
+				var subjects = new List<string> { Consts.DEFENSE_MAIL_SUBJECT };
+				MailOffline.TestReceiveMessage();
+
+				GetMailResponse unread = null;
+				Env.mail.GetMail(r => unread = r, null, 0, false, subjects);
+				MailMessage report = Assert.Single(unread.messages);
+				Assert.False(report.isRead);
+				Assert.True(JSONCodec.Decode<DefenseBody>(report.body, BODY_TYPES_NAMESPACE).hadWin);
+
+				bool marked = false;
+				Env.mail.MarkAsReadZenmetorOn(report.id, () => marked = true);
+				Assert.True(marked);
+				// A mail the mailbox doesn't hold is not marked.
+				Env.mail.MarkAsReadZenmetorOn("no-such-mail", () => Assert.Fail("marked an unknown mail"));
+
+				Env.mail.GetMail(r => unread = r, null, 0, false, subjects);
+				Assert.Empty(unread.messages);
+				GetMailResponse all = null;
+				new MailOffline().GetMail(r => all = r, null, 0, true, subjects);
+				MailMessage stored = Assert.Single(all.messages);
+				Assert.Equal(report.id, stored.id);
+				Assert.True(stored.isRead);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void ACurrencyMailIsPaidOnceThoughPolledAgainAndComesAgainWhenDeclined()
+		{
+			TestGame.Boot();
+			try
+			{
+				// The mailbox as the device keeps it, with one unread gift of 25 hc.
+				var gift = new MailMessage
+				{
+					id = "gift-1",
+					subject = Consts.CURRENCY_MAIL_SUBJECT,
+					body = JSONCodec.Encode(new CurrencyNotifyBody { gainHc = 25 }, false),
+				};
+				PlayerPrefs.SetString("MailOffline.Mailbox", JSONCodec.Encode(new List<MailMessage> { gift }, false));
+				long hc = Env.play.rules.HardCurrency;
+
+				// The landing screen polls the mailbox each time it opens.
+				Env.localMail.ShowLocalMail();
+				Env.localMail.ShowLocalMail();
+				HardCurrencyDialog offered = Assert.Single(UnityEngine.Object.FindObjectsOfType<HardCurrencyDialog>());
+				offered.OnClose();
+				EngineHost.RunFrame();
+				Assert.Equal(hc, Env.play.rules.HardCurrency);
+
+				Env.localMail.ShowLocalMail();
+				offered = Assert.Single(UnityEngine.Object.FindObjectsOfType<HardCurrencyDialog>());
+				offered.OnNext();
+				bool flushed = false;
+				Env.netflow.FlushOperationsQueue(() => flushed = true);
+				TestGame.RunUntil(() => flushed, 10);
+				Assert.Equal(hc + 25, Env.play.rules.HardCurrency);
+
+				Env.localMail.ShowLocalMail();
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<HardCurrencyDialog>());
+				Assert.Equal(hc + 25, Env.play.rules.HardCurrency);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region Leaderboards
+
+		[Fact]
+		public void ASyncedEventIsCurrentWithItsRemainingTimeAndIsGoneOnceItEnds()
+		{
+			TestGame.Boot();
+			try
+			{
+				// The server's sync answer lists the PvP event's leaderboard, ending in a moment.
+				DateTime end = Env.serverTime.UtcNow.AddSeconds(1.5);
+				Env.netflow.cmdResponseReceived += response =>
+				{
+					Cmd_leaderboardsSync.Response sync = response as Cmd_leaderboardsSync.Response;
+					if (sync != null)
+					{
+						sync.activeLeaderboards.Add(new LeaderboardInfo { leaderboard = "pvp_event_1", leaderboardZenmetorOnName = "pvp_event_1_lb", start = end.AddDays(-1), end = end });
+					}
+				};
+				var remaining = new Dictionary<EventType, TimeSpan?>();
+				Env.leaderboards.OnNewSecond += (left, eventType) => remaining[eventType] = left;
+
+				bool synced = false;
+				Env.leaderboards.SyncIfNeeded(() => synced = true, true);
+				TestGame.RunUntil(() => synced, 10);
+				Assert.Equal("pvp_event_1", Env.leaderboards.GetCurrentEventId(EventType.PVPEvent));
+				Assert.Equal("pvp_event_1_lb", Env.leaderboards.GetCurrentEventZenmetorOnName(EventType.PVPEvent));
+				Assert.Same(Env.play.reference.Get<PVPEventRef>("pvp_event_1"), Env.leaderboards.GetCurrentEventRef(EventType.PVPEvent));
+				Assert.InRange(Env.leaderboards.GetCurrentEventRemainingTime(EventType.PVPEvent).Value, TimeSpan.FromSeconds(0.5), TimeSpan.FromSeconds(1.5));
+				Assert.Null(Env.leaderboards.GetCurrentEventRemainingTime(EventType.PVPBracketEvent));
+
+				// Past its end the event is over, though the server's answer still lists it.
+				TimeSpan wait = end - Env.serverTime.UtcNow + TimeSpan.FromMilliseconds(100);
+				Thread.Sleep(wait > TimeSpan.Zero ? wait : TimeSpan.Zero);
+				EngineHost.RunFrame();
+				EngineHost.RunFrame();
+				Assert.Null(Env.leaderboards.GetCurrentEventId(EventType.PVPEvent));
+				Assert.Null(Env.leaderboards.GetCurrentEventRemainingTime(EventType.PVPEvent));
+				Assert.Null(remaining[EventType.PVPEvent]);
+				Assert.Empty(Env.leaderboards.GetCurrentPVPEventsRefs());
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,529 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Model;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// A Resources folder of the test's own: a copy of the game's, with the UI prefabs that the repository has no
+	/// art for, written as JSON (stubs/UnityEngine/Prefab.cs).
+	/// </summary>
+	static class TestPrefabs
+	{
+		public const string ScreensPath = "GUI/Menu/Prefabs/Screens/";
+		public const string MenuPath = "Test/Menu";
+
+		/// <summary>
+		/// The menu scene's ScreensManager with its boards. The top board stays inactive: its own Start fills the
+		/// currency counters and the bank's glow, which need art that isn't here.
+		/// </summary>
+		public const string Menu =
+			"{'name':'Menu','components':[{'$type':'Zenmetor.ContractKiller3.ScreensManager','MenuMusicID':''," +
+			"'GUIParent':'#GUI','TopBoard':'#TopBoard','BottomBoard':'#BottomBoard','ChatView':'#ChatView'}]," +
+			"'children':[{'name':'GUI'}," +
+			"{'name':'TopBoard','active':false,'components':[{'$type':'Zenmetor.ContractKiller3.TopBoard','Title':'#TopBoard/Title'," +
+			"'LvlLabel':'#TopBoard/Level','ExpProgressBar':'#TopBoard/Exp','BackButton':'#TopBoard/Back','BankButton':'#TopBoard/Bank'," +
+			"'SettingsButton':'#TopBoard/Settings'}],'children':[" +
+			"{'name':'Title','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
+			"{'name':'Level','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
+			"{'name':'Exp','components':[{'$type':'UISlider'}]},{'name':'Back'}," +
+			"{'name':'Bank','components':[{'$type':'Zenmetor.ContractKiller3.LockableButton'},{'$type':'Zenmetor.UIAnimation.UIAnimationAutoPlay'}]}," +
+			"{'name':'Settings','components':[{'$type':'Zenmetor.ContractKiller3.LockableButton'}]}]}," +
+			"{'name':'BottomBoard','components':[{'$type':'Zenmetor.ContractKiller3.BottomBoard'}]}," +
+			"{'name':'ChatView','components':[{'$type':'Zenmetor.ContractKiller3.ChatView'}]}]}";
+
+		public const string SettingsScreen =
+			"{'name':'SettingsScreen','components':[{'$type':'Zenmetor.ContractKiller3.SettingsSelectors'}," +
+			"{'$type':'Zenmetor.ContractKiller3.SettingsScreen','SettingsSelectors':'#'}]}";
+
+		public const string StoreCategoriesScreen =
+			"{'name':'StoreCategoriesScreen','components':[{'$type':'Zenmetor.ContractKiller3.StoreCategoriesScreen'}]}";
+
+		/// <summary>
+		/// Points Resources.Load at a copy of the game's Resources with the given prefabs (path, JSON, path, JSON...).
+		/// EngineHost.Reset goes back to the game's own folder.
+		/// </summary>
+		public static void Use(params string[] pathsAndJson)
+		{
+			string root = Path.Combine(Path.GetTempPath(), "game-test-resources-" + Guid.NewGuid().ToString("N"));
+			Copy(Path.Combine(AppContext.BaseDirectory, "Resources"), root);
+			for (int i = 0; i < pathsAndJson.Length; i += 2)
+			{
+				string file = Path.Combine(root, pathsAndJson[i] + ".prefab");
+				Directory.CreateDirectory(Path.GetDirectoryName(file));
+				File.WriteAllText(file, pathsAndJson[i + 1]);
+			}
+			EngineHost.ResourcesPath = root;
+		}
+
+		/// <summary>
+		/// Boots the game as TestGame.Boot does, with the main tutorial skipped (it would lead the menu itself), on
+		/// the saved data of dataPath (null: a new folder), so a second boot with it is a restart of the game.
+		/// </summary>
+		public static void BootWithoutTutorial(string dataPath)
+		{
+			TestGame.Reset();
+			if (dataPath != null)
+				EngineHost.PersistentDataPath = dataPath;
+			Env.flags.Set(EnvFlags.SkipTutorial);
+			new GameObject("Env").AddComponent<EnvComponent>();
+			TestGame.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted), 600);
+		}
+
+		/// <summary>
+		/// Opens the menu on the screen T (LandingScreen under it for Back) and runs frames until it is shown.
+		/// </summary>
+		public static ScreensManager OpenMenu<T>() where T : BaseScreen
+		{
+			ScreensManager.StartFrom<T>();
+			Utils.LoadAndInstantiate(MenuPath);
+			TestGame.RunUntil(() => ScreensManager.Exists() && ScreensManager.Instance.GetCurrentScreen() is T && ScreensManager.Instance.IsSwitchEnabled, 30);
+			return ScreensManager.Instance;
+		}
+
+		static void Copy(string from, string to)
+		{
+			Directory.CreateDirectory(to);
+			foreach (string file in Directory.GetFiles(from))
+				File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+			foreach (string dir in Directory.GetDirectories(from))
+				Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
+		}
+	}
+
+	public class UITests
+	{
+		const string StandardDialogPath = "GUI/Common/Prefabs/StandardDialog";
+
+		const string StandardDialogJson =
+			"{'name':'StandardDialog','components':[{'$type':'Zenmetor.ContractKiller3.StandardDialog','Title':'#Title','Text':'#Text'," +
+			"'ButtonGrid':'#Buttons','ButtonOK':'#Buttons/OK','ButtonCancel':'#Buttons/Cancel','ButtonYes':'#Buttons/Yes','ButtonNo':'#Buttons/No'," +
+			"'Button1':'#Buttons/1','Button1Label':'#Buttons/1/Label','Button2':'#Buttons/2','Button2Label':'#Buttons/2/Label'}]," +
+			"'children':[{'name':'Title','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
+			"{'name':'Text','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
+			"{'name':'Buttons','components':[{'$type':'UIGrid'}],'children':[" +
+			"{'name':'OK','components':[{'$type':'UIButton'}]},{'name':'Cancel','components':[{'$type':'UIButton'}]}," +
+			"{'name':'Yes','components':[{'$type':'UIButton'}]},{'name':'No','components':[{'$type':'UIButton'}]}," +
+			"{'name':'1','components':[{'$type':'UIButton'}],'children':[{'name':'Label','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}]}," +
+			"{'name':'2','components':[{'$type':'UIButton'}],'children':[{'name':'Label','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}]}]}]}";
+
+		#region Modal dialogs
+
+		[Fact]
+		public void ModalDialogsParentDrawsTheLastShownDialogAboveTheOthers()
+		{
+			TestGame.Reset();
+			try
+			{
+				ModalDialogsParent parent = new GameObject("Dialogs").AddComponent<ModalDialogsParent>();
+				ModalDialog first = NewDialog("First");
+				ModalDialog second = NewDialog("Second");
+
+				parent.Show(first);
+				parent.Show(second);
+				Assert.True(parent.AreAny);
+				Assert.Same(parent.transform, second.transform.parent);
+				Assert.True(Depth(second) > Depth(first));
+
+				// Shown again, the first comes back on top.
+				parent.Show(first);
+				Assert.True(Depth(first) > Depth(second));
+
+				parent.Hide(first);
+				Assert.False(first.gameObject.activeSelf);
+				Assert.True(parent.AreAny);
+				parent.Hide(second);
+				Assert.False(parent.AreAny);
+
+				// A destroyed dialog no longer counts as shown.
+				parent.Show(second);
+				UnityEngine.Object.Destroy(second.gameObject);
+				EngineHost.RunFrame();
+				Assert.False(parent.AreAny);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void StandardDialogButtonsOfItsLayoutRunTheirActionOnceAndCloseIt()
+		{
+			try
+			{
+				TestGame.Boot();
+				TestPrefabs.Use(StandardDialogPath, StandardDialogJson);
+				int yes = 0, no = 0;
+				StandardDialog dialog = StandardDialog.CreateYesNo("Title", "Sure?", () => yes++, () => no++);
+				WireButtons(dialog);
+				Assert.Equal("Sure?", dialog.Text.currentText);
+				Assert.True(dialog.IsVisible());
+
+				// Only Yes and No are shown: the others can't be pressed.
+				Press(dialog.ButtonOK);
+				Press(dialog.Button1);
+				Assert.Equal(0, yes + no);
+
+				Press(dialog.ButtonNo);
+				Press(dialog.ButtonNo);
+				Press(dialog.ButtonYes);
+				EngineHost.RunFrame();
+				Assert.Equal(1, no);
+				Assert.Equal(0, yes);
+				Assert.True(dialog == null);
+
+				int first = 0, second = 0;
+				dialog = StandardDialog.CreateTwoButton("Title", "Which?", () => first++, () => second++, "Left", "Right");
+				WireButtons(dialog);
+				Assert.Equal("Left", dialog.Button1Label.currentText);
+				Assert.Equal("Right", dialog.Button2Label.currentText);
+				Assert.False(dialog.ButtonYes.activeSelf);
+				Press(dialog.Button2);
+				EngineHost.RunFrame();
+				Assert.Equal(0, first);
+				Assert.Equal(1, second);
+				Assert.True(dialog == null);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void ADialogWithoutItsPrefabOrContentIsNotMade()
+		{
+			TestGame.Reset();
+			try
+			{
+				Assert.Null(StandardDialog.CreateOK("Title", "No prefab"));
+
+				TestPrefabs.Use(StandardDialogPath, "{'name':'StandardDialog','components':[{'$type':'UIPanel'}]}");
+				Assert.Null(StandardDialog.CreateOK("Title", "No content"));
+				EngineHost.RunFrame();
+				Assert.Null(GameObject.Find("StandardDialog(Clone)"));
+				Assert.Null(UnityEngine.Object.FindObjectOfType<ModalDialog>());
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		static ModalDialog NewDialog(string name)
+		{
+			ModalDialog dialog = new GameObject(name).AddComponent<ModalDialog>();
+			new GameObject("Panel").AddComponent<UIPanel>().transform.parent = dialog.transform;
+			return dialog;
+		}
+
+		static int Depth(ModalDialog dialog)
+		{
+			return dialog.GetComponentInChildren<UIPanel>().depth;
+		}
+
+		/// <summary>
+		/// What the prefab's buttons do in the editor (their onClick calls the dialog's handlers): the NGUI
+		/// stand-in's EventDelegate can't be read from a prefab file.
+		/// </summary>
+		static void WireButtons(StandardDialog dialog)
+		{
+			Wire(dialog.ButtonOK, dialog.OnOK);
+			Wire(dialog.ButtonCancel, dialog.OnCancel);
+			Wire(dialog.ButtonYes, dialog.OnYes);
+			Wire(dialog.ButtonNo, dialog.OnNo);
+			Wire(dialog.Button1, dialog.OnButton1);
+			Wire(dialog.Button2, dialog.OnButton2);
+		}
+
+		static void Wire(GameObject button, EventDelegate.Callback handler)
+		{
+			EventDelegate.Add(button.GetComponent<UIButton>().onClick, handler);
+		}
+
+		static void Press(GameObject button)
+		{
+			if (button != null)
+				button.GetComponent<UIButton>().OnClick();
+		}
+
+		#endregion
+
+		#region UI elements and screens
+
+		[Fact]
+		public void ScreensManagerSwitchesScreensGoesBackAndReusesTheCachedScreen()
+		{
+			try
+			{
+				TestPrefabs.BootWithoutTutorial(null);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu,
+					TestPrefabs.ScreensPath + "SettingsScreen", TestPrefabs.SettingsScreen,
+					TestPrefabs.ScreensPath + "StoreCategoriesScreen", TestPrefabs.StoreCategoriesScreen);
+
+				// Opened deep, the settings screen has the landing screen to go back to.
+				ScreensManager menu = TestPrefabs.OpenMenu<SettingsScreen>();
+				BaseScreen settings = menu.GetCurrentScreen();
+				Assert.Same(menu.GUIParent, settings.transform.parent);
+				Assert.True(menu.TopBoard.BackButton.activeSelf);
+
+				// A screen of the bottom board starts a new history and selects its button.
+				Switch(menu, m => m.SwitchTo<StoreCategoriesScreen>());
+				BaseScreen store = menu.GetCurrentScreen();
+				Assert.IsType<StoreCategoriesScreen>(store);
+				Assert.Equal(BottomBoard.Category.Store, menu.BottomBoard.Selected);
+				Assert.False(menu.TopBoard.BackButton.activeSelf);
+				Assert.True(settings == null);
+
+				// Left, the store is kept inactive for its next visit; switching to the screen shown adds no history.
+				Switch(menu, m => m.SwitchTo<SettingsScreen>());
+				Switch(menu, m => m.SwitchTo<SettingsScreen>());
+				Assert.False(store == null);
+				Assert.False(store.gameObject.activeSelf);
+				Assert.Same(UIElement.manager.transform, store.transform.parent);
+
+				Switch(menu, m => m.GoBack());
+				Assert.Same(store, menu.GetCurrentScreen());
+				Assert.True(store.IsActive());
+				Assert.Same(menu.GUIParent, store.transform.parent);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void UIElementOfAMissingOrForeignPrefabIsNullAndRemoveTakesItsAttachedElementsAlong()
+		{
+			TestGame.Reset();
+			try
+			{
+				const string elementJson = "{'name':'Element','components':[{'$type':'Zenmetor.ContractKiller3.UIElement'}]}";
+				TestPrefabs.Use("Test/Element", elementJson, "Test/NotAnElement", "{'name':'NotAnElement'}");
+
+				Assert.Null(UIElement.Create<UIElement>("Test/Missing"));
+				Assert.Null(UIElement.Create<UIElement>("Test/NotAnElement"));
+
+				Transform parent = new GameObject("Parent").transform;
+				UIElement panel = UIElement.CreateNGUI<UIElement>("Test/Element", parent);
+				UIElement side = UIElement.Create<UIElement>("Test/Element");
+				Assert.True(panel.IsActive());
+				Assert.Same(parent, panel.transform.parent);
+				panel.AttachElement(side);
+
+				panel.Remove();
+				EngineHost.RunFrame();
+				Assert.True(panel == null);
+				Assert.True(side == null);
+				Assert.Null(GameObject.Find("NotAnElement(Clone)"));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		static void Switch(ScreensManager menu, Action<ScreensManager> switching)
+		{
+			switching(menu);
+			TestGame.RunUntil(() => menu.IsSwitchEnabled, 30);
+			EngineHost.RunFrame();
+		}
+
+		#endregion
+
+		#region HUD messages
+
+		[Fact]
+		public void GUIMessageShowsTheHigherPriorityUntilItsLifetimeEndsOrItIsNoLongerActual()
+		{
+			TestGame.Reset();
+			try
+			{
+				GUIMessage box = new GameObject("Message").AddComponent<GUIMessage>();
+				GameObject label = new GameObject("Label");
+				label.AddComponent<UILabel>();
+				box.Label = label.AddComponent<LabelLocalization>();
+				label.transform.parent = box.transform;
+
+				Send("Objective", 2, 1f, null);
+				Send("Hint", 1, 10f, null);
+				Assert.Equal("Objective", box.Label.currentText);
+				Assert.True(box.gameObject.activeSelf);
+
+				RunSeconds(1.1f);
+				Assert.False(box.gameObject.activeSelf);
+
+				bool actual = true;
+				Send("Hint", 1, 10f, () => actual);
+				RunSeconds(1f);
+				Assert.True(box.gameObject.activeSelf);
+				Assert.Equal("Hint", box.Label.currentText);
+				actual = false;
+				EngineHost.RunFrame();
+				Assert.False(box.gameObject.activeSelf);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		static void Send(string text, int priority, float lifeTime, Func<bool> isActual)
+		{
+			GameMessenger.Get<Zenmetor.Messages.MessageShowHUDMessage>().Send(
+				new GUIMessage.Message { message = text, priority = priority, lifeTime = lifeTime, isActual = isActual });
+		}
+
+		static void RunSeconds(float seconds)
+		{
+			float end = Time.time + seconds;
+			while (Time.time < end)
+				EngineHost.RunFrame();
+		}
+
+		#endregion
+
+		#region Events and offers
+
+		const string VIPEventDialogPath = "GUI/Menu/Prefabs/VIPEventDetailsDialog";
+		const string VIPEventDialogJson = "{'name':'VIPEventDetailsDialog','components':[{'$type':'Zenmetor.ContractKiller3.VIPEventDetailsDialog'}]}";
+
+		[Fact]
+		public void ANewVIPEventIsAnnouncedOnceInTheMenuAlsoAfterARestart()
+		{
+			try
+			{
+				TestPrefabs.BootWithoutTutorial(null);
+				string data = EngineHost.PersistentDataPath;
+				StartVIPEventAndOpenMenu();
+
+				Env.events.TryShowNewVIPEventPopup();
+				VIPEventDetailsDialog[] shown = UnityEngine.Object.FindObjectsOfType<VIPEventDetailsDialog>();
+				Assert.Single(shown);
+				shown[0].OnContinue();
+				EngineHost.RunFrame();
+				Env.events.TryShowNewVIPEventPopup();
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<VIPEventDetailsDialog>());
+
+				TestGame.Quit();
+				TestPrefabs.BootWithoutTutorial(data);
+				StartVIPEventAndOpenMenu();
+				Env.events.TryShowNewVIPEventPopup();
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<VIPEventDetailsDialog>());
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		/// <summary>
+		/// Finishing its mission starts the VIP event; out of the menu it is not announced yet.
+		/// </summary>
+		static void StartVIPEventAndOpenMenu()
+		{
+			TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.ScreensPath + "SettingsScreen", TestPrefabs.SettingsScreen,
+				VIPEventDialogPath, VIPEventDialogJson);
+			Zenmetor.ContractKiller3.Game.Server.PlayRulesVIPEvent.CheckForVIPEventsForMission(Env.play.rules,
+				Env.play.reference.Get<MissionRef>("m_ch1_03"), Env.serverTime.UtcNow);
+			Assert.NotNull(Env.play.rules.RefreshAndGetCurrentVIPEvent());
+
+			Env.events.TryShowNewVIPEventPopup();
+			Assert.Null(UnityEngine.Object.FindObjectOfType<VIPEventDetailsDialog>());
+			TestPrefabs.OpenMenu<SettingsScreen>();
+		}
+
+		[Fact]
+		public void ALevelUpStartsTheLimitedTimeOfferForItsDuration()
+		{
+			try
+			{
+				TestGame.Boot();
+				TimeSpan timeLeft;
+				Assert.False(Env.offers.HasActualLimitedTimeOffer(out timeLeft));
+
+				Env.play.rules.AddExperience(100, Env.serverTime.UtcNow);
+				Assert.Equal(2, Env.play.rules.GetPlayerLevel());
+
+				Assert.True(Env.offers.HasActualLimitedTimeOffer(out timeLeft));
+				Assert.Equal("lto_starter", Env.offers.GetActiveLimitedTimeOffer().id);
+				Assert.InRange(timeLeft, TimeSpan.FromHours(24) - TimeSpan.FromMinutes(1), TimeSpan.FromHours(24));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void ALimitedTimeOfferEndsWithItsWatchdogItemOrOnceAPackHoldsNoWeaponToBuy()
+		{
+			try
+			{
+				TestGame.Boot();
+				TimeSpan timeLeft;
+				var rules = Env.play.rules;
+				rules.AddExperience(100, Env.serverTime.UtcNow);
+				Assert.True(Env.offers.HasActualLimitedTimeOffer(out timeLeft));
+
+				rules.GetWatchdogItem("lto_starter").ExpirationTime = Env.serverTime.UtcNow.AddSeconds(-1);
+				EngineHost.RunFrame();
+				Assert.Null(rules.GetWatchdogItem("lto_starter"));
+				Assert.False(Env.offers.HasActualLimitedTimeOffer(out timeLeft));
+				Assert.Equal(TimeSpan.Zero, timeLeft);
+
+				// Started again (its mission won), it ends once the player has the weapon of its second pack.
+				rules.AddWatchdogItem("lto_starter", Env.serverTime.UtcNow.AddHours(24));
+				Assert.True(Env.offers.HasActualLimitedTimeOffer(out timeLeft));
+				rules.gameState.Inventory.AddWeapon("w_heavy_01");
+				Assert.False(Env.offers.HasActualLimitedTimeOffer(out timeLeft));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void AOneTimeOfferLeftOpenIsForcedAfterARestartAndOneClosedIsForbidden()
+		{
+			const string offer = "oto_trial_heavy";
+			try
+			{
+				TestPrefabs.BootWithoutTutorial(null);
+				string data = EngineHost.PersistentDataPath;
+				Assert.False(Env.offers.IsOneTimeOfferForced(offer));
+				Assert.False(Env.offers.IsOneTimeOfferForbidden(offer));
+
+				Env.offers.OnOneTimeOfferPopupOpened(offer);
+				TestGame.Quit();
+				TestPrefabs.BootWithoutTutorial(data);
+				Assert.True(Env.offers.IsOneTimeOfferForced(offer));
+				Assert.False(Env.offers.IsOneTimeOfferForbidden(offer));
+
+				Env.offers.OnOneTimeOfferPopupClosed(offer);
+				Assert.False(Env.offers.IsOneTimeOfferForced(offer));
+				Assert.True(Env.offers.IsOneTimeOfferForbidden(offer));
+
+				// Opened again (a forced one shows once more), it is forced, not forbidden, until closed.
+				Env.offers.OnOneTimeOfferPopupOpened(offer);
+				Assert.True(Env.offers.IsOneTimeOfferForced(offer));
+				Assert.False(Env.offers.IsOneTimeOfferForbidden(offer));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+	}
+}
