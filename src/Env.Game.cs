@@ -14,6 +14,8 @@ public static partial class Env
 	static partial void CreateGameServices()
 	{
 		CustomAndroidUtils.Init();
+		// The services that come and go with the game state start anew with each boot.
+		supportDroneTutorial = null;
 		// The game's global host lives from the start; its Awake starts the sound manager.
 		Singleton host = Singleton.Instance;
 

@@ -200,9 +200,11 @@ namespace Services
 				return;
 			}
 			List<Cmd> commands = new List<Cmd>(_queue);
-			_queue.Clear();
 			foreach (Cmd cmd in commands)
 			{
+				// Taken one by one: those after a listener that throws (exceptions handling off) wait
+				// for the next frame.
+				_queue.Remove(cmd);
 				cmd.state = CmdState.SentAndWaitingForResponse;
 				if (cmd.flow == CmdFlow.Directive)
 				{

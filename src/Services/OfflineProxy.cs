@@ -41,6 +41,8 @@ namespace Services
 				{ "fbUpdate", AnswerFBUpdate },
 				{ "buyClanItem", AnswerBuyClanItem },
 				{ "equipClanBaseMap", AnswerEquipClanBaseMap },
+				{ "checkPointEndlessMission", AnswerCheckPointEndlessMission },
+				{ "finishEndlessMission", AnswerFinishEndlessMission },
 			};
 		}
 
@@ -101,6 +103,38 @@ namespace Services
 				}
 			}
 			return response;
+		}
+
+		/// <summary>
+		/// The rewards of the endless mode's score bands that the floor's score crosses; offline the
+		/// client's score is taken as it is.
+		/// </summary>
+		private static object AnswerCheckPointEndlessMission(Cmd cmd)
+		{
+			CheckPointEndlessMissionCmdParams parameters = ((Cmd_checkPointEndlessMission.Request)cmd.request).parameters;
+			CheckPointEndlessMissionCmdResponse response = new CheckPointEndlessMissionCmdResponse();
+			response.endlessModeRewardIndex = Rules.gameState.endlessModeCurrentRewardIndex;
+			response.rewards = GetEndlessModeRewards(parameters.additionalScore, response.endlessModeRewardIndex);
+			response.serverTime = Now;
+			return response;
+		}
+
+		/// <summary>
+		/// The last floor's score counts like a checkpoint.
+		/// </summary>
+		private static object AnswerFinishEndlessMission(Cmd cmd)
+		{
+			FinishEndlessMissionCmdParams parameters = ((Cmd_finishEndlessMission.Request)cmd.request).parameters;
+			FinishEndlessMissionCmdResponse response = new FinishEndlessMissionCmdResponse();
+			response.rewards = GetEndlessModeRewards(parameters.additionalScore, Rules.gameState.endlessModeCurrentRewardIndex);
+			response.serverTime = Now;
+			return response;
+		}
+
+		private static List<string> GetEndlessModeRewards(long additionalScore, int rewardIndex)
+		{
+			long score = Rules.gameState.endlessModeScoreFromLastCheckpoint;
+			return Rules.GetEndlessModeRules().GetEndlessModeRewardsForParticipating(score, score + additionalScore, rewardIndex);
 		}
 
 		/// <summary>

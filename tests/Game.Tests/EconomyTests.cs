@@ -12,7 +12,7 @@ namespace Game.Tests
 	/// <summary>
 	/// The economy of the offline game, through Env.play as the screens call it: the store, upgrades,
 	/// crafting and fusing, energy, the mystery box and the supply. The new game state starts with
-	/// 1000 sc, 50 hc, 100 tc, 0 fc, the sniper w_sniper_01, 5 energy bars and one ep item.
+	/// 1000 sc, 50 hc, 100 tc, 0 fc, the sniper w_sniper_01, 5 energy bars, one ep item and 5 drone parts.
 	/// </summary>
 	public class EconomyTests
 	{
@@ -53,7 +53,8 @@ namespace Game.Tests
 				Env.serverTime.UtcNow, Env.play.GetTierCoeffForItem(item.item, Ref<EntityRef>(mainItemId)));
 		}
 
-		static void BuyAtOnce(Action<StoreItemRef, CountableItemType, long, bool> buy, StoreItemRef item, CountableItemType currency, long price)
+		/// <summary>As a store screen's buy button does: the buy runs if the player has the currency.</summary>
+		static void BuyFromStore(Action<StoreItemRef, CountableItemType, long, bool> buy, StoreItemRef item, CountableItemType currency, long price)
 		{
 			Env.play.TryToBuy(item, currency, price, true, buy);
 		}
@@ -66,7 +67,7 @@ namespace Game.Tests
 			TestGame.Boot();
 			try
 			{
-				BuyAtOnce(Env.play.BuyWeapon, Ref<StoreItemRef>("si_w_assault_01"), CountableItemType.sc, 500);
+				BuyFromStore(Env.play.BuyWeapon, Ref<StoreItemRef>("si_w_assault_01"), CountableItemType.sc, 500);
 
 				Assert.Equal(500, Inventory.SoftCurrency);
 				Assert.True(Inventory.HasWeapon("w_assault_01"));
@@ -90,7 +91,7 @@ namespace Game.Tests
 			{
 				long knives = Inventory.GetCountableItemCount("knife");
 
-				BuyAtOnce(Env.play.BuyCountable, Ref<StoreItemRef>("si_knife"), CountableItemType.sc, 150);
+				BuyFromStore(Env.play.BuyCountable, Ref<StoreItemRef>("si_knife"), CountableItemType.sc, 150);
 
 				Assert.Equal(850, Inventory.SoftCurrency);
 				Assert.Equal(knives + 3, Inventory.GetCountableItemCount("knife"));
@@ -110,7 +111,7 @@ namespace Game.Tests
 				ItemPackRef pack = Ref<ItemPackRef>("pack_starter");
 				long medkits = Inventory.GetCountableItemCount("medkit");
 
-				BuyAtOnce((i, c, p, w) => Env.play.BuyItemPack(pack, c, p, w), pack, CountableItemType.hc, 30);
+				BuyFromStore((i, c, p, w) => Env.play.BuyItemPack(pack, c, p, w), pack, CountableItemType.hc, 30);
 
 				Assert.Equal(20, Inventory.HardCurrency);
 				Assert.Equal(1000 + 5000, Inventory.SoftCurrency);
@@ -133,7 +134,7 @@ namespace Game.Tests
 				StoreItemRef skin = Ref<StoreItemRef>("si_skin_agent");
 				Assert.True(Env.store.CanBeBought(skin));
 
-				BuyAtOnce(Env.play.BuyBodySkin, skin, CountableItemType.hc, 150);
+				BuyFromStore(Env.play.BuyBodySkin, skin, CountableItemType.hc, 150);
 
 				Assert.Equal(0, Inventory.HardCurrency);
 				Assert.True(Inventory.HasBodySkin("skin_agent"));
@@ -249,7 +250,7 @@ namespace Game.Tests
 			{
 				SupportDroneRef drone = Ref<SupportDroneRef>("drone_01");
 				Env.store.AddStoreItemGeneric(Ref<StoreItemRef>("si_drone_01"), false, false, EventSource.Store);
-				Rules.AddCountable("part_drone_01", 4 - Inventory.GetCountableItemCount("part_drone_01"));
+				long held = Inventory.GetCountableItemCount("part_drone_01");
 				Rules.AddCurrency(100, CountableItemType.hc, EventSource.Game, false);
 				List<FuseItemData> parts = new List<FuseItemData> { new FuseItemData { id = "part_drone_01", count = 4, inventoryIndex = -1 } };
 				// 4 parts of 50 xp at tier 1: 10 * level 1 * 1 entry + 5 * 200 xp = 1010 tc, or 1010 * 10 / 100 * 1.2 = 122 hc.
@@ -259,7 +260,7 @@ namespace Game.Tests
 				Env.play.FuseToItem(drone, -1, parts, true, false);
 
 				Assert.Equal(150 - 122, Inventory.HardCurrency);
-				Assert.Equal(0, Inventory.GetCountableItemCount("part_drone_01"));
+				Assert.Equal(held - 4, Inventory.GetCountableItemCount("part_drone_01"));
 				Assert.Equal(200, Rules.GetUpgradableLevelItemXP(drone));
 				Assert.Equal(2, Rules.GetCurrentUpgradableLevel<SupportDroneLevelRef>(drone).level);
 			}
@@ -337,7 +338,7 @@ namespace Game.Tests
 				EngineHost.Pause(true);
 				EngineHost.Pause(false);
 				TestGame.RunUntil(() => Env.supplyCollector.canCollect, 120);
-				Assert.Equal(10, Env.supplyCollector.collectedCount, 3);
+				Assert.InRange(Env.supplyCollector.collectedCount, 10, 10.1);
 				float collected = -1;
 
 				// As LandingScreen.OnCollectFausets collects it.

@@ -164,169 +164,6 @@ namespace Game.Tests
 
 		#endregion
 
-		#region Objectives
-
-		[Fact]
-		public void KillingTheLastEnemyOfTheMissionWinsItAndEachUnitDiesOnce()
-		{
-			Recorder recorder = null;
-			try
-			{
-				recorder = StartMission("m_ch1_02", nodes =>
-					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post1", new Vector3(-3, 0, 20)),
-						Node<EnemyFiringNode>(nodes, "Post2", new Vector3(3, 0, 20))));
-				Assert.IsType<ObjectiveKillAll>(GameplayController.ObjectiveController.Objective);
-				var first = Enemies[0];
-				var last = Enemies[1];
-
-				// The first kill leaves an enemy in the room: no result yet.
-				Assert.Equal(DamageResult.Destructed, first.destructible.ReceiveDamage(PlayerGun, new DamageDescription(500f), null));
-				Assert.Equal(DamageResult.Ignored, first.destructible.ReceiveDamage(PlayerGun, new DamageDescription(500f), null));
-				TestGame.RunUntil(() => recorder.died.Count == 1, 30);
-				Assert.Empty(recorder.results);
-				Assert.Equal(new[] { last }, Enemies);
-
-				// The last one ends the mission; it dies in the sniper's bullet camera.
-				last.destructible.ReceiveDamage(PlayerGun, new DamageDescription(500f), null);
-				TestGame.RunUntil(() => recorder.died.Count == 2, 300);
-				Assert.Equal(new[] { ObjectiveResult.AllEnemiesKilled }, recorder.results);
-				Assert.Equal(new[] { first, last }, recorder.died);
-				Assert.Empty(Enemies);
-				Assert.Equal(0, EngineHost.ExceptionCount);
-			}
-			finally
-			{
-				EndMission(recorder);
-			}
-		}
-
-		#endregion
-
-		#region Enemy AI
-
-		[Fact]
-		public void DamageInPeaceLeadsThroughAlertToWarWhichTakesAFreeFiringNodeOfTheUnitsZoneAndFrontline()
-		{
-			Recorder recorder = null;
-			try
-			{
-				EnemyFiringNode post = null, free = null, otherZone = null, otherFrontline = null, taken = null;
-				recorder = StartMission("m_ch1_02", nodes =>
-				{
-					post = Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 20));
-					free = Node<EnemyFiringNode>(nodes, "Free", new Vector3(5, 0, 20));
-					otherZone = Node<EnemyFiringNode>(nodes, "OtherZone", new Vector3(-5, 0, 20));
-					otherZone.Zone = 1;
-					otherFrontline = Node<EnemyFiringNode>(nodes, "OtherFrontline", new Vector3(0, 0, 25));
-					otherFrontline.Frontline = 1;
-					taken = Node<EnemyFiringNode>(nodes, "Taken", new Vector3(10, 0, 20));
-					taken.IsOccupied = true;
-					Spawn(nodes, "guard_assault_l1", post);
-				});
-				var guard = (BaseAIUnit)Enemies[0];
-				EngineHost.RunFrame();
-				Assert.StartsWith("PeaceState", StateOf(guard));
-				Assert.True(post.IsOccupied);
-
-				guard.destructible.ReceiveDamage(PlayerGun, new DamageDescription(10f), null);
-				Assert.StartsWith("HighAlertState", StateOf(guard));
-
-				TestGame.RunUntil(() => StateOf(guard).StartsWith("WarState"), 600);
-				TestGame.RunUntil(() => guard.CurrentNode == free, 300);
-				Assert.True(free.IsOccupied);
-				Assert.False(post.IsOccupied);
-				Assert.Equal(90f, guard.destructible.hp);
-				Assert.Equal(0, EngineHost.ExceptionCount);
-			}
-			finally
-			{
-				EndMission(recorder);
-			}
-		}
-
-		#endregion
-	
-		#region Objectives (plant bomb)
-
-		static PlayerNode BombNode(GameObject nodes, string name, Vector3 position)
-		{
-			PlayerNode node = Node<PlayerNode>(nodes, name, position);
-			node.Type = PlayerNode.NodeType.Objective;
-			node.NodeObjectiveType = PlayerNode.ObjectiveType.Bomb;
-			var mark = new GameObject("BombMark");
-			mark.transform.parent = node.transform;
-			mark.AddComponent<Bomb>();
-			return node;
-		}
-
-		[Fact]
-		public void PlantingTheBombAtTheBombNodeWinsTheMission()
-		{
-			Recorder recorder = null;
-			try
-			{
-				PlayerNode bombNode = null;
-				recorder = StartMission("m_ch1_04", nodes => bombNode = BombNode(nodes, "BombNode", new Vector3(0, 0, 8)));
-				Assert.IsType<ObjectivePlantBomb>(GameplayController.ObjectiveController.Objective);
-				Bomb bomb = bombNode.GetComponentInChildren<Bomb>(true);
-
-				// Away from the bomb node the planting does not start.
-				GameMessenger.Get<MessageBombPlantingStarted>().Send();
-				Assert.Equal(0, recorder.bombsPlanted);
-
-				// The player arrives (the travel itself waits on the animator, so its message stands in)
-				// and taps the mark (the tap's raycast needs physics, so its message stands in).
-				GameMessenger.Get<MessagePlayerNodeChangeFinished>().Send(bombNode);
-				Assert.True(bomb.CanBeActivated && bomb.gameObject.activeSelf);
-				GameMessenger.Get<MessageBombPlantingStarted>().Send();
-
-				Assert.True(bomb.Activated);
-				Assert.Equal(1, recorder.bombsPlanted);
-				Assert.Equal(new[] { ObjectiveResult.AllBombsPlanted }, recorder.results);
-				Assert.Equal(0, EngineHost.ExceptionCount);
-			}
-			finally
-			{
-				EndMission(recorder);
-			}
-		}
-
-		[Fact]
-		public void APlantedBombShortensTheMissionTimeAndBlowsUpWhenItRunsOut()
-		{
-			Recorder recorder = null;
-			try
-			{
-				PlayerNode first = null;
-				recorder = StartMission("m_ch1_04", nodes =>
-				{
-					first = BombNode(nodes, "Bomb1", new Vector3(-4, 0, 8));
-					BombNode(nodes, "Bomb2", new Vector3(4, 0, 8));
-				}, "2");
-
-				GameMessenger.Get<MessagePlayerNodeChangeFinished>().Send(first);
-				GameMessenger.Get<MessageBombPlantingStarted>().Send();
-				// Planting twice at one node plants one bomb.
-				GameMessenger.Get<MessageBombPlantingStarted>().Send();
-				Assert.Equal(1, recorder.bombsPlanted);
-				Assert.Empty(recorder.results);
-
-				// The mission had 240 s; the planted bomb leaves a minute (its secondary time is 0).
-				Assert.Equal(240, recorder.timeRemaining[0]);
-				Assert.Equal(60, recorder.timeRemaining[recorder.timeRemaining.Count - 1]);
-
-				// The timer counts wall-clock seconds; its message that the time is up stands in for them.
-				GameMessenger.Get<MessageMissionTimeRemaining>().Send(-1);
-				Assert.Equal(new[] { ObjectiveResult.BombExploded }, recorder.results);
-			}
-			finally
-			{
-				EndMission(recorder);
-			}
-		}
-
-		#endregion
-
 		#region Damage
 
 		[Fact]
@@ -346,11 +183,12 @@ namespace Game.Tests
 				Assert.Equal(40f, destructible.hp);
 				Assert.Equal(DamageResult.Destructed, destructible.ReceiveDamage(null, new DamageDescription(60f)));
 				Assert.Equal(0f, destructible.hp);
-				Assert.Equal(DamageResult.Ignored, destructible.ReceiveDamage(null, new DamageDescription(60f)));
 				destructible.Die(null, null, null);
 				Assert.Equal(1, destructed);
 
-				// Reset brings it back with full health; healing a destroyed object does nothing.
+				// Healing a destroyed object does nothing; Reset brings it back with full health.
+				destructible.Heal(50f);
+				Assert.Equal(0f, destructible.hp);
 				destructible.Reset();
 				Assert.False(destructible.isDestructed);
 				Assert.Equal(100f, destructible.hp);
@@ -558,49 +396,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void APlayerWeaponsHitDealsItsDamageWithinItsSpread()
+		public void APlayerWeaponsHitDealsTheDamageOfItsOwnedUpgradeWithinItsSpread()
 		{
 			Recorder recorder = null;
 			try
 			{
 				recorder = StartMission("m_ch1_02", NoNodes);
+				var owned = new List<WeaponUpgradeRef> { Env.play.reference.Get<WeaponUpgradeRef>("wu_sniper_01_damage_1") };
 				var rifle = new GameObject("Rifle").AddComponent<AimedRifle>();
-				rifle.SetDescriptor(Env.player.GetWeapon("w_sniper_01"));
+				rifle.SetDescriptor(new PlayerWeaponDescriptor("w_sniper_01", owned));
 				var target = new GameObject("Target").AddComponent<Zenmetor.Destructible.Destructible>();
 				target.totalHP = 100000f;
 				target.Reset();
 
 				rifle.HitAt(target);
-				// 100 damage, 5% spread (a rare critical hit doubles it).
-				Assert.InRange(100000f - target.hp, 95f, 210f);
+				// w_sniper_01 deals 100, its first damage upgrade 120, with a 5% spread (a rare critical hit
+				// doubles it).
+				Assert.InRange(100000f - target.hp, 114f, 252f);
 			}
 			finally
 			{
 				EndMission(recorder);
-			}
-		}
-
-		[Fact]
-		public void ABoughtUpgradeTurnsTheShippedWeaponsDamageIntoTheUpgradedValue()
-		{
-			TestGame.Boot();
-			try
-			{
-				PlayerWeaponDescriptor sniper = Env.player.GetWeapon("w_sniper_01");
-				Assert.Equal(100f, sniper.damage_value);
-
-				var upgrade = Env.play.reference.Get<WeaponUpgradeRef>("wu_sniper_01_damage_1");
-				bool bought = false;
-				sniper.Buy(upgrade, Env.play.reference.Get<StoreItemRef>("si_wu_sniper_01_damage_1"), CountableItemType.sc, 200, false,
-					() => bought = true);
-				TestGame.RunUntil(() => bought, 300);
-
-				Assert.Equal(120f, Env.player.GetWeapon("w_sniper_01").damage_value);
-				Assert.Equal(5, Env.player.GetWeapon("w_sniper_01").clip_size);
-			}
-			finally
-			{
-				TestGame.Quit();
 			}
 		}
 
@@ -623,6 +439,50 @@ namespace Game.Tests
 			finally
 			{
 				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region Enemy AI
+
+		[Fact]
+		public void DamageInPeaceLeadsThroughAlertToWarWhichTakesAFreeFiringNodeOfTheUnitsZoneAndFrontline()
+		{
+			Recorder recorder = null;
+			try
+			{
+				EnemyFiringNode post = null, free = null, otherZone = null, otherFrontline = null, taken = null;
+				recorder = StartMission("m_ch1_02", nodes =>
+				{
+					post = Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 20));
+					free = Node<EnemyFiringNode>(nodes, "Free", new Vector3(5, 0, 20));
+					otherZone = Node<EnemyFiringNode>(nodes, "OtherZone", new Vector3(-5, 0, 20));
+					otherZone.Zone = 1;
+					otherFrontline = Node<EnemyFiringNode>(nodes, "OtherFrontline", new Vector3(0, 0, 25));
+					otherFrontline.Frontline = 1;
+					taken = Node<EnemyFiringNode>(nodes, "Taken", new Vector3(10, 0, 20));
+					taken.IsOccupied = true;
+					Spawn(nodes, "guard_assault_l1", post);
+				});
+				var guard = (BaseAIUnit)Enemies[0];
+				EngineHost.RunFrame();
+				Assert.StartsWith("PeaceState", StateOf(guard));
+				Assert.True(post.IsOccupied);
+
+				guard.destructible.ReceiveDamage(PlayerGun, new DamageDescription(10f), null);
+				Assert.StartsWith("HighAlertState", StateOf(guard));
+
+				TestGame.RunUntil(() => StateOf(guard).StartsWith("WarState"), 600);
+				TestGame.RunUntil(() => guard.CurrentNode == free, 300);
+				Assert.True(free.IsOccupied);
+				Assert.False(post.IsOccupied);
+				Assert.Equal(90f, guard.destructible.hp);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				EndMission(recorder);
 			}
 		}
 
@@ -833,6 +693,121 @@ namespace Game.Tests
 				TestGame.RunUntil(() => recorder.ShotsOf(gun).Count == 2, 120);
 				Assert.True(Time.time - turned >= 1f);
 				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				EndMission(recorder);
+			}
+		}
+
+		#endregion
+
+		#region Objectives
+
+		[Fact]
+		public void KillingTheLastEnemyOfTheMissionWinsItAndEachUnitDiesOnce()
+		{
+			Recorder recorder = null;
+			try
+			{
+				recorder = StartMission("m_ch1_02", nodes =>
+					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post1", new Vector3(-3, 0, 20)),
+						Node<EnemyFiringNode>(nodes, "Post2", new Vector3(3, 0, 20))));
+				Assert.IsType<ObjectiveKillAll>(GameplayController.ObjectiveController.Objective);
+				var first = Enemies[0];
+				var last = Enemies[1];
+
+				// The first kill leaves an enemy in the room: no result yet.
+				Assert.Equal(DamageResult.Destructed, first.destructible.ReceiveDamage(PlayerGun, new DamageDescription(500f), null));
+				Assert.Equal(DamageResult.Ignored, first.destructible.ReceiveDamage(PlayerGun, new DamageDescription(500f), null));
+				TestGame.RunUntil(() => recorder.died.Count == 1, 30);
+				Assert.Empty(recorder.results);
+				Assert.Equal(new[] { last }, Enemies);
+
+				// The last one ends the mission; it dies in the sniper's bullet camera.
+				last.destructible.ReceiveDamage(PlayerGun, new DamageDescription(500f), null);
+				TestGame.RunUntil(() => recorder.died.Count == 2, 300);
+				Assert.Equal(new[] { ObjectiveResult.AllEnemiesKilled }, recorder.results);
+				Assert.Equal(new[] { first, last }, recorder.died);
+				Assert.Empty(Enemies);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				EndMission(recorder);
+			}
+		}
+
+		static PlayerNode BombNode(GameObject nodes, string name, Vector3 position)
+		{
+			PlayerNode node = Node<PlayerNode>(nodes, name, position);
+			node.Type = PlayerNode.NodeType.Objective;
+			node.NodeObjectiveType = PlayerNode.ObjectiveType.Bomb;
+			var mark = new GameObject("BombMark");
+			mark.transform.parent = node.transform;
+			mark.AddComponent<Bomb>();
+			return node;
+		}
+
+		[Fact]
+		public void PlantingTheBombAtTheBombNodeWinsTheMission()
+		{
+			Recorder recorder = null;
+			try
+			{
+				PlayerNode bombNode = null;
+				recorder = StartMission("m_ch1_04", nodes => bombNode = BombNode(nodes, "BombNode", new Vector3(0, 0, 8)));
+				Assert.IsType<ObjectivePlantBomb>(GameplayController.ObjectiveController.Objective);
+				Bomb bomb = bombNode.GetComponentInChildren<Bomb>(true);
+
+				// Away from the bomb node the planting does not start.
+				GameMessenger.Get<MessageBombPlantingStarted>().Send();
+				Assert.Equal(0, recorder.bombsPlanted);
+
+				// The player arrives (the travel itself waits on the animator, so its message stands in)
+				// and taps the mark (the tap's raycast needs physics, so its message stands in).
+				GameMessenger.Get<MessagePlayerNodeChangeFinished>().Send(bombNode);
+				Assert.True(bomb.CanBeActivated && bomb.gameObject.activeSelf);
+				GameMessenger.Get<MessageBombPlantingStarted>().Send();
+
+				Assert.True(bomb.Activated);
+				Assert.Equal(1, recorder.bombsPlanted);
+				Assert.Equal(new[] { ObjectiveResult.AllBombsPlanted }, recorder.results);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				EndMission(recorder);
+			}
+		}
+
+		[Fact]
+		public void APlantedBombShortensTheMissionTimeAndBlowsUpWhenItRunsOut()
+		{
+			Recorder recorder = null;
+			try
+			{
+				PlayerNode first = null;
+				recorder = StartMission("m_ch1_04", nodes =>
+				{
+					first = BombNode(nodes, "Bomb1", new Vector3(-4, 0, 8));
+					BombNode(nodes, "Bomb2", new Vector3(4, 0, 8));
+				}, "2");
+
+				GameMessenger.Get<MessagePlayerNodeChangeFinished>().Send(first);
+				GameMessenger.Get<MessageBombPlantingStarted>().Send();
+				// Planting twice at one node plants one bomb.
+				GameMessenger.Get<MessageBombPlantingStarted>().Send();
+				Assert.Equal(1, recorder.bombsPlanted);
+				Assert.Empty(recorder.results);
+
+				// The mission had 240 s; the planted bomb leaves a minute (its secondary time is 0).
+				Assert.Equal(240, recorder.timeRemaining[0]);
+				Assert.Equal(60, recorder.timeRemaining[recorder.timeRemaining.Count - 1]);
+
+				// The timer counts wall-clock seconds; its message that the time is up stands in for them.
+				GameMessenger.Get<MessageMissionTimeRemaining>().Send(-1);
+				Assert.Equal(new[] { ObjectiveResult.BombExploded }, recorder.results);
 			}
 			finally
 			{

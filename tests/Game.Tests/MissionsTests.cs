@@ -33,7 +33,7 @@ namespace Game.Tests
 		/// </summary>
 		static void Boot()
 		{
-			Boot();
+			TestGame.Boot();
 			Env.netflow.DisableExceptionsHandling();
 		}
 
@@ -381,34 +381,47 @@ namespace Game.Tests
 				EndlessModeRules endless = Rules.GetEndlessModeRules();
 				Assert.True(endless.CanPlayNow(Env.serverTime.UtcNow));
 
-				// Two regular kills on floor 1 score 10 each; the checkpoint goes to the offline server.
+				// 100 regular kills on floor 1 score 10 each; the checkpoint goes to the offline server,
+				// whose answer gives the reward of the 1000 score band (500 sc).
+				long sc = State.Inventory.SoftCurrency;
 				EndlessModeController controller = new EndlessModeController();
 				try
 				{
-					controller.OnUnitDied(null, null, null);
-					controller.OnUnitDied(null, null, null);
+					for (int kill = 0; kill < 100; kill++)
+					{
+						controller.OnUnitDied(null, null, null);
+					}
 					controller.OnCheckPointTriggered();
 					TestGame.RunUntil(() => State.endlessModeFloorFromLastCheckpoint == 1, 5);
+					Assert.Equal(1000, State.endlessModeScoreFromLastCheckpoint);
+					Assert.Equal(1000, State.endlessModeHiScore);
+					Assert.Equal(sc + 500, State.Inventory.SoftCurrency);
+					Assert.False(endless.CanPlayNow(Env.serverTime.UtcNow));
+
+					// The mission ends on floor 2 (15 a kill): its score counts like a checkpoint, with
+					// no band crossed.
+					State.ActiveMissionID = "m_endless_1";
+					for (int kill = 0; kill < 20; kill++)
+					{
+						controller.OnUnitDied(null, null, null);
+					}
+					controller.FinishMission(new MissionResult { win = false });
+					TestGame.RunUntil(() => State.ActiveMissionID == null, 5);
 				}
 				finally
 				{
 					controller.Destroy();
 				}
-				Assert.Equal(20, State.endlessModeScoreFromLastCheckpoint);
-				Assert.Equal(20, State.endlessModeHiScore);
-				Assert.False(endless.CanPlayNow(Env.serverTime.UtcNow));
+				Assert.Equal(2, State.endlessModeFloorFromLastCheckpoint);
+				Assert.Equal(1300, State.endlessModeHiScore);
+				Assert.Equal(sc + 500, State.Inventory.SoftCurrency);
 
-				// Resetting the cooldown, as the endless panel does it, costs its hc price.
+				// The endless panel's reset button ends the cooldown for its hc price.
 				long hc = State.Inventory.HardCurrency;
-				int cost = Rules.consts.getEndlessModeTimeUnlock;
-				bool reset = false;
-				Env.cgs.SendCmd_resetEndlessCooldown(new ResetEndlessCooldownCmdParams(), response =>
-				{
-					endless.ResetCooldown(cost);
-					reset = true;
-				});
-				TestGame.RunUntil(() => reset, 5);
-				Assert.True(endless.CanPlayNow(Env.serverTime.UtcNow));
+				GameObject panel = new GameObject("EndlessPanel");
+				panel.SetActive(false);
+				panel.AddComponent<CampaignScreenSidePanelEndlessMode>().OnResetCooldownClicked();
+				TestGame.RunUntil(() => endless.CanPlayNow(Env.serverTime.UtcNow), 5);
 				Assert.Equal(hc - 10, State.Inventory.HardCurrency);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}

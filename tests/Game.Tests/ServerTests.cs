@@ -109,11 +109,16 @@ namespace Game.Tests
 				Assert.Equal(0, EngineHost.ExceptionCount);
 				Assert.Equal(1, answered);
 
-				// During a mission the exception goes up to the crash reporter.
+				// During a mission the exception goes up to the crash reporter; the command after it
+				// is answered on the next frame.
 				Env.netflow.DisableExceptionsHandling();
 				Env.cgs.SendCmd_leaderboardsSync(new Cmd_leaderboardsSync.Request.Parameters(), response => { throw new InvalidOperationException("listener"); });
+				Env.cgs.SendCmd_leaderboardsSync(new Cmd_leaderboardsSync.Request.Parameters(), response => answered++);
 				EngineHost.RunFrame();
 				Assert.Equal(1, EngineHost.ExceptionCount);
+				Assert.Equal(1, answered);
+				EngineHost.RunFrame();
+				Assert.Equal(2, answered);
 				Env.netflow.EnableExceptionsHandling();
 
 				// Of two unique commands of one domain still waiting, only the last is sent.

@@ -97,29 +97,57 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AGameStartedWithoutTheTutorialAfterOneWithItHasNoneInProgress()
+		{
+			try
+			{
+				TestGame.Boot();
+				Assert.True(TutorialProps.InProgress);
+				TestGame.Quit();
+
+				TestPrefabs.BootWithoutTutorial(null);
+				Assert.False(TutorialProps.AnyTutorialInProgress);
+				Assert.False(TutorialProps.StoreLocked);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
 		public void EverySavedChapterHasItsStepAndNextPassesOverSeekOnlyAndNextChapterOverInterimSteps()
 		{
-			TutorialStepsList list = new TutorialStepsList();
-			foreach (Step chapter in Enum.GetValues(typeof(Step)))
+			try
 			{
-				if (chapter != Step.Invalid && chapter != Step.Interim)
-					Assert.Equal(chapter, list.Seek(chapter).Type);
+				// Some steps read their mission from the reference when the list is made.
+				TestGame.Boot();
+				TutorialStepsList list = new TutorialStepsList();
+				foreach (Step chapter in Enum.GetValues(typeof(Step)))
+				{
+					if (chapter != Step.Invalid && chapter != Step.Interim)
+						Assert.Equal(chapter, list.Seek(chapter).Type);
+				}
+				Assert.Null(list.Seek(Step.Invalid));
+				Assert.Null(list.Next());
+
+				list.Seek(Step.WaitForSomeMissions);
+				Assert.IsType<TutorialStep_Collect_Map>(list.Next());
+
+				list.Seek(Step.Mission_001);
+				Assert.Equal(Step.Interim, list.Next().Type);
+				Assert.IsType<TutorialStep_After_Mission_001>(list.NextChapter());
+
+				// The PvP chapter's last step is followed by the seek-only cheat.
+				list.Seek(Step.PVP);
+				Assert.IsType<TutorialStep_Complete>(list.NextChapter());
+				Assert.IsType<TutorialStep_Completed>(list.Next());
+				Assert.Null(list.Next());
 			}
-			Assert.Null(list.Seek(Step.Invalid));
-			Assert.Null(list.Next());
-
-			list.Seek(Step.WaitForSomeMissions);
-			Assert.IsType<TutorialStep_Collect_Map>(list.Next());
-
-			list.Seek(Step.Mission_001);
-			Assert.Equal(Step.Interim, list.Next().Type);
-			Assert.IsType<TutorialStep_After_Mission_001>(list.NextChapter());
-
-			// The PvP chapter's last step is followed by the seek-only cheat.
-			list.Seek(Step.PVP);
-			Assert.IsType<TutorialStep_Complete>(list.NextChapter());
-			Assert.IsType<TutorialStep_Completed>(list.Next());
-			Assert.Null(list.Next());
+			finally
+			{
+				TestGame.Quit();
+			}
 		}
 
 		/// <summary>
@@ -146,13 +174,14 @@ namespace Game.Tests
 				long medkits = inventory.GetCountableItemCount("medkit");
 
 				Env.contextualTutorial.StartMission();
-				PlayerUnit player = LowOnHealth();
+				LowOnHealth();
 				Assert.Equal(medkits + 1, inventory.GetCountableItemCount("medkit"));
 				Assert.IsType<ContextualTutorialStep_Medkit>(Env.contextualTutorial.GetActiveTutorial());
 
 				Env.contextualTutorial.FinishMission();
 				Assert.Equal(medkits, inventory.GetCountableItemCount("medkit"));
 				Assert.Null(Env.contextualTutorial.GetActiveTutorial());
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{

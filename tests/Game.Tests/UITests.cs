@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Model;
 
@@ -156,6 +155,7 @@ namespace Game.Tests
 		{
 			try
 			{
+				// The dialogs' host (Singleton) starts the sound manager from the game's settings.
 				TestGame.Boot();
 				TestPrefabs.Use(StandardDialogPath, StandardDialogJson);
 				int yes = 0, no = 0;

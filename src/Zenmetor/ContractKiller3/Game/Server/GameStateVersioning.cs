@@ -107,7 +107,8 @@ namespace Zenmetor.ContractKiller3.Game.Server
             {
                 string toVersion = Conversions[version];
                 GameState converted = Converters[toVersion].Convert(gameState, reference);
-                // A save started over is a new state of its own (newest) version: the later steps are not for it.
+                // A save started over is a new state of its own (newest) version: the later steps
+                // are not for it.
                 version = converted == gameState || converted.version == null ? toVersion : converted.version;
                 gameState = converted;
             }
