@@ -1,6 +1,4 @@
 using System;
-using UnityEngine;
-using Zenmetor.ContractKiller3.Controllers;
 using Zenmetor.ContractKiller3.Facebook;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
@@ -11,17 +9,13 @@ namespace Zenmetor.ContractKiller3
 	/// Shows an outfit the player just got and offers to share it on Facebook; onShared tells whether
 	/// it was shared (false when the player just closes the dialog).
 	/// </summary>
-	public class NewPlayerSkinDialog : ModalDialogContent
+	public class NewPlayerSkinDialog : NewItemShareDialog
 	{
 		private const string RESOURCE_PATH = "GUI/Menu/Prefabs/NewPlayerSkinDialog";
 
 		public StoreItemIcon Icon;
 		public LabelLocalization Name;
 		public LabelLocalization Description;
-		public GameObject ShareButton;
-
-		private Story _story;
-		private Action<bool> _onShared;
 
 		public static NewPlayerSkinDialog Create(PlayerBodySkinRef skin, Action<bool> onShared)
 		{
@@ -39,29 +33,8 @@ namespace Zenmetor.ContractKiller3
 			}
 			dialog.Description.nonLocalizedText = skin != null ? Strings.GetString(skin.lid_description) : string.Empty;
 
-			dialog._story = ShareAdapter.SharePlayerSkin(skin);
-			dialog._onShared = onShared;
-			dialog.ShareButton.SetActive(dialog._story != null);
-
-			dialog.Init();
+			dialog.InitShare(ShareAdapter.SharePlayerSkin(skin), onShared);
 			return dialog;
-		}
-
-		public void OnShare()
-		{
-			Action<bool> onShared = _onShared;
-			Story story = _story;
-			_onShared = null;
-			Destroy();
-			Env.fb.ShareWithDialog(story, onShared);
-		}
-
-		public void OnClose()
-		{
-			Action<bool> onShared = _onShared;
-			_onShared = null;
-			Destroy();
-			onShared.InvokeEvent(false);
 		}
 	}
 }

@@ -1,6 +1,4 @@
 using System;
-using UnityEngine;
-using Zenmetor.ContractKiller3.Controllers;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Localization;
 
@@ -10,7 +8,7 @@ namespace Zenmetor.ContractKiller3.Facebook
 	/// Shows a weapon the player just got and offers to share it on Facebook; onShared tells whether
 	/// it was shared (false when the player just closes the dialog).
 	/// </summary>
-	public class NewWeaponDialog : ModalDialogContent
+	public class NewWeaponDialog : NewItemShareDialog
 	{
 		private const string RESOURCE_PATH = "GUI/Menu/Prefabs/NewWeaponDialog";
 
@@ -19,10 +17,6 @@ namespace Zenmetor.ContractKiller3.Facebook
 		public ItemStarsPlate StarsPlate;
 		public LabelLocalization Name;
 		public LabelLocalization Power;
-		public GameObject ShareButton;
-
-		private Story _story;
-		private Action<bool> _onShared;
 
 		public static NewWeaponDialog Create(PlayerWeaponRef weapon, Action<bool> onShared)
 		{
@@ -38,30 +32,8 @@ namespace Zenmetor.ContractKiller3.Facebook
 			dialog.Name.nonLocalizedText = Strings.GetString(weapon.lid);
 			dialog.Power.nonLocalizedText = weapon.power.ToShortString();
 
-			dialog._story = ShareAdapter.ShareWeapon(weapon);
-			dialog._onShared = onShared;
-			// Sharing is offered only when there is a story to share.
-			dialog.ShareButton.SetActive(dialog._story != null);
-
-			dialog.Init();
+			dialog.InitShare(ShareAdapter.ShareWeapon(weapon), onShared);
 			return dialog;
-		}
-
-		public void OnShare()
-		{
-			Action<bool> onShared = _onShared;
-			Story story = _story;
-			_onShared = null;
-			Destroy();
-			Env.fb.ShareWithDialog(story, onShared);
-		}
-
-		public void OnClose()
-		{
-			Action<bool> onShared = _onShared;
-			_onShared = null;
-			Destroy();
-			onShared.InvokeEvent(false);
 		}
 	}
 }
