@@ -4,6 +4,7 @@ using UnityEngine;
 using Zenmetor.AOps;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.Localization;
 
 /// <summary>
 /// The boot of the game itself: the services in the order their StartUps need, then the reference and the game
@@ -88,10 +89,31 @@ public static partial class Env
 	{
 		play.reference.ParsePatchingSchedule(ReferenceReader.ReadDefaultOfflineOverride());
 
-		// The offline build has no server that keeps the player's state: each start begins a new one.
 		store = new StoreRules();
 		GameStateFactory.GameStateVersion = GameStateVersioning.VERSION_5_0_2;
-		play.AssignGameState(GameStateFactory.CreateInitial(play.reference));
+		StartSession();
+	}
+
+	/// <summary>
+	/// The server (the offline proxy in the offline build) sends the player's state; its reply replaces the game
+	/// state, converted to the newest version.
+	/// </summary>
+	static void StartSession()
+	{
+		Cmd_startSession session = new Cmd_startSession(new Cmd_startSession.Request.Parameters { locale = Strings.Locale });
+		session.OnResponse = response =>
+		{
+			play.AssignGameState(response.data);
+			OnGameStateLoaded();
+		};
+		cgs.Send(session);
+	}
+
+	/// <summary>
+	/// The game state is there: the services that read it start, then the packs.
+	/// </summary>
+	static void OnGameStateLoaded()
+	{
 		player.Init(play.reference, play.rules.gameState);
 		flags.Set(EnvFlags.PlayStateLoaded);
 

@@ -61,6 +61,7 @@ public static partial class Env
 		Online = props.Online;
 		// An offline build plays against the game's own offline proxy instead of the server.
 		flags.Set(EnvFlags.UsesOfflineProxy, !Online);
+		flags.Set(EnvFlags.SaveProgressionInOfflineBuild, props.SaveProgressionInOfflineBuild);
 		ids = new IDs();
 		// With no server there is no A/B-tested reference: the one in use is the offline config.
 		ids.abTestingReferenceURL = props.DefaultOfflineConfigPath;

@@ -12,8 +12,9 @@ namespace Services
 	/// Carries the server commands: Env.cgs hands each command over, and the netflow sends them one at a
 	/// time, in order, through the cloud client (Env.gluon) and gives each its reply. In the offline build
 	/// (EnvFlags.UsesOfflineProxy) no command leaves the client: the offline proxy answers them, one frame
-	/// later, from the client's own rules. The netflow also runs the longer network operations (an IAP
-	/// purchase), and FlushOperationsQueue waits for everything queued before it.
+	/// later, from the client's own rules, and keeps the player's state after them. The netflow also runs
+	/// the longer network operations (an IAP purchase), and FlushOperationsQueue waits for everything
+	/// queued before it.
 	/// A command that gets no reply is resolved: with the auto resolver on, a Directive gets its default
 	/// reply and the other commands are sent again a few times; with the auto resolver off (a dialog waits
 	/// for the reply), or when that fails, Env.networkWatchdog shows the error and the game restarts.
@@ -191,7 +192,7 @@ namespace Services
 
 		/// <summary>
 		/// Answers the commands queued before this frame, in order; those their listeners queue are
-		/// answered next frame.
+		/// answered next frame. Then the offline proxy stores the state the commands left.
 		/// </summary>
 		private void AnswerOffline()
 		{
@@ -214,9 +215,27 @@ namespace Services
 				else
 				{
 					Cmd asked = cmd;
-					Deliver(() => HandleResponse(asked, _offlineProxy.Answer(asked)));
+					Deliver(() => AnswerOffline(asked));
 				}
 			}
+			_offlineProxy.StoreState();
+		}
+
+		/// <summary>
+		/// A command the offline proxy has no answer for goes as one the server doesn't answer: it waits
+		/// at the head of the queue to be sent again, and fails when the auto resolver gives up on it.
+		/// </summary>
+		private void AnswerOffline(Cmd cmd)
+		{
+			string answer = _offlineProxy.Answer(cmd);
+			if (answer == null)
+			{
+				_queue.Insert(0, cmd);
+				_sentCmd = cmd;
+				OnNoResponse("the offline proxy has no answer");
+				return;
+			}
+			HandleResponse(cmd, answer);
 		}
 
 		#endregion

@@ -277,6 +277,40 @@ namespace Game.Tests
 		#region Ranks and joining
 
 		[Fact]
+		public void TheOfflineServerSellsTheClanAnItemForItsPriceAndRefusesToKickTheLeader()
+		{
+			Boot();
+			try
+			{
+				NewClan(Member("officer", ClanMemberState.Rank.Officer));
+				ClanInventoryData inventory = Env.clan.rules.GetClanState().clanInventory;
+				StoreItemRef part = Env.play.reference.Get<StoreItemRef>("si_clan_part_01");
+				long sc = Env.play.rules.SoftCurrency;
+
+				// The clan store's purchase: the server takes it at the item's price, not at another.
+				Env.clan.inventoryRules.BuyClanItem(part, CountableItemType.sc, 99, false);
+				Env.clan.inventoryRules.BuyClanItem(part, CountableItemType.sc, 100, false);
+				TestGame.RunUntil(() => inventory.GetCountableItemsCount("clan_part_01") > 0, 5);
+				EngineHost.RunFrame();
+				Assert.Equal(1, inventory.GetCountableItemsCount("clan_part_01"));
+				Assert.Equal(sc - 100, Env.play.rules.SoftCurrency);
+
+				List<RemoveFromClanCmdResponse.Status> kicks = new List<RemoveFromClanCmdResponse.Status>();
+				Env.clan.KickFromClan("me", kicks.Add);
+				Env.clan.KickFromClan("officer", kicks.Add);
+				TestGame.RunUntil(() => kicks.Count == 2, 5);
+				Assert.Equal(new[] { RemoveFromClanCmdResponse.Status.CannotRemoveLeader, RemoveFromClanCmdResponse.Status.Success }, kicks);
+				Assert.NotNull(Env.clan.rules.GetMember("me"));
+				Assert.Null(Env.clan.rules.GetMember("officer"));
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				Quit();
+			}
+		}
+
+		[Fact]
 		public void RanksDecideWhoMayPromoteDemoteKickAndHandingOverTheLeadMakesTheOldLeaderAnOfficer()
 		{
 			Boot();

@@ -258,9 +258,9 @@ namespace Game.Tests
 				Assert.Equal(tc + 20, State.Inventory.ThirdCurrency);
 				// The bot is beaten: the next find goes to the server.
 				Assert.Null(Rules.GetCurrentWalledGardenBot());
-				// No PvP event runs offline (the leaderboards sync lists none): no event points.
-				Assert.Equal(string.Empty, State.PlayerData.CurrentEventName);
-				Assert.Equal(0, State.AP);
+				// The weekly PvP event runs: the win's event points.
+				Assert.Equal("pvp_event_1", State.PlayerData.CurrentEventName);
+				Assert.Equal(10, State.AP);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
@@ -302,28 +302,106 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// Finds an opponent through the PvP panel's server search and duels it as the matchup screen
+		/// and the level call Env.play; returns the answer to findOpponent.
+		/// </summary>
+		static Cmd_findOpponent.Response Duel(bool win)
+		{
+			long sc = State.Inventory.SoftCurrency;
+			int price = Rules.GetPvpFindPrice();
+			Cmd_findOpponent.Response found = null;
+			Env.play.FindOpponent(null, CountableItemType.sc, price, false, response => found = response);
+			TestGame.RunUntil(() => found != null, 5);
+			Assert.Equal(sc - price, State.Inventory.SoftCurrency);
+			Assert.Same(found.duelData, State.ActiveDuelData);
+
+			OpponentStatsPVP bot = found.opponentStats;
+			PrototypeGame.Mission = MissionDescriptor.CreatePVP(new BaseDescriptor(found.duelData.opponentRoomSetId, bot.baseData.UnitSetId, new List<BaseUpgradeRef>(), bot.level),
+				bot.opponentSkin, bot.sniperPower, bot.assaultPower, bot.supportDrone, bot.equippedSupportDroneWeapons, false, 0, 0);
+			bool started = false;
+			Env.play.StartDuel(null, false, () => started = true);
+			TestGame.RunUntil(() => started, 5);
+			InGameplay(() =>
+			{
+				Env.play.FinishDuel(new MissionResult { win = win });
+				TestGame.RunUntil(() => State.ActiveDuelData == null, 10);
+			});
+			return found;
+		}
+
 		[Fact]
-		public void FindOpponentOfflineFindsNobodyAndChargesNothing()
+		public void TheServerSearchFindsABotWhoseDuelWonAndLostGivesItsRewards()
 		{
 			Boot();
 			try
 			{
-				// With the walled-garden bots beaten, a find goes to the server: offline, nobody is found.
+				// With the walled-garden bots beaten and a sniper and an assault rifle (as the tutorial
+				// leaves the player), a find goes to the server: offline, one of the reference's bots is
+				// found, for the find price (10 sc).
 				State.TutorialData.SetCurrentStep(TutorialData.Step.Completed);
 				State.PlayerData.CompletedMissions_02.Add(new CompletedMissionData("pvp_bot_1"));
+				State.Inventory.AddWeapon("w_assault_01");
+				State.Inventory.EquipWeapon("w_assault_01");
 				Assert.Null(Rules.GetCurrentWalledGardenBot());
 				State.consecutivePvpFinds = 1;
+				int energy = State.PlayerData.EnergyBars;
 				long sc = State.Inventory.SoftCurrency;
 
-				Cmd_findOpponent.Response answer = null;
-				Env.play.FindOpponent(null, CountableItemType.sc, Rules.GetPvpFindPrice(), false, response => answer = response);
-				TestGame.RunUntil(() => answer != null, 5);
+				Cmd_findOpponent.Response bot = Duel(true);
 
-				Assert.Null(answer.opponentStats);
-				Assert.Null(answer.duelData);
-				Assert.Equal(sc, State.Inventory.SoftCurrency);
-				Assert.Equal(1, State.consecutivePvpFinds);
-				Assert.Null(State.ActiveDuelData);
+				// The bot mirrors the player, with the player's weapon power for its room set's range.
+				Assert.Equal("static_bot_1", bot.botData.botId);
+				Assert.Equal("Viper", bot.opponentStats.name);
+				bool longRange = Env.play.reference.Get<BaseRoomSetRef>(bot.duelData.opponentRoomSetId).GetMissionRoomSetType() == RoomWaveSet.RoomSetType.LongRange;
+				Assert.Equal(longRange ? Rules.GetPowerForMatchLongRange() : Rules.GetPowerForMatchShortRange(), bot.botData.botPower);
+				// Won: the duel's 3 victory points, the tier-1 PvP drop (500 sc) and the weekly event's points.
+				Assert.Equal(3, State.pvpWinPoints);
+				Assert.Equal(sc - 10 + 500, State.Inventory.SoftCurrency);
+				Assert.Equal(10, State.AP);
+				Assert.Equal(1, State.PlayerData.Wins);
+				Assert.Equal(energy - 1, State.PlayerData.EnergyBars);
+
+				// Lost, after a free find (a started duel starts the prices over): no victory points or drop,
+				// the event's points for a loss.
+				Duel(false);
+				Assert.Equal(3, State.pvpWinPoints);
+				Assert.Equal(sc - 10 + 500, State.Inventory.SoftCurrency);
+				Assert.Equal(12, State.AP);
+				Assert.Equal(1, State.PlayerData.Loses);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void AWonChallengeDuelGivesItsVictoryPointsAndTheDropOfItsBaseTierAndALostOneTakesPoints()
+		{
+			Boot();
+			try
+			{
+				long tc = State.Inventory.ThirdCurrency;
+				int energy = State.PlayerData.EnergyBars;
+				foreach (bool win in new[] { true, false })
+				{
+					// The challenge screen starts it against a tier-1 base; the level ends it.
+					bool started = false;
+					Env.play.StartChallengeDuel("rival", null, 1f, () => started = true);
+					TestGame.RunUntil(() => started, 5);
+					PrototypeGame.Mission = MissionDescriptor.CreateChallengeDuel(new BaseDescriptor("base_rooms_1_short", "base_1", new List<BaseUpgradeRef>(), 1),
+						"skin_default", 0, 0, null, new List<SupportDroneWeaponData64>(), false, 0, 0);
+					Env.play.FinishChallengeDuel(new MissionResult { win = win });
+					TestGame.RunUntil(() => State.ActiveChallengeDuelData == null, 10);
+				}
+
+				// Won: 2 points and the tier's drop (100 tc); lost: 1 point off.
+				Assert.Equal(2 - 1, State.pvpWinPoints);
+				Assert.Equal(tc + 100, State.Inventory.ThirdCurrency);
+				Assert.Equal(energy - 2, State.PlayerData.EnergyBars);
+				Assert.Equal(2, State.PlayerData.ChallengesTodayCount);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally

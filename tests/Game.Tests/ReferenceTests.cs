@@ -90,7 +90,8 @@ namespace Game.Tests
 				var reference = Env.play.reference;
 				Assert.Equal(100L, reference.Get<PlayerWeaponRef>("w_sniper_01").power);
 				Assert.Equal(MissionType.boss, reference.Get<MissionRef>("m_ch1_05").mission_type);
-				Assert.Single(reference.patchingSchedule.patches);
+				// The weekend sale and the weekly PvP event.
+				Assert.Equal(2, reference.patchingSchedule.patches.Count);
 			}
 			finally
 			{

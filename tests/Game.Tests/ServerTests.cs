@@ -59,7 +59,8 @@ namespace Game.Tests
 				Assert.Equal(CmdState.PendingForStart, directive.state);
 
 				EngineHost.RunFrame();
-				Assert.Equal(new[] { "startMission OK", "leaderboardsSync 0" }, answers);
+				// The leaderboards sync lists the weekly PvP event.
+				Assert.Equal(new[] { "startMission OK", "leaderboardsSync 1" }, answers);
 				Assert.Equal(CmdState.ReceivedResponse, directive.state);
 
 				EngineHost.RunFrame();
@@ -171,6 +172,70 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// A command of the server's that the offline build has no answer for.
+		/// </summary>
+		class UnknownCmd : Cmd
+		{
+			class Request : CmdRequest
+			{
+				public override string command { get { return "unknownCommand"; } }
+			}
+
+			public bool answered;
+
+			public UnknownCmd()
+			{
+				BuildRequest(new Request());
+			}
+
+			protected override CmdFlow GetFlow()
+			{
+				return CmdFlow.Question;
+			}
+
+			protected override object BuildResponse(string response)
+			{
+				return JSONCodec.Decode<BaseResponse>(response, ServerTypes);
+			}
+
+			protected override void HandleResponse()
+			{
+				answered = true;
+			}
+		}
+
+		[Fact]
+		public void ACommandTheOfflineServerCantAnswerGetsNoReplyAndFailsAsOneTheServerDoesntAnswer()
+		{
+			TestGame.Boot();
+			try
+			{
+				// With the auto resolver off (a dialog waits for the reply), it fails at once.
+				Env.netflow.DisableAutoResolver();
+				UnknownCmd waited = Env.cgs.Send(new UnknownCmd());
+				EngineHost.RunFrame();
+				Assert.Equal(CmdState.Failed, waited.state);
+				Env.netflow.EnableAutoResolver();
+
+				// Otherwise it is asked again, three times, then fails.
+				UnknownCmd cmd = Env.cgs.Send(new UnknownCmd());
+				for (int frame = 0; frame < 3; frame++)
+				{
+					EngineHost.RunFrame();
+					Assert.Equal(CmdState.PendingForStart, cmd.state);
+				}
+				EngineHost.RunFrame();
+				Assert.Equal(CmdState.Failed, cmd.state);
+				Assert.False(waited.answered || cmd.answered);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
 		#endregion
 
 		#region Watchdog
@@ -212,6 +277,36 @@ namespace Game.Tests
 		#endregion
 
 		#region Game state
+
+		[Fact]
+		public void TheOfflineServerKeepsTheStateAcrossARestartAndANewStartOnTheSameDataFolder()
+		{
+			TestGame.Boot();
+			string dataFolder = EngineHost.PersistentDataPath;
+			try
+			{
+				// A weapon bought: the offline server hears of it and keeps the state.
+				Env.play.BuyWeapon(Env.play.reference.Get<StoreItemRef>("si_w_assault_01"), CountableItemType.sc, 500, true);
+				EngineHost.RunFrame();
+				long sc = State.Inventory.SoftCurrency;
+
+				// A soft restart loads the state again: startSession answers with the kept one.
+				Env.Restart();
+				TestGame.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted), 600);
+				Assert.True(State.Inventory.HasWeapon("w_assault_01"));
+
+				// So does the next start of the program on the same data folder.
+				TestGame.Quit();
+				TestGame.Boot(dataFolder);
+				Assert.True(State.Inventory.HasWeapon("w_assault_01"));
+				Assert.Equal(sc, State.Inventory.SoftCurrency);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
 
 		[Fact]
 		public void GameStateRoundTripsThroughJsonWithItsSubclassesByShortName()

@@ -168,18 +168,45 @@ namespace Game.Tests
 		#region Leaderboards
 
 		[Fact]
+		public void TheOfflineServerListsTheEventTheReferenceSchedulesForThisWeek()
+		{
+			TestGame.Boot();
+			try
+			{
+				// The shipped override runs the PvP event every week, from Monday 00:00 UTC to the next.
+				bool synced = false;
+				Env.leaderboards.SyncIfNeeded(() => synced = true);
+				TestGame.RunUntil(() => synced, 5);
+				DateTime now = Env.serverTime.UtcNow;
+				DateTime monday = now.Date.AddDays(-(((int)now.DayOfWeek + 6) % 7));
+
+				LeaderboardInfo info = Env.leaderboards.GetCurrentEventLeaderboardinfo(EventType.PVPEvent);
+				Assert.Equal("pvp_event_1", info.leaderboard);
+				Assert.Equal(monday, info.start);
+				Assert.Equal(monday.AddDays(7), info.end);
+				Assert.Equal("pvp_event_1", Env.play.rules.gameState.PlayerData.CurrentEventName);
+				Assert.Null(Env.leaderboards.GetCurrentEventLeaderboardinfo(EventType.PVPBracketEvent));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
 		public void ASyncedEventIsCurrentWithItsRemainingTimeAndIsGoneOnceItEnds()
 		{
 			TestGame.Boot();
 			try
 			{
-				// The server's sync answer lists the PvP event's leaderboard, ending in a moment.
+				// The server's sync answer lists only the PvP event's leaderboard, ending in a moment.
 				DateTime end = Env.serverTime.UtcNow.AddSeconds(1.5);
 				Env.netflow.cmdResponseReceived += response =>
 				{
 					Cmd_leaderboardsSync.Response sync = response as Cmd_leaderboardsSync.Response;
 					if (sync != null)
 					{
+						sync.activeLeaderboards.Clear();
 						sync.activeLeaderboards.Add(new LeaderboardInfo { leaderboard = "pvp_event_1", leaderboardZenmetorOnName = "pvp_event_1_lb", start = end.AddDays(-1), end = end });
 					}
 				};

@@ -10,18 +10,18 @@ namespace Game.Tests
 	/// </summary>
 	static class TestGame
 	{
-		/// <summary>A fresh scene, time and saved-data folder; Env's flags cleared.</summary>
-		public static void Reset()
+		/// <summary>A fresh scene and time, a new saved-data folder unless one is given; Env's flags cleared.</summary>
+		public static void Reset(string dataFolder = null)
 		{
 			EngineHost.Reset();
-			EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+			EngineHost.PersistentDataPath = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 			Env.flags = new FlagsWrapper<EnvFlags>();
 		}
 
 		/// <summary>Boots the game and runs frames until it has started (the reference, the game state and the packs loaded).</summary>
-		public static void Boot()
+		public static void Boot(string dataFolder = null)
 		{
-			Reset();
+			Reset(dataFolder);
 			new GameObject("Env").AddComponent<EnvComponent>();
 			RunUntil(() => Env.flags.Has(EnvFlags.GameStarted), 600);
 		}

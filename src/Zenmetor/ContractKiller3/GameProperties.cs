@@ -25,6 +25,11 @@ namespace Zenmetor.ContractKiller3
 
 		public bool UseOfflineConfigsOnClient;
 
+		/// <summary>
+		/// The offline build keeps the player's state between starts.
+		/// </summary>
+		public bool SaveProgressionInOfflineBuild;
+
 		public float ServerTimeHourOffset = 0;
 
 		/// <summary>

@@ -2223,7 +2223,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
         }
         
 
-        int GetDuelVictoryPointsCount()
+        public int GetDuelVictoryPointsCount()
         {
             float allInMultiplier = gameState.IsDuelAllIn ? RefUtils.GetFloat(reference, "all_in_pvp_reward_multiplier") : 1.0f;
             return (int)(RefUtils.GetInt(reference, "vp_win") * allInMultiplier);
