@@ -211,7 +211,7 @@ namespace Services
         {
             // Must run before the duel state is used any further, because it reads
             // ActiveDuelData.opponentId.
-            rules.SetBragData(response.mailId, rules.gameState.ActiveDuelData.opponentId, false);
+            rules.SetBragData(rules.gameState.ActiveDuelData.opponentId, response.mailId, false);
 
             // Gameplay is marked as no longer running before rewards are applied.
             Env.flags.Reset(EnvFlags.GameplayRunning);
@@ -379,7 +379,7 @@ namespace Services
 
 			Env.gameAnalytics.IAPS__PURCHASE_CLICKED (analyticsContext);
 
-            // The auto resolver stays disabled for the whole purchase, and EndPurchaise disables
+            // The auto resolver stays disabled for the whole purchase, until EndPurchaise enables
             // it again.
             Env.netflow.DisableAutoResolver();
 
@@ -496,7 +496,7 @@ namespace Services
 
         private void EndPurchaise()
         {
-            Env.netflow.DisableAutoResolver();
+            Env.netflow.EnableAutoResolver();
             DialogWait.HideModal();
         }
 

@@ -155,7 +155,7 @@ namespace Services
 
 		private void ProcessFinishChallengeDuel(float armorSufferedDamage, string opponentSkinId, Cmd_finishChallengeDuel.Response response)
 		{
-			rules.SetBragData(response.mailId, rules.gameState.ActiveChallengeDuelData.opponentId, true);
+			rules.SetBragData(rules.gameState.ActiveChallengeDuelData.opponentId, response.mailId, true);
 			Env.flags.Reset(EnvFlags.GameplayRunning);
 
 			if (Env.qualitySettings.Quality.currentQuality.disableRuntimeAnalytics)

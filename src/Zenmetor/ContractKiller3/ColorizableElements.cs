@@ -28,13 +28,23 @@ namespace Zenmetor.ContractKiller3
 		
 		public List<WidgetGroup> widgetGroups;
 
+		private const float ANIMATION_DURATION = 0.2f;
+
 		/// <summary>
-		/// Colours the first widget group from the first colour group. There is no colour tween
-		/// here, so the colour is set at once whether or not animate is asked for.
+		/// Colours the first widget group from the first colour group: at once, or with animate each
+		/// widget fades to the colour over ANIMATION_DURATION.
 		/// </summary>
 		public void ApplyColor(int colorIndex, bool animate)
 		{
-			ApplyColor(0, colorIndex, 0, false);
+			if (!animate || widgetGroups.Count == 0 || colorGroups.Count == 0 || colorIndex >= colorGroups[0].items.Count)
+			{
+				ApplyColor(0, colorIndex, 0, false);
+				return;
+			}
+			foreach (UIWidget widget in widgetGroups[0].items)
+			{
+				TweenColor.Begin(widget.gameObject, ANIMATION_DURATION, colorGroups[0].items[colorIndex]);
+			}
 		}
 		
 		public void ApplyColor(int colorGroupIndex, int colorIndex, int widgetGroupIndex, bool preserveAlpha)

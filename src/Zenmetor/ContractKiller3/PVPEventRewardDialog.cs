@@ -32,11 +32,12 @@ namespace Zenmetor.ContractKiller3
 			var items = itemIds.Select(s => Env.play.reference.Get<StoreItemRef>(s));
 			var partRewards = items.Where(s => s.item is CraftPartRef && ((CraftPartRef)s.item).IsWeaponPart());
 			// Only the first popup created gets the claim callback: the first part dialog if there
-			// is one, otherwise the main reward dialog.
+			// is one, otherwise the main reward dialog. Its jump to the craft store is offered only
+			// outside a mission's result, whose sequence goes on when the popups are claimed.
 			bool cont = true;
 			foreach (var item in partRewards)
 			{
-				CraftPartRewardDialog.Create(item, cont, cont ? onClaimTapped : null);
+				CraftPartRewardDialog.Create(item, cont && !isResultDialog, cont ? onClaimTapped : null);
 				cont = false;
 			}
 			PVPEventRewardDialog dialog = null;
