@@ -58,7 +58,7 @@ public static partial class Env
 		playhaven = Add(new Playhaven());
 		videoAds = Add(new VideoAds());
 		Add(new MoPubClient());
-		Add(new Services.Adjust());
+		adjust = Add(new Services.Adjust());
 		contextualTutorial = Add(new ContextualTutorial());
 	}
 
@@ -67,6 +67,7 @@ public static partial class Env
 	/// </summary>
 	static partial void StartGame()
 	{
+		GetEnvironment();
 		gluon.Initialize(ids.cgsCode, ids.gameCode, null);
 		gluon.Connect();
 
@@ -94,6 +95,7 @@ public static partial class Env
 		play.AssignGameState(GameStateFactory.CreateInitial(play.reference));
 		player.Init(play.reference, play.rules.gameState);
 		flags.Set(EnvFlags.PlayStateLoaded);
+		gameAnalytics.AssignPlaystate(play.rules.gameState);
 
 		Start(staticData = new StaticData());
 		Start(supplyCollector = new SupplyCollector());
@@ -167,5 +169,27 @@ public static partial class Env
 			_services.Remove(supportDroneTutorial);
 			supportDroneTutorial = null;
 		}
+	}
+
+	/// <summary>
+	/// The environment step: the content pipeline's server says which outside services are on in this environment
+	/// (skipped with SkipDCP); analytics with its throttling by the user's A/B testing parameters, crash reporting and
+	/// attribution start from its answer.
+	/// </summary>
+	static void GetEnvironment()
+	{
+		if (flags.Has(EnvFlags.SkipDCP))
+		{
+			return;
+		}
+		DCPGetEnvironment.Result result = LitJson.JsonMapper.ToObject<DCPGetEnvironment.Result>(
+			Zenmetor.DynamicContentPipeline.DCPServer.GetEnvironment());
+		Debug.Log("Env: environment " + result.environmentState.envId + ", analytics " + result.environmentState.zenmetorAnalyticEnabled
+			+ ", crash reporting " + result.environmentState.crittercismEnabled);
+		gameAnalytics.throttling.Init(System.Linq.Enumerable.ToDictionary(Zenmetor.ABTesting.ABTesting.parameters,
+			p => p.Key, p => p.Value.ToString()));
+		gameAnalytics.UpdateAnalyticState(result);
+		crittercism.UpdateState(result);
+		adjust.Init(result);
 	}
 }

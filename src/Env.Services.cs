@@ -23,4 +23,5 @@ public static partial class Env
 	public static Services.DoMobVideo doMobVideo;
 	public static Services.Fyber fyber;
 	public static RateMe rateMe;
+	public static Services.Adjust adjust;
 }

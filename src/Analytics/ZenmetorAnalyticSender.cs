@@ -156,6 +156,7 @@ namespace Analytics
 					// Falls back to the id saved in PlayerPrefs when player info has none.
 					playerId = PlayerPrefs.GetString("PlayerId", string.Empty);
 				}
+				ZenmetorAnalyticClient.Create(appName, streamName, env, playerId, OnAnalyticsInitialized);
 			}
 		}
 		

@@ -7,8 +7,10 @@ namespace Zenmetor.Crittercism
 {
 	public static class Crittercism
 	{
+		/// <summary>Switches crash reporting on for the app: here only said in the log.</summary>
 		public static void Init(string appId)
 		{
+			Debug.Log("Crittercism: crash reporting on for app " + appId);
 		}
 
 		public static void SetValue(string value, string key)

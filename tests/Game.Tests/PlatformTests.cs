@@ -11,6 +11,7 @@ using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Plugins.AAmazon;
 using Zenmetor.Plugins.AInAppPurchase;
 using Zenmetor.Plugins.AStats;
+using Zenmetor.ZenmetorAnalytic;
 using PackStatus = DLC.AssetBundlePack.Status;
 
 namespace Game.Tests
@@ -185,6 +186,27 @@ namespace Game.Tests
 			return sent;
 		}
 
+		/// <summary>
+		/// Runs the action, then frames until an event that starts with `until` is put on the analytics client's stream;
+		/// gives the events (st1/st2/st3/name) put on it meanwhile.
+		/// </summary>
+		static List<string> Streamed(Action action, string until)
+		{
+			List<string> streamed = new List<string>();
+			Action<string, List<string>> watch = (stream, batch) => streamed.AddRange(batch);
+			ZenmetorAnalyticClient.batchPut += watch;
+			try
+			{
+				action();
+				TestGame.RunUntil(() => streamed.Any(e => e.StartsWith(until)), 300);
+			}
+			finally
+			{
+				ZenmetorAnalyticClient.batchPut -= watch;
+			}
+			return streamed;
+		}
+
 		/// <summary>The environment's answer: the analytics service is off and the throttling is set.</summary>
 		static void AnalyticsEnvironment(Dictionary<string, string> abTesting)
 		{
@@ -193,11 +215,34 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AnEconomyEventWaitsForTheAnalyticsEnvironmentAndGoesOutWithTheABGroup()
+		public void TheBootGetsItsEnvironmentSoCrashReportingIsOnAndTheEventsOfTheBootAndOfAPurchaseReachTheAnalyticsClient()
 		{
-			TestGame.Boot();
+			List<string> boot = Streamed(TestGame.Boot, "APP/GAME_PLAYER_INFO");
 			try
 			{
+				Assert.Equal("offline-crash-reporting-app", Env.crittercism.GetAppId());
+				Assert.Equal(new[] { "APP/GAME_PLAYER_INFO/GAME_PLAYER_INFO" }, boot);
+
+				// The store doesn't pay: the click and the failure go out.
+				List<string> purchase = Streamed(() => Env.play.PurchaseIAP(HardCurrencyIAP, false, null), "IAP/IAP_FAIL");
+				Assert.Equal(new[] { "IAP/IAP_PURCHASE_CLICKED", "IAP/IAP_FAIL" }, purchase.Select(e => e.Substring(0, e.LastIndexOf('/'))));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void WithSkipDCPCrashReportingStaysOffAndAnEconomyEventWaitsForTheAnalyticsEnvironmentThenGoesOutWithTheABGroup()
+		{
+			TestGame.Reset();
+			Env.flags.Set(EnvFlags.SkipDCP);
+			new GameObject("Env").AddComponent<EnvComponent>();
+			TestGame.RunUntil(() => Env.flags.Has(EnvFlags.GameStarted), 600);
+			try
+			{
+				Assert.Equal("disabled", Env.crittercism.GetAppId());
 				Env.ab_group = "group_b";
 				StoreItemRef medkit = Env.play.reference.Get<StoreItemRef>("si_medkit");
 				List<KontagentEvent> sent = Sent(() =>
