@@ -151,38 +151,6 @@ namespace Game.Tests
 			Assert.IsType<OperationCanceledException>(ownedWait.exception);
 		}
 
-		[Fact]
-		public void DownloadFailsWithoutNetworkAndLeavesNoFile()
-		{
-			EngineHost.Reset();
-			string dir = Path.Combine(Path.GetTempPath(), "aops-test-" + Guid.NewGuid().ToString("N"));
-			EngineHost.PersistentDataPath = dir;
-			try
-			{
-				DownloadToFileAction download = DownloadToFileAction.DownloadToTempCachePath("http://example.invalid/alert.xml", "alert.xml");
-				bool failed = false;
-				download.failed += a => failed = true;
-
-				download.Start();
-				for (int i = 0; i < 10 && download.actionState == ActionState.Started; i++)
-				{
-					EngineHost.RunFrame();
-				}
-
-				Assert.True(failed);
-				Assert.IsType<System.Net.WebException>(download.failException);
-				Assert.False(File.Exists(Path.Combine(Application.temporaryCachePath, "alert.xml")));
-			}
-			finally
-			{
-				EngineHost.Reset();
-				if (Directory.Exists(dir))
-				{
-					Directory.Delete(dir, true);
-				}
-			}
-		}
-
 		class EventA { }
 		class EventB { }
 

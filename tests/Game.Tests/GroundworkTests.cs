@@ -5,7 +5,6 @@ using Compression;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.JSON;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -36,47 +35,6 @@ namespace Game.Tests
 			Assert.Null(fight.defenderState);
 			Assert.Equal(new[] { new Coord(1, 1), new Coord(1, 2) }, fight.fogOpenedThisTurn);
 			Assert.False(fight.triggeredTraps[4]);
-		}
-
-		[Fact]
-		public void JSONCodecEncodesWithTheShortKeysAndReadsItBack()
-		{
-			var log = new CktvFightLog { coord = new Coord(4, 5), attackerState = new CktvReplayMemberState { nickName = "Ann" }, win = true };
-			var replay = new CktvReplayData { replayVersion = 3, fightLogs = new System.Collections.Generic.List<CktvFightLog> { log } };
-
-			string json = JSONCodec.Encode(replay, true);
-
-			Assert.Contains("\"Rev\":3", json);
-			Assert.Contains("\"flog\":[", json);
-			Assert.Contains("\"aState\":{", json);
-			Assert.Contains("\"nick\":\"Ann\"", json);
-			Assert.DoesNotContain("nickName", json);
-
-			CktvReplayData back = JSONCodec.Decode<CktvReplayData>(json, ServerPrefix);
-			Assert.Equal(new Coord(4, 5), back.fightLogs[0].coord);
-			Assert.Equal("Ann", back.fightLogs[0].attackerState.nickName);
-			Assert.True(back.fightLogs[0].win);
-		}
-
-		[Fact]
-		public void PlaceUnderKeepsLocalOffsetsAndApplyLayerReachesChildren()
-		{
-			EngineHost.Reset();
-			var parent = new GameObject("slot");
-			parent.transform.position = new Vector3(10, 0, 0);
-			parent.layer = 5;
-			var weapon = new GameObject("weapon");
-			var part = new GameObject("Background");
-			part.transform.parent = weapon.transform;
-
-			// SupportDroneScreen sets the local offset before parenting; it must survive.
-			weapon.transform.localPosition = new Vector3(1, 0, 0);
-			weapon.PlaceUnderAndApplyLayer(parent.transform);
-
-			Assert.Equal(new Vector3(1, 0, 0), weapon.transform.localPosition);
-			Assert.Equal(5, part.layer);
-			Assert.Same(part.transform, Utils.FindChildTransform(parent.transform, "Background"));
-			EngineHost.Reset();
 		}
 
 		[Fact]

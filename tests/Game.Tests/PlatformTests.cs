@@ -129,7 +129,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AReceiptIsKeptUntilTheServerValidationAnswersThenConfirmedAndThePurchaseGiven()
+		public void AReceiptIsKeptUntilTheOfflineProxyAnswersItsValidationCommandThenConfirmedAndThePurchaseGiven()
 		{
 			TestGame.Boot();
 			bool kept = false;

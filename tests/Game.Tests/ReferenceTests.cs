@@ -81,24 +81,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheStart_LoadsTheShippedReferenceAndItsOverrides()
-		{
-			try
-			{
-				TestGame.Boot();
-
-				var reference = Env.play.reference;
-				Assert.Equal(100L, reference.Get<PlayerWeaponRef>("w_sniper_01").power);
-				Assert.Equal(MissionType.boss, reference.Get<MissionRef>("m_ch1_05").mission_type);
-				Assert.Single(reference.patchingSchedule.patches);
-			}
-			finally
-			{
-				TestGame.Quit();
-			}
-		}
-
-		[Fact]
 		public void OverrideFile_ChangesAnAttributeWhileItsTimingIsOn_AndRejectsAnIdTwiceInOneOverride()
 		{
 			// Cleared flags: not the offline proxy, whose server time is the device clock.

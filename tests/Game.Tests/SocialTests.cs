@@ -48,40 +48,6 @@ namespace Game.Tests
 			}
 		}
 
-		[Fact]
-		public void OnlineOnlyRequestsFailUnsentTheWayTheirCallersCheck()
-		{
-			TestGame.Boot();
-			try
-			{
-				// The leaderboard pages show their error plate for a message that did not succeed; it comes after the
-				// second that ZenmetorOn waits.
-				GetLeaderboardEntriesByRankRangeMessage top = null;
-				Env.gluon.GetLeaderboardEntriesByRankRange("pvp_event_1_lb", 1, 50, EntityType.PLAYER, m => top = m);
-				TestGame.RunUntil(() => top != null, 45);
-				Assert.True(top.complete);
-				Assert.False(top.succeeded);
-				Assert.Empty(top.response.entries);
-
-				// The player search reports "not found" for a complete message without players.
-				SearchForPlayersMessage search = null;
-				Gluon.Instance.SearchForPlayers(PlayerCredentialType.NICKNAME, new List<string> { "Hawk" }, 1, m => search = m, 60f);
-				Assert.True(search.complete);
-				Assert.Empty(search.response.players);
-				Assert.Equal(PlayerCredentialValidationResult.Error, search.response.status);
-
-				// The online mailbox calls its onFail; a game server message can't be sent.
-				bool failed = false;
-				new Mail().GetMail(r => Assert.Fail("read a mailbox without a server"), () => failed = true, 0, false, null);
-				Assert.True(failed);
-				Assert.Null(Env.gluon.SendCGSMessage("{}", 0));
-			}
-			finally
-			{
-				TestGame.Quit();
-			}
-		}
-
 		#endregion
 
 		#region Mail

@@ -150,6 +150,31 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void AStepWaitingForItsMissionLetsTheTutorialGoOnOnlyWhenThatMissionStarts()
+		{
+			try
+			{
+				TestGame.Boot();
+				ContinueFrom(Step.Wait_For_Mission_005);
+
+				// The briefing's Fight says which mission starts: the reference names the step's own.
+				GameMessenger.Get<MessageMissionStarted>().Send("m_ch1_01");
+				EngineHost.RunFrame();
+				Assert.Equal(typeof(TutorialStep_Wait_For_Mission_005), Env.tutorial.CurrentStepType);
+
+				GameMessenger.Get<MessageMissionStarted>().Send("m_ch1_05");
+				TestGame.RunUntil(() => Env.tutorial.CurrentStepType != typeof(TutorialStep_Wait_For_Mission_005), 10);
+				Assert.Equal(typeof(TutorialStep_Mission_005), Env.tutorial.CurrentStepType);
+				Assert.Equal(Step.Mission_005, Env.play.rules.gameState.TutorialData.GetCurrentStep());
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
 		/// <summary>
 		/// As after a cheat replaced the game state: the state says chapter, the tutorial goes on from it.
 		/// </summary>
