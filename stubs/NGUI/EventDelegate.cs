@@ -1,15 +1,21 @@
-// Part of the NGUI stand-in: a callback that NGUI components keep in lists (onClick, onChange, onFinished).
+// Part of the NGUI stand-in: a callback that NGUI components keep in lists (onClick, onChange, onFinished). A prefab
+// keeps one as its target component and method name.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
+[System.Serializable]
 public class EventDelegate
 {
 	public delegate void Callback();
 
 	private Callback _callback;
-	private MonoBehaviour _target;
-	private string _methodName;
+	[SerializeField] private MonoBehaviour _target;
+	[SerializeField] private string _methodName;
+
+	public EventDelegate()
+	{
+	}
 
 	public EventDelegate(Callback call)
 	{

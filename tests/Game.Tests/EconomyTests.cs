@@ -125,6 +125,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void WithConfirmationOnAHardCurrencyPurchaseRunsOnlyFromTheDialogsOK()
+		{
+			TestGame.Boot();
+			try
+			{
+				Env.play.SetHcConfirm(true);
+				ItemPackRef pack = Ref<ItemPackRef>("pack_starter");
+
+				BuyFromStore((i, c, p, w) => Env.play.BuyItemPack(pack, c, p, w), pack, CountableItemType.hc, 30);
+				Assert.Equal(50, Inventory.HardCurrency);
+				Assert.Single(UnityEngine.Object.FindObjectsOfType<StandardDialog>());
+
+				GameObject.Find("ButtonOK").GetComponent<UIEventTrigger>().OnClick();
+				NextFrame();
+				Assert.Equal(20, Inventory.HardCurrency);
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<StandardDialog>());
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
 		public void BuyingABodySkinAddsItOnce()
 		{
 			TestGame.Boot();

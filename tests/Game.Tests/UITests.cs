@@ -96,20 +96,6 @@ namespace Game.Tests
 
 	public class UITests
 	{
-		const string StandardDialogPath = "GUI/Common/Prefabs/StandardDialog";
-
-		const string StandardDialogJson =
-			"{'name':'StandardDialog','components':[{'$type':'Zenmetor.ContractKiller3.StandardDialog','Title':'#Title','Text':'#Text'," +
-			"'ButtonGrid':'#Buttons','ButtonOK':'#Buttons/OK','ButtonCancel':'#Buttons/Cancel','ButtonYes':'#Buttons/Yes','ButtonNo':'#Buttons/No'," +
-			"'Button1':'#Buttons/1','Button1Label':'#Buttons/1/Label','Button2':'#Buttons/2','Button2Label':'#Buttons/2/Label'}]," +
-			"'children':[{'name':'Title','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
-			"{'name':'Text','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
-			"{'name':'Buttons','components':[{'$type':'UIGrid'}],'children':[" +
-			"{'name':'OK','components':[{'$type':'UIButton'}]},{'name':'Cancel','components':[{'$type':'UIButton'}]}," +
-			"{'name':'Yes','components':[{'$type':'UIButton'}]},{'name':'No','components':[{'$type':'UIButton'}]}," +
-			"{'name':'1','components':[{'$type':'UIButton'}],'children':[{'name':'Label','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}]}," +
-			"{'name':'2','components':[{'$type':'UIButton'}],'children':[{'name':'Label','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}]}]}]}";
-
 		#region Modal dialogs
 
 		[Fact]
@@ -157,17 +143,15 @@ namespace Game.Tests
 			{
 				// The dialogs' host (Singleton) starts the sound manager from the game's settings.
 				TestGame.Boot();
-				TestPrefabs.Use(StandardDialogPath, StandardDialogJson);
 				int yes = 0, no = 0;
 				StandardDialog dialog = StandardDialog.CreateYesNo("Title", "Sure?", () => yes++, () => no++);
-				WireButtons(dialog);
 				Assert.Equal("Sure?", dialog.Text.currentText);
 				Assert.True(dialog.IsVisible());
 
-				// Only Yes and No are shown: the others can't be pressed.
-				Press(dialog.ButtonOK);
-				Press(dialog.Button1);
-				Assert.Equal(0, yes + no);
+				// Only Yes and No are shown.
+				Assert.False(dialog.ButtonOK.activeSelf);
+				Assert.False(dialog.Button1.activeSelf);
+				Assert.True(dialog.ButtonYes.activeSelf);
 
 				Press(dialog.ButtonNo);
 				Press(dialog.ButtonNo);
@@ -179,7 +163,6 @@ namespace Game.Tests
 
 				int first = 0, second = 0;
 				dialog = StandardDialog.CreateTwoButton("Title", "Which?", () => first++, () => second++, "Left", "Right");
-				WireButtons(dialog);
 				Assert.Equal("Left", dialog.Button1Label.currentText);
 				Assert.Equal("Right", dialog.Button2Label.currentText);
 				Assert.False(dialog.ButtonYes.activeSelf);
@@ -201,9 +184,9 @@ namespace Game.Tests
 			TestGame.Reset();
 			try
 			{
-				Assert.Null(StandardDialog.CreateOK("Title", "No prefab"));
+				Assert.Null(ModalDialog.CreateFrom("Test/NoDialog"));
 
-				TestPrefabs.Use(StandardDialogPath, "{'name':'StandardDialog','components':[{'$type':'UIPanel'}]}");
+				TestPrefabs.Use("GUI/Common/Prefabs/StandardDialog", "{'name':'StandardDialog','components':[{'$type':'UIPanel'}]}");
 				Assert.Null(StandardDialog.CreateOK("Title", "No content"));
 				EngineHost.RunFrame();
 				Assert.Null(GameObject.Find("StandardDialog(Clone)"));
@@ -227,29 +210,10 @@ namespace Game.Tests
 			return dialog.GetComponentInChildren<UIPanel>().depth;
 		}
 
-		/// <summary>
-		/// What the prefab's buttons do in the editor (their onClick calls the dialog's handlers): the NGUI
-		/// stand-in's EventDelegate can't be read from a prefab file.
-		/// </summary>
-		static void WireButtons(StandardDialog dialog)
-		{
-			Wire(dialog.ButtonOK, dialog.OnOK);
-			Wire(dialog.ButtonCancel, dialog.OnCancel);
-			Wire(dialog.ButtonYes, dialog.OnYes);
-			Wire(dialog.ButtonNo, dialog.OnNo);
-			Wire(dialog.Button1, dialog.OnButton1);
-			Wire(dialog.Button2, dialog.OnButton2);
-		}
-
-		static void Wire(GameObject button, EventDelegate.Callback handler)
-		{
-			EventDelegate.Add(button.GetComponent<UIButton>().onClick, handler);
-		}
-
+		/// <summary>A click on the prefab's button: its trigger runs the dialog's handler.</summary>
 		static void Press(GameObject button)
 		{
-			if (button != null)
-				button.GetComponent<UIButton>().OnClick();
+			button.GetComponent<UIEventTrigger>().OnClick();
 		}
 
 		#endregion
