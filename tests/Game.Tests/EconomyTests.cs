@@ -59,6 +59,14 @@ namespace Game.Tests
 			Env.play.TryToBuy(item, currency, price, true, buy);
 		}
 
+		/// <summary>A click on a dialog's buy button, which takes clicks from its fifth frame in the tutorial.</summary>
+		static void Click(StoreBuyButton button)
+		{
+			for (int frame = 0; frame < 5; frame++)
+				NextFrame();
+			button.GetComponent<UIButton>().OnClick();
+		}
+
 		#region Store
 
 		[Fact]
@@ -299,6 +307,27 @@ namespace Game.Tests
 		#region Energy, mystery box, supply
 
 		[Fact]
+		public void AChallengeRefillBoughtInItsDialogGivesTheDaysChallengesBack()
+		{
+			TestGame.Boot();
+			try
+			{
+				Rules.gameState.PlayerData.ChallengesTodayCount = Rules.consts.challengePerDay;
+				RefillChallengesDialog dialog = RefillChallengesDialog.Create();
+
+				Click(dialog.ButtonBuy);
+				NextFrame();
+				Assert.Equal(50 - 10, Inventory.HardCurrency);
+				Assert.Equal(0, Rules.gameState.PlayerData.ChallengesTodayCount);
+				Assert.True(dialog == null);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
 		public void ADuelSpendsEnergyAndAnEnergyItemRestoresIt()
 		{
 			TestGame.Boot();
@@ -425,9 +454,11 @@ namespace Game.Tests
 				Assert.True(failed);
 				Assert.Equal(0, Inventory.FourthCurrency);
 
-				// Accepted in the conversion dialog: 300 sc short, at 100 sc per hc.
+				// Bought from the conversion dialog's button: 300 sc short, at 100 sc per hc.
 				Rules.ConsumeCurrency(CountableItemType.sc, 800);
-				Env.play.BuyWeapon(Ref<StoreItemRef>("si_w_assault_01"), CountableItemType.sc, 500, true);
+				BuyFromStore(Env.play.BuyWeapon, Ref<StoreItemRef>("si_w_assault_01"), CountableItemType.sc, 500);
+				Assert.False(Inventory.HasWeapon("w_assault_01"));
+				Click(UnityEngine.Object.FindObjectOfType<CurrencyConversionDialog>().GetComponentInChildren<StoreBuyButton>());
 				Assert.Equal(0, Inventory.SoftCurrency);
 				Assert.Equal(47, Inventory.HardCurrency);
 				Assert.True(Inventory.HasWeapon("w_assault_01"));
