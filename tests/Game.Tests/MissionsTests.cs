@@ -4,6 +4,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Gameplay;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.GameplayUtils;
@@ -109,6 +110,27 @@ namespace Game.Tests
 				counts[itemId] = State.Inventory.GetCountableItemCount(itemId);
 			}
 			return counts;
+		}
+
+		/// <summary>The PvP panel's find: the next walled-garden bot, found for the PvP find price.</summary>
+		static OpponentStatsPVP FindWalledGardenOpponent()
+		{
+			OpponentStatsPVP opponent = null;
+			Env.play.TryToFindOpponent(
+				(currency, price, withConversion) => Env.play.FindWGOpponent(currency, price, withConversion, found => opponent = found),
+				() => { throw new InvalidOperationException("not enough money"); });
+			TestGame.RunUntil(() => opponent != null, 5);
+			return opponent;
+		}
+
+		/// <summary>The matchup screen's duel with the found bot, won.</summary>
+		static Cmd_finishMission.Response PlayWalledGardenDuel(PVPWalledGardenBotRef bot, OpponentStatsPVP opponent, out DuelData duel)
+		{
+			duel = Rules.CreateWalledGardenDuelData(bot);
+			Rules.StoreDuelData(duel);
+			return PlayMission(MissionDescriptor.CreatePVPWalledGarden(
+				new BaseDescriptorPVP(duel.opponentRoomSetId, opponent.baseData.UnitSetId, new List<BaseUpgradeRef>()),
+				opponent.opponentSkin, opponent.sniperPower, opponent.assaultPower, bot.id), true);
 		}
 
 		#region Campaign
@@ -233,21 +255,14 @@ namespace Game.Tests
 				// The PvP panel: the next walled-garden bot is found, for 10 sc (second find, level 1).
 				PVPWalledGardenBotRef bot = Rules.GetCurrentWalledGardenBot();
 				Assert.Equal("pvp_bot_1", bot.id);
-				OpponentStatsPVP opponent = null;
-				Env.play.TryToFindOpponent(
-					(currency, price, withConversion) => Env.play.FindWGOpponent(currency, price, withConversion, found => opponent = found),
-					() => { throw new InvalidOperationException("not enough money"); });
-				TestGame.RunUntil(() => opponent != null, 5);
+				OpponentStatsPVP opponent = FindWalledGardenOpponent();
 				Assert.Equal(sc - 10, State.Inventory.SoftCurrency);
 				Assert.Equal(2, State.consecutivePvpFinds);
 				Assert.Equal(bot.VP, opponent.victoryPoints);
-				DuelData duel = Rules.CreateWalledGardenDuelData(bot);
-				Rules.StoreDuelData(duel);
 
 				// The matchup screen sends the player against it; the duel is won.
-				Cmd_finishMission.Response answer = PlayMission(MissionDescriptor.CreatePVPWalledGarden(
-					new BaseDescriptorPVP(duel.opponentRoomSetId, opponent.baseData.UnitSetId, new List<BaseUpgradeRef>()),
-					opponent.opponentSkin, opponent.sniperPower, opponent.assaultPower, bot.id), true);
+				DuelData duel;
+				Cmd_finishMission.Response answer = PlayWalledGardenDuel(bot, opponent, out duel);
 
 				Assert.Equal("reward_pvp_win", answer.rewardId);
 				Assert.Equal(energy - 1, State.PlayerData.EnergyBars);
@@ -261,6 +276,39 @@ namespace Game.Tests
 				// No PvP event runs offline (the leaderboards sync lists none): no event points.
 				Assert.Equal(string.Empty, State.PlayerData.CurrentEventName);
 				Assert.Equal(0, State.AP);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void ADuelWonIntoANewLevelShowsItsResultThenTheLevelUpDialogAndThenLeavesTheLevel()
+		{
+			Boot();
+			try
+			{
+				State.TutorialData.SetCurrentStep(TutorialData.Step.Completed);
+				Rules.AddExperience(80, Env.serverTime.UtcNow);
+				PVPWalledGardenBotRef bot = Rules.GetCurrentWalledGardenBot();
+				DuelData duel;
+				PlayWalledGardenDuel(bot, FindWalledGardenOpponent(), out duel);
+				Assert.Equal(2, Rules.GetPlayerLevel());
+
+				// The result first; its continue goes on to the level up, whose continue leaves the level.
+				ResultPVPDialog result = Assert.Single(UnityEngine.Object.FindObjectsOfType<ResultPVPDialog>());
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<LevelUpDialog>());
+				result.transform.Find("ButtonContinue").GetComponent<UIEventTrigger>().OnClick();
+				TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpDialog>() != null, 5);
+				LevelUpDialog levelUp = UnityEngine.Object.FindObjectOfType<LevelUpDialog>();
+				Assert.Equal("2", levelUp.LevelNewLabel.currentText);
+				Assert.Equal("5", levelUp.RewardHc.rewardAmountLabel.currentText);
+				Assert.False(LoadingScreen.Present);
+
+				levelUp.transform.Find("ButtonContinue").GetComponent<UIEventTrigger>().OnClick();
+				TestGame.RunUntil(() => LoadingScreen.Present, 10);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
