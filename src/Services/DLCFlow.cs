@@ -252,6 +252,8 @@ namespace Services
 			}
 			else
 			{
+				// The offline build reads its packs' manifest from the streaming assets.
+				_dlc.SetSuperPack(new SuperPacksProviderOffline().ReadDownloadedSuperPack());
 				packProvider = new ABTestingPacksProviderOffline();
 			}
 			

@@ -32,10 +32,11 @@ namespace Game.Tests
 				TestGame.RunUntil(() => calledBack, 60);
 				Assert.Equal(PackStatus.UpToDate, Env.dlc.dlc.GetPackStatus("pack_loc_en"));
 
+				// A pack that isn't in the build is in no cache either: tried there first, it fails to download.
 				IndexInfo.Error reported = IndexInfo.Error.None;
 				Env.dlc.dlc.OnError += e => reported = e;
 				bool loaded = false;
-				Env.dlc.dlc.Load("pack_extra", () => loaded = true);
+				Env.dlc.dlc.Load("pack_extra", () => loaded = true, false, false, true);
 				for (int i = 0; i < 10; i++)
 				{
 					EngineHost.RunFrame();
@@ -53,18 +54,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void PacksOfTheBuildLoadAtOnceAndOnlyThoseUnloadableAfterLoadAreUnloaded()
+		public void ThePacksToLoadAreLoadedAtBootPacksOfTheBuildLoadAtOnceAndOnlyThoseUnloadableAfterLoadAreUnloaded()
 		{
 			TestGame.Boot();
 			try
 			{
-				// Nothing asked for the base pack at boot; it comes from the build when asked.
+				// The base pack is loaded at boot, from the build; the manifest gives its size and rooms.
 				DLC.DLC dlc = Env.dlc.dlc;
-				Assert.Equal(PackStatus.NotPresent, dlc.GetPackStatus("pack_base"));
+				Assert.Equal(PackStatus.UpToDate, dlc.GetPackStatus("pack_base"));
+				Assert.Equal("pack_base", dlc.GetPackIdWithScene("room_roof"));
+				Assert.Equal(41943040, Env.play.reference.Get<PackRef>("pack_base").size);
 				int calls = 0;
 				dlc.Load("pack_base", () => calls++);
 				Assert.Equal(1, calls);
-				Assert.Equal(PackStatus.UpToDate, dlc.GetPackStatus("pack_base"));
 
 				dlc.Load("pack_loc_en", () => calls++);
 				Assert.Equal(2, calls);

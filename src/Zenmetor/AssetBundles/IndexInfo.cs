@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 
 namespace Zenmetor.AssetBundles
 {
@@ -8,9 +10,10 @@ namespace Zenmetor.AssetBundles
 	/// the cache or downloaded. The outcome is reported through onSuccess (with whether a newer
 	/// version was fetched) or onFail; a failed download first asks onDownloadingFailed what to do.
 	/// This build fetches nothing. Its packs ship no bundles: with asset bundles off in the game's
-	/// settings, a pack's content is in the game's Resources, so every index counts as cached and
-	/// loads at once with no bundle to fetch. With bundles on, nothing has ever been cached, and a
-	/// download fails with VersionNotFound.
+	/// settings, the content of the packs in the build (packs_in_binary) is in the game's Resources,
+	/// so their index counts as cached and loads at once with no bundle to fetch; any other pack
+	/// can't be had. With bundles on, nothing has ever been cached, and a download fails with
+	/// VersionNotFound.
 	/// </summary>
 	public class IndexInfo
 	{
@@ -166,7 +169,7 @@ namespace Zenmetor.AssetBundles
 
 		private bool IsCached()
 		{
-			return !Env.props.UseAssetBundles;
+			return !Env.props.UseAssetBundles && Services.DLCFlow.GetAllPacksFromBinary().Contains(Path.GetFileNameWithoutExtension(_urls[0]));
 		}
 
 		/// <summary>
