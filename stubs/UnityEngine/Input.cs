@@ -1,14 +1,59 @@
-// Part of the engine stand-in (UnityEngine): input. Nothing is ever pressed or touched.
+// Part of the engine stand-in (UnityEngine): input. Nothing is touched; a key is pressed only by a call to PressKey, as a
+// device would press it.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public static class Input
 	{
-		public static bool GetKey(KeyCode key) { return false; }
+		// the frame in which each pressed key went down
+		static readonly Dictionary<KeyCode, int> _downFrames = new Dictionary<KeyCode, int>();
+
+		/// <summary>
+		/// Not an engine member: presses the key for one frame, as a device would. GetKeyDown and GetKey answer true in
+		/// the frame that runs now (or next, between frames), GetKeyUp in the frame after it, when the key is released.
+		/// </summary>
+		public static void PressKey(KeyCode key)
+		{
+			_downFrames[key] = Time.frameCount;
+		}
+
+		public static bool GetKey(KeyCode key) { return IsInFrameOfPress(key, 0); }
 		public static bool GetKey(string name) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return IsInFrameOfPress(key, 0); }
 		public static bool GetKeyDown(string name) { return false; }
-		public static bool GetKeyUp(KeyCode key) { return false; }
+		public static bool GetKeyUp(KeyCode key) { return IsInFrameOfPress(key, 1); }
 		public static bool GetKeyUp(string name) { return false; }
+
+		// a press is dropped once its two frames are over, or when the engine's frames began again (a reset)
+		static bool IsInFrameOfPress(KeyCode key, int framesAfterDown)
+		{
+			int down;
+			if (!_downFrames.TryGetValue(key, out down))
+			{
+				return false;
+			}
+			int frames = Time.frameCount - down;
+			if (frames < 0 || frames > 1)
+			{
+				_downFrames.Remove(key);
+				return false;
+			}
+			return frames == framesAfterDown;
+		}
+
+		static bool AnyKeyDown()
+		{
+			foreach (KeyCode key in new List<KeyCode>(_downFrames.Keys))
+			{
+				if (IsInFrameOfPress(key, 0))
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
 		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
 		public static bool GetMouseButtonUp(int button) { return false; }
@@ -18,8 +63,8 @@ namespace UnityEngine
 		public static float GetAxis(string axisName) { return 0f; }
 		public static float GetAxisRaw(string axisName) { return 0f; }
 
-		public static bool anyKey { get { return false; } }
-		public static bool anyKeyDown { get { return false; } }
+		public static bool anyKey { get { return AnyKeyDown(); } }
+		public static bool anyKeyDown { get { return AnyKeyDown(); } }
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
 		public static int touchCount { get { return 0; } }
 		public static Touch[] touches { get { return new Touch[0]; } }

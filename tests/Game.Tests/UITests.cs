@@ -198,6 +198,38 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void TheBackKeyPressesTheOpenDialogsNoAndWithNothingOpenAsksToQuit()
+		{
+			TestGame.Boot();
+			try
+			{
+				int noes = 0;
+				StandardDialog.CreateYesNo("Title", "Sure?", () => Assert.Fail("yes pressed"), () => noes++);
+				PressBack();
+				Assert.Equal(1, noes);
+				Assert.Null(GameObject.Find("StandardDialog(Clone)"));
+
+				PressBack();
+				StandardDialog prompt = UnityEngine.Object.FindObjectOfType<StandardDialog>();
+				Assert.Equal("Exit Game", prompt.Title.nonLocalizedText);
+				Press(prompt.Button1);
+				Assert.True(EngineHost.QuitRequested);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		/// <summary>The device's back key, pressed and released: the game acts on the release.</summary>
+		static void PressBack()
+		{
+			Input.PressKey(KeyCode.Escape);
+			EngineHost.RunFrame();
+			EngineHost.RunFrame();
+		}
+
 		static ModalDialog NewDialog(string name)
 		{
 			ModalDialog dialog = new GameObject(name).AddComponent<ModalDialog>();
