@@ -93,6 +93,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheReferencesNamesReadInEveryShippedLocale()
+		{
+			TestGame.Boot();
+			try
+			{
+				foreach (string locale in new[] { "en", "de" })
+				{
+					Strings.Locale = locale;
+					foreach (StoreItemRef item in Env.play.reference.GetAll<StoreItemRef>())
+					{
+						if (!string.IsNullOrEmpty(item.Get_lid()))
+							Assert.NotEqual(item.Get_lid(), Env.play.GetLocalizedName(item));
+					}
+				}
+				Assert.Equal("Medikit", Env.play.GetLocalizedName(Env.play.reference.Get<StoreItemRef>("si_medkit")));
+			}
+			finally
+			{
+				Strings.Locale = "en";
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
 		public void TextThatDoesNotFitItsArgumentsIsShownUnformatted()
 		{
 			EngineHost.Reset();
