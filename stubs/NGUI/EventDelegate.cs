@@ -1,5 +1,5 @@
 // Part of the NGUI stand-in: a callback that NGUI components keep in lists (onClick, onChange, onFinished). A prefab
-// keeps one as its target component and method name.
+// keeps one as its target component and method name: {"_target": "#", "_methodName": "OnOK"}.
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
