@@ -4,8 +4,8 @@
 //    "components": [{"$type": "Zenmetor.ContractKiller3.SomeDialog", "title": "#Title"}],
 //    "children": [{"name": "Title", "components": [{"$type": "UILabel", "text": "..."}]}]}
 // Component fields follow the engine's serialization rules (AssetJson); a reference to an object inside the prefab is
-// written "#path" (the root itself is "#"), one to another asset as its Resources path. The prefab is an asset: its
-// scripts don't run until it is instantiated.
+// written "#path" (the root itself is "#"), one to another asset as its Resources path; a layer may be given by its
+// name. The prefab is an asset: its scripts don't run until it is instantiated.
 using System;
 using Newtonsoft.Json.Linq;
 
@@ -44,7 +44,7 @@ namespace UnityEngine
 		{
 			GameObject go = new GameObject((string)node["name"] ?? name, true);
 			if (node["active"] != null) go.SetActiveSilently((bool)node["active"]);
-			if (node["layer"] != null) go.layer = (int)node["layer"];
+			if (node["layer"] != null) go.layer = node["layer"].Type == JTokenType.String ? LayerMask.NameToLayer((string)node["layer"]) : (int)node["layer"];
 			if (node["tag"] != null) go.tag = (string)node["tag"];
 			Transform t = go.transform;
 			if ((object)parent != null)

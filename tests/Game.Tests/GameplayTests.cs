@@ -385,34 +385,45 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// A player weapon whose bullet is made to hit (the engine stand-in's raycasts hit nothing).
+		/// A box of the layer, with health enough to count every hit.
 		/// </summary>
-		class AimedRifle : PlayerWeapon
+		static Zenmetor.Destructible.Destructible Target(string layer, Vector3 position, float scale)
 		{
-			public DamageResult HitAt(Hitable hitable)
-			{
-				return Damage(hitable, 20f, hitable.transform.position);
-			}
+			var box = new GameObject(layer);
+			box.layer = LayerMask.NameToLayer(layer);
+			box.transform.position = position;
+			box.transform.localScale = scale * Vector3.one;
+			box.AddComponent<BoxCollider>();
+			var target = box.AddComponent<Zenmetor.Destructible.Destructible>();
+			target.totalHP = 100000f;
+			target.Reset();
+			return target;
 		}
 
 		[Fact]
-		public void APlayerWeaponsHitDealsTheDamageOfItsOwnedUpgradeWithinItsSpread()
+		public void APlayersBulletHitsTheNearestColliderOfTheEnemyLayerOnItsLineWithTheDamageOfItsOwnedUpgrade()
 		{
 			Recorder recorder = null;
 			try
 			{
 				recorder = StartMission("m_ch1_02", NoNodes);
 				var owned = new List<WeaponUpgradeRef> { Env.play.reference.Get<WeaponUpgradeRef>("wu_sniper_01_damage_1") };
-				var rifle = new GameObject("Rifle").AddComponent<AimedRifle>();
-				rifle.SetDescriptor(new PlayerWeaponDescriptor("w_sniper_01", owned));
-				var target = new GameObject("Target").AddComponent<Zenmetor.Destructible.Destructible>();
-				target.totalHP = 100000f;
-				target.Reset();
+				PlayerWeapon rifle = WeaponConfigurator.CreatePlayerWeaponInstance(new PlayerWeaponDescriptor("w_sniper_01", owned),
+					GameplayController.PlayerController.Protagonist);
+				Vector3 eye = Camera.main.transform.position;
 
-				rifle.HitAt(target);
+				// On the line of the shot: an ally (the shooter's own layer), a box that reaches the line only
+				// by its scale, and one behind it.
+				var ally = Target("Ally", eye + new Vector3(0, 0, 3), 1f);
+				var near = Target("Enemy", eye + new Vector3(1.2f, 0, 10), 3f);
+				var far = Target("Enemy", eye + new Vector3(0, 0, 20), 1f);
+				rifle.MakeShot(Vector3.forward, 1f);
+
 				// w_sniper_01 deals 100, its first damage upgrade 120, with a 5% spread (a rare critical hit
 				// doubles it).
-				Assert.InRange(100000f - target.hp, 114f, 252f);
+				Assert.InRange(100000f - near.hp, 114f, 252f);
+				Assert.Equal(100000f, ally.hp);
+				Assert.Equal(100000f, far.hp);
 			}
 			finally
 			{
@@ -745,6 +756,9 @@ namespace Game.Tests
 			node.NodeObjectiveType = PlayerNode.ObjectiveType.Bomb;
 			var mark = new GameObject("BombMark");
 			mark.transform.parent = node.transform;
+			mark.transform.localPosition = Vector3.zero;
+			mark.layer = LayerMask.NameToLayer("Bomb");
+			mark.AddComponent<BoxCollider>();
 			mark.AddComponent<Bomb>();
 			return node;
 		}
@@ -765,10 +779,13 @@ namespace Game.Tests
 				Assert.Equal(0, recorder.bombsPlanted);
 
 				// The player arrives (the travel itself waits on the animator, so its message stands in)
-				// and taps the mark (the tap's raycast needs physics, so its message stands in).
+				// and taps the screen: beside the mark nothing happens, on it the planting starts.
 				GameMessenger.Get<MessagePlayerNodeChangeFinished>().Send(bombNode);
 				Assert.True(bomb.CanBeActivated && bomb.gameObject.activeSelf);
-				GameMessenger.Get<MessageBombPlantingStarted>().Send();
+				GameMessenger.Get<MessageTouch>().Send(MessageTouch.Type.Clicked, Vector2.zero);
+				Assert.False(bomb.Activated);
+				Vector3 onMark = Camera.main.WorldToScreenPoint(bomb.transform.position);
+				GameMessenger.Get<MessageTouch>().Send(MessageTouch.Type.Clicked, new Vector2(onMark.x, onMark.y));
 
 				Assert.True(bomb.Activated);
 				Assert.Equal(1, recorder.bombsPlanted);

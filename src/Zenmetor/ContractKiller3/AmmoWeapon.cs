@@ -7,10 +7,10 @@ using Zenmetor.SoundManager;
 namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
-	/// A gun with a clip. A shot uses one round and fires bulletsPerShot bullets, each spread by the
-	/// dispersion and traced against collisionLayerMask; a bullet that hits a Hitable damages its
-	/// destructible. An empty clip reloads for reloadTime, during which the gun can't shoot. Shots of
-	/// an unsilenced gun are heard by everyone (MessageShotOccured).
+	/// A gun with a clip. A shot uses one round and fires bulletsPerShot bullets, each spread within a
+	/// cone of dispersion degrees and traced against collisionLayerMask; a bullet that hits a Hitable
+	/// damages its destructible. An empty clip reloads for reloadTime, during which the gun can't
+	/// shoot. Shots of an unsilenced gun are heard by everyone (MessageShotOccured).
 	/// </summary>
 	public class AmmoWeapon : Weapon
 	{
@@ -104,7 +104,7 @@ namespace Zenmetor.ContractKiller3
 			_shotDamageMultiplier = damageMultiplier;
 			for (int i = 0; i < Mathf.Max(1, bulletsPerShot); ++i)
 			{
-				Vector3 bulletDirection = (direction + Random.insideUnitSphere * dispersion).normalized;
+				Vector3 bulletDirection = (direction + Random.insideUnitSphere * Mathf.Tan(dispersion * Mathf.Deg2Rad)).normalized;
 				RaycastHit hit;
 				if (Physics.Raycast(firingPosition, bulletDirection, out hit, MAX_SHOT_DISTANCE, collisionLayerMask))
 				{
