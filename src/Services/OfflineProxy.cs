@@ -41,6 +41,7 @@ namespace Services
 				{ "fbUpdate", AnswerFBUpdate },
 				{ "buyClanItem", AnswerBuyClanItem },
 				{ "equipClanBaseMap", AnswerEquipClanBaseMap },
+				{ "startEndlessMission", AnswerStartEndlessMission },
 				{ "checkPointEndlessMission", AnswerCheckPointEndlessMission },
 				{ "finishEndlessMission", AnswerFinishEndlessMission },
 			};
@@ -102,6 +103,24 @@ namespace Services
 					response.dropped_store_items.Add(item.id);
 				}
 			}
+			return response;
+		}
+
+		/// <summary>
+		/// A new run, with a draw of its reward index: its score starts at 0, or, with a ticket the
+		/// player can buy, at the score kept for the ticket's floor, whose bands give their rewards.
+		/// </summary>
+		private static object AnswerStartEndlessMission(Cmd cmd)
+		{
+			StartEndlessMissionCmdParams parameters = ((Cmd_startEndlessMission.Request)cmd.request).parameters;
+			EndlessModeRules endless = Rules.GetEndlessModeRules();
+			TicketRef ticket = string.IsNullOrEmpty(parameters.ticketID) ? null : Rules.reference.Find<TicketRef>(parameters.ticketID);
+			StartEndlessMissionCmdResponse response = new StartEndlessMissionCmdResponse();
+			response.endlessModeRewardIndex = UnityEngine.Random.Range(0, PlayRules.EndlessModeRewardIndexDivider);
+			response.rewards = ticket != null && endless.CanBuyTicket(ticket)
+				? endless.GetEndlessModeRewardsForParticipating(0, Rules.gameState.endlessModeHiScorePerFloor[ticket.floor], response.endlessModeRewardIndex)
+				: new List<string>();
+			response.serverTime = Now;
 			return response;
 		}
 

@@ -16,8 +16,9 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The gameplay in a mission of one room that the test builds (the rooms are scenes, which don't exist
-	/// here): the game boots, the gameplay loads its player, the level is reported loaded, and the room's
-	/// guards spawn from the pool and run their own AI.
+	/// here): the game boots, the mission starts as the briefing starts it, its level loader loads the
+	/// level and the gameplay with its player, and the room's enemies spawn from the pool and run their
+	/// own AI.
 	/// </summary>
 	public class GameplayTests
 	{
@@ -72,38 +73,74 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Boots the game and starts the mission in a room of the given nodes, as the level loader does:
-		/// the room is set up from the mission's first wave set, the gameplay loads, and the level is
-		/// reported loaded once the gameplay is. Returns when the gameplay is active.
+		/// Boots the game and starts the mission in a room of the given nodes (PlayMission).
 		/// </summary>
 		static Recorder StartMission(string missionId, Action<GameObject> addNodes, string objectiveParameter = null)
 		{
 			TestGame.Boot();
-			PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>(missionId));
+			MissionDescriptor mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>(missionId));
 			if (objectiveParameter != null)
-				PrototypeGame.Mission.Ref.objective_parameter = objectiveParameter;
-			RoomWaveSet waveSet = PrototypeGame.Mission.Ref.room_wave_sets[0];
+				mission.Ref.objective_parameter = objectiveParameter;
+			var recorder = new Recorder();
+			PlayMission(mission, addNodes);
+			return recorder;
+		}
 
+		/// <summary>
+		/// Starts the mission as the briefing's Fight does (PrototypeGame.Start) and plays the engine's
+		/// part of its load, whose scenes don't exist here: the Loader scene brings the LevelLoader, and
+		/// the room scene that the loader adds, the mission's first room, is made with a player start and
+		/// the given nodes. Returns when the gameplay is active.
+		/// </summary>
+		internal static void PlayMission(MissionDescriptor mission, Action<GameObject> addNodes)
+		{
+			PrototypeGame.Mission = mission;
+			PrototypeGame.Start();
+			TestGame.RunUntil(() => Application.loadedLevelName == Env.props.SKU.Runtime.LOADER_SceneName, 30);
+			new GameObject("LevelLoader").AddComponent<LevelLoader>();
+
+			RoomWaveSet waveSet = mission.Ref.room_wave_sets[0];
+			TestGame.RunUntil(() => Application.loadedLevelName == waveSet.Room, 300);
 			var roomObject = new GameObject(waveSet.Room);
 			var nodes = new GameObject(waveSet.NodeSet);
 			nodes.transform.parent = roomObject.transform;
 			nodes.AddComponent<UnitNodesSet>();
 			Node<PlayerNode>(nodes, "Start", Vector3.zero).Type = PlayerNode.NodeType.Start;
 			addNodes(nodes);
+			roomObject.AddComponent<Room>();
 
-			var room = roomObject.AddComponent<Room>();
-			room.Setup(waveSet);
-			room.Init(true);
-			roomObject.SetActive(false);
-			Level.Instance.UnitsPool.Init(null, PrototypeGame.Mission.Ref.chapter_id, 1, Env.play.reference,
-				new Dictionary<string, EnemyAppearanceRef>());
+			TestGame.RunUntil(() => GameplayController.Present && GameplayController.isGameplayActive, 600);
+		}
 
-			var recorder = new Recorder();
-			new GameObject("Gameplay").AddComponent<GameplayController>();
-			TestGame.RunUntil(() => recorder.gameplayLoaded, 300);
-			GameMessenger.Get<LevelLoadedMessage>().Send();
-			TestGame.RunUntil(() => GameplayController.isGameplayActive, 300);
-			return recorder;
+		/// <summary>
+		/// The player's finger: keeps the view (the protagonist's look, which the shots follow from the
+		/// camera) on the point and holds the trigger until done.
+		/// </summary>
+		internal static void FireAt(Func<Vector3> point, Func<bool> done, int maxFrames)
+		{
+			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, true);
+			for (int frame = 0; !done(); frame++)
+			{
+				if (frame == maxFrames)
+					throw new TimeoutException("not reached in " + maxFrames + " frames");
+				Vector3 eye = Camera.main.transform.position;
+				GameplayController.PlayerController.Protagonist.aimingBehaviour.lookOrientation = Quaternion.LookRotation(point() - eye);
+				EngineHost.RunFrame();
+			}
+			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, false);
+		}
+
+		/// <summary>
+		/// Shoots the unit (at the point of it given) until it is destroyed.
+		/// </summary>
+		internal static void Kill(Unit unit, Func<Vector3> point)
+		{
+			FireAt(point, () => unit.destructible.isDestructed, 900);
+		}
+
+		internal static Vector3 HeadOf(Unit unit)
+		{
+			return unit.transform.Find("Head").position;
 		}
 
 		static void EndMission(Recorder recorder)
@@ -114,7 +151,7 @@ namespace Game.Tests
 			TestGame.Quit();
 		}
 
-		static T Node<T>(GameObject nodes, string name, Vector3 position) where T : UnitNode
+		internal static T Node<T>(GameObject nodes, string name, Vector3 position) where T : UnitNode
 		{
 			var node = new GameObject(name);
 			node.transform.parent = nodes.transform;
@@ -125,7 +162,7 @@ namespace Game.Tests
 		/// <summary>
 		/// A spawn of the room: the guards of the given types on the given nodes.
 		/// </summary>
-		static void Spawn(GameObject nodes, string unitType, params UnitNode[] at)
+		internal static void Spawn(GameObject nodes, string unitType, params UnitNode[] at)
 		{
 			var spawn = new GameObject("Spawn").AddComponent<SS.Action_Spawn>();
 			spawn.transform.parent = nodes.transform;
@@ -136,7 +173,7 @@ namespace Game.Tests
 			}
 		}
 
-		static List<Unit> Enemies
+		internal static List<Unit> Enemies
 		{
 			get { return GameplayController.CurrentRoom.UnitController.Units; }
 		}
@@ -151,7 +188,7 @@ namespace Game.Tests
 			return ((IDebugInfo)unit.messaging).DebugInfo;
 		}
 
-		static void RunFor(float seconds)
+		internal static void RunFor(float seconds)
 		{
 			float end = Time.time + seconds;
 			while (Time.time < end)

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Gameplay;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.GameplayUtils;
@@ -12,8 +12,8 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Campaign missions, PvP duels and the endless mode, offline, through Env.play and the commands the
-	/// screens send. No level is played: a mission is finished the way GameplayController.FinishLevel
-	/// hands its result to Env.play.
+	/// screens send. A mission is played from its start (PrototypeGame.Start, as the screen that starts
+	/// it) in a level its loader loads (GameplayTests.PlayMission), to its finish and result.
 	/// </summary>
 	public class MissionsTests
 	{
@@ -38,50 +38,23 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Stands in for the loaded level of PrototypeGame.Mission while body runs: the gameplay
-		/// controller that Env.play's finish calls read the objective from (made, not run: its load
-		/// needs the level's scenes).
-		/// </summary>
-		static void InGameplay(Action body)
-		{
-			GameObject level = new GameObject("Gameplay");
-			level.SetActive(false);
-			GameplayController controller = level.AddComponent<GameplayController>();
-			ObjectiveController objectives = new GameObject("Objective").AddComponent<ObjectiveController>();
-			FieldInfo instance = typeof(GameplayController).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
-			typeof(GameplayController).GetField("_objectiveController", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controller, objectives);
-			instance.SetValue(null, controller);
-			try
-			{
-				body();
-			}
-			finally
-			{
-				instance.SetValue(null, null);
-			}
-		}
-
-		/// <summary>
-		/// Plays the mission as the screen that starts it and the level that ends it call Env.play;
+		/// Plays the mission from its start in a room with a guard on a post 8 m ahead, as play does;
 		/// returns the offline server's answer to finishMission.
 		/// </summary>
-		static Cmd_finishMission.Response PlayMission(MissionDescriptor mission, bool win)
+		static Cmd_finishMission.Response PlayMission(MissionDescriptor mission, Action<Unit> play)
 		{
-			PrototypeGame.Mission = mission;
-			Env.play.StartMission(mission.Ref.id);
-			EngineHost.RunFrame();
-			Assert.Equal(mission.Ref.id, State.ActiveMissionID);
-
 			Cmd_finishMission.Response answer = null;
 			Action<BaseResponse> listener = response => { if (response is Cmd_finishMission.Response) answer = (Cmd_finishMission.Response)response; };
 			Env.netflow.cmdResponseReceived += listener;
 			try
 			{
-				InGameplay(() =>
-				{
-					Env.play.FinishMission(new MissionResult { win = win });
-					TestGame.RunUntil(() => answer != null && State.ActiveMissionID == null, 10);
-				});
+				GameplayTests.PlayMission(mission, nodes =>
+					GameplayTests.Spawn(nodes, "guard_assault_l1", GameplayTests.Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 8))));
+				// The start went to the server: the mission is active.
+				Assert.Equal(mission.Ref.id, State.ActiveMissionID);
+				Assert.True(Env.flags.Has(EnvFlags.GameplayRunning));
+				play(GameplayTests.Enemies[0]);
+				TestGame.RunUntil(() => answer != null && State.ActiveMissionID == null, 900);
 			}
 			finally
 			{
@@ -90,9 +63,43 @@ namespace Game.Tests
 			return answer;
 		}
 
-		static Cmd_finishMission.Response PlayMission(string missionId, bool win)
+		static void ShootInTheHead(Unit guard)
 		{
-			return PlayMission(MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>(missionId)), win);
+			GameplayTests.Kill(guard, () => GameplayTests.HeadOf(guard));
+		}
+
+		/// <summary>
+		/// The pause menu's forfeit, confirmed: it sends the exit input.
+		/// </summary>
+		static void Forfeit(Unit guard)
+		{
+			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Exit, true);
+		}
+
+		static MissionDescriptor Campaign(string missionId)
+		{
+			return MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>(missionId));
+		}
+
+		/// <summary>
+		/// The mission's result dialog, once the finish has shown it.
+		/// </summary>
+		static ResultPVEDialog ResultDialog()
+		{
+			TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<ResultPVEDialog>() != null, 120);
+			return UnityEngine.Object.FindObjectOfType<ResultPVEDialog>();
+		}
+
+		/// <summary>
+		/// The game is back in the menu scene, out of gameplay and with time running.
+		/// </summary>
+		static void AssertBackInMenu()
+		{
+			TestGame.RunUntil(() => Application.loadedLevelName == Env.props.SKU.Runtime.MENU_SceneName, 120);
+			Assert.False(GameplayController.Present);
+			Assert.False(Env.flags.Has(EnvFlags.GameplayRunning));
+			Assert.Equal(1f, Time.timeScale);
+			Assert.Null(PrototypeGame.Mission);
 		}
 
 		static int Experience()
@@ -114,7 +121,7 @@ namespace Game.Tests
 		#region Campaign
 
 		[Fact]
-		public void WinningAChapterOneMissionGivesTheOfflineRewardAndDropAndUnlocksTheNext()
+		public void AChapterOneMissionWonByShootingItsGuardGivesTheRewardAndDropUnlocksTheNextAndReturnsFromItsResult()
 		{
 			Boot();
 			try
@@ -125,7 +132,7 @@ namespace Game.Tests
 				int energy = State.PlayerData.EnergyBars;
 				Dictionary<string, long> before = Counts(new[] { "si_medkit", "si_frag_grenade", "si_part_drone_01" });
 
-				Cmd_finishMission.Response answer = PlayMission("m_ch1_01", true);
+				Cmd_finishMission.Response answer = PlayMission(Campaign("m_ch1_01"), ShootInTheHead);
 
 				// The offline server gives the mission's win reward and a drop of its drop group.
 				Assert.True(answer.win);
@@ -139,14 +146,26 @@ namespace Game.Tests
 				}
 
 				// Completed; the next mission opens, the one after stays locked; a campaign mission
-				// costs no energy, and the gameplay is over.
+				// costs no energy.
 				Assert.True(Rules.IsMissionCompleted("m_ch1_01"));
 				Assert.False(Rules.IsMissionLocked("m_ch1_02", State.PlayerData.CompletedMissions_02));
 				Assert.True(Rules.IsMissionLocked("m_ch1_03", State.PlayerData.CompletedMissions_02));
 				Assert.Equal(energy, State.PlayerData.EnergyBars);
 				Assert.Equal("m_ch1_01", State.LastPlayedMissionID);
-				Assert.False(Env.flags.Has(EnvFlags.GameplayRunning));
-				Assert.Null(PrototypeGame.Mission);
+				Assert.Null(State.ActiveMissionID);
+
+				// The result dialog shows the win, its reward and the drop; its continue finalizes the
+				// mission, which leaves the level for the menu.
+				ResultPVEDialog dialog = ResultDialog();
+				Assert.True(dialog.WinTitle.activeSelf);
+				Assert.False(dialog.LoseTitle.activeSelf);
+				Assert.Equal("150", dialog.SoftCurrency.nonLocalizedText);
+				Assert.Equal("40", dialog.Experience.nonLocalizedText);
+				Assert.Equal(answer.dropped_store_items.Count, dialog.DroppedItems.GetComponentsInChildren<EventRewardConsumableItemPlate>().Length);
+				EngineHost.RunFrame();
+				Assert.True(GameplayController.Present);
+				dialog.OnContinue();
+				AssertBackInMenu();
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
@@ -156,7 +175,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LosingAMissionGivesTheLoseRewardWithoutDropOrCompletion()
+		public void AForfeitedMissionGivesTheLoseRewardWithoutDropOrCompletion()
 		{
 			Boot();
 			try
@@ -164,7 +183,7 @@ namespace Game.Tests
 				long sc = State.Inventory.SoftCurrency;
 				int xp = Experience();
 
-				Cmd_finishMission.Response answer = PlayMission("m_ch1_01", false);
+				Cmd_finishMission.Response answer = PlayMission(Campaign("m_ch1_01"), Forfeit);
 
 				Assert.False(answer.win);
 				Assert.Equal("reward_m_lose", answer.rewardId);
@@ -173,6 +192,11 @@ namespace Game.Tests
 				Assert.Equal(xp + 5, Experience());
 				Assert.False(Rules.IsMissionCompleted("m_ch1_01"));
 				Assert.True(Rules.IsMissionLocked("m_ch1_02", State.PlayerData.CompletedMissions_02));
+				ResultPVEDialog dialog = ResultDialog();
+				Assert.True(dialog.LoseTitle.activeSelf);
+				Assert.False(dialog.DroppedItems.gameObject.activeSelf);
+				dialog.OnContinue();
+				AssertBackInMenu();
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
@@ -219,7 +243,7 @@ namespace Game.Tests
 		#region PvP
 
 		[Fact]
-		public void WalledGardenDuelIsFoundForThePvpFindPriceAndItsWinSpendsEnergyAndGivesVictoryPoints()
+		public void WalledGardenDuelIsFoundForThePvpFindPriceItsStartSpendsEnergyAndItsLossGivesTheLoseReward()
 		{
 			Boot();
 			try
@@ -227,7 +251,6 @@ namespace Game.Tests
 				State.TutorialData.SetCurrentStep(TutorialData.Step.Completed);
 				State.consecutivePvpFinds = 1;
 				long sc = State.Inventory.SoftCurrency;
-				long tc = State.Inventory.ThirdCurrency;
 				int energy = State.PlayerData.EnergyBars;
 
 				// The PvP panel: the next walled-garden bot is found, for 10 sc (second find, level 1).
@@ -244,23 +267,21 @@ namespace Game.Tests
 				DuelData duel = Rules.CreateWalledGardenDuelData(bot);
 				Rules.StoreDuelData(duel);
 
-				// The matchup screen sends the player against it; the duel is won.
+				// The matchup screen sends the player against it: the start spends a bar of energy. The
+				// player gives up.
 				Cmd_finishMission.Response answer = PlayMission(MissionDescriptor.CreatePVPWalledGarden(
 					new BaseDescriptorPVP(duel.opponentRoomSetId, opponent.baseData.UnitSetId, new List<BaseUpgradeRef>()),
-					opponent.opponentSkin, opponent.sniperPower, opponent.assaultPower, bot.id), true);
+					opponent.opponentSkin, opponent.sniperPower, opponent.assaultPower, bot.id), Forfeit);
 
-				Assert.Equal("reward_pvp_win", answer.rewardId);
+				Assert.False(answer.win);
+				Assert.Equal("reward_pvp_lose", answer.rewardId);
 				Assert.Equal(energy - 1, State.PlayerData.EnergyBars);
-				Assert.Equal(duel.resultSelf.victoryPointsOnWin, State.pvpWinPoints);
-				Assert.Equal(3, State.pvpWinPoints);
-				Assert.Equal(1, State.PlayerData.Wins);
-				Assert.Equal(sc - 10 + 100, State.Inventory.SoftCurrency);
-				Assert.Equal(tc + 20, State.Inventory.ThirdCurrency);
-				// The bot is beaten: the next find goes to the server.
-				Assert.Null(Rules.GetCurrentWalledGardenBot());
-				// No PvP event runs offline (the leaderboards sync lists none): no event points.
-				Assert.Equal(string.Empty, State.PlayerData.CurrentEventName);
-				Assert.Equal(0, State.AP);
+				Assert.Equal(0, State.PlayerData.Wins);
+				Assert.Equal(1, State.PlayerData.Loses);
+				Assert.Equal(sc - 10 + 10, State.Inventory.SoftCurrency);
+				// The bot is still to be beaten.
+				Assert.Equal(bot, Rules.GetCurrentWalledGardenBot());
+				AssertBackInMenu();
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
@@ -373,51 +394,59 @@ namespace Game.Tests
 		#region Endless mode
 
 		[Fact]
-		public void EndlessCheckpointClosesTheFloorAndStartsTheCooldownThatHcResets()
+		public void AnEndlessRunWithATicketIsChargedStartsAgainFromTheTicketsFloorAndScoresItsKillsByHeadshotAndCombo()
 		{
 			Boot();
 			try
 			{
 				EndlessModeRules endless = Rules.GetEndlessModeRules();
-				Assert.True(endless.CanPlayNow(Env.serverTime.UtcNow));
-
-				// 100 regular kills on floor 1 score 10 each; the checkpoint goes to the offline server,
-				// whose answer gives the reward of the 1000 score band (500 sc).
+				DateTime now = Env.serverTime.UtcNow;
+				// An earlier run kept 900 for the ticket's floor 5 and ended on floor 6 with 1200; its
+				// cooldown is over.
+				State.endlessModeLeaderboard = endless.GetEndlessModeLeaderboardName();
+				endless.CheckPoint(900, 5, new List<string>(), now, true, 0);
+				endless.CheckPoint(300, 6, new List<string>(), now, true, 0);
+				endless.ResetCooldown(0);
+				long hc = State.Inventory.HardCurrency;
 				long sc = State.Inventory.SoftCurrency;
-				EndlessModeController controller = new EndlessModeController();
-				try
-				{
-					for (int kill = 0; kill < 100; kill++)
-					{
-						controller.OnUnitDied(null, null, null);
-					}
-					controller.OnCheckPointTriggered();
-					TestGame.RunUntil(() => State.endlessModeFloorFromLastCheckpoint == 1, 5);
-					Assert.Equal(1000, State.endlessModeScoreFromLastCheckpoint);
-					Assert.Equal(1000, State.endlessModeHiScore);
-					Assert.Equal(sc + 500, State.Inventory.SoftCurrency);
-					Assert.False(endless.CanPlayNow(Env.serverTime.UtcNow));
 
-					// The mission ends on floor 2 (15 a kill): its score counts like a checkpoint, with
-					// no band crossed.
-					State.ActiveMissionID = "m_endless_1";
-					for (int kill = 0; kill < 20; kill++)
-					{
-						controller.OnUnitDied(null, null, null);
-					}
-					controller.FinishMission(new MissionResult { win = false });
-					TestGame.RunUntil(() => State.ActiveMissionID == null, 5);
-				}
-				finally
+				// The endless panel starts the run with the floor-5 ticket: the server charges it, and the
+				// run starts again from the ticket's floor with the score kept for it.
+				MissionDescriptor mission = Campaign("m_endless_1");
+				mission.ticket = Env.play.reference.Get<TicketRef>("endless_1_ticket_5");
+				GameplayTests.PlayMission(mission, nodes =>
 				{
-					controller.Destroy();
-				}
-				Assert.Equal(2, State.endlessModeFloorFromLastCheckpoint);
-				Assert.Equal(1300, State.endlessModeHiScore);
+					foreach (float x in new[] { -2f, 2f, 0f })
+						GameplayTests.Spawn(nodes, "guard_assault_l1", GameplayTests.Node<EnemyFiringNode>(nodes, "Post" + x, new Vector3(x, 0, x == 0f ? 12 : 6)));
+				});
+				Assert.Equal("m_endless_1", State.ActiveMissionID);
+				Assert.Equal(hc - 10, State.Inventory.HardCurrency);
+				Assert.Equal(5, State.endlessModeFloorFromLastCheckpoint);
+				Assert.Equal(900, State.endlessModeScoreFromLastCheckpoint);
+
+				// Floor 6 scores as the last floor of the table (3): 20 a kill and 40 more for a headshot,
+				// and the second kill in a row is the first combo (15 more).
+				ShootInTheHead(GameplayTests.Enemies[0]);
+				ShootInTheHead(GameplayTests.Enemies[0]);
+				// The player passes the floor's checkpoint (the travel that reports it is the art's):
+				// 900 + 135 crosses the 1000 band, whose reward is 500 sc, and the cooldown starts.
+				GameMessenger.Get<MessageCheckPointTriggered>().Send();
+				TestGame.RunUntil(() => State.endlessModeFloorFromLastCheckpoint == 6, 10);
+				Assert.Equal(1035, State.endlessModeScoreFromLastCheckpoint);
 				Assert.Equal(sc + 500, State.Inventory.SoftCurrency);
+				Assert.Equal(1200, State.endlessModeHiScore);
+				Assert.False(endless.CanPlayNow(Env.serverTime.UtcNow));
+
+				// The player gives up on floor 7: the run ends with its score, and the game goes back to the
+				// menu.
+				Forfeit(null);
+				AssertBackInMenu();
+				Assert.Null(State.ActiveMissionID);
+				Assert.Equal(7, State.endlessModeFloorFromLastCheckpoint);
+				Assert.Equal(1035, State.endlessModeScoreFromLastCheckpoint);
 
 				// The endless panel's reset button ends the cooldown for its hc price.
-				long hc = State.Inventory.HardCurrency;
+				hc = State.Inventory.HardCurrency;
 				GameObject panel = new GameObject("EndlessPanel");
 				panel.SetActive(false);
 				panel.AddComponent<CampaignScreenSidePanelEndlessMode>().OnResetCooldownClicked();
@@ -427,6 +456,31 @@ namespace Game.Tests
 			}
 			finally
 			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void QuickEndlessKillsRaiseTheComboToItsTopLevelAndAPauseEndsIt()
+		{
+			Boot();
+			EndlessModeController controller = new EndlessModeController();
+			try
+			{
+				// Floor 1: 10 a kill, and 5, 10, 20 for the combo levels; a kill within 3 s of the last
+				// raises the combo, a pause longer than the level's time to decrease (3 s at level 3) ends it.
+				foreach (float pause in new[] { 0f, 1f, 1f, 1f, 1f, 4f })
+				{
+					GameplayTests.RunFor(pause);
+					controller.OnUnitDied(null, null, null);
+				}
+				controller.OnCheckPointTriggered();
+				TestGame.RunUntil(() => State.endlessModeFloorFromLastCheckpoint == 1, 5);
+				Assert.Equal(10 + 15 + 20 + 30 + 30 + 10, State.endlessModeScoreFromLastCheckpoint);
+			}
+			finally
+			{
+				controller.Destroy();
 				TestGame.Quit();
 			}
 		}

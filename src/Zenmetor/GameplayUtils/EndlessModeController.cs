@@ -1,21 +1,25 @@
 using System.Collections.Generic;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Destructible;
 
 namespace Zenmetor.GameplayUtils
 {
 	/// <summary>
 	/// Runs the score of an endless mission: every kill scores by the scoring of the current floor,
-	/// every checkpoint reached closes a floor (its score goes to the server and into the rules,
-	/// with the floor's rewards), and the end of the mission sends the last floor's score with the
-	/// result, then leaves for the menu.
+	/// with its bonuses for a headshot, a consumable (a thrown weapon) and the combo (kills that
+	/// follow each other quickly); every checkpoint reached closes a floor (its score goes to the
+	/// server and into the rules, with the floor's rewards), and the end of the mission sends the
+	/// last floor's score with the result, then leaves for the menu.
 	/// </summary>
 	public class EndlessModeController : Message.ISubscriber, MessageUnitDied.ISubscriber, MessageCheckPointTriggered.ISubscriber
 	{
 		private long _lastHighScore;
 		private int _floor;
 		private long _floorScore;
+		private int _combo;
+		private float _lastKillTime = float.NegativeInfinity;
 
 		public EndlessModeController()
 		{
@@ -37,7 +41,27 @@ namespace Zenmetor.GameplayUtils
 
 		public void OnUnitDied(Unit unit, IWeapon weapon, Hitable hitable)
 		{
-			_floorScore += Env.play.rules.GetEndlessModeRules().CalculateScoreForEndlessModeKill(_floor, 0, false, false);
+			var head = unit != null ? unit.destructible as AIDestructible : null;
+			bool isHeadshot = head != null && hitable != null && head.HeadHitable == hitable;
+			_floorScore += Env.play.rules.GetEndlessModeRules().CalculateScoreForEndlessModeKill(_floor, UpdateCombo(), isHeadshot, weapon is ThrowableWeapon);
+		}
+
+		/// <summary>
+		/// The combo of a kill now: a kill within the next level's time to increase of the last kill
+		/// raises it a level; a pause longer than the current level's time to decrease ends it.
+		/// </summary>
+		private int UpdateCombo()
+		{
+			List<ComboRef> levels = Env.play.rules.GetEndlessModeRules().GetModeRef().combo;
+			float now = UnityEngine.Time.time;
+			float pause = now - _lastKillTime;
+			_lastKillTime = now;
+
+			if (_combo > 0 && pause > levels[_combo - 1].timeToDecrease)
+				_combo = 0;
+			if (_combo < levels.Count && pause <= levels[_combo].timeToIncrease)
+				_combo++;
+			return _combo;
 		}
 
 		public void OnCheckPointTriggered()
@@ -83,6 +107,8 @@ namespace Zenmetor.GameplayUtils
 			{
 				DialogWait.HideModal();
 
+				Env.flags.Reset(EnvFlags.GameplayRunning);
+				PrototypeGame.Mission = null;
 				EndlessModeRules rules = Env.play.rules.GetEndlessModeRules();
 				if (response.status == FinishEndlessMissionCmdResponse.Status.OK)
 				{
