@@ -5,6 +5,7 @@ using Xunit;
 using Zenmetor.Actor;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Drone;
 using Zenmetor.ContractKiller3.Gameplay;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.SentryGun;
@@ -539,18 +540,23 @@ namespace Game.Tests
 		#region Support drone and traps
 
 		[Fact]
-		public void ThePlayersDroneFiresItsMinigunInBurstsBetweenCooldowns()
+		public void ThePlayersEquippedDroneComesIntoTheMissionAndFiresItsMinigunInBurstsBetweenCooldowns()
 		{
 			Recorder recorder = null;
 			try
 			{
-				recorder = StartMission("m_ch1_02", nodes =>
+				// The drone and a minigun, bought and equipped before the mission.
+				TestGame.Boot();
+				Env.store.AddStoreItemGeneric(Env.play.reference.Get<StoreItemRef>("si_drone_01"), false, false, EventSource.Store);
+				Env.store.AddStoreItemGeneric(Env.play.reference.Get<StoreItemRef>("si_dw_minigun_01"), false, false, EventSource.Store);
+				Env.play.rules.EquipItem("dw_minigun_01", Env.play.rules.gameState.Inventory.GetSupportDroneWeapons()[0].Inventory_index);
+				recorder = new Recorder();
+				PlayMission(MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("m_ch1_02")), nodes =>
 					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 20))));
-				var drone = SupportDrone.Create(SupportDrone.Type.PLAYER_DRONE, GameplayController.PlayerController.Protagonist,
-					new SupportDroneData64("drone_01"), new List<SupportDroneWeaponData64> { new SupportDroneWeaponData64("dw_minigun_01", 0) });
-				drone.Activate();
-				Weapon minigun = drone.weapons[0];
 				float activated = Time.time;
+				SupportDrone drone = Assert.Single(UnityEngine.Object.FindObjectsOfType<SupportDrone>());
+				Assert.Same(GameplayController.PlayerController.Protagonist, drone.owner);
+				Weapon minigun = Assert.IsAssignableFrom<Weapon>(Assert.Single(drone.weapons));
 
 				// The guard's alert wakes the drone.
 				Enemies[0].destructible.ReceiveDamage(PlayerGun, new DamageDescription(1f), null);
@@ -618,99 +624,72 @@ namespace Game.Tests
 
 		#region Sentry gun
 
-		/// <summary>
-		/// A sentry turret's body, sounds and coroutine runner, made for the test (the turret's own
-		/// actor is art): a turn takes its rotation time, and the barrels fire at the set interval.
-		/// </summary>
-		class Turret : MonoBehaviour, ISentryGunModel, ISentryGunSoundModel, ICoroutineRunner
-		{
-			public readonly List<Vector3> turns = new List<Vector3>();
-			float _turnLeft;
-			Action _onTurned;
-			float _shotInterval;
-			float _nextShot;
-			Action _onShot;
-
-			public void StartSleep() { _onShot = null; }
-			public void StartIdle() { _onShot = null; }
-			public void StartDeath() { _onShot = null; _onTurned = null; }
-
-			public void Rotate(Vector3 target, float rotationTime, Action onStarted, Action onFinished)
-			{
-				turns.Add(target);
-				_turnLeft = rotationTime;
-				_onTurned = onFinished;
-				if (onStarted != null)
-					onStarted();
-			}
-
-			public void StartShoot(float interval, Action onShot)
-			{
-				_shotInterval = interval;
-				_nextShot = 0f;
-				_onShot = onShot;
-			}
-
-			void Update()
-			{
-				if (_onTurned != null && (_turnLeft -= Time.deltaTime) <= 0f)
-				{
-					Action done = _onTurned;
-					_onTurned = null;
-					done();
-				}
-				if (_onShot != null && (_nextShot -= Time.deltaTime) <= 0f)
-				{
-					_nextShot += _shotInterval;
-					_onShot();
-				}
-			}
-
-			public void Activate() { }
-			public void StartTurning() { }
-			public void EndTurning() { }
-			public void SpinUp() { }
-			public void StartSteadySpin() { }
-			public void StopSteadySpin() { }
-			public void SpinDown() { }
-		}
-
 		[Fact]
-		public void ASentryGunShootsOnceItsTargetingIsCompleteAndStopsWhenKilled()
+		public void TheRoomsSentryGunAndDroneWakeAtItsAlertFireAtThePlayerAndStopWhenShotDown()
 		{
 			Recorder recorder = null;
 			try
 			{
-				recorder = StartMission("m_ch1_02", NoNodes);
-				var sentryRef = Env.play.reference.Get<SentryGunRef>("sentry_gun_l1");
-				var turret = new GameObject("Turret").AddComponent<Turret>();
-				var gun = new GameObject("Minigun").AddComponent<SentryGunWeapon_Minigun>();
-				gun.Init(sentryRef);
-				Vector3 player = GameplayController.PlayerController.AimpointTargeter();
-				var machine = new SentryGunStateMachine_MinigunType(turret, turret, () => player, () => player, sentryRef, gun, turret);
-				machine.Start();
+				EnemyDroneNode flyTo = null;
+				recorder = StartMission("m_ch1_02", nodes =>
+				{
+					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 20)));
+					Spawn(nodes, "sentry_gun_l1", Node<EnemyFiringNode>(nodes, "Turret", new Vector3(-3, 0, 12)));
+					Spawn(nodes, "drone_minigun_l1", Node<EnemyDroneNode>(nodes, "Hover", new Vector3(3, 3, 12)));
+					flyTo = Node<EnemyDroneNode>(nodes, "Hover2", new Vector3(6, 3, 12));
+				});
+				var guard = (BaseAIUnit)Enemies.Find(u => u is BaseAIUnit);
+				var sentry = (SentryGunUnit)Enemies.Find(u => u is SentryGunUnit);
+				var drone = (EnemyDrone)Enemies.Find(u => u is EnemyDrone);
+				PlayerUnit player = GameplayController.PlayerController.Protagonist;
 
-				machine.TriggerEvent(BaseEvent<SentryGunEvents.Alerted>.Instance);
-				Assert.Equal(new[] { player }, turret.turns);
-				// The first turn takes a second, and the barrels spin up for spinup_time (0.5 s).
-				RunFor(1.4f);
-				Assert.Empty(recorder.ShotsOf(gun));
-				// sentry_gun_l1: 600 rounds a minute.
-				RunFor(1f);
-				List<float> shots = recorder.ShotsOf(gun);
-				Assert.InRange(shots.Count, 8, 11);
-				Assert.Equal(0.1f, (shots[shots.Count - 1] - shots[0]) / (shots.Count - 1), 2);
+				// Asleep while the room is quiet.
+				RunFor(2f);
+				Assert.Empty(recorder.ShotsOf(sentry.Weapon));
+				Assert.Empty(recorder.ShotsOf(drone.Weapon));
 
-				machine.TriggerEvent(BaseEvent<SentryGunEvents.Killed>.Instance);
-				int fired = shots.Count;
-				RunFor(3f);
-				Assert.Equal(fired, recorder.ShotsOf(gun).Count);
+				// The guard's alert wakes them. The turret turns to the player (1 s) and spins up (spinup_time
+				// 0.5 s) before it fires at 600 rounds a minute; the drone flies to the room's free drone node.
+				float health = player.destructible.hp;
+				guard.destructible.ReceiveDamage(PlayerGun, new DamageDescription(1f), null);
+				float alerted = Time.time;
+				TestGame.RunUntil(() => recorder.ShotsOf(sentry.Weapon).Count >= 5 && recorder.ShotsOf(drone.Weapon).Count > 0, 300);
+				List<float> turretShots = recorder.ShotsOf(sentry.Weapon);
+				Assert.True(turretShots[0] - alerted >= 1.5f);
+				Assert.InRange((turretShots[4] - turretShots[0]) / 4, 0.08f, 0.12f);
+				Vector3 toPlayer = player.aimPoint - sentry.Model.Head.position;
+				Assert.True(Vector3.Angle(sentry.Model.Head.forward, toPlayer) < 5f);
+				Assert.Same(flyTo, drone.CurrentNode);
+				Assert.True(health - player.destructible.hp >= turretShots.Count + recorder.ShotsOf(drone.Weapon).Count);
+
+				// Shot down, they fire no more and leave the room's enemies.
+				Kill(drone, () => drone.aimPoint);
+				Kill(sentry, () => sentry.aimPoint);
+				int turretFired = recorder.ShotsOf(sentry.Weapon).Count, droneFired = recorder.ShotsOf(drone.Weapon).Count;
+				RunFor(2f);
+				Assert.Equal(turretFired, recorder.ShotsOf(sentry.Weapon).Count);
+				Assert.Equal(droneFired, recorder.ShotsOf(drone.Weapon).Count);
+				Assert.Equal(new Unit[] { drone, sentry }, recorder.died);
+				Assert.Equal(new Unit[] { guard }, Enemies);
+				Assert.False(player.destructible.isDestructed);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
 				EndMission(recorder);
 			}
+		}
+
+		/// <summary>
+		/// Runs the states' routines, as a turret's unit does.
+		/// </summary>
+		class Runner : MonoBehaviour, ICoroutineRunner
+		{
+		}
+
+		static bool Faces(SentryGunModel turret, Vector3 target)
+		{
+			return Vector3.Angle(turret.Head.forward, target - turret.Head.position) < 1f;
 		}
 
 		[Fact]
@@ -721,25 +700,28 @@ namespace Game.Tests
 			{
 				recorder = StartMission("m_ch1_02", NoNodes);
 				var sentryRef = Env.play.reference.Get<SentryGunRef>("sentry_gun_l1");
-				var turret = new GameObject("Turret").AddComponent<Turret>();
+				var body = new GameObject("Turret");
+				body.transform.position = new Vector3(0, 1, 10);
+				var turret = body.AddComponent<SentryGunModel>();
+				turret.Head = body.transform;
 				var gun = new GameObject("Launcher").AddComponent<SentryGunWeapon_Minigun>();
 				gun.Init(sentryRef);
 				Vector3 target = new Vector3(0, 1, 0);
-				var machine = new SentryGunStateMachine_RocketType(turret, turret, () => target, sentryRef, gun, turret);
+				var machine = new SentryGunStateMachine_RocketType(turret, new SentryGunSoundModel(sentryRef, body.transform), () => target,
+					sentryRef, gun, body.AddComponent<Runner>());
 				machine.Start();
 
 				machine.TriggerEvent(BaseEvent<SentryGunEvents.Alerted>.Instance);
 				TestGame.RunUntil(() => recorder.ShotsOf(gun).Count == 1, 90);
-				Assert.Single(turret.turns);
+				Assert.True(Faces(turret, target));
 
 				// The target moves away; the turret turns to its new place (rotation_time, 1 s) and fires there.
 				target = new Vector3(6, 1, 0);
+				float lost = Time.time;
 				machine.TriggerEvent(BaseEvent<SentryGunEvents.LostTarget>.Instance);
-				TestGame.RunUntil(() => turret.turns.Count == 2, 90);
-				Assert.Equal(target, turret.turns[1]);
-				float turned = Time.time;
 				TestGame.RunUntil(() => recorder.ShotsOf(gun).Count == 2, 120);
-				Assert.True(Time.time - turned >= 1f);
+				Assert.True(Time.time - lost >= 1f);
+				Assert.True(Faces(turret, target));
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally

@@ -11,10 +11,11 @@ namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
 	/// The player in a mission. It builds the protagonist (body, health, armour, weapons, the marks of
-	/// the nodes it can go to and its throwable weapons) and reports it loaded; on level load it puts the protagonist on the first room's start node. It turns the
-	/// input into moves between nodes (forward, left, right along the node's links), fire and reload,
-	/// changes rooms as the protagonist enters them, reports the protagonist's death, and at the end
-	/// plays the mission's final sequences one after another.
+	/// the nodes it can go to, its throwable weapons and the equipped support drone) and reports it
+	/// loaded; on level load it puts the protagonist on the first room's start node and sends the
+	/// drone with it. It turns the input into moves between nodes (forward, left, right along the
+	/// node's links), fire and reload, changes rooms as the protagonist enters them, reports the
+	/// protagonist's death, and at the end plays the mission's final sequences one after another.
 	/// </summary>
 	public class PlayerController : MonoBehaviour, Message.ISubscriber, MessageInput.ISubscriber,
 		LevelLoadedMessage.ISubscriber, MessageObjectiveResult.ISubscriber
@@ -23,6 +24,7 @@ namespace Zenmetor.ContractKiller3
 
 		readonly List<PlayerWeapon> _weapons = new List<PlayerWeapon>();
 		PlayerWeapon _currentWeapon;
+		SupportDrone.SupportDrone _supportDrone;
 		bool _fireHeld;
 		float _nextShotTime;
 		bool _finalSequenceStarted;
@@ -88,6 +90,7 @@ namespace Zenmetor.ContractKiller3
 			yield return null;
 
 			LoadWeapons();
+			LoadSupportDrone();
 			PlayerNodeMarks.Create(gameObject);
 			PlayerUsableWeaponController.Create(gameObject, Protagonist);
 
@@ -147,6 +150,18 @@ namespace Zenmetor.ContractKiller3
 				weapon.Hide();
 				_weapons.Add(weapon);
 			}
+		}
+
+		/// <summary>
+		/// The equipped support drone with its equipped weapons; it stays hidden until the level has
+		/// loaded.
+		/// </summary>
+		void LoadSupportDrone()
+		{
+			var inventory = Env.play.rules.gameState.Inventory;
+			if (inventory.HasAnySupportDrone())
+				_supportDrone = SupportDrone.SupportDrone.Create(SupportDrone.SupportDrone.Type.PLAYER_DRONE, Protagonist,
+					inventory.GetSupportDrone(), Env.play.rules.GetEquippedSupportDroneWeaponsData());
 		}
 
 		#endregion
@@ -228,6 +243,12 @@ namespace Zenmetor.ContractKiller3
 			EnterRoom(room);
 			if (start != null)
 				Protagonist.travelingBehaviour.PlaceOnNode(start);
+
+			if (_supportDrone != null)
+			{
+				_supportDrone.Activate();
+				GameMessenger.Get<UnitSpawnedMessage>().Send(UnitSpawnedMessage.Type.PlayerDrone, _supportDrone);
+			}
 		}
 
 		public void OnInput(MessageInput.Type inputType, bool pressed)
