@@ -5,6 +5,7 @@ using Xunit;
 using Zenmetor.Actor;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Drone;
 using Zenmetor.ContractKiller3.Gameplay;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.SentryGun;
@@ -16,8 +17,9 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The gameplay in a mission of one room that the test builds (the rooms are scenes, which don't exist
-	/// here): the game boots, the gameplay loads its player, the level is reported loaded, and the room's
-	/// guards spawn from the pool and run their own AI.
+	/// here): the game boots, the mission starts as the briefing starts it, its level loader loads the
+	/// level and the gameplay with its player, and the room's enemies spawn from the pool and run their
+	/// own AI.
 	/// </summary>
 	public class GameplayTests
 	{
@@ -72,38 +74,74 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Boots the game and starts the mission in a room of the given nodes, as the level loader does:
-		/// the room is set up from the mission's first wave set, the gameplay loads, and the level is
-		/// reported loaded once the gameplay is. Returns when the gameplay is active.
+		/// Boots the game and starts the mission in a room of the given nodes (PlayMission).
 		/// </summary>
 		static Recorder StartMission(string missionId, Action<GameObject> addNodes, string objectiveParameter = null)
 		{
 			TestGame.Boot();
-			PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>(missionId));
+			MissionDescriptor mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>(missionId));
 			if (objectiveParameter != null)
-				PrototypeGame.Mission.Ref.objective_parameter = objectiveParameter;
-			RoomWaveSet waveSet = PrototypeGame.Mission.Ref.room_wave_sets[0];
+				mission.Ref.objective_parameter = objectiveParameter;
+			var recorder = new Recorder();
+			PlayMission(mission, addNodes);
+			return recorder;
+		}
 
+		/// <summary>
+		/// Starts the mission as the briefing's Fight does (PrototypeGame.Start) and plays the engine's
+		/// part of its load, whose scenes don't exist here: the Loader scene brings the LevelLoader, and
+		/// the room scene that the loader adds, the mission's first room, is made with a player start and
+		/// the given nodes. Returns when the gameplay is active.
+		/// </summary>
+		internal static void PlayMission(MissionDescriptor mission, Action<GameObject> addNodes)
+		{
+			PrototypeGame.Mission = mission;
+			PrototypeGame.Start();
+			TestGame.RunUntil(() => Application.loadedLevelName == Env.props.SKU.Runtime.LOADER_SceneName, 30);
+			new GameObject("LevelLoader").AddComponent<LevelLoader>();
+
+			RoomWaveSet waveSet = mission.Ref.room_wave_sets[0];
+			TestGame.RunUntil(() => Application.loadedLevelName == waveSet.Room, 300);
 			var roomObject = new GameObject(waveSet.Room);
 			var nodes = new GameObject(waveSet.NodeSet);
 			nodes.transform.parent = roomObject.transform;
 			nodes.AddComponent<UnitNodesSet>();
 			Node<PlayerNode>(nodes, "Start", Vector3.zero).Type = PlayerNode.NodeType.Start;
 			addNodes(nodes);
+			roomObject.AddComponent<Room>();
 
-			var room = roomObject.AddComponent<Room>();
-			room.Setup(waveSet);
-			room.Init(true);
-			roomObject.SetActive(false);
-			Level.Instance.UnitsPool.Init(null, PrototypeGame.Mission.Ref.chapter_id, 1, Env.play.reference,
-				new Dictionary<string, EnemyAppearanceRef>());
+			TestGame.RunUntil(() => GameplayController.Present && GameplayController.isGameplayActive, 600);
+		}
 
-			var recorder = new Recorder();
-			new GameObject("Gameplay").AddComponent<GameplayController>();
-			TestGame.RunUntil(() => recorder.gameplayLoaded, 300);
-			GameMessenger.Get<LevelLoadedMessage>().Send();
-			TestGame.RunUntil(() => GameplayController.isGameplayActive, 300);
-			return recorder;
+		/// <summary>
+		/// The player's finger: keeps the view (the protagonist's look, which the shots follow from the
+		/// camera) on the point and holds the trigger until done.
+		/// </summary>
+		internal static void FireAt(Func<Vector3> point, Func<bool> done, int maxFrames)
+		{
+			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, true);
+			for (int frame = 0; !done(); frame++)
+			{
+				if (frame == maxFrames)
+					throw new TimeoutException("not reached in " + maxFrames + " frames");
+				Vector3 eye = Camera.main.transform.position;
+				GameplayController.PlayerController.Protagonist.aimingBehaviour.lookOrientation = Quaternion.LookRotation(point() - eye);
+				EngineHost.RunFrame();
+			}
+			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, false);
+		}
+
+		/// <summary>
+		/// Shoots the unit (at the point of it given) until it is destroyed.
+		/// </summary>
+		internal static void Kill(Unit unit, Func<Vector3> point)
+		{
+			FireAt(point, () => unit.destructible.isDestructed, 900);
+		}
+
+		internal static Vector3 HeadOf(Unit unit)
+		{
+			return unit.transform.Find("Head").position;
 		}
 
 		static void EndMission(Recorder recorder)
@@ -114,7 +152,7 @@ namespace Game.Tests
 			TestGame.Quit();
 		}
 
-		static T Node<T>(GameObject nodes, string name, Vector3 position) where T : UnitNode
+		internal static T Node<T>(GameObject nodes, string name, Vector3 position) where T : UnitNode
 		{
 			var node = new GameObject(name);
 			node.transform.parent = nodes.transform;
@@ -125,7 +163,7 @@ namespace Game.Tests
 		/// <summary>
 		/// A spawn of the room: the guards of the given types on the given nodes.
 		/// </summary>
-		static void Spawn(GameObject nodes, string unitType, params UnitNode[] at)
+		internal static void Spawn(GameObject nodes, string unitType, params UnitNode[] at)
 		{
 			var spawn = new GameObject("Spawn").AddComponent<SS.Action_Spawn>();
 			spawn.transform.parent = nodes.transform;
@@ -136,7 +174,7 @@ namespace Game.Tests
 			}
 		}
 
-		static List<Unit> Enemies
+		internal static List<Unit> Enemies
 		{
 			get { return GameplayController.CurrentRoom.UnitController.Units; }
 		}
@@ -151,7 +189,7 @@ namespace Game.Tests
 			return ((IDebugInfo)unit.messaging).DebugInfo;
 		}
 
-		static void RunFor(float seconds)
+		internal static void RunFor(float seconds)
 		{
 			float end = Time.time + seconds;
 			while (Time.time < end)
@@ -385,34 +423,45 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// A player weapon whose bullet is made to hit (the engine stand-in's raycasts hit nothing).
+		/// A box of the layer, with health enough to count every hit.
 		/// </summary>
-		class AimedRifle : PlayerWeapon
+		static Zenmetor.Destructible.Destructible Target(string layer, Vector3 position, float scale)
 		{
-			public DamageResult HitAt(Hitable hitable)
-			{
-				return Damage(hitable, 20f, hitable.transform.position);
-			}
+			var box = new GameObject(layer);
+			box.layer = LayerMask.NameToLayer(layer);
+			box.transform.position = position;
+			box.transform.localScale = scale * Vector3.one;
+			box.AddComponent<BoxCollider>();
+			var target = box.AddComponent<Zenmetor.Destructible.Destructible>();
+			target.totalHP = 100000f;
+			target.Reset();
+			return target;
 		}
 
 		[Fact]
-		public void APlayerWeaponsHitDealsTheDamageOfItsOwnedUpgradeWithinItsSpread()
+		public void APlayersBulletHitsTheNearestColliderOfTheEnemyLayerOnItsLineWithTheDamageOfItsOwnedUpgrade()
 		{
 			Recorder recorder = null;
 			try
 			{
 				recorder = StartMission("m_ch1_02", NoNodes);
 				var owned = new List<WeaponUpgradeRef> { Env.play.reference.Get<WeaponUpgradeRef>("wu_sniper_01_damage_1") };
-				var rifle = new GameObject("Rifle").AddComponent<AimedRifle>();
-				rifle.SetDescriptor(new PlayerWeaponDescriptor("w_sniper_01", owned));
-				var target = new GameObject("Target").AddComponent<Zenmetor.Destructible.Destructible>();
-				target.totalHP = 100000f;
-				target.Reset();
+				PlayerWeapon rifle = WeaponConfigurator.CreatePlayerWeaponInstance(new PlayerWeaponDescriptor("w_sniper_01", owned),
+					GameplayController.PlayerController.Protagonist);
+				Vector3 eye = Camera.main.transform.position;
 
-				rifle.HitAt(target);
+				// On the line of the shot: an ally (the shooter's own layer), a box that reaches the line only
+				// by its scale, and one behind it.
+				var ally = Target("Ally", eye + new Vector3(0, 0, 3), 1f);
+				var near = Target("Enemy", eye + new Vector3(1.2f, 0, 10), 3f);
+				var far = Target("Enemy", eye + new Vector3(0, 0, 20), 1f);
+				rifle.MakeShot(Vector3.forward, 1f);
+
 				// w_sniper_01 deals 100, its first damage upgrade 120, with a 5% spread (a rare critical hit
 				// doubles it).
-				Assert.InRange(100000f - target.hp, 114f, 252f);
+				Assert.InRange(100000f - near.hp, 114f, 252f);
+				Assert.Equal(100000f, ally.hp);
+				Assert.Equal(100000f, far.hp);
 			}
 			finally
 			{
@@ -491,18 +540,23 @@ namespace Game.Tests
 		#region Support drone and traps
 
 		[Fact]
-		public void ThePlayersDroneFiresItsMinigunInBurstsBetweenCooldowns()
+		public void ThePlayersEquippedDroneComesIntoTheMissionAndFiresItsMinigunInBurstsBetweenCooldowns()
 		{
 			Recorder recorder = null;
 			try
 			{
-				recorder = StartMission("m_ch1_02", nodes =>
+				// The drone and a minigun, bought and equipped before the mission.
+				TestGame.Boot();
+				Env.store.AddStoreItemGeneric(Env.play.reference.Get<StoreItemRef>("si_drone_01"), false, false, EventSource.Store);
+				Env.store.AddStoreItemGeneric(Env.play.reference.Get<StoreItemRef>("si_dw_minigun_01"), false, false, EventSource.Store);
+				Env.play.rules.EquipItem("dw_minigun_01", Env.play.rules.gameState.Inventory.GetSupportDroneWeapons()[0].Inventory_index);
+				recorder = new Recorder();
+				PlayMission(MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("m_ch1_02")), nodes =>
 					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 20))));
-				var drone = SupportDrone.Create(SupportDrone.Type.PLAYER_DRONE, GameplayController.PlayerController.Protagonist,
-					new SupportDroneData64("drone_01"), new List<SupportDroneWeaponData64> { new SupportDroneWeaponData64("dw_minigun_01", 0) });
-				drone.Activate();
-				Weapon minigun = drone.weapons[0];
 				float activated = Time.time;
+				SupportDrone drone = Assert.Single(UnityEngine.Object.FindObjectsOfType<SupportDrone>());
+				Assert.Same(GameplayController.PlayerController.Protagonist, drone.owner);
+				Weapon minigun = Assert.IsAssignableFrom<Weapon>(Assert.Single(drone.weapons));
 
 				// The guard's alert wakes the drone.
 				Enemies[0].destructible.ReceiveDamage(PlayerGun, new DamageDescription(1f), null);
@@ -570,99 +624,72 @@ namespace Game.Tests
 
 		#region Sentry gun
 
-		/// <summary>
-		/// A sentry turret's body, sounds and coroutine runner, made for the test (the turret's own
-		/// actor is art): a turn takes its rotation time, and the barrels fire at the set interval.
-		/// </summary>
-		class Turret : MonoBehaviour, ISentryGunModel, ISentryGunSoundModel, ICoroutineRunner
-		{
-			public readonly List<Vector3> turns = new List<Vector3>();
-			float _turnLeft;
-			Action _onTurned;
-			float _shotInterval;
-			float _nextShot;
-			Action _onShot;
-
-			public void StartSleep() { _onShot = null; }
-			public void StartIdle() { _onShot = null; }
-			public void StartDeath() { _onShot = null; _onTurned = null; }
-
-			public void Rotate(Vector3 target, float rotationTime, Action onStarted, Action onFinished)
-			{
-				turns.Add(target);
-				_turnLeft = rotationTime;
-				_onTurned = onFinished;
-				if (onStarted != null)
-					onStarted();
-			}
-
-			public void StartShoot(float interval, Action onShot)
-			{
-				_shotInterval = interval;
-				_nextShot = 0f;
-				_onShot = onShot;
-			}
-
-			void Update()
-			{
-				if (_onTurned != null && (_turnLeft -= Time.deltaTime) <= 0f)
-				{
-					Action done = _onTurned;
-					_onTurned = null;
-					done();
-				}
-				if (_onShot != null && (_nextShot -= Time.deltaTime) <= 0f)
-				{
-					_nextShot += _shotInterval;
-					_onShot();
-				}
-			}
-
-			public void Activate() { }
-			public void StartTurning() { }
-			public void EndTurning() { }
-			public void SpinUp() { }
-			public void StartSteadySpin() { }
-			public void StopSteadySpin() { }
-			public void SpinDown() { }
-		}
-
 		[Fact]
-		public void ASentryGunShootsOnceItsTargetingIsCompleteAndStopsWhenKilled()
+		public void TheRoomsSentryGunAndDroneWakeAtItsAlertFireAtThePlayerAndStopWhenShotDown()
 		{
 			Recorder recorder = null;
 			try
 			{
-				recorder = StartMission("m_ch1_02", NoNodes);
-				var sentryRef = Env.play.reference.Get<SentryGunRef>("sentry_gun_l1");
-				var turret = new GameObject("Turret").AddComponent<Turret>();
-				var gun = new GameObject("Minigun").AddComponent<SentryGunWeapon_Minigun>();
-				gun.Init(sentryRef);
-				Vector3 player = GameplayController.PlayerController.AimpointTargeter();
-				var machine = new SentryGunStateMachine_MinigunType(turret, turret, () => player, () => player, sentryRef, gun, turret);
-				machine.Start();
+				EnemyDroneNode flyTo = null;
+				recorder = StartMission("m_ch1_02", nodes =>
+				{
+					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 20)));
+					Spawn(nodes, "sentry_gun_l1", Node<EnemyFiringNode>(nodes, "Turret", new Vector3(-3, 0, 12)));
+					Spawn(nodes, "drone_minigun_l1", Node<EnemyDroneNode>(nodes, "Hover", new Vector3(3, 3, 12)));
+					flyTo = Node<EnemyDroneNode>(nodes, "Hover2", new Vector3(6, 3, 12));
+				});
+				var guard = (BaseAIUnit)Enemies.Find(u => u is BaseAIUnit);
+				var sentry = (SentryGunUnit)Enemies.Find(u => u is SentryGunUnit);
+				var drone = (EnemyDrone)Enemies.Find(u => u is EnemyDrone);
+				PlayerUnit player = GameplayController.PlayerController.Protagonist;
 
-				machine.TriggerEvent(BaseEvent<SentryGunEvents.Alerted>.Instance);
-				Assert.Equal(new[] { player }, turret.turns);
-				// The first turn takes a second, and the barrels spin up for spinup_time (0.5 s).
-				RunFor(1.4f);
-				Assert.Empty(recorder.ShotsOf(gun));
-				// sentry_gun_l1: 600 rounds a minute.
-				RunFor(1f);
-				List<float> shots = recorder.ShotsOf(gun);
-				Assert.InRange(shots.Count, 8, 11);
-				Assert.Equal(0.1f, (shots[shots.Count - 1] - shots[0]) / (shots.Count - 1), 2);
+				// Asleep while the room is quiet.
+				RunFor(2f);
+				Assert.Empty(recorder.ShotsOf(sentry.Weapon));
+				Assert.Empty(recorder.ShotsOf(drone.Weapon));
 
-				machine.TriggerEvent(BaseEvent<SentryGunEvents.Killed>.Instance);
-				int fired = shots.Count;
-				RunFor(3f);
-				Assert.Equal(fired, recorder.ShotsOf(gun).Count);
+				// The guard's alert wakes them. The turret turns to the player (1 s) and spins up (spinup_time
+				// 0.5 s) before it fires at 600 rounds a minute; the drone flies to the room's free drone node.
+				float health = player.destructible.hp;
+				guard.destructible.ReceiveDamage(PlayerGun, new DamageDescription(1f), null);
+				float alerted = Time.time;
+				TestGame.RunUntil(() => recorder.ShotsOf(sentry.Weapon).Count >= 5 && recorder.ShotsOf(drone.Weapon).Count > 0, 300);
+				List<float> turretShots = recorder.ShotsOf(sentry.Weapon);
+				Assert.True(turretShots[0] - alerted >= 1.5f);
+				Assert.InRange((turretShots[4] - turretShots[0]) / 4, 0.08f, 0.12f);
+				Vector3 toPlayer = player.aimPoint - sentry.Model.Head.position;
+				Assert.True(Vector3.Angle(sentry.Model.Head.forward, toPlayer) < 5f);
+				Assert.Same(flyTo, drone.CurrentNode);
+				Assert.True(health - player.destructible.hp >= turretShots.Count + recorder.ShotsOf(drone.Weapon).Count);
+
+				// Shot down, they fire no more and leave the room's enemies.
+				Kill(drone, () => drone.aimPoint);
+				Kill(sentry, () => sentry.aimPoint);
+				int turretFired = recorder.ShotsOf(sentry.Weapon).Count, droneFired = recorder.ShotsOf(drone.Weapon).Count;
+				RunFor(2f);
+				Assert.Equal(turretFired, recorder.ShotsOf(sentry.Weapon).Count);
+				Assert.Equal(droneFired, recorder.ShotsOf(drone.Weapon).Count);
+				Assert.Equal(new Unit[] { drone, sentry }, recorder.died);
+				Assert.Equal(new Unit[] { guard }, Enemies);
+				Assert.False(player.destructible.isDestructed);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
 				EndMission(recorder);
 			}
+		}
+
+		/// <summary>
+		/// Runs the states' routines, as a turret's unit does.
+		/// </summary>
+		class Runner : MonoBehaviour, ICoroutineRunner
+		{
+		}
+
+		static bool Faces(SentryGunModel turret, Vector3 target)
+		{
+			return Vector3.Angle(turret.Head.forward, target - turret.Head.position) < 1f;
 		}
 
 		[Fact]
@@ -673,25 +700,28 @@ namespace Game.Tests
 			{
 				recorder = StartMission("m_ch1_02", NoNodes);
 				var sentryRef = Env.play.reference.Get<SentryGunRef>("sentry_gun_l1");
-				var turret = new GameObject("Turret").AddComponent<Turret>();
+				var body = new GameObject("Turret");
+				body.transform.position = new Vector3(0, 1, 10);
+				var turret = body.AddComponent<SentryGunModel>();
+				turret.Head = body.transform;
 				var gun = new GameObject("Launcher").AddComponent<SentryGunWeapon_Minigun>();
 				gun.Init(sentryRef);
 				Vector3 target = new Vector3(0, 1, 0);
-				var machine = new SentryGunStateMachine_RocketType(turret, turret, () => target, sentryRef, gun, turret);
+				var machine = new SentryGunStateMachine_RocketType(turret, new SentryGunSoundModel(sentryRef, body.transform), () => target,
+					sentryRef, gun, body.AddComponent<Runner>());
 				machine.Start();
 
 				machine.TriggerEvent(BaseEvent<SentryGunEvents.Alerted>.Instance);
 				TestGame.RunUntil(() => recorder.ShotsOf(gun).Count == 1, 90);
-				Assert.Single(turret.turns);
+				Assert.True(Faces(turret, target));
 
 				// The target moves away; the turret turns to its new place (rotation_time, 1 s) and fires there.
 				target = new Vector3(6, 1, 0);
+				float lost = Time.time;
 				machine.TriggerEvent(BaseEvent<SentryGunEvents.LostTarget>.Instance);
-				TestGame.RunUntil(() => turret.turns.Count == 2, 90);
-				Assert.Equal(target, turret.turns[1]);
-				float turned = Time.time;
 				TestGame.RunUntil(() => recorder.ShotsOf(gun).Count == 2, 120);
-				Assert.True(Time.time - turned >= 1f);
+				Assert.True(Time.time - lost >= 1f);
+				Assert.True(Faces(turret, target));
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
@@ -745,6 +775,9 @@ namespace Game.Tests
 			node.NodeObjectiveType = PlayerNode.ObjectiveType.Bomb;
 			var mark = new GameObject("BombMark");
 			mark.transform.parent = node.transform;
+			mark.transform.localPosition = Vector3.zero;
+			mark.layer = LayerMask.NameToLayer("Bomb");
+			mark.AddComponent<BoxCollider>();
 			mark.AddComponent<Bomb>();
 			return node;
 		}
@@ -765,10 +798,13 @@ namespace Game.Tests
 				Assert.Equal(0, recorder.bombsPlanted);
 
 				// The player arrives (the travel itself waits on the animator, so its message stands in)
-				// and taps the mark (the tap's raycast needs physics, so its message stands in).
+				// and taps the screen: beside the mark nothing happens, on it the planting starts.
 				GameMessenger.Get<MessagePlayerNodeChangeFinished>().Send(bombNode);
 				Assert.True(bomb.CanBeActivated && bomb.gameObject.activeSelf);
-				GameMessenger.Get<MessageBombPlantingStarted>().Send();
+				GameMessenger.Get<MessageTouch>().Send(MessageTouch.Type.Clicked, Vector2.zero);
+				Assert.False(bomb.Activated);
+				Vector3 onMark = Camera.main.WorldToScreenPoint(bomb.transform.position);
+				GameMessenger.Get<MessageTouch>().Send(MessageTouch.Type.Clicked, new Vector2(onMark.x, onMark.y));
 
 				Assert.True(bomb.Activated);
 				Assert.Equal(1, recorder.bombsPlanted);
