@@ -95,12 +95,24 @@ namespace Game.Tests
 		/// </summary>
 		internal static void PlayMission(MissionDescriptor mission, Action<GameObject> addNodes)
 		{
-			PrototypeGame.Mission = mission;
-			PrototypeGame.Start();
+			PlayMission(() =>
+			{
+				PrototypeGame.Mission = mission;
+				PrototypeGame.Start();
+			}, addNodes);
+		}
+
+		/// <summary>
+		/// The same, for a mission that the given screen's action starts (it sets PrototypeGame.Mission
+		/// and calls PrototypeGame.Start, at once or once the server has answered).
+		/// </summary>
+		internal static void PlayMission(Action start, Action<GameObject> addNodes)
+		{
+			start();
 			TestGame.RunUntil(() => Application.loadedLevelName == Env.props.SKU.Runtime.LOADER_SceneName, 30);
 			new GameObject("LevelLoader").AddComponent<LevelLoader>();
 
-			RoomWaveSet waveSet = mission.Ref.room_wave_sets[0];
+			RoomWaveSet waveSet = PrototypeGame.Mission.Ref.room_wave_sets[0];
 			TestGame.RunUntil(() => Application.loadedLevelName == waveSet.Room, 300);
 			var roomObject = new GameObject(waveSet.Room);
 			var nodes = new GameObject(waveSet.NodeSet);

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Gameplay;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
+using Zenmetor.ContractKiller3.SupportDrone;
 using Zenmetor.GameplayUtils;
 
 namespace Game.Tests
@@ -39,8 +39,26 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Plays the mission from its start in a room with a guard on a post 8 m ahead, as play does;
-		/// returns the offline server's answer to finishMission.
+		/// The unit that a duel room's spawn names: the PvP boss, whose minds the mission's boss data
+		/// chooses.
+		/// </summary>
+		const string PvpBoss = "sniper_boss_pvp_1";
+
+		/// <summary>
+		/// Plays the mission that the screen's start starts in a room with one enemy of the type on a
+		/// post 8 m ahead, as play does.
+		/// </summary>
+		static void Play(Action start, string enemyType, Action<Unit> play)
+		{
+			GameplayTests.PlayMission(start, nodes =>
+				GameplayTests.Spawn(nodes, enemyType, GameplayTests.Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 8))));
+			Assert.True(Env.flags.Has(EnvFlags.GameplayRunning));
+			play(GameplayTests.Enemies[0]);
+		}
+
+		/// <summary>
+		/// Plays the mission from its start (a guard in its room; a walled-garden duel's, the PvP
+		/// boss); returns the offline server's answer to finishMission.
 		/// </summary>
 		static Cmd_finishMission.Response PlayMission(MissionDescriptor mission, Action<Unit> play)
 		{
@@ -49,12 +67,16 @@ namespace Game.Tests
 			Env.netflow.cmdResponseReceived += listener;
 			try
 			{
-				GameplayTests.PlayMission(mission, nodes =>
-					GameplayTests.Spawn(nodes, "guard_assault_l1", GameplayTests.Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 8))));
-				// The start went to the server: the mission is active.
-				Assert.Equal(mission.Ref.id, State.ActiveMissionID);
-				Assert.True(Env.flags.Has(EnvFlags.GameplayRunning));
-				play(GameplayTests.Enemies[0]);
+				Play(() =>
+				{
+					PrototypeGame.Mission = mission;
+					PrototypeGame.Start();
+				}, mission.IsPVP ? PvpBoss : "guard_assault_l1", unit =>
+				{
+					// The start went to the server: the mission is active.
+					Assert.Equal(mission.Ref.id, State.ActiveMissionID);
+					play(unit);
+				});
 				TestGame.RunUntil(() => answer != null && State.ActiveMissionID == null, 900);
 			}
 			finally
@@ -62,6 +84,28 @@ namespace Game.Tests
 				Env.netflow.cmdResponseReceived -= listener;
 			}
 			return answer;
+		}
+
+		/// <summary>
+		/// Shoots the boss in the body (its head takes no headshots) until it dies.
+		/// </summary>
+		static void ShootTheBoss(Unit boss)
+		{
+			Assert.True(boss.IsBoss);
+			GameplayTests.Kill(boss, () => boss.aimPoint);
+		}
+
+		/// <summary>
+		/// The duel's result dialog (a challenge's has its own), once the finish has shown it, shows the
+		/// win or the loss; its continue button leaves the level.
+		/// </summary>
+		static void ContinueFromDuelResult<T>(string continueButton, bool win) where T : ModalDialogContent
+		{
+			TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null, 120);
+			Transform dialog = UnityEngine.Object.FindObjectOfType<T>().transform;
+			Assert.Equal(win, dialog.Find("WinTitle").gameObject.activeSelf);
+			dialog.Find(continueButton).GetComponent<UIEventTrigger>().OnClick();
+			AssertBackInMenu();
 		}
 
 		static void ShootInTheHead(Unit guard)
@@ -255,7 +299,7 @@ namespace Game.Tests
 		#region PvP
 
 		[Fact]
-		public void WalledGardenDuelIsFoundForThePvpFindPriceItsStartSpendsEnergyAndItsLossGivesTheLoseReward()
+		public void WalledGardenDuelIsFoundForThePvpFindPriceItsStartSpendsEnergyAndShootingItsBossWinsIt()
 		{
 			Boot();
 			try
@@ -263,6 +307,7 @@ namespace Game.Tests
 				State.TutorialData.SetCurrentStep(TutorialData.Step.Completed);
 				State.consecutivePvpFinds = 1;
 				long sc = State.Inventory.SoftCurrency;
+				long tc = State.Inventory.ThirdCurrency;
 				int energy = State.PlayerData.EnergyBars;
 
 				// The PvP panel: the next walled-garden bot is found, for 10 sc (second find, level 1).
@@ -275,23 +320,27 @@ namespace Game.Tests
 				DuelData duel = Rules.CreateWalledGardenDuelData(bot);
 				Rules.StoreDuelData(duel);
 
-				// The matchup screen sends the player against it: the start spends a bar of energy. The
-				// player gives up.
+				// The matchup screen sends the player against it (GoToPvPBot): the start spends a bar of
+				// energy, and the player shoots the bot's boss.
 				Cmd_finishMission.Response answer = PlayMission(MissionDescriptor.CreatePVPWalledGarden(
 					new BaseDescriptorPVP(duel.opponentRoomSetId, opponent.baseData.UnitSetId, new List<BaseUpgradeRef>()),
-					opponent.opponentSkin, opponent.sniperPower, opponent.assaultPower, bot.id), Forfeit);
+					opponent.opponentSkin, opponent.sniperPower, opponent.assaultPower, bot.id), ShootTheBoss);
 
-				Assert.False(answer.win);
-				Assert.Equal("reward_pvp_lose", answer.rewardId);
+				Assert.True(answer.win);
+				Assert.Equal("reward_pvp_win", answer.rewardId);
 				Assert.Equal(energy - 1, State.PlayerData.EnergyBars);
-				Assert.Equal(0, State.PlayerData.Wins);
-				Assert.Equal(1, State.PlayerData.Loses);
-				Assert.Equal(sc - 10 + 10, State.Inventory.SoftCurrency);
-				// The bot is still to be beaten.
-				Assert.Equal(bot, Rules.GetCurrentWalledGardenBot());
-				TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<ResultPVPDialog>() != null, 120);
-				UnityEngine.Object.FindObjectOfType<ResultPVPDialog>().transform.Find("ButtonContinue").GetComponent<UIEventTrigger>().OnClick();
-				AssertBackInMenu();
+				Assert.Equal(duel.resultSelf.victoryPointsOnWin, State.pvpWinPoints);
+				Assert.Equal(3, State.pvpWinPoints);
+				Assert.Equal(1, State.PlayerData.Wins);
+				Assert.Equal(0, State.PlayerData.Loses);
+				Assert.Equal(sc - 10 + 100, State.Inventory.SoftCurrency);
+				Assert.Equal(tc + 20, State.Inventory.ThirdCurrency);
+				// The bot is beaten: the next find goes to the server.
+				Assert.Null(Rules.GetCurrentWalledGardenBot());
+				// The weekly PvP event runs: the win's event points.
+				Assert.Equal("pvp_event_1", State.PlayerData.CurrentEventName);
+				Assert.Equal(10, State.AP);
+				ContinueFromDuelResult<ResultPVPDialog>("ButtonContinue", true);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
@@ -364,32 +413,9 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Stands in for the loaded level of PrototypeGame.Mission while body runs: the gameplay
-		/// controller that Env.play's finish calls read the objective from (made, not run: its load
-		/// needs the level's scenes).
-		/// </summary>
-		static void InGameplay(Action body)
-		{
-			GameObject level = new GameObject("Gameplay");
-			level.SetActive(false);
-			GameplayController controller = level.AddComponent<GameplayController>();
-			ObjectiveController objectives = new GameObject("Objective").AddComponent<ObjectiveController>();
-			FieldInfo instance = typeof(GameplayController).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
-			typeof(GameplayController).GetField("_objectiveController", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(controller, objectives);
-			instance.SetValue(null, controller);
-			try
-			{
-				body();
-			}
-			finally
-			{
-				instance.SetValue(null, null);
-			}
-		}
-
-		/// <summary>
-		/// Finds an opponent through the PvP panel's server search and duels it as the matchup screen
-		/// and the level call Env.play; returns the answer to findOpponent.
+		/// Finds an opponent through the PvP panel's server search and duels it: the matchup screen's
+		/// attack starts the duel on the server and then the level (GoToPvPOpponent), where the player
+		/// shoots the boss or gives up; returns the answer to findOpponent.
 		/// </summary>
 		static Cmd_findOpponent.Response Duel(bool win)
 		{
@@ -402,16 +428,24 @@ namespace Game.Tests
 			Assert.Same(found.duelData, State.ActiveDuelData);
 
 			OpponentStatsPVP bot = found.opponentStats;
-			PrototypeGame.Mission = MissionDescriptor.CreatePVP(new BaseDescriptor(found.duelData.opponentRoomSetId, bot.baseData.UnitSetId, new List<BaseUpgradeRef>(), bot.level),
-				bot.opponentSkin, bot.sniperPower, bot.assaultPower, bot.supportDrone, bot.equippedSupportDroneWeapons, false, 0, 0);
-			bool started = false;
-			Env.play.StartDuel(null, false, () => started = true);
-			TestGame.RunUntil(() => started, 5);
-			InGameplay(() =>
+			Play(() => Env.play.StartDuel(null, false, () =>
 			{
-				Env.play.FinishDuel(new MissionResult { win = win });
-				TestGame.RunUntil(() => State.ActiveDuelData == null, 10);
+				PrototypeGame.Mission = MissionDescriptor.CreatePVP(new BaseDescriptorPVP(found.duelData.opponentRoomSetId, bot.baseData.UnitSetId,
+						InventoryUtils.GetUpgradesRef<BaseUpgradeRef>(Env.play.reference, bot.baseData.Upgrades)),
+					bot.opponentSkin, bot.sniperPower, bot.assaultPower, bot.supportDrone, bot.equippedSupportDroneWeapons, false,
+					bot.clan_lvl, bot.personal_contrib_lvl);
+				PrototypeGame.Start();
+			}), PvpBoss, boss =>
+			{
+				// The bot's support drone (the player's, mirrored) comes into the level with the boss.
+				Assert.Contains(GameplayTests.Enemies, unit => unit is SupportDrone && ((SupportDrone)unit).owner == boss);
+				if (win)
+					ShootTheBoss(boss);
+				else
+					Forfeit(boss);
 			});
+			TestGame.RunUntil(() => State.ActiveDuelData == null, 900);
+			ContinueFromDuelResult<ResultPVPDialog>("ButtonContinue", win);
 			return found;
 		}
 
@@ -421,13 +455,16 @@ namespace Game.Tests
 			Boot();
 			try
 			{
-				// With the walled-garden bots beaten and a sniper and an assault rifle (as the tutorial
-				// leaves the player), a find goes to the server: offline, one of the reference's bots is
-				// found, for the find price (10 sc).
+				// With the walled-garden bots beaten, a sniper and an assault rifle (as the tutorial
+				// leaves the player) and a support drone with a minigun, a find goes to the server:
+				// offline, one of the reference's bots is found, for the find price (10 sc).
 				State.TutorialData.SetCurrentStep(TutorialData.Step.Completed);
 				State.PlayerData.CompletedMissions_02.Add(new CompletedMissionData("pvp_bot_1"));
 				State.Inventory.AddWeapon("w_assault_01");
 				State.Inventory.EquipWeapon("w_assault_01");
+				Env.store.AddStoreItemGeneric(Env.play.reference.Get<StoreItemRef>("si_drone_01"), false, false, EventSource.Store);
+				Env.store.AddStoreItemGeneric(Env.play.reference.Get<StoreItemRef>("si_dw_minigun_01"), false, false, EventSource.Store);
+				Rules.EquipItem("dw_minigun_01", State.Inventory.GetSupportDroneWeapons()[0].Inventory_index);
 				Assert.Null(Rules.GetCurrentWalledGardenBot());
 				State.consecutivePvpFinds = 1;
 				int energy = State.PlayerData.EnergyBars;
@@ -468,18 +505,21 @@ namespace Game.Tests
 			Boot();
 			try
 			{
+				// The rival's profile is the player's own, with a sniper and an assault rifle (as the
+				// tutorial leaves the player), as the game reads it (UserProfileDataLocal): offline, no
+				// one else's profile loads.
+				State.Inventory.AddWeapon("w_assault_01");
+				State.Inventory.EquipWeapon("w_assault_01");
 				long tc = State.Inventory.ThirdCurrency;
 				int energy = State.PlayerData.EnergyBars;
 				foreach (bool win in new[] { true, false })
 				{
-					// The challenge screen starts it against a tier-1 base; the level ends it.
-					bool started = false;
-					Env.play.StartChallengeDuel("rival", null, 1f, () => started = true);
-					TestGame.RunUntil(() => started, 5);
-					PrototypeGame.Mission = MissionDescriptor.CreateChallengeDuel(new BaseDescriptor("base_rooms_1_short", "base_1", new List<BaseUpgradeRef>(), 1),
-						"skin_default", 0, 0, null, new List<SupportDroneWeaponData64>(), false, 0, 0);
-					Env.play.FinishChallengeDuel(new MissionResult { win = win });
-					TestGame.RunUntil(() => State.ActiveChallengeDuelData == null, 10);
+					// A player profile's challenge (PlayerProfileDialog.OnChallenge) against a tier-1 base:
+					// the server starts the duel, then the level.
+					Play(() => Env.play.TryStartChallenge(new UserProfileDataLocal(), new zenmetor.Gluon.PlayerInfo("rival", "Rival"), 1, 0, 1f, null, 0),
+						PvpBoss, win ? (Action<Unit>)ShootTheBoss : Forfeit);
+					TestGame.RunUntil(() => State.ActiveChallengeDuelData == null, 900);
+					ContinueFromDuelResult<ResultChallengeDialog>("ContinueButton", win);
 				}
 
 				// Won: 2 points and the tier's drop (100 tc); lost: 1 point off.
