@@ -369,7 +369,7 @@ namespace Game.Tests
 			Recorder recorder = null;
 			try
 			{
-				recorder = StartMission("m_ch1_02", NoNodes);
+				recorder = StartMission("Mission_2", NoNodes);
 				PlayerWeapon gun = PlayerGun;
 				// w_sniper_01: 48 rounds a minute, a clip of 5, 2.5 s to reload.
 				Assert.Equal(1.25f, gun.shotInterval, 3);
@@ -405,7 +405,7 @@ namespace Game.Tests
 			Recorder recorder = null;
 			try
 			{
-				recorder = StartMission("m_ch1_02", NoNodes);
+				recorder = StartMission("Mission_2", NoNodes);
 				// w_heavy_01 overheats after 6 s of shooting and cools down in 3 s.
 				PlayerWeapon gun = WeaponConfigurator.CreatePlayerWeaponInstance(new PlayerWeaponDescriptor("w_heavy_01", null),
 					GameplayController.PlayerController.Protagonist);
@@ -456,7 +456,7 @@ namespace Game.Tests
 			Recorder recorder = null;
 			try
 			{
-				recorder = StartMission("m_ch1_02", NoNodes);
+				recorder = StartMission("Mission_2", NoNodes);
 				var owned = new List<WeaponUpgradeRef> { Env.play.reference.Get<WeaponUpgradeRef>("wu_sniper_01_damage_1") };
 				PlayerWeapon rifle = WeaponConfigurator.CreatePlayerWeaponInstance(new PlayerWeaponDescriptor("w_sniper_01", owned),
 					GameplayController.PlayerController.Protagonist);
@@ -514,7 +514,7 @@ namespace Game.Tests
 			try
 			{
 				EnemyFiringNode post = null, free = null, otherZone = null, otherFrontline = null, taken = null;
-				recorder = StartMission("m_ch1_02", nodes =>
+				recorder = StartMission("Mission_2", nodes =>
 				{
 					post = Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 20));
 					free = Node<EnemyFiringNode>(nodes, "Free", new Vector3(5, 0, 20));
@@ -563,7 +563,7 @@ namespace Game.Tests
 				Env.store.AddStoreItemGeneric(Env.play.reference.Get<StoreItemRef>("si_dw_minigun_01"), false, false, EventSource.Store);
 				Env.play.rules.EquipItem("dw_minigun_01", Env.play.rules.gameState.Inventory.GetSupportDroneWeapons()[0].Inventory_index);
 				recorder = new Recorder();
-				PlayMission(MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("m_ch1_02")), nodes =>
+				PlayMission(MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_2")), nodes =>
 					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 20))));
 				float activated = Time.time;
 				SupportDrone drone = Assert.Single(UnityEngine.Object.FindObjectsOfType<SupportDrone>());
@@ -643,7 +643,7 @@ namespace Game.Tests
 			try
 			{
 				EnemyDroneNode flyTo = null;
-				recorder = StartMission("m_ch1_02", nodes =>
+				recorder = StartMission("Mission_2", nodes =>
 				{
 					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 20)));
 					Spawn(nodes, "sentry_gun_l1", Node<EnemyFiringNode>(nodes, "Turret", new Vector3(-3, 0, 12)));
@@ -710,7 +710,7 @@ namespace Game.Tests
 			Recorder recorder = null;
 			try
 			{
-				recorder = StartMission("m_ch1_02", NoNodes);
+				recorder = StartMission("Mission_2", NoNodes);
 				var sentryRef = Env.play.reference.Get<SentryGunRef>("sentry_gun_l1");
 				var body = new GameObject("Turret");
 				body.transform.position = new Vector3(0, 1, 10);
@@ -752,7 +752,7 @@ namespace Game.Tests
 			Recorder recorder = null;
 			try
 			{
-				recorder = StartMission("m_ch1_02", nodes =>
+				recorder = StartMission("Mission_2", nodes =>
 					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post1", new Vector3(-3, 0, 20)),
 						Node<EnemyFiringNode>(nodes, "Post2", new Vector3(3, 0, 20))));
 				Assert.IsType<ObjectiveKillAll>(GameplayController.ObjectiveController.Objective);
@@ -801,7 +801,7 @@ namespace Game.Tests
 			try
 			{
 				PlayerNode bombNode = null;
-				recorder = StartMission("m_ch1_04", nodes => bombNode = BombNode(nodes, "BombNode", new Vector3(0, 0, 8)));
+				recorder = StartMission("Mission_4", nodes => bombNode = BombNode(nodes, "BombNode", new Vector3(0, 0, 8)));
 				Assert.IsType<ObjectivePlantBomb>(GameplayController.ObjectiveController.Objective);
 				Bomb bomb = bombNode.GetComponentInChildren<Bomb>(true);
 
@@ -836,7 +836,7 @@ namespace Game.Tests
 			try
 			{
 				PlayerNode first = null;
-				recorder = StartMission("m_ch1_04", nodes =>
+				recorder = StartMission("Mission_4", nodes =>
 				{
 					first = BombNode(nodes, "Bomb1", new Vector3(-4, 0, 8));
 					BombNode(nodes, "Bomb2", new Vector3(4, 0, 8));

@@ -182,13 +182,13 @@ namespace Game.Tests
 			Boot();
 			try
 			{
-				Assert.True(Rules.IsMissionLocked("m_ch1_02", State.PlayerData.CompletedMissions_02));
+				Assert.True(Rules.IsMissionLocked("Mission_2", State.PlayerData.CompletedMissions_02));
 				long sc = State.Inventory.SoftCurrency;
 				int xp = Experience();
 				int energy = State.PlayerData.EnergyBars;
 				Dictionary<string, long> before = Counts(new[] { "si_medkit", "si_frag_grenade", "si_part_drone_01" });
 
-				Cmd_finishMission.Response answer = PlayMission(Campaign("m_ch1_01"), ShootInTheHead);
+				Cmd_finishMission.Response answer = PlayMission(Campaign("Mission_1"), ShootInTheHead);
 
 				// The offline server gives the mission's win reward and a drop of its drop group.
 				Assert.True(answer.win);
@@ -203,11 +203,11 @@ namespace Game.Tests
 
 				// Completed; the next mission opens, the one after stays locked; a campaign mission
 				// costs no energy.
-				Assert.True(Rules.IsMissionCompleted("m_ch1_01"));
-				Assert.False(Rules.IsMissionLocked("m_ch1_02", State.PlayerData.CompletedMissions_02));
-				Assert.True(Rules.IsMissionLocked("m_ch1_03", State.PlayerData.CompletedMissions_02));
+				Assert.True(Rules.IsMissionCompleted("Mission_1"));
+				Assert.False(Rules.IsMissionLocked("Mission_2", State.PlayerData.CompletedMissions_02));
+				Assert.True(Rules.IsMissionLocked("Mission_3", State.PlayerData.CompletedMissions_02));
 				Assert.Equal(energy, State.PlayerData.EnergyBars);
-				Assert.Equal("m_ch1_01", State.LastPlayedMissionID);
+				Assert.Equal("Mission_1", State.LastPlayedMissionID);
 				Assert.Null(State.ActiveMissionID);
 
 				// The result dialog shows the win, its reward and the drop; its continue finalizes the
@@ -239,15 +239,15 @@ namespace Game.Tests
 				long sc = State.Inventory.SoftCurrency;
 				int xp = Experience();
 
-				Cmd_finishMission.Response answer = PlayMission(Campaign("m_ch1_01"), Forfeit);
+				Cmd_finishMission.Response answer = PlayMission(Campaign("Mission_1"), Forfeit);
 
 				Assert.False(answer.win);
 				Assert.Equal("reward_m_lose", answer.rewardId);
 				Assert.Empty(answer.dropped_store_items);
 				Assert.Equal(sc + 20, State.Inventory.SoftCurrency);
 				Assert.Equal(xp + 5, Experience());
-				Assert.False(Rules.IsMissionCompleted("m_ch1_01"));
-				Assert.True(Rules.IsMissionLocked("m_ch1_02", State.PlayerData.CompletedMissions_02));
+				Assert.False(Rules.IsMissionCompleted("Mission_1"));
+				Assert.True(Rules.IsMissionLocked("Mission_2", State.PlayerData.CompletedMissions_02));
 				ResultPVEDialog dialog = ResultDialog();
 				Assert.True(dialog.LoseTitle.activeSelf);
 				Assert.False(dialog.DroppedItems.gameObject.activeSelf);
@@ -267,26 +267,26 @@ namespace Game.Tests
 			Boot();
 			try
 			{
-				// m_ch1_04 resets after 24 s: a win keeps its completion time and one record.
+				// Mission_4 resets after 24 s: a win keeps its completion time and one record.
 				DateTime now = Env.serverTime.UtcNow;
-				State.ActiveMissionID = "m_ch1_04";
+				State.ActiveMissionID = "Mission_4";
 				Rules.FinishMission(true, false, now, null, new List<StoreItemRef>());
-				State.ActiveMissionID = "m_ch1_04";
+				State.ActiveMissionID = "Mission_4";
 				Rules.FinishMission(true, false, now.AddSeconds(30), null, new List<StoreItemRef>());
-				Assert.Single(State.PlayerData.CompletedMissions_02.FindAll(m => m.Id == "m_ch1_04"));
-				Assert.True(Rules.IsMissionLockedByTimer("m_ch1_04", now.AddSeconds(53)));
-				Assert.False(Rules.IsMissionLockedByTimer("m_ch1_04", now.AddSeconds(54)));
-				// m_ch1_05 has no timer: it never locks by time.
-				State.ActiveMissionID = "m_ch1_05";
+				Assert.Single(State.PlayerData.CompletedMissions_02.FindAll(m => m.Id == "Mission_4"));
+				Assert.True(Rules.IsMissionLockedByTimer("Mission_4", now.AddSeconds(53)));
+				Assert.False(Rules.IsMissionLockedByTimer("Mission_4", now.AddSeconds(54)));
+				// Mission_5 has no timer: it never locks by time.
+				State.ActiveMissionID = "Mission_5";
 				Rules.FinishMission(true, false, now, null, new List<StoreItemRef>());
-				Assert.False(Rules.IsMissionLockedByTimer("m_ch1_05", now));
+				Assert.False(Rules.IsMissionLockedByTimer("Mission_5", now));
 
-				// m_ch2_01 wants an equipped sniper of power 100 (the first sniper has it); the trial
-				// m_ch2_trial wants a heavy weapon the player doesn't have, but a trial lends it.
-				Assert.True(Rules.IsMissionRequirementsMet("m_ch2_01"));
-				Assert.True(Rules.IsMissionRequirementsMet("m_ch2_trial"));
+				// Mission_6 wants an equipped sniper of power 100 (the first sniper has it); the trial
+				// Mission_7 wants a heavy weapon the player doesn't have, but a trial lends it.
+				Assert.True(Rules.IsMissionRequirementsMet("Mission_6"));
+				Assert.True(Rules.IsMissionRequirementsMet("Mission_7"));
 				State.Inventory.GetEquippedWeaponIds().Clear();
-				Assert.False(Rules.IsMissionRequirementsMet("m_ch2_01"));
+				Assert.False(Rules.IsMissionRequirementsMet("Mission_6"));
 			}
 			finally
 			{
@@ -356,7 +356,7 @@ namespace Game.Tests
 			try
 			{
 				Rules.AddExperience(80, Env.serverTime.UtcNow);
-				PlayMission(Campaign("m_ch1_01"), ShootInTheHead);
+				PlayMission(Campaign("Mission_1"), ShootInTheHead);
 				Assert.Equal(2, Rules.GetPlayerLevel());
 
 				// The result first; its continue goes on to the level up, whose continue leaves the level.

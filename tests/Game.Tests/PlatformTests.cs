@@ -331,15 +331,15 @@ namespace Game.Tests
 			try
 			{
 				Env.achievements.Process(AchievementType.CompleteTutorial);
-				Env.achievements.Process(AchievementType.KillBoss, "m_ch1_05");
-				Env.achievements.Process(AchievementType.KillBoss, "m_ch1_02");
+				Env.achievements.Process(AchievementType.KillBoss, "Mission_5");
+				Env.achievements.Process(AchievementType.KillBoss, "Mission_2");
 				Assert.Null(new AchievementsModel_PlayerPrefs().GetProgress(AchievementType.CompleteTutorial));
 
 				Env.achievements.Flush();
 				Assert.True(PlayerPrefs.HasKey("AchievementsModel_PlayerPrefs"));
 				Assert.Equal(100f, SavedPercentage(AchievementType.CompleteTutorial, "1"));
-				Assert.Equal(100f, SavedPercentage(AchievementType.KillBoss, "m_ch1_05"));
-				Assert.Equal(0f, SavedPercentage(AchievementType.KillBoss, "m_ch1_02"));
+				Assert.Equal(100f, SavedPercentage(AchievementType.KillBoss, "Mission_5"));
+				Assert.Equal(0f, SavedPercentage(AchievementType.KillBoss, "Mission_2"));
 			}
 			finally
 			{
@@ -398,10 +398,10 @@ namespace Game.Tests
 			try
 			{
 				GameState state = Env.play.rules.gameState;
-				state.LastPlayedMissionID = "m_ch1_04";
+				state.LastPlayedMissionID = "Mission_4";
 				Env.staticData.LastMissionCompleted = true;
 				Env.rateMe.TryToShow();
-				state.LastPlayedMissionID = "m_ch1_05";
+				state.LastPlayedMissionID = "Mission_5";
 				Env.staticData.LastMissionCompleted = false;
 				Env.rateMe.TryToShow();
 				Assert.Equal(0, RateMeDialogs);

@@ -75,7 +75,7 @@ namespace Game.Tests
 			// After the post-load step, ids name the records they point to.
 			Assert.Same(reference.Get<PlayerWeaponRef>("w_heavy_01"), reference.Get<StoreItemRef>("si_w_heavy_01").item);
 
-			var boss = reference.Get<MissionRef>("m_ch1_05");
+			var boss = reference.Get<MissionRef>("Mission_5");
 			Assert.Equal(MissionType.boss, boss.mission_type);
 			Assert.Equal(new[] { "boss_assault_lvl5", "guard_assault_l2" }, boss.boss_minds);
 		}

@@ -47,7 +47,7 @@ namespace Game.Tests
 			try
 			{
 				List<string> answers = new List<string>();
-				Cmd_startMission directive = Env.cgs.SendCmd_startMission(new Cmd_startMission.Request.Parameters { missionID = "m_ch1_01" },
+				Cmd_startMission directive = Env.cgs.SendCmd_startMission(new Cmd_startMission.Request.Parameters { missionID = "Mission_1" },
 					response => answers.Add("startMission " + response.result));
 				Env.cgs.SendCmd_leaderboardsSync(new Cmd_leaderboardsSync.Request.Parameters(), response =>
 				{
@@ -316,8 +316,8 @@ namespace Game.Tests
 			{
 				DateTime completed = new DateTime(2015, 4, 1, 7, 32, 30, DateTimeKind.Utc);
 				GameState state = GameStateFactory.CreateInitial(Env.play.reference);
-				state.PlayerData.CompletedMissions_02.Add(new CompletedMissionData("m_ch1_01"));
-				state.PlayerData.CompletedMissions_02.Add(new CompletedRepeatableMissionData("m_ch1_04", completed));
+				state.PlayerData.CompletedMissions_02.Add(new CompletedMissionData("Mission_1"));
+				state.PlayerData.CompletedMissions_02.Add(new CompletedRepeatableMissionData("Mission_4", completed));
 				state.endlessModeHiScorePerFloor[5] = 700;
 
 				string json = JSONCodec.Encode(state, true);

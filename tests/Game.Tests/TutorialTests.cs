@@ -159,11 +159,11 @@ namespace Game.Tests
 				ContinueFrom(Step.Wait_For_Mission_005);
 
 				// The briefing's Fight says which mission starts: the reference names the step's own.
-				GameMessenger.Get<MessageMissionStarted>().Send("m_ch1_01");
+				GameMessenger.Get<MessageMissionStarted>().Send("Mission_1");
 				EngineHost.RunFrame();
 				Assert.Equal(typeof(TutorialStep_Wait_For_Mission_005), Env.tutorial.CurrentStepType);
 
-				GameMessenger.Get<MessageMissionStarted>().Send("m_ch1_05");
+				GameMessenger.Get<MessageMissionStarted>().Send("Mission_5");
 				TestGame.RunUntil(() => Env.tutorial.CurrentStepType != typeof(TutorialStep_Wait_For_Mission_005), 10);
 				Assert.Equal(typeof(TutorialStep_Mission_005), Env.tutorial.CurrentStepType);
 				Assert.Equal(Step.Mission_005, Env.play.rules.gameState.TutorialData.GetCurrentStep());

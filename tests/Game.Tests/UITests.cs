@@ -429,7 +429,7 @@ namespace Game.Tests
 			TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.ScreensPath + "SettingsScreen", TestPrefabs.SettingsScreen,
 				VIPEventDialogPath, VIPEventDialogJson);
 			Zenmetor.ContractKiller3.Game.Server.PlayRulesVIPEvent.CheckForVIPEventsForMission(Env.play.rules,
-				Env.play.reference.Get<MissionRef>("m_ch1_03"), Env.serverTime.UtcNow);
+				Env.play.reference.Get<MissionRef>("Mission_3"), Env.serverTime.UtcNow);
 			Assert.NotNull(Env.play.rules.RefreshAndGetCurrentVIPEvent());
 
 			Env.events.TryShowNewVIPEventPopup();
