@@ -58,7 +58,15 @@ namespace UnityEngine
 	{
 		const string DeviceIdFile = "device-id.txt";
 
-		public static string deviceModel { get { return "Stand-in Android Device"; } }
+		/// <summary>The device's model: $GAME_DEVICE_MODEL, else a model of no device table.</summary>
+		public static string deviceModel
+		{
+			get
+			{
+				string model = Environment.GetEnvironmentVariable("GAME_DEVICE_MODEL");
+				return !string.IsNullOrEmpty(model) ? model : "Stand-in Android Device";
+			}
+		}
 		public static string deviceName { get { return "stand-in"; } }
 		public static string operatingSystem { get { return "Android OS 4.4.2 / API-19"; } }
 		public static int systemMemorySize { get { return 2048; } }

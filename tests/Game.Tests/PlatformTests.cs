@@ -87,6 +87,55 @@ namespace Game.Tests
 
 		#endregion
 
+		#region Graphics quality
+
+		/// <summary>The quality that the boot picks for the device that the stand-ins' settings name.</summary>
+		static GraphicsQuality QualityFor(string model, string tier)
+		{
+			Environment.SetEnvironmentVariable("GAME_DEVICE_MODEL", model);
+			Environment.SetEnvironmentVariable("GAME_DEVICE_TIER", tier);
+			try
+			{
+				TestGame.Boot();
+				return Env.qualitySettings.Quality;
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAME_DEVICE_MODEL", null);
+				Environment.SetEnvironmentVariable("GAME_DEVICE_TIER", null);
+			}
+		}
+
+		[Fact]
+		public void ALowTierDeviceGetsNormalWithTheLowestEffectsATopTierOneVeryGoodAndAGalaxyS3Bad()
+		{
+			try
+			{
+				GraphicsQuality quality = QualityFor(null, "1");
+				Assert.Equal(GraphicsQuality.Quality.Normal, quality.currentQualityLevel);
+				Assert.Equal(100, Shader.globalMaximumLOD);
+				Assert.Equal(GraphicsQuality.PostProcessQuality.None, quality.currentQuality.postFX);
+				TestGame.Quit();
+
+				quality = QualityFor(null, "5");
+				Assert.Equal(GraphicsQuality.Quality.VeryGood, quality.currentQualityLevel);
+				Assert.Equal(600, Shader.globalMaximumLOD);
+				Assert.Equal("Fantastic", QualitySettings.names[QualitySettings.GetQualityLevel()]);
+				TestGame.Quit();
+
+				// The model decides before the tier.
+				quality = QualityFor("samsung GT-I9300", "5");
+				Assert.Equal(GraphicsQuality.Quality.Bad, quality.currentQualityLevel);
+				Assert.Equal(640, Screen.width);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
 		#region In-app purchases
 
 		static IAPRef HardCurrencyIAP
@@ -217,7 +266,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheBootGetsItsEnvironmentSoCrashReportingIsOnAndTheEventsOfTheBootAndOfAPurchaseReachTheAnalyticsClient()
+		public void TheBootGetsItsEnvironmentSoCrashReportingIsOnAndTheEventsOfTheBootAPurchaseAndMissionStartsEachWithItsMissionIdReachTheAnalyticsClient()
 		{
 			List<string> boot = Streamed(() => TestGame.Boot(), "APP/GAME_PLAYER_INFO");
 			try
@@ -228,9 +277,22 @@ namespace Game.Tests
 				// The store doesn't pay: the click and the failure go out.
 				List<string> purchase = Streamed(() => Env.play.PurchaseIAP(HardCurrencyIAP, false, null), "IAP/IAP_FAIL");
 				Assert.Equal(new[] { "IAP/IAP_PURCHASE_CLICKED", "IAP/IAP_FAIL" }, purchase.Select(e => e.Substring(0, e.LastIndexOf('/'))));
+
+				// A mission's start reports the mission by its chapter, number and type.
+				List<KontagentEvent> started = Sent(() =>
+				{
+					foreach (string id in new[] { "Mission_1", "Mission_5" })
+					{
+						PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>(id));
+						Env.gameAnalytics.PROG__MISSION_STARTED();
+					}
+				});
+				Assert.Equal(new[] { "01_0001_Normal", "01_0005_boss" },
+					started.Where(e => e.Subtype2 == "MISSION_STARTED").Select(e => e.Data["mission"]));
 			}
 			finally
 			{
+				PrototypeGame.Mission = null;
 				TestGame.Quit();
 			}
 		}
