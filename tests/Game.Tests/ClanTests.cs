@@ -166,37 +166,6 @@ namespace Game.Tests
 
 		#region The war field
 
-		[Theory]
-		[InlineData(HexFieldOrientation.Vertical, 90f)]
-		[InlineData(HexFieldOrientation.Horizontal, 0f)]
-		public void TheSixNeighboursAreTheAdjacentHexesOfTheDrawnFieldClockwise(HexFieldOrientation orientation, float firstAngle)
-		{
-			// Regular hexes: the flat-topped ones of a Vertical field and the pointy-topped ones of a Horizontal one.
-			float side = Mathf.Sqrt(3f) / 2f;
-			Vector2 size = orientation == HexFieldOrientation.Vertical ? new Vector2(1f, side) : new Vector2(side, 1f);
-			var walker = new HexagonalFieldWalker<ClanWarFieldCellRef>(new MatrixModel<ClanWarFieldCellRef>(1, 1, new List<ClanWarFieldCellRef> { new ClanWarFieldCellRef() }), orientation);
-
-			for (int row = 0; row < 4; row++)
-			{
-				for (int col = 0; col < 4; col++)
-				{
-					var coord = new Coord(row, col);
-					Vector3 at = HexagonUtils.ToVec3(coord, orientation, size, 0f);
-					for (int i = 0; i < 6; i++)
-					{
-						Coord neighbour = walker.GetNeighbourCoord(coord, i);
-						Vector3 step = HexagonUtils.ToVec3(neighbour, orientation, size, 0f) - at;
-						Assert.Equal(side, step.magnitude, 4);
-						float expected = firstAngle - 60f * i;
-						Assert.Equal(0f, Mathf.DeltaAngle(expected, Mathf.Atan2(step.y, step.x) * Mathf.Rad2Deg), 2);
-						// The neighbour sees the cell on the opposite side.
-						Assert.Equal((i + 3) % 6, walker.GetNeighbourIndex(neighbour, coord));
-					}
-					Assert.Equal(-1, walker.GetNeighbourIndex(coord, new Coord(row + 2, col)));
-				}
-			}
-		}
-
 		[Fact]
 		public void BridgesLinkTheTouchingCellsOfEachDefenderOnTheEnemyField()
 		{

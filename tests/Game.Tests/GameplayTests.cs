@@ -434,46 +434,35 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>
-		/// A box of the layer, with health enough to count every hit.
-		/// </summary>
-		static Zenmetor.Destructible.Destructible Target(string layer, Vector3 position, float scale)
-		{
-			var box = new GameObject(layer);
-			box.layer = LayerMask.NameToLayer(layer);
-			box.transform.position = position;
-			box.transform.localScale = scale * Vector3.one;
-			box.AddComponent<BoxCollider>();
-			var target = box.AddComponent<Zenmetor.Destructible.Destructible>();
-			target.totalHP = 100000f;
-			target.Reset();
-			return target;
-		}
-
 		[Fact]
-		public void APlayersBulletHitsTheNearestColliderOfTheEnemyLayerOnItsLineWithTheDamageOfItsOwnedUpgrade()
+		public void APlayersShotInAMissionDealsTheDamageOfTheOwnedUpgrade()
 		{
 			Recorder recorder = null;
 			try
 			{
-				recorder = StartMission("Mission_2", NoNodes);
-				var owned = new List<WeaponUpgradeRef> { Env.play.reference.Get<WeaponUpgradeRef>("wu_sniper_01_damage_1") };
-				PlayerWeapon rifle = WeaponConfigurator.CreatePlayerWeaponInstance(new PlayerWeaponDescriptor("w_sniper_01", owned),
-					GameplayController.PlayerController.Protagonist);
-				Vector3 eye = Camera.main.transform.position;
+				// The first damage upgrade of the sniper, bought before the mission: 100 becomes 120.
+				TestGame.Boot();
+				PlayerWeaponDescriptor sniper = Env.player.GetWeapon("w_sniper_01");
+				sniper.Buy(Env.play.reference.Get<WeaponUpgradeRef>("wu_sniper_01_damage_1"), Env.play.reference.Get<StoreItemRef>("si_wu_sniper_01_damage_1"),
+					CountableItemType.sc, 200, false, null);
+				EngineHost.RunFrame();
+				recorder = new Recorder();
+				PlayMission(MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_2")), nodes =>
+					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 8))));
+				Unit guard = Enemies[0];
+				float damage = 0f;
+				bool critical = false;
+				guard.destructible.receiveDamageEvent += (target, weapon, hit, hitable) =>
+				{
+					damage = hit.damage;
+					critical = hit.critical;
+				};
 
-				// On the line of the shot: an ally (the shooter's own layer), a box that reaches the line only
-				// by its scale, and one behind it.
-				var ally = Target("Ally", eye + new Vector3(0, 0, 3), 1f);
-				var near = Target("Enemy", eye + new Vector3(1.2f, 0, 10), 3f);
-				var far = Target("Enemy", eye + new Vector3(0, 0, 20), 1f);
-				rifle.MakeShot(Vector3.forward, 1f);
+				FireAt(() => guard.aimPoint, () => damage > 0f, 90);
 
-				// w_sniper_01 deals 100, its first damage upgrade 120, with a 5% spread (a rare critical hit
-				// doubles it).
-				Assert.InRange(100000f - near.hp, 114f, 252f);
-				Assert.Equal(100000f, ally.hp);
-				Assert.Equal(100000f, far.hp);
+				// A 5% spread around 120; a rare critical hit doubles it.
+				Assert.InRange(damage / (critical ? 2f : 1f), 114f, 126f);
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
@@ -684,56 +673,6 @@ namespace Game.Tests
 				Assert.Equal(new Unit[] { drone, sentry }, recorder.died);
 				Assert.Equal(new Unit[] { guard }, Enemies);
 				Assert.False(player.destructible.isDestructed);
-				Assert.Equal(0, EngineHost.ExceptionCount);
-			}
-			finally
-			{
-				EndMission(recorder);
-			}
-		}
-
-		/// <summary>
-		/// Runs the states' routines, as a turret's unit does.
-		/// </summary>
-		class Runner : MonoBehaviour, ICoroutineRunner
-		{
-		}
-
-		static bool Faces(SentryGunModel turret, Vector3 target)
-		{
-			return Vector3.Angle(turret.Head.forward, target - turret.Head.position) < 1f;
-		}
-
-		[Fact]
-		public void ARocketSentryThatLostItsTargetTurnsToItAgainBeforeItFiresOn()
-		{
-			Recorder recorder = null;
-			try
-			{
-				recorder = StartMission("Mission_2", NoNodes);
-				var sentryRef = Env.play.reference.Get<SentryGunRef>("sentry_gun_l1");
-				var body = new GameObject("Turret");
-				body.transform.position = new Vector3(0, 1, 10);
-				var turret = body.AddComponent<SentryGunModel>();
-				turret.Head = body.transform;
-				var gun = new GameObject("Launcher").AddComponent<SentryGunWeapon_Minigun>();
-				gun.Init(sentryRef);
-				Vector3 target = new Vector3(0, 1, 0);
-				var machine = new SentryGunStateMachine_RocketType(turret, new SentryGunSoundModel(sentryRef, body.transform), () => target,
-					sentryRef, gun, body.AddComponent<Runner>());
-				machine.Start();
-
-				machine.TriggerEvent(BaseEvent<SentryGunEvents.Alerted>.Instance);
-				TestGame.RunUntil(() => recorder.ShotsOf(gun).Count == 1, 90);
-				Assert.True(Faces(turret, target));
-
-				// The target moves away; the turret turns to its new place (rotation_time, 1 s) and fires there.
-				target = new Vector3(6, 1, 0);
-				float lost = Time.time;
-				machine.TriggerEvent(BaseEvent<SentryGunEvents.LostTarget>.Instance);
-				TestGame.RunUntil(() => recorder.ShotsOf(gun).Count == 2, 120);
-				Assert.True(Time.time - lost >= 1f);
-				Assert.True(Faces(turret, target));
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally

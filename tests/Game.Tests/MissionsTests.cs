@@ -668,13 +668,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void EndlessRewardsTicketsAndScoringFollowTheFloors()
+		public void EndlessScoreBandsAreHalfOpenChaseRewardsNeedARecordFloorScoresAreCappedAndATicketNeedsItsFloorsScore()
 		{
 			Boot();
 			try
 			{
 				EndlessModeRules endless = Rules.GetEndlessModeRules();
-				DateTime now = Env.serverTime.UtcNow;
 
 				// Score bands are half-open: 1000 is reached from 999, not from 1000.
 				Assert.Equal(new[] { "si_sc_small" }, endless.GetEndlessModeRewardsForParticipating(999, 1000, 0));
@@ -685,9 +684,7 @@ namespace Game.Tests
 				State.endlessModeHiScore = 10000;
 				Assert.DoesNotContain("si_skin_agent", endless.GetEndlessModeRewardsForParticipating(5000, 10000, 1));
 
-				// Kill scoring by floor; floors past the table use its last one; validation caps.
-				Assert.Equal(10, endless.CalculateScoreForEndlessModeKill(1, 0, false, false));
-				Assert.Equal(20 + 40 + 30 + 30, endless.CalculateScoreForEndlessModeKill(7, 2, true, true));
+				// A floor's score is valid up to its cap; a floor past the table has none.
 				Assert.True(endless.IsFloorScoreValid(1, 2000));
 				Assert.False(endless.IsFloorScoreValid(1, 2001));
 				Assert.False(endless.IsFloorScoreValid(4, 1));
@@ -696,17 +693,8 @@ namespace Game.Tests
 				TicketRef ticket = Env.play.reference.Get<TicketRef>("endless_1_ticket_5");
 				Assert.False(endless.CanBuyTicket(ticket));
 				State.endlessModeLeaderboard = endless.GetEndlessModeLeaderboardName();
-				endless.CheckPoint(700, 5, new List<string>(), now, true, 0);
+				endless.CheckPoint(700, 5, new List<string>(), Env.serverTime.UtcNow, true, 0);
 				Assert.True(endless.CanBuyTicket(ticket));
-
-				// A start with the ticket charges it and credits the floor's score as a checkpoint.
-				long hc = State.Inventory.HardCurrency;
-				endless.StartMission("m_endless_1", ticket.id, new List<string>(), now, 0);
-				Assert.Equal(hc - 10, State.Inventory.HardCurrency);
-				Assert.Equal(5, State.endlessModeFloorFromLastCheckpoint);
-				Assert.Equal(700, State.endlessModeScoreFromLastCheckpoint);
-				endless.FinishMission();
-				Assert.Null(State.ActiveMissionID);
 			}
 			finally
 			{

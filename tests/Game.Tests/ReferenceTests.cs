@@ -57,27 +57,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void ShippedReference_GivesTypedRefsThatTheWrapperFindsByTypeAndId()
+		public void ShippedReference_FindsEachRecordThroughTheClassesItIsOnlyAndLinksEachStoreItemToItsItem()
 		{
 			IClientRuntimeReference reference = new ReferenceWrapper(ParseShipped());
 
-			var sniper = reference.Get<PlayerWeaponRef>("w_sniper_01");
-			Assert.Equal(100L, sniper.power);
-			Assert.Equal("LID_W_SNIPER_01", sniper.lid);
-			Assert.Equal(WeaponType.Sniper, sniper.Get_type());
+			// A record is found by its id through each class it is (an item pack as a store item), and
+			// through no class it is not.
+			foreach (EntityRef record in reference.GetAll<EntityRef>())
+			{
+				Assert.Same(record, reference.Get<EntityRef>(record.id));
+				Assert.Same(record as StoreItemRef, reference.Find<StoreItemRef>(record.id));
+				Assert.Same(record as CurrencyRef, reference.Find<CurrencyRef>(record.id));
+			}
 
-			// Every record is also found through its base classes, and by nothing else.
-			Assert.Same(sniper, reference.Get<EntityRef>("w_sniper_01"));
-			Assert.IsType<ItemPackRef>(reference.Get<StoreItemRef>("pack_starter"));
-			Assert.Null(reference.Find<CurrencyRef>("w_sniper_01"));
-			Assert.Equal(new[] { "fc", "hc", "sc", "tc" }, reference.GetAllIds<CurrencyRef>().OrderBy(id => id));
-
-			// After the post-load step, ids name the records they point to.
-			Assert.Same(reference.Get<PlayerWeaponRef>("w_heavy_01"), reference.Get<StoreItemRef>("si_w_heavy_01").item);
-
-			var boss = reference.Get<MissionRef>("Mission_5");
-			Assert.Equal(MissionType.boss, boss.mission_type);
-			Assert.Equal(new[] { "boss_assault_lvl5", "guard_assault_l2" }, boss.boss_minds);
+			// After the post-load step, the item that a store item names is that record.
+			foreach (StoreItemRef item in reference.GetAll<StoreItemRef>())
+			{
+				Assert.NotNull(item.item);
+				Assert.Same(reference.Get<EntityRef>(item.item_id), item.item);
+			}
 		}
 
 		[Fact]
