@@ -178,6 +178,39 @@ namespace Game.Tests
 			}
 		}
 
+
+		[Fact]
+		public void TheStoresEquipPutsOnAnOwnedWeaponAndBodySkinAndNotAnItemThePlayerHasNot()
+		{
+			TestGame.Boot();
+			try
+			{
+				// As the store's weapon and skin contents equip (EquipIfPossible): the store's check, then the equip.
+				Func<string, bool> equip = id =>
+				{
+					bool allowed = Env.store.CanItemBeEquipped(id, 0);
+					Env.play.EquipItem(id, 0);
+					return allowed;
+				};
+				Assert.False(equip("w_assault_01"));
+				Assert.False(equip("skin_agent"));
+				Assert.Equal(new[] { "w_sniper_01" }, Inventory.GetEquippedWeaponIds());
+				Assert.Equal("skin_default", Inventory.GetEquippedBodySkin());
+
+				Env.store.AddStoreItemGeneric(Ref<StoreItemRef>("si_w_assault_01"), false, false, EventSource.Store);
+				Env.store.AddStoreItemGeneric(Ref<StoreItemRef>("si_skin_agent"), false, false, EventSource.Store);
+				Assert.True(equip("w_assault_01"));
+				Assert.True(equip("skin_agent"));
+				Assert.Equal(new[] { "w_sniper_01", "w_assault_01" }, Inventory.GetEquippedWeaponIds());
+				Assert.Equal("skin_agent", Inventory.GetEquippedBodySkin());
+				NextFrame();
+				Assert.True(CommandsAnswered());
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
 		#endregion
 
 		#region Upgrades
@@ -247,7 +280,7 @@ namespace Game.Tests
 
 		#endregion
 
-		#region Crafting and fusing
+		#region Crafting, fusing and traps
 
 		[Fact]
 		public void CraftingTurnsTheRecipesPartsIntoTheItem()
@@ -302,6 +335,39 @@ namespace Game.Tests
 			}
 		}
 
+
+		[Fact]
+		public void EvolvingATrapAtTheStoreTakesItsPriceAndTrapsAndRaisesItsLevel()
+		{
+			TestGame.Boot();
+			try
+			{
+				TrapRef mine = Ref<TrapRef>("trap_mine");
+				StoreItemRef item = Ref<StoreItemRef>("si_trap_mine");
+				// Two mines won: the first of its kind brings the trap in at level 1.
+				Env.store.AddStoreItemGeneric(item, false, false, EventSource.Game);
+				Assert.False(Env.play.HasTrapEvolving(mine));
+				Env.store.AddStoreItemGeneric(item, false, false, EventSource.Game);
+				Assert.True(Env.play.HasTrapEvolving(mine));
+
+				// As the trap's store content buys the evolution for sc: level 1 takes 2 mines and 200 sc.
+				BuyFromStore(Env.play.EvolveTrap, item, CountableItemType.sc, 200);
+
+				Assert.Equal(800, Inventory.SoftCurrency);
+				Assert.Equal(2, Rules.GetTrapLevel(mine));
+				Assert.Equal(0, Rules.GetTrapCount(mine));
+				// Level 2 asks 3 mines.
+				Env.store.AddStoreItemGeneric(item, false, false, EventSource.Game);
+				Env.store.AddStoreItemGeneric(item, false, false, EventSource.Game);
+				Assert.False(Env.play.HasTrapEvolving(mine));
+				NextFrame();
+				Assert.True(CommandsAnswered());
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
 		#endregion
 
 		#region Energy, mystery box, supply

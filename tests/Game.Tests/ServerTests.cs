@@ -151,19 +151,13 @@ namespace Game.Tests
 				Assert.Equal(Cmd_changeNickname.Response.Code.INVALID_NICKNAME, results[0]);
 				Assert.Equal(nickname, State.nickname);
 
-				// The first change is free.
-				Env.play.ChangeNickname("Viper", response => results.Add(response.result));
-				TestGame.RunUntil(() => results.Count == 2, 5);
-				Assert.Equal(Cmd_changeNickname.Response.Code.OK, results[1]);
-				Assert.Equal("Viper", State.nickname);
+				// Once the free change is spent, the next costs 50 hc.
 				Rules.ConsumeResourceForChangeNickname();
-
-				// The next costs 50 hc.
 				Rules.ConsumeCurrency(CountableItemType.hc, State.Inventory.HardCurrency - 49);
 				Env.play.ChangeNickname("Falcon", response => results.Add(response.result));
-				TestGame.RunUntil(() => results.Count == 3, 5);
-				Assert.Equal(Cmd_changeNickname.Response.Code.NOT_ENOUGH_MONEY, results[2]);
-				Assert.Equal("Viper", State.nickname);
+				TestGame.RunUntil(() => results.Count == 2, 5);
+				Assert.Equal(Cmd_changeNickname.Response.Code.NOT_ENOUGH_MONEY, results[1]);
+				Assert.Equal(nickname, State.nickname);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally

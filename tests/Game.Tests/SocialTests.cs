@@ -50,6 +50,57 @@ namespace Game.Tests
 
 		#endregion
 
+		#region Account
+
+		/// <summary>
+		/// A click on the dialog's button: its trigger runs the dialog's handler.
+		/// </summary>
+		private static void Press(GameObject button)
+		{
+			button.GetComponent<UIEventTrigger>().OnClick();
+		}
+
+		[Fact]
+		public void TheNicknameDialogRefusesATooShortNameItselfAndItsOKChangesAGoodOneAndSpendsTheFreeChange()
+		{
+			TestGame.Boot();
+			try
+			{
+				GameState state = Env.play.rules.gameState;
+				string nickname = state.nickname;
+				int changed = 0;
+				// As the PvP landing screen opens it: the screen is told of the new name.
+				NicknameDialog dialog = NicknameDialog.Create(new GameObject("PVPLandingScreen"), () => changed++);
+				EngineHost.RunFrame();
+				Assert.Equal(nickname, dialog.InputControl.value);
+
+				dialog.InputControl.value = "Vip";
+				Press(dialog.transform.Find("ButtonOK").gameObject);
+				StandardDialog error = UnityEngine.Object.FindObjectOfType<StandardDialog>();
+				Assert.Equal(Zenmetor.Localization.Strings.GetString("LID_NICKNAME_TOO_SHORT"), error.Text.currentText);
+				Press(error.ButtonOK);
+				EngineHost.RunFrame();
+				Assert.Equal(nickname, state.nickname);
+
+				dialog.InputControl.value = "Viper";
+				Press(dialog.transform.Find("ButtonOK").gameObject);
+				TestGame.RunUntil(() => dialog == null, 5);
+				Assert.Equal("Viper", state.nickname);
+				Assert.Equal(1, changed);
+				// The first change was free; the next costs hc.
+				Assert.Equal(50, Env.play.rules.GetChangeNicknamePrice());
+				Assert.Equal(50, Env.play.rules.HardCurrency);
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<StandardDialog>());
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
 		#region Mail
 
 		[Fact]
