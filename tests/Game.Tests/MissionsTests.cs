@@ -262,6 +262,35 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AMissionsStartStoryDialogPausesTheGameUntilItsButtonClosesIt()
+		{
+			Boot();
+			try
+			{
+				// Mission_3 starts with the lieutenant's story.
+				GameplayTests.PlayMission(Campaign("Mission_3"), nodes =>
+					GameplayTests.Spawn(nodes, "guard_assault_l1", GameplayTests.Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 8))));
+				TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<StoryDialog>() != null, 60);
+				StoryDialog story = UnityEngine.Object.FindObjectOfType<StoryDialog>();
+				Assert.Equal(Zenmetor.Localization.Strings.GetString("LID_STORY_M_CH1_03_TITLE"), story.Title.currentText);
+				Assert.Equal(Zenmetor.Localization.Strings.GetString("LID_STORY_M_CH1_03_TEXT"), story.Text.currentText);
+				Assert.Equal(0f, Time.timeScale);
+
+				story.transform.Find("Button").GetComponent<UIButton>().OnClick();
+				EngineHost.RunFrame();
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<StoryDialog>());
+				Assert.Equal(1f, Time.timeScale);
+				Assert.True(GameplayController.isGameplayActive);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				PrototypeGame.Mission = null;
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
 		public void RepeatableMissionIsLockedUntilItsResetTimerAndRequirementsNeedTheWeaponPower()
 		{
 			Boot();
@@ -478,7 +507,11 @@ namespace Game.Tests
 				bool longRange = Env.play.reference.Get<BaseRoomSetRef>(bot.duelData.opponentRoomSetId).GetMissionRoomSetType() == RoomWaveSet.RoomSetType.LongRange;
 				Assert.Equal(longRange ? Rules.GetPowerForMatchLongRange() : Rules.GetPowerForMatchShortRange(), bot.botData.botPower);
 				// Won: the duel's 3 victory points, the tier-1 PvP drop (500 sc) and the weekly event's points.
+				// The brag data keeps the bot, a duel (not a challenge) and no mail (a bot gets none).
 				Assert.Equal(3, State.pvpWinPoints);
+				Assert.Equal("static_bot_1", State.BragData.opponentId);
+				Assert.Null(State.BragData.mailId);
+				Assert.False(State.BragData.challenge);
 				Assert.Equal(sc - 10 + 500, State.Inventory.SoftCurrency);
 				Assert.Equal(10, State.AP);
 				Assert.Equal(1, State.PlayerData.Wins);
@@ -500,7 +533,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AWonChallengeDuelGivesItsVictoryPointsAndTheDropOfItsBaseTierAndALostOneTakesPoints()
+		public void AWonChallengeDuelGivesItsVictoryPointsAndTheDropOfItsBaseTierALostOneTakesPointsAndARevengedMailIsNotRevengedAgain()
 		{
 			Boot();
 			try
@@ -512,12 +545,14 @@ namespace Game.Tests
 				State.Inventory.EquipWeapon("w_assault_01");
 				long tc = State.Inventory.ThirdCurrency;
 				int energy = State.PlayerData.EnergyBars;
+				// A player profile's challenge (PlayerProfileDialog.OnChallenge) against a tier-1 base, the
+				// first one the revenge for the rival's attack in a mail: the server starts the duel, then
+				// the level.
+				Action<string> challenge = mailId => Env.play.TryStartChallenge(new UserProfileDataLocal(),
+					new zenmetor.Gluon.PlayerInfo("rival", "Rival"), 1, 0, 1f, mailId, 0);
 				foreach (bool win in new[] { true, false })
 				{
-					// A player profile's challenge (PlayerProfileDialog.OnChallenge) against a tier-1 base:
-					// the server starts the duel, then the level.
-					Play(() => Env.play.TryStartChallenge(new UserProfileDataLocal(), new zenmetor.Gluon.PlayerInfo("rival", "Rival"), 1, 0, 1f, null, 0),
-						PvpBoss, win ? (Action<Unit>)ShootTheBoss : Forfeit);
+					Play(() => challenge(win ? "defense-1" : null), PvpBoss, win ? (Action<Unit>)ShootTheBoss : Forfeit);
 					TestGame.RunUntil(() => State.ActiveChallengeDuelData == null, 900);
 					ContinueFromDuelResult<ResultChallengeDialog>("ContinueButton", win);
 				}
@@ -525,6 +560,19 @@ namespace Game.Tests
 				// Won: 2 points and the tier's drop (100 tc); lost: 1 point off.
 				Assert.Equal(2 - 1, State.pvpWinPoints);
 				Assert.Equal(tc + 100, State.Inventory.ThirdCurrency);
+				Assert.Equal(energy - 2, State.PlayerData.EnergyBars);
+				Assert.Equal(2, State.PlayerData.ChallengesTodayCount);
+				// The brag data of the last duel: the rival, the challenge and no mail (the rival got none).
+				Assert.Equal("rival", State.BragData.opponentId);
+				Assert.Null(State.BragData.mailId);
+				Assert.True(State.BragData.challenge);
+
+				// The won revenge's mail can't be revenged again: no duel starts.
+				challenge("defense-1");
+				for (int frame = 0; frame < 30; frame++)
+					EngineHost.RunFrame();
+				Assert.Null(State.ActiveChallengeDuelData);
+				Assert.Equal(Env.props.SKU.Runtime.MENU_SceneName, Application.loadedLevelName);
 				Assert.Equal(energy - 2, State.PlayerData.EnergyBars);
 				Assert.Equal(2, State.PlayerData.ChallengesTodayCount);
 				Assert.Equal(0, EngineHost.ExceptionCount);

@@ -384,7 +384,38 @@ namespace Game.Tests
 
 		#endregion
 
-		#region Rate me
+		#region Free items and rewarded video
+
+		[Fact]
+		public void WithNoVideoToShowTheMysteryBoxsWatchVideoSaysSoAndOffersNoFreeItems()
+		{
+			TestGame.Boot();
+			try
+			{
+				Assert.False(Env.freeItems.IsAvailable);
+
+				// The mystery box's store content, as its watch-video button calls it.
+				GameObject content = new GameObject("MysteryBoxContent");
+				content.SetActive(false);
+				content.AddComponent<StoreScreenContentMysteryBox>().OnWatchVideoClick();
+
+				StandardDialog noVideo = Assert.Single(UnityEngine.Object.FindObjectsOfType<StandardDialog>());
+				Assert.Equal(Zenmetor.Localization.Strings.GetString("LID_NO_VIDEO_AVAILABLE_TITLE"), noVideo.Title.currentText);
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<FreeItemsDialog>());
+				noVideo.ButtonOK.GetComponent<UIEventTrigger>().OnClick();
+				EngineHost.RunFrame();
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<StandardDialog>());
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region Rate me and notifications
 
 		static int RateMeDialogs
 		{
@@ -418,6 +449,61 @@ namespace Game.Tests
 				Env.rateMe.TryToShow();
 				EngineHost.RunFrame();
 				Assert.Equal(0, RateMeDialogs);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+
+		/// <summary>
+		/// The question to turn notifications on, as the campaign screen asks it when it opens.
+		/// </summary>
+		static GirlStandardDialog AskToTurnNotificationsOn()
+		{
+			Env.notifications.TryShowEnableAnyNotificationsPopup();
+			GirlStandardDialog[] asked = UnityEngine.Object.FindObjectsOfType<GirlStandardDialog>();
+			return asked.Length == 0 ? null : Assert.Single(asked);
+		}
+
+		[Fact]
+		public void ThePrizeForTurningNotificationsOnIsAskedOnceASessionAndGivenOnce()
+		{
+			try
+			{
+				TestPrefabs.BootWithoutTutorial(null);
+				string data = EngineHost.PersistentDataPath;
+				long hc = HardCurrency;
+
+				// Declined, it isn't asked again in the session.
+				GirlStandardDialog asked = AskToTurnNotificationsOn();
+				Assert.Equal(Zenmetor.Localization.Strings.GetStringFormat("LID_ENABLE_NOTIFICATIONS_TEXT", 10), asked.Text.currentText);
+				asked.Button2.GetComponent<UIEventTrigger>().OnClick();
+				EngineHost.RunFrame();
+				Assert.Null(AskToTurnNotificationsOn());
+				Assert.Equal(hc, HardCurrency);
+
+				// The next session asks again; accepted, notifications go on and the prize is given.
+				TestGame.Quit();
+				TestPrefabs.BootWithoutTutorial(data);
+				GameState state = Env.play.rules.gameState;
+				AskToTurnNotificationsOn().Button1.GetComponent<UIEventTrigger>().OnClick();
+				EngineHost.RunFrame();
+				Assert.True(state.gameSettingsData.NotificationsEnabled);
+				Assert.Equal(hc + 10, HardCurrency);
+
+				// Turned off in the settings, they are not asked for again: the prize is given.
+				GameSettingsData settings = state.gameSettingsData;
+				Env.play.SetGameSettings(new GameSettingsData { MusicEnabled = settings.MusicEnabled, SoundsEnabled = settings.SoundsEnabled,
+					SensivityLevel = settings.SensivityLevel, BraggingEnabled = settings.BraggingEnabled, NotificationsEnabled = false });
+				EngineHost.RunFrame();
+				TestGame.Quit();
+				TestPrefabs.BootWithoutTutorial(data);
+				Assert.False(Env.play.rules.gameState.gameSettingsData.NotificationsEnabled);
+				Assert.Null(AskToTurnNotificationsOn());
+				Assert.Equal(hc + 10, HardCurrency);
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
