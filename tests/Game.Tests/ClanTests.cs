@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 using zenmetor.Gluon;
+using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Game.Server.ClanWars.Races;
 using Zenmetor.ContractKiller3.Model;
@@ -11,8 +12,8 @@ using Zenmetor.Diagnostics;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Clans and clan wars: contributions with their daily limit, the hex war field, its pre-filling and the rank
-	/// rules. The offline build is in no clan (clans live on the server), so each test gives the booted game a clan
+	/// Clans and clan wars: contributions with their daily limit, the hex war field, its pre-filling, the rank
+	/// rules and a promotion from a member's profile. The offline build is in no clan (clans live on the server), so each test gives the booted game a clan
 	/// made by ClanRules.CreateClan, as the clan sync would, with the local player "me" as its leader.
 	/// </summary>
 	public class ClanTests
@@ -313,6 +314,45 @@ namespace Game.Tests
 				Assert.False(rules.ICanPromoteUser(rules.GetMember("m2")));
 				Assert.True(rules.ICanKickUser(rules.GetMember("m2")));
 				Assert.False(rules.ICanKickUser(rules.GetMember("m1")));
+			}
+			finally
+			{
+				Quit();
+			}
+		}
+
+		[Fact]
+		public void APromotionFromAMembersProfileIsConfirmedByItsNotificationAndTheServerMakesTheMemberAnOfficer()
+		{
+			Boot();
+			try
+			{
+				ClanState clan = NewClan(Member("m1", ClanMemberState.Rank.Member));
+				int refreshed = 0;
+				// The clan screen's member list opens the member's profile.
+				PlayerProfileDialog profile = PlayerProfileDialog.Create(Env.clan.rules.GetMember("m1"), clan, () => refreshed++);
+				Assert.True(profile.PromoteButton.activeSelf);
+				Func<StandardDialog> promote = () =>
+				{
+					profile.PromoteButton.GetComponent<UIButton>().OnClick();
+					return Assert.Single(UnityEngine.Object.FindObjectsOfType<StandardDialog>());
+				};
+
+				// The notification names the member; its No changes nothing.
+				StandardDialog notification = promote();
+				Assert.Equal(Zenmetor.Localization.Strings.GetStringFormat("LID_YOU_REALY_WANT_PROMOTE_MEMBER_WITH_NICK", "m1"), notification.Text.currentText);
+				Assert.Contains("m1", notification.Text.currentText);
+				notification.ButtonNo.GetComponent<UIEventTrigger>().OnClick();
+				EngineHost.RunFrame();
+				Assert.Equal(ClanMemberState.Rank.Member, Env.clan.rules.GetMember("m1").rank);
+
+				// Its Yes asks the server, whose answer promotes the member and closes the profile.
+				promote().ButtonYes.GetComponent<UIEventTrigger>().OnClick();
+				TestGame.RunUntil(() => profile == null, 5);
+				Assert.Equal(ClanMemberState.Rank.Officer, Env.clan.rules.GetMember("m1").rank);
+				Assert.Equal(1, refreshed);
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<StandardDialog>());
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{

@@ -99,6 +99,36 @@ namespace Game.Tests
 			}
 		}
 
+
+		[Fact]
+		public void WithNobodySignedInTheFacebookLogInGivesNoRewardAndTheServerRefusesAnInvite()
+		{
+			TestGame.Boot();
+			try
+			{
+				GameState state = Env.play.rules.gameState;
+				long hc = Env.play.rules.HardCurrency;
+				long sc = Env.play.rules.SoftCurrency;
+
+				// The social screen's log-in and invite, as it calls them once the Facebook dialog closes.
+				Cmd_fbLogin.Response login = null;
+				Env.play.FBLogin(response => login = response);
+				Cmd_fbMessage.Response invite = null;
+				Env.play.FBInvite(new[] { "friend" }, response => invite = response);
+				TestGame.RunUntil(() => login != null && invite != null, 5);
+
+				Assert.Empty(state.facebookIDs);
+				Assert.Equal(hc, Env.play.rules.HardCurrency);
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<IAPPurchaisedDialog>());
+				Assert.Equal("ERROR", invite.result);
+				Assert.Equal(sc, Env.play.rules.SoftCurrency);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
 		#endregion
 
 		#region Mail
