@@ -437,7 +437,6 @@ namespace Game.Tests
 		[Fact]
 		public void APlayersShotInAMissionDealsTheDamageOfTheOwnedUpgrade()
 		{
-			Recorder recorder = null;
 			try
 			{
 				// The first damage upgrade of the sniper, bought before the mission: 100 becomes 120.
@@ -446,7 +445,6 @@ namespace Game.Tests
 				sniper.Buy(Env.play.reference.Get<WeaponUpgradeRef>("wu_sniper_01_damage_1"), Env.play.reference.Get<StoreItemRef>("si_wu_sniper_01_damage_1"),
 					CountableItemType.sc, 200, false, null);
 				EngineHost.RunFrame();
-				recorder = new Recorder();
 				PlayMission(MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_2")), nodes =>
 					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 8))));
 				Unit guard = Enemies[0];
@@ -466,7 +464,7 @@ namespace Game.Tests
 			}
 			finally
 			{
-				EndMission(recorder);
+				EndMission(null);
 			}
 		}
 
