@@ -50,6 +50,87 @@ namespace Game.Tests
 
 		#endregion
 
+		#region Account
+
+		/// <summary>
+		/// A click on the dialog's button: its trigger runs the dialog's handler.
+		/// </summary>
+		private static void Press(GameObject button)
+		{
+			button.GetComponent<UIEventTrigger>().OnClick();
+		}
+
+		[Fact]
+		public void TheNicknameDialogRefusesATooShortNameItselfAndItsOKChangesAGoodOneAndSpendsTheFreeChange()
+		{
+			TestGame.Boot();
+			try
+			{
+				GameState state = Env.play.rules.gameState;
+				string nickname = state.nickname;
+				int changed = 0;
+				// As the PvP landing screen opens it: the screen is told of the new name.
+				NicknameDialog dialog = NicknameDialog.Create(new GameObject("PVPLandingScreen"), () => changed++);
+				EngineHost.RunFrame();
+				Assert.Equal(nickname, dialog.InputControl.value);
+
+				dialog.InputControl.value = "Vip";
+				Press(dialog.transform.Find("ButtonOK").gameObject);
+				StandardDialog error = UnityEngine.Object.FindObjectOfType<StandardDialog>();
+				Assert.Equal(Zenmetor.Localization.Strings.GetString("LID_NICKNAME_TOO_SHORT"), error.Text.currentText);
+				Press(error.ButtonOK);
+				EngineHost.RunFrame();
+				Assert.Equal(nickname, state.nickname);
+
+				dialog.InputControl.value = "Viper";
+				Press(dialog.transform.Find("ButtonOK").gameObject);
+				TestGame.RunUntil(() => dialog == null, 5);
+				Assert.Equal("Viper", state.nickname);
+				Assert.Equal(1, changed);
+				// The first change was free; the next costs hc.
+				Assert.Equal(50, Env.play.rules.GetChangeNicknamePrice());
+				Assert.Equal(50, Env.play.rules.HardCurrency);
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<StandardDialog>());
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+
+		[Fact]
+		public void WithNobodySignedInTheFacebookLogInGivesNoRewardAndTheServerRefusesAnInvite()
+		{
+			TestGame.Boot();
+			try
+			{
+				GameState state = Env.play.rules.gameState;
+				long hc = Env.play.rules.HardCurrency;
+				long sc = Env.play.rules.SoftCurrency;
+
+				// The social screen's log-in and invite, as it calls them once the Facebook dialog closes.
+				Cmd_fbLogin.Response login = null;
+				Env.play.FBLogin(response => login = response);
+				Cmd_fbMessage.Response invite = null;
+				Env.play.FBInvite(new[] { "friend" }, response => invite = response);
+				TestGame.RunUntil(() => login != null && invite != null, 5);
+
+				Assert.Empty(state.facebookIDs);
+				Assert.Equal(hc, Env.play.rules.HardCurrency);
+				Assert.Empty(UnityEngine.Object.FindObjectsOfType<IAPPurchaisedDialog>());
+				Assert.Equal("ERROR", invite.result);
+				Assert.Equal(sc, Env.play.rules.SoftCurrency);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+		#endregion
+
 		#region Mail
 
 		[Fact]
