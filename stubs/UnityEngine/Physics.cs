@@ -87,7 +87,8 @@ namespace UnityEngine
 				float half = Mathf.Abs(size[i]) * 0.5f;
 				if (Mathf.Abs(dir[i]) < 1E-9f)
 				{
-					if (Mathf.Abs(origin[i]) > half) break;
+					// parallel to this slab and outside it: a miss
+					if (Mathf.Abs(origin[i]) > half) { nearAxis = -1; break; }
 					continue;
 				}
 				float t1 = (-half - origin[i]) / dir[i], t2 = (half - origin[i]) / dir[i];
