@@ -400,6 +400,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnEquippedWeaponOfATypeTheRoomDoesNotAllowStaysOutOfItSoThePlayerHasNoneToFire()
+		{
+			Recorder recorder = null;
+			try
+			{
+				// The endless room allows assault and heavy weapons; the player has only the first sniper.
+				recorder = StartMission("m_endless_1", NoNodes);
+				Assert.Null(PlayerGun);
+
+				GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, true);
+				RunFor(2f);
+				GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, false);
+				Assert.Empty(recorder.shots);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				EndMission(recorder);
+			}
+		}
+
+		[Fact]
 		public void AnOverheatedWeaponCannotShootUntilItHasCooledDown()
 		{
 			Recorder recorder = null;

@@ -174,6 +174,16 @@ namespace Game.Tests
 			return opponent;
 		}
 
+		/// <summary>
+		/// The assault rifle besides the first sniper, added as the store adds it and equipped, as the
+		/// tutorial leaves the player.
+		/// </summary>
+		static void TakeTheAssaultRifle()
+		{
+			Env.store.AddStoreItemGeneric(Env.play.reference.Get<StoreItemRef>("si_w_assault_01"), false, false, EventSource.Store);
+			Rules.EquipWeapon("w_assault_01");
+		}
+
 		#region Campaign
 
 		[Fact]
@@ -306,6 +316,8 @@ namespace Game.Tests
 			{
 				State.TutorialData.SetCurrentStep(TutorialData.Step.Completed);
 				State.consecutivePvpFinds = 1;
+				// The bot's room allows assault and heavy weapons.
+				TakeTheAssaultRifle();
 				long sc = State.Inventory.SoftCurrency;
 				long tc = State.Inventory.ThirdCurrency;
 				int energy = State.PlayerData.EnergyBars;
@@ -460,8 +472,7 @@ namespace Game.Tests
 				// offline, one of the reference's bots is found, for the find price (10 sc).
 				State.TutorialData.SetCurrentStep(TutorialData.Step.Completed);
 				State.PlayerData.CompletedMissions_02.Add(new CompletedMissionData("pvp_bot_1"));
-				State.Inventory.AddWeapon("w_assault_01");
-				State.Inventory.EquipWeapon("w_assault_01");
+				TakeTheAssaultRifle();
 				Env.store.AddStoreItemGeneric(Env.play.reference.Get<StoreItemRef>("si_drone_01"), false, false, EventSource.Store);
 				Env.store.AddStoreItemGeneric(Env.play.reference.Get<StoreItemRef>("si_dw_minigun_01"), false, false, EventSource.Store);
 				Rules.EquipItem("dw_minigun_01", State.Inventory.GetSupportDroneWeapons()[0].Inventory_index);
@@ -508,8 +519,7 @@ namespace Game.Tests
 				// The rival's profile is the player's own, with a sniper and an assault rifle (as the
 				// tutorial leaves the player), as the game reads it (UserProfileDataLocal): offline, no
 				// one else's profile loads.
-				State.Inventory.AddWeapon("w_assault_01");
-				State.Inventory.EquipWeapon("w_assault_01");
+				TakeTheAssaultRifle();
 				long tc = State.Inventory.ThirdCurrency;
 				int energy = State.PlayerData.EnergyBars;
 				foreach (bool win in new[] { true, false })
@@ -576,7 +586,7 @@ namespace Game.Tests
 		#region Endless mode
 
 		[Fact]
-		public void AnEndlessRunWithATicketIsChargedStartsAgainFromTheTicketsFloorAndScoresItsKillsByHeadshotAndCombo()
+		public void AnEndlessRunWithATicketIsChargedStartsAgainFromTheTicketsFloorAndScoresEachKillToTheRoomsLastByHeadshotAndCombo()
 		{
 			Boot();
 			try
@@ -589,6 +599,8 @@ namespace Game.Tests
 				endless.CheckPoint(900, 5, new List<string>(), now, true, 0);
 				endless.CheckPoint(300, 6, new List<string>(), now, true, 0);
 				endless.ResetCooldown(0);
+				// The endless room allows assault and heavy weapons.
+				TakeTheAssaultRifle();
 				long hc = State.Inventory.HardCurrency;
 				long sc = State.Inventory.SoftCurrency;
 
@@ -619,13 +631,16 @@ namespace Game.Tests
 				Assert.Equal(1200, State.endlessModeHiScore);
 				Assert.False(endless.CanPlayNow(Env.serverTime.UtcNow));
 
-				// The player gives up on floor 7: the run ends with its score, and the game goes back to the
-				// menu.
-				Forfeit(null);
+				// On floor 7 the player shoots the room's last guard, 12 m off, in the body with the assault
+				// rifle (the room allows no sniper; its spread misses a head that far now and then): the kill
+				// scores 20 and 30 for the combo's second level, and the cleared room ends the run with its
+				// score; the game goes back to the menu.
+				Unit last = GameplayTests.Enemies[0];
+				GameplayTests.Kill(last, () => last.aimPoint);
 				AssertBackInMenu();
 				Assert.Null(State.ActiveMissionID);
 				Assert.Equal(7, State.endlessModeFloorFromLastCheckpoint);
-				Assert.Equal(1035, State.endlessModeScoreFromLastCheckpoint);
+				Assert.Equal(1035 + 20 + 30, State.endlessModeScoreFromLastCheckpoint);
 
 				// The endless panel's reset button ends the cooldown for its hc price.
 				hc = State.Inventory.HardCurrency;

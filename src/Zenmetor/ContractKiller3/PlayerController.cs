@@ -138,12 +138,16 @@ namespace Zenmetor.ContractKiller3
 				Protagonist.roomBehaviour.SetRoom(Level.Instance.Rooms[0]);
 		}
 
+		/// <summary>
+		/// The equipped weapons of the types that the mission's wave sets allow, as the loader loads
+		/// their packs.
+		/// </summary>
 		void LoadWeapons()
 		{
 			foreach (string weaponId in Env.play.rules.gameState.Inventory.GetEquippedWeaponIds())
 			{
 				PlayerWeaponDescriptor descriptor = Env.player.GetWeapon(weaponId);
-				if (descriptor == null)
+				if (descriptor == null || !PrototypeGame.Mission.Ref.room_wave_sets.Exists(w => w.Weapon1 == descriptor.type || w.Weapon2 == descriptor.type))
 					continue;
 
 				PlayerWeapon weapon = WeaponConfigurator.CreatePlayerWeaponInstance(descriptor, Protagonist);
@@ -385,7 +389,7 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		/// <summary>
-		/// The first equipped weapon of a type the room allows; any weapon when none fits.
+		/// The first equipped weapon of a type the room allows; none when none fits.
 		/// </summary>
 		void SelectWeaponForRoom(Room room)
 		{
@@ -393,13 +397,15 @@ namespace Zenmetor.ContractKiller3
 				return;
 
 			var allowed = new List<WeaponType>(room.GetAvailableWeapons());
-			PlayerWeapon weapon = _weapons.Find(w => allowed.Contains(w.type)) ?? _weapons[0];
+			PlayerWeapon weapon = _weapons.Find(w => allowed.Contains(w.type));
 			if (weapon == _currentWeapon)
 				return;
 
 			if (_currentWeapon != null)
 				_currentWeapon.Hide();
 			_currentWeapon = weapon;
+			if (_currentWeapon == null)
+				return;
 			_currentWeapon.Show();
 
 			var weaponBehaviour = Protagonist.weaponBehaviour as PlayerWeaponBehaviour;
