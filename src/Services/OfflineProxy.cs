@@ -178,8 +178,11 @@ namespace Services
 
 		/// <summary>
 		/// One of the reference's bots, against a random room set of a bot's base: its power is the
-		/// player's weapon power for the room set's range (the client builds the bot from it), and a
-		/// win takes the victory points of a duel. A revenge is on another player: not found.
+		/// player's weapon power for the room set's range (the client builds the bot from it). The bots
+		/// found here come after the walled-garden bots and play for the stakes of their last: the duel
+		/// data that the client makes from its rewards (CreateWalledGardenDuelData), with their
+		/// experience, and a win takes the victory points of a duel. A revenge is on another player:
+		/// not found.
 		/// </summary>
 		private static object AnswerFindOpponent(Cmd cmd)
 		{
@@ -196,11 +199,15 @@ namespace Services
 			response.botData = new BotData();
 			response.botData.botId = botId;
 			response.botData.botPower = shortRange ? Rules.GetPowerForMatchShortRange() : Rules.GetPowerForMatchLongRange();
-			response.duelData = new DuelData();
+			List<PVPWalledGardenBotRef> walledGardenBots = new List<PVPWalledGardenBotRef>(Rules.reference.GetAll<PVPWalledGardenBotRef>());
+			walledGardenBots.Sort((x, y) => x.order.CompareTo(y.order));
+			PVPWalledGardenBotRef stakes = walledGardenBots[walledGardenBots.Count - 1];
+			response.duelData = Rules.CreateWalledGardenDuelData(stakes);
 			response.duelData.opponentId = botId;
 			response.duelData.opponentRoomSetId = roomSetId;
-			response.duelData.resultSelf = new DuelResultData();
-			response.duelData.resultSelf.victoryPointsOnWin = RefUtils.GetInt(Rules.reference, "vp_win");
+			response.duelData.resultSelf.victoryPointsOnWin = Rules.GetDuelVictoryPointsCount();
+			response.duelData.resultSelf.experienceWin = Rules.reference.Get<RewardRef>(stakes.reward_id_win).xp;
+			response.duelData.resultSelf.experienceLose = Rules.reference.Get<RewardRef>(stakes.reward_id_lose).xp;
 			return response;
 		}
 

@@ -480,6 +480,8 @@ namespace Game.Tests
 				State.consecutivePvpFinds = 1;
 				int energy = State.PlayerData.EnergyBars;
 				long sc = State.Inventory.SoftCurrency;
+				long tc = State.Inventory.ThirdCurrency;
+				int xp = Experience();
 
 				Cmd_findOpponent.Response bot = Duel(true);
 
@@ -488,17 +490,22 @@ namespace Game.Tests
 				Assert.Equal("Viper", bot.opponentStats.name);
 				bool longRange = Env.play.reference.Get<BaseRoomSetRef>(bot.duelData.opponentRoomSetId).GetMissionRoomSetType() == RoomWaveSet.RoomSetType.LongRange;
 				Assert.Equal(longRange ? Rules.GetPowerForMatchLongRange() : Rules.GetPowerForMatchShortRange(), bot.botData.botPower);
-				// Won: the duel's 3 victory points, the tier-1 PvP drop (500 sc) and the weekly event's points.
+				// It plays for the stakes of the last walled-garden bot. Won: the duel's 3 victory points, the
+				// win's 30 xp and 20 tc, the tier-1 PvP drop (500 sc) and the weekly event's points.
 				Assert.Equal(3, State.pvpWinPoints);
+				Assert.Equal(xp + 30, Experience());
+				Assert.Equal(tc + 20, State.Inventory.ThirdCurrency);
 				Assert.Equal(sc - 10 + 500, State.Inventory.SoftCurrency);
 				Assert.Equal(10, State.AP);
 				Assert.Equal(1, State.PlayerData.Wins);
 				Assert.Equal(energy - 1, State.PlayerData.EnergyBars);
 
-				// Lost, after a free find (a started duel starts the prices over): no victory points or drop,
-				// the event's points for a loss.
+				// Lost, after a free find (a started duel starts the prices over): the loss's victory point off,
+				// its 5 xp, no tc or drop, the event's points for a loss.
 				Duel(false);
-				Assert.Equal(3, State.pvpWinPoints);
+				Assert.Equal(3 - 1, State.pvpWinPoints);
+				Assert.Equal(xp + 30 + 5, Experience());
+				Assert.Equal(tc + 20, State.Inventory.ThirdCurrency);
 				Assert.Equal(sc - 10 + 500, State.Inventory.SoftCurrency);
 				Assert.Equal(12, State.AP);
 				Assert.Equal(1, State.PlayerData.Loses);
