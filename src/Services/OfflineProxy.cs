@@ -67,6 +67,8 @@ namespace Services
 				{ "fbMessage", AnswerFBMessage },
 				{ "fbReceive", AnswerFBReceive },
 				{ "SubsValidate", AnswerSubsValidate },
+				{ "joinClan", AnswerJoinClan },
+				{ "leaveClan", AnswerLeaveClan },
 				{ "kickFromClan", AnswerKickFromClan },
 				{ "setRankInClan", AnswerSetRankInClan },
 				{ "acceptClanJoinRequest", AnswerAcceptClanJoinRequest },
@@ -528,6 +530,40 @@ namespace Services
 		private static ClanRules Clan
 		{
 			get { return Env.clan.rules; }
+		}
+
+		/// <summary>
+		/// A player in a clan has one already; no other clan exists offline to join.
+		/// </summary>
+		private static object AnswerJoinClan(Cmd cmd)
+		{
+			Cmd_joinClan.Response response = new Cmd_joinClan.Response();
+			response.status = Clan.IsInClan() ? Cmd_joinClan.Status.HAVE_CLAN_ALREADY : Cmd_joinClan.Status.GROUP_DOES_NOT_EXIST;
+			return response;
+		}
+
+		/// <summary>
+		/// Nobody leaves during a clan war. The server takes the player out of the clan, whose state
+		/// offline is the clan rules' own, at the time of the reply.
+		/// </summary>
+		private static object AnswerLeaveClan(Cmd cmd)
+		{
+			RemoveFromClanCmdResponse response = new RemoveFromClanCmdResponse();
+			if (!Clan.IsInClan())
+			{
+				response.status = RemoveFromClanCmdResponse.Status.NoClan;
+			}
+			else if (!Env.clan.warRules.IsWarFinished(Now))
+			{
+				response.status = RemoveFromClanCmdResponse.Status.ClanWarNotEnded;
+			}
+			else
+			{
+				response.clanLeaveTime = Now;
+				Clan.LeaveClan(Env.clan.API.PlayerInfo.playerId, response.clanLeaveTime);
+				response.status = RemoveFromClanCmdResponse.Status.Success;
+			}
+			return response;
 		}
 
 		/// <summary>

@@ -311,6 +311,43 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void LeavingTakesThePlayerOutOfTheClanAndOfflineNoOtherClanCanBeJoined()
+		{
+			Boot();
+			try
+			{
+				NewClan(Member("officer", ClanMemberState.Rank.Officer));
+				List<object> answers = new List<object>();
+				Action join = () => Env.cgs.Send(new Cmd_joinClan(new Cmd_joinClan.Request.Parameters { name = "Hawks" }) { OnResponse = r => answers.Add(r.status) });
+				Action leave = () => Env.cgs.Send(new Cmd_leaveClan(new Cmd_leaveClan.Request.Parameters()) { OnResponse = r => answers.Add(r) });
+
+				// In a clan, the player can't join one; leaving takes the player out, from the time of the
+				// server's answer, which starts the lock on joining again.
+				join();
+				leave();
+				TestGame.RunUntil(() => answers.Count == 2, 5);
+				Assert.Equal(Cmd_joinClan.Status.HAVE_CLAN_ALREADY, answers[0]);
+				RemoveFromClanCmdResponse left = (RemoveFromClanCmdResponse)answers[1];
+				Assert.Equal(RemoveFromClanCmdResponse.Status.Success, left.status);
+				Assert.False(Env.clan.rules.IsInClan());
+				Assert.Equal(left.clanLeaveTime, Env.play.rules.gameState.lastClanLeaveTime);
+				Assert.False(Env.clan.rules.IHavePermitByClanLeavingTime(Env.serverTime.UtcNow));
+
+				// Out of it, the clan isn't found to join (no other clan exists offline), nor left again.
+				join();
+				leave();
+				TestGame.RunUntil(() => answers.Count == 4, 5);
+				Assert.Equal(Cmd_joinClan.Status.GROUP_DOES_NOT_EXIST, answers[2]);
+				Assert.Equal(RemoveFromClanCmdResponse.Status.NoClan, ((RemoveFromClanCmdResponse)answers[3]).status);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				Quit();
+			}
+		}
+
+		[Fact]
 		public void RanksDecideWhoMayPromoteDemoteKickAndHandingOverTheLeadMakesTheOldLeaderAnOfficer()
 		{
 			Boot();
