@@ -766,7 +766,15 @@ namespace Services
 		}
 
 		/// <summary>
-		/// Above a member's rank, and while nobody else holds the base: the map's defenders are set up
+		/// The refusal of a map that the clan's inventory can't put on its base (one the clan doesn't
+		/// own): none of the codes that the client names, so it takes it as an unknown error, keeps its
+		/// base and syncs the clan again.
+		/// </summary>
+		private const ClanWarRules.ErrorCode MAP_NOT_EQUIPPABLE = (ClanWarRules.ErrorCode)(-1);
+
+		/// <summary>
+		/// Above a member's rank, a map of the clan's inventory (ClanInventoryRules.CanEquipMapToBase,
+		/// as the client decides), and while nobody else holds the base: the map's defenders are set up
 		/// anew.
 		/// </summary>
 		private static object AnswerEquipClanBaseMap(Cmd cmd)
@@ -786,6 +794,10 @@ namespace Services
 			{
 				response.error = ClanWarRules.ErrorCode.ALREADY_EQUIPPED;
 				response.mapDefendersSetups = Clan.GetClanState().clanInventory.GetMapDefendersSetup();
+			}
+			else if (!Env.clan.inventoryRules.CanEquipMapToBase(mapId))
+			{
+				response.error = MAP_NOT_EQUIPPABLE;
 			}
 			else if (!string.IsNullOrEmpty(Clan.GetClanState().clanBase.lockerPlayerId)
 				&& !Env.clan.warRules.GetDefenderRules().IsManagementLockedBy(Env.clan.API.PlayerInfo.playerId))

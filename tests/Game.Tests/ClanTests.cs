@@ -311,6 +311,34 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheOfflineServerRefusesToEquipAMapTheClanDoesNotOwnAndTheBaseKeepsItsMapAndDefenders()
+		{
+			Boot();
+			try
+			{
+				ClanInventoryData inventory = NewClan(Member("officer", ClanMemberState.Rank.Officer)).clanInventory;
+				inventory.SetMapDefendersSetup(new Dictionary<string, string> { { "0_0", "me" }, { "2_2", "officer" } });
+				List<ClanWarRules.ErrorCode> failures = new List<ClanWarRules.ErrorCode>();
+				bool equipped = false;
+
+				// The clan store's equip of a map that the clan hasn't bought (the data hold one map only,
+				// the default, which the clan owns).
+				Env.clan.inventoryRules.EquipMapToBase("clan_field_not_owned", () => equipped = true, failures.Add);
+				TestGame.RunUntil(() => failures.Count > 0 || equipped, 5);
+
+				Assert.False(equipped);
+				Assert.NotEqual(ClanWarRules.ErrorCode.NO_ERROR, Assert.Single(failures));
+				Assert.Equal("clan_field_default", inventory.GetEquippedBaseMap());
+				Assert.Equal(new Dictionary<string, string> { { "0_0", "me" }, { "2_2", "officer" } }, inventory.GetMapDefendersSetup());
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				Quit();
+			}
+		}
+
+		[Fact]
 		public void LeavingTakesThePlayerOutOfTheClanAndOfflineNoOtherClanCanBeJoined()
 		{
 			Boot();
