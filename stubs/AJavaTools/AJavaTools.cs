@@ -1,6 +1,7 @@
-// Stand-in for the Android Java tools plugin: no Google or Amazon store build, this machine's locale, an external
-// files folder under the game's data folder, no network, and the signature check of a build that was not signed
-// for a store, no Android string resources and no native progress indicator. Only the calls that the game makes.
+// Stand-in for the Android Java tools plugin: the Google Play build that the game ships as, this machine's locale,
+// an external files folder under the game's data folder, no network, and the signature check of a build that was
+// not signed for a store, no Android string resources and no native progress indicator. Only the calls that the
+// game makes.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -15,9 +16,10 @@ namespace AJavaTools
 			return false;
 		}
 
+		/// <summary>The Google Play build: the server's validation of a purchase decides whether it is given.</summary>
 		public static bool IsBuildGoogle()
 		{
-			return false;
+			return true;
 		}
 
 		public static string GetBuildType()

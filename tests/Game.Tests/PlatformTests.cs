@@ -131,18 +131,10 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AReceiptIsKeptUntilTheOfflineProxyAnswersItsValidationCommandThenConfirmedAndThePurchaseGiven()
+		public void APaidReceiptIsKeptAndNotGivenWhileTheServerDoesNotValidateIt()
 		{
 			TestGame.Boot();
-			bool kept = false;
-			long hcAtReceipt = -1;
-			EventHandler<ReceiptReceivedEventArgs> watch = (sender, e) =>
-			{
-				kept = Env.androidreceipt.ContainsKey(e.Sku);
-				hcAtReceipt = HardCurrency;
-			};
 			AInAppPurchase.purchaseAnswer = (sku, type) => new Receipt(sku, type, "order-1", "{\"orderId\":\"order-1\"}");
-			AInAppPurchase.ReceiptReceived += watch;
 			try
 			{
 				long hc = HardCurrency;
@@ -150,19 +142,18 @@ namespace Game.Tests
 				Env.netflow.ExecuteOperation(new IAPPurchase(HardCurrencyIAP) { OnSucceed = () => paid = true });
 				TestGame.RunUntil(() => paid, 300);
 
-				// The receipt waits for the validation command that IAPs sent through Env.cgs.
-				Assert.True(kept);
-				Assert.Equal(hc, hcAtReceipt);
-				TestGame.RunUntil(() => Env.androidreceipt.Count == 0, 10);
-
-				Assert.Equal(hc + 20, HardCurrency);
-				Assert.Equal(1, Env.play.rules.gameState.PlayerData.IAPsPurchased);
-				Assert.Equal(0.99f, Env.play.rules.gameState.PlayerData.RealMoneySpent, 3);
+				// The Google Play build gives a purchase when the server's validation says so. The offline
+				// build's validation command has only its default reply, which doesn't: the receipt is kept,
+				// to be validated again every 5 s, and nothing is given.
+				GameplayTests.RunFor(12f);
+				Assert.True(Env.androidreceipt.ContainsKey(HardCurrencyIAP.Get_product_id()));
+				Assert.Equal(hc, HardCurrency);
+				Assert.Equal(0, Env.play.rules.gameState.PlayerData.IAPsPurchased);
+				Assert.Equal(0f, Env.play.rules.gameState.PlayerData.RealMoneySpent);
 			}
 			finally
 			{
 				AInAppPurchase.purchaseAnswer = null;
-				AInAppPurchase.ReceiptReceived -= watch;
 				TestGame.Quit();
 			}
 		}
