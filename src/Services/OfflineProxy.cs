@@ -67,6 +67,8 @@ namespace Services
 				{ "fbMessage", AnswerFBMessage },
 				{ "fbReceive", AnswerFBReceive },
 				{ "SubsValidate", AnswerSubsValidate },
+				{ "joinClan", AnswerJoinClan },
+				{ "leaveClan", AnswerLeaveClan },
 				{ "kickFromClan", AnswerKickFromClan },
 				{ "setRankInClan", AnswerSetRankInClan },
 				{ "acceptClanJoinRequest", AnswerAcceptClanJoinRequest },
@@ -178,8 +180,11 @@ namespace Services
 
 		/// <summary>
 		/// One of the reference's bots, against a random room set of a bot's base: its power is the
-		/// player's weapon power for the room set's range (the client builds the bot from it), and a
-		/// win takes the victory points of a duel. A revenge is on another player: not found.
+		/// player's weapon power for the room set's range (the client builds the bot from it). The bots
+		/// found here come after the walled-garden bots and play for the stakes of their last: the duel
+		/// data that the client makes from its rewards (CreateWalledGardenDuelData), with their
+		/// experience, and a win takes the victory points of a duel. A revenge is on another player:
+		/// not found.
 		/// </summary>
 		private static object AnswerFindOpponent(Cmd cmd)
 		{
@@ -196,11 +201,15 @@ namespace Services
 			response.botData = new BotData();
 			response.botData.botId = botId;
 			response.botData.botPower = shortRange ? Rules.GetPowerForMatchShortRange() : Rules.GetPowerForMatchLongRange();
-			response.duelData = new DuelData();
+			List<PVPWalledGardenBotRef> walledGardenBots = new List<PVPWalledGardenBotRef>(Rules.reference.GetAll<PVPWalledGardenBotRef>());
+			walledGardenBots.Sort((x, y) => x.order.CompareTo(y.order));
+			PVPWalledGardenBotRef stakes = walledGardenBots[walledGardenBots.Count - 1];
+			response.duelData = Rules.CreateWalledGardenDuelData(stakes);
 			response.duelData.opponentId = botId;
 			response.duelData.opponentRoomSetId = roomSetId;
-			response.duelData.resultSelf = new DuelResultData();
-			response.duelData.resultSelf.victoryPointsOnWin = RefUtils.GetInt(Rules.reference, "vp_win");
+			response.duelData.resultSelf.victoryPointsOnWin = Rules.GetDuelVictoryPointsCount();
+			response.duelData.resultSelf.experienceWin = Rules.reference.Get<RewardRef>(stakes.reward_id_win).xp;
+			response.duelData.resultSelf.experienceLose = Rules.reference.Get<RewardRef>(stakes.reward_id_lose).xp;
 			return response;
 		}
 
@@ -524,6 +533,40 @@ namespace Services
 		}
 
 		/// <summary>
+		/// A player in a clan has one already; no other clan exists offline to join.
+		/// </summary>
+		private static object AnswerJoinClan(Cmd cmd)
+		{
+			Cmd_joinClan.Response response = new Cmd_joinClan.Response();
+			response.status = Clan.IsInClan() ? Cmd_joinClan.Status.HAVE_CLAN_ALREADY : Cmd_joinClan.Status.GROUP_DOES_NOT_EXIST;
+			return response;
+		}
+
+		/// <summary>
+		/// Nobody leaves during a clan war. The server takes the player out of the clan, whose state
+		/// offline is the clan rules' own, at the time of the reply.
+		/// </summary>
+		private static object AnswerLeaveClan(Cmd cmd)
+		{
+			RemoveFromClanCmdResponse response = new RemoveFromClanCmdResponse();
+			if (!Clan.IsInClan())
+			{
+				response.status = RemoveFromClanCmdResponse.Status.NoClan;
+			}
+			else if (!Env.clan.warRules.IsWarFinished(Now))
+			{
+				response.status = RemoveFromClanCmdResponse.Status.ClanWarNotEnded;
+			}
+			else
+			{
+				response.clanLeaveTime = Now;
+				Clan.LeaveClan(Env.clan.API.PlayerInfo.playerId, response.clanLeaveTime);
+				response.status = RemoveFromClanCmdResponse.Status.Success;
+			}
+			return response;
+		}
+
+		/// <summary>
 		/// The leader can't be kicked, a member only by a higher rank, and nobody during a clan war.
 		/// </summary>
 		private static object AnswerKickFromClan(Cmd cmd)
@@ -723,7 +766,15 @@ namespace Services
 		}
 
 		/// <summary>
-		/// Above a member's rank, and while nobody else holds the base: the map's defenders are set up
+		/// The refusal of a map that the clan's inventory can't put on its base (one the clan doesn't
+		/// own): none of the codes that the client names, so it takes it as an unknown error, keeps its
+		/// base and syncs the clan again.
+		/// </summary>
+		private const ClanWarRules.ErrorCode MAP_NOT_EQUIPPABLE = (ClanWarRules.ErrorCode)(-1);
+
+		/// <summary>
+		/// Above a member's rank, a map of the clan's inventory (ClanInventoryRules.CanEquipMapToBase,
+		/// as the client decides), and while nobody else holds the base: the map's defenders are set up
 		/// anew.
 		/// </summary>
 		private static object AnswerEquipClanBaseMap(Cmd cmd)
@@ -743,6 +794,10 @@ namespace Services
 			{
 				response.error = ClanWarRules.ErrorCode.ALREADY_EQUIPPED;
 				response.mapDefendersSetups = Clan.GetClanState().clanInventory.GetMapDefendersSetup();
+			}
+			else if (!Env.clan.inventoryRules.CanEquipMapToBase(mapId))
+			{
+				response.error = MAP_NOT_EQUIPPABLE;
 			}
 			else if (!string.IsNullOrEmpty(Clan.GetClanState().clanBase.lockerPlayerId)
 				&& !Env.clan.warRules.GetDefenderRules().IsManagementLockedBy(Env.clan.API.PlayerInfo.playerId))
