@@ -90,8 +90,9 @@ namespace Game.Tests
 		/// <summary>
 		/// Starts the mission as the briefing's Fight does (PrototypeGame.Start) and plays the engine's
 		/// part of its load, whose scenes don't exist here: the Loader scene brings the LevelLoader, and
-		/// the room scene that the loader adds, the mission's first room, is made with a player start and
-		/// the given nodes. Returns when the gameplay is active.
+		/// each room scene that the loader adds (the mission's rooms, in their order) is made with a
+		/// player start and the given nodes, which are given the room's node set. Returns when the
+		/// gameplay is active.
 		/// </summary>
 		internal static void PlayMission(MissionDescriptor mission, Action<GameObject> addNodes)
 		{
@@ -112,15 +113,18 @@ namespace Game.Tests
 			TestGame.RunUntil(() => Application.loadedLevelName == Env.props.SKU.Runtime.LOADER_SceneName, 30);
 			new GameObject("LevelLoader").AddComponent<LevelLoader>();
 
-			RoomWaveSet waveSet = PrototypeGame.Mission.Ref.room_wave_sets[0];
-			TestGame.RunUntil(() => Application.loadedLevelName == waveSet.Room, 300);
-			var roomObject = new GameObject(waveSet.Room);
-			var nodes = new GameObject(waveSet.NodeSet);
-			nodes.transform.parent = roomObject.transform;
-			nodes.AddComponent<UnitNodesSet>();
-			Node<PlayerNode>(nodes, "Start", Vector3.zero).Type = PlayerNode.NodeType.Start;
-			addNodes(nodes);
-			roomObject.AddComponent<Room>();
+			List<RoomWaveSet> waveSets = PrototypeGame.Mission.Ref.room_wave_sets;
+			TestGame.RunUntil(() => Application.loadedLevelName == waveSets[waveSets.Count - 1].Room, 300);
+			foreach (RoomWaveSet waveSet in waveSets)
+			{
+				var roomObject = new GameObject(waveSet.Room);
+				var nodes = new GameObject(waveSet.NodeSet);
+				nodes.transform.parent = roomObject.transform;
+				nodes.AddComponent<UnitNodesSet>();
+				Node<PlayerNode>(nodes, "Start", Vector3.zero).Type = PlayerNode.NodeType.Start;
+				addNodes(nodes);
+				roomObject.AddComponent<Room>();
+			}
 
 			TestGame.RunUntil(() => GameplayController.Present && GameplayController.isGameplayActive, 600);
 		}

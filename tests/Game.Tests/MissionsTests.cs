@@ -45,15 +45,30 @@ namespace Game.Tests
 		const string PvpBoss = "sniper_boss_pvp_1";
 
 		/// <summary>
+		/// A room with one enemy of the type on a post 8 m ahead.
+		/// </summary>
+		static Action<GameObject> OneEnemy(string enemyType)
+		{
+			return nodes => GameplayTests.Spawn(nodes, enemyType, GameplayTests.Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 8)));
+		}
+
+		/// <summary>
 		/// Plays the mission that the screen's start starts in a room with one enemy of the type on a
 		/// post 8 m ahead, as play does.
 		/// </summary>
 		static void Play(Action start, string enemyType, Action<Unit> play)
 		{
-			GameplayTests.PlayMission(start, nodes =>
-				GameplayTests.Spawn(nodes, enemyType, GameplayTests.Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 8))));
+			Play(start, OneEnemy(enemyType), () => play(GameplayTests.Enemies[0]));
+		}
+
+		/// <summary>
+		/// The same, in rooms of the given nodes.
+		/// </summary>
+		static void Play(Action start, Action<GameObject> addNodes, Action play)
+		{
+			GameplayTests.PlayMission(start, addNodes);
 			Assert.True(Env.flags.Has(EnvFlags.GameplayRunning));
-			play(GameplayTests.Enemies[0]);
+			play();
 		}
 
 		/// <summary>
@@ -61,6 +76,15 @@ namespace Game.Tests
 		/// boss); returns the offline server's answer to finishMission.
 		/// </summary>
 		static Cmd_finishMission.Response PlayMission(MissionDescriptor mission, Action<Unit> play)
+		{
+			return PlayMission(mission, OneEnemy(mission.IsPVP ? PvpBoss : "guard_assault_l1"), () => play(GameplayTests.Enemies[0]));
+		}
+
+		/// <summary>
+		/// Plays the mission from its start in rooms of the given nodes, as play does; returns the
+		/// offline server's answer to finishMission.
+		/// </summary>
+		static Cmd_finishMission.Response PlayMission(MissionDescriptor mission, Action<GameObject> addNodes, Action play)
 		{
 			Cmd_finishMission.Response answer = null;
 			Action<BaseResponse> listener = response => { if (response is Cmd_finishMission.Response) answer = (Cmd_finishMission.Response)response; };
@@ -71,11 +95,11 @@ namespace Game.Tests
 				{
 					PrototypeGame.Mission = mission;
 					PrototypeGame.Start();
-				}, mission.IsPVP ? PvpBoss : "guard_assault_l1", unit =>
+				}, addNodes, () =>
 				{
 					// The start went to the server: the mission is active.
 					Assert.Equal(mission.Ref.id, State.ActiveMissionID);
-					play(unit);
+					play();
 				});
 				TestGame.RunUntil(() => answer != null && State.ActiveMissionID == null, 900);
 			}
@@ -253,6 +277,115 @@ namespace Game.Tests
 				Assert.False(dialog.DroppedItems.gameObject.activeSelf);
 				dialog.transform.Find("ButtonContinue").GetComponent<UIEventTrigger>().OnClick();
 				AssertBackInMenu();
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		/// <summary>
+		/// A door point of the room's node set, where the loader joins it to the room before or after it.
+		/// </summary>
+		static void ConnectionPoint(GameObject nodes, RoomConnectionPoint.PointType type, Vector3 position)
+		{
+			var point = new GameObject(type.ToString());
+			point.transform.parent = nodes.transform;
+			point.transform.position = position;
+			point.AddComponent<RoomConnectionPoint>().Type = type;
+		}
+
+		/// <summary>
+		/// The player's swipe forward, to the next node on the way out of the room. The moves between
+		/// nodes are the player's animations, and their animator controller is art that doesn't exist
+		/// here (the Animator stand-in runs no states), so the test plays their part: the exit from cover
+		/// raises its curve that starts the run, the root runs the path to the node, and the arrival
+		/// places the protagonist on it (at a door node, the door's curve starts its opening).
+		/// </summary>
+		static PlayerNode MoveForward()
+		{
+			PlayerUnit player = GameplayController.PlayerController.Protagonist;
+			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Forward, true);
+			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Forward, false);
+			var node = (PlayerNode)player.travelingBehaviour.TargetNode;
+			Assert.NotSame(player.travelingBehaviour.CurrentNode, node);
+			Animator animator = player.animationBehaviour.animator;
+			animator.SetFloat("startFindTrajectory", 1f);
+			EngineHost.RunFrame();
+			animator.SetFloat("startFindTrajectory", 0f);
+			TestGame.RunUntil(() => player.transform.position == node.transform.position, 300);
+			if (node.IsDoorNode)
+				GameMessenger.Get<MessagePlayerStartOpeningDoor>().Send(node);
+			player.travelingBehaviour.PlaceOnNode(node);
+			return node;
+		}
+
+		[Fact]
+		public void TheChapterOneBossMissionIsPlayedThroughItsTwoRoomsAndWonByItsBossWhichOpensChapterTwo()
+		{
+			Boot();
+			try
+			{
+				long hc = State.Inventory.HardCurrency;
+				Assert.True(Rules.IsMissionLocked("Mission_6", State.PlayerData.CompletedMissions_02));
+
+				// Mission_5 is the yard (its node set m05a: a guard, the finish and the exit 12 m ahead),
+				// then the roof (m05b: its entrance 2 m behind the start, the boss on a post).
+				Cmd_finishMission.Response answer = PlayMission(Campaign("Mission_5"), nodes =>
+				{
+					if (nodes.name == "m05a")
+					{
+						GameplayTests.Spawn(nodes, "guard_assault_l2", GameplayTests.Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 8)));
+						var finish = GameplayTests.Node<PlayerNode>(nodes, "Finish", new Vector3(0, 0, 10));
+						finish.Type = PlayerNode.NodeType.Finish;
+						UnitNode.Connect(nodes.transform.Find("Start").GetComponent<PlayerNode>(), finish);
+						ConnectionPoint(nodes, RoomConnectionPoint.PointType.Exit, new Vector3(0, 0, 12));
+					}
+					else
+					{
+						ConnectionPoint(nodes, RoomConnectionPoint.PointType.Enter, new Vector3(0, 0, -2));
+						GameplayTests.Spawn(nodes, "boss_assault_lvl5", GameplayTests.Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 8)));
+					}
+				}, () =>
+				{
+					// The loader joined the roof to the yard's exit, where the yard's door stands; the
+					// roof waits, inactive, with its own entrance door hidden.
+					Room yard = Level.Instance.Rooms[0], roof = Level.Instance.Rooms[1];
+					Assert.Equal(new Vector3(0, 0, 14), roof.transform.position);
+					AutomatedDoor door = yard.GetComponentsInChildren<AutomatedDoor>()[0];
+					Assert.True(roof.GetComponentInChildren<AutomatedDoor>(true).IsStarted);
+					Assert.False(roof.gameObject.activeSelf);
+					PlayerUnit player = GameplayController.PlayerController.Protagonist;
+					Assert.Same(yard, player.roomBehaviour.CurrentRoom);
+
+					// The way out opens once the yard's guard is dead.
+					Unit guard = Assert.Single(GameplayTests.Enemies);
+					GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Forward, true);
+					Assert.Same(player.travelingBehaviour.CurrentNode, player.travelingBehaviour.TargetNode);
+					ShootInTheHead(guard);
+					Assert.Equal(PlayerNode.NodeType.Finish, MoveForward().Type);
+					Assert.True(MoveForward().IsDoorNode);
+					Assert.True(door.IsOpened);
+					Assert.True(yard.ExitDoorOpened);
+
+					// Through the door to the roof's start: the roof comes alive with its boss, and the
+					// door closes behind the player.
+					MoveForward();
+					Assert.Same(roof, player.roomBehaviour.CurrentRoom);
+					Assert.True(roof.gameObject.activeSelf);
+					Assert.False(door.IsOpened);
+					ShootTheBoss(Assert.Single(GameplayTests.Enemies));
+				});
+
+				// The boss's death wins the mission: its reward (5 hc, and 100 xp that reach level 2 and
+				// its 5 hc), chapter 1 done and chapter 2 open.
+				Assert.True(answer.win);
+				Assert.Equal("reward_m_ch1_boss", answer.rewardId);
+				Assert.Equal(hc + 5 + 5, State.Inventory.HardCurrency);
+				Assert.True(Rules.IsMissionCompleted("Mission_5"));
+				Assert.True(Env.play.IsChapterCompleted(Env.play.reference.Get<ChapterRef>("chapter_1")));
+				Assert.False(Rules.IsMissionLocked("Mission_6", State.PlayerData.CompletedMissions_02));
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
