@@ -157,7 +157,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void BuyingABodySkinAddsItOnce()
+		public void BuyingABodySkinAddsItOnceAndEquippedItDressesThePlayerInTheNextMission()
 		{
 			TestGame.Boot();
 			try
@@ -171,9 +171,18 @@ namespace Game.Tests
 				Assert.Equal(0, Inventory.HardCurrency);
 				Assert.True(Inventory.HasBodySkin("skin_agent"));
 				Assert.False(Env.store.CanBeBought(skin));
+
+				// Equipped as its store plate equips it, the skin's body and first-person hands come
+				// into the mission.
+				Env.play.EquipItem("skin_agent");
+				Assert.Equal("skin_agent", Inventory.GetEquippedBodySkin());
+				GameplayTests.PlayMission(MissionDescriptor.CreatePVE(Ref<MissionRef>("Mission_1")), nodes => { });
+				Assert.Equal("Agent(Clone)", GameplayController.PlayerController.Protagonist.name);
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
+				PrototypeGame.Mission = null;
 				TestGame.Quit();
 			}
 		}
