@@ -395,7 +395,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void RepeatableMissionIsLockedUntilItsResetTimerAndRequirementsNeedTheWeaponPower()
+		public void RepeatableMissionIsLockedUntilItsResetTimerOrItsBoughtResetAndRequirementsNeedTheWeaponPower()
 		{
 			Boot();
 			try
@@ -409,6 +409,17 @@ namespace Game.Tests
 				Assert.Single(State.PlayerData.CompletedMissions_02.FindAll(m => m.Id == "Mission_4"));
 				Assert.True(Rules.IsMissionLockedByTimer("Mission_4", now.AddSeconds(53)));
 				Assert.False(Rules.IsMissionLockedByTimer("Mission_4", now.AddSeconds(54)));
+				// Locked, it shows the timer panel (CampaignScreenSidePanelTimer.Init), whose button sells
+				// the reset of the mission's set: bought, its timer is over at once.
+				MissionRef repeatable = Env.play.reference.Get<MissionRef>("Mission_4");
+				Assert.Equal(now.AddSeconds(54), Env.play.GetTimeWhenMissionResets(repeatable));
+				StoreItemRef reset = Env.play.GetStoreItemFor(repeatable.missions_set_ref);
+				long hc = State.Inventory.HardCurrency;
+				Env.play.TryToBuy(reset, CountableItemType.hc, 10, true,
+					(item, currency, price, withConversion) => Env.play.UnlockRepeatableMissionsSet(item.id, currency, withConversion));
+				Assert.Equal(hc - 10, State.Inventory.HardCurrency);
+				Assert.Equal(now.AddSeconds(30), Env.play.GetTimeWhenMissionResets(repeatable));
+				Assert.False(Rules.IsMissionLockedByTimer("Mission_4", now.AddSeconds(30)));
 				// Mission_5 has no timer: it never locks by time.
 				State.ActiveMissionID = "Mission_5";
 				Rules.FinishMission(true, false, now, null, new List<StoreItemRef>());
