@@ -7,6 +7,7 @@ using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Game.Server.ClanWars.Races;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Diagnostics;
+using EventType = Zenmetor.ContractKiller3.Model.EventType;
 
 namespace Game.Tests
 {
@@ -265,6 +266,43 @@ namespace Game.Tests
 				Assert.Equal(new Coord(1, 0), cell);
 				Assert.Equal("new", setup["1_0"]);
 				Assert.Equal(5, clan.members_count);
+			}
+			finally
+			{
+				Quit();
+			}
+		}
+
+		#endregion
+
+		#region War season
+
+		[Fact]
+		public void TheWarSeasonOnNowIsTheClansWithItsLeaderboardAndTheClansScreenAnnouncesItOnce()
+		{
+			Boot();
+			try
+			{
+				NewClan();
+				Assert.False(Env.clan.rules.HasActiveClanSeason());
+
+				// The season leaderboard page's sync: the server lists the season's leaderboard, which
+				// becomes the clan's season until the leaderboard's end.
+				bool synced = false;
+				Env.leaderboards.SyncIfNeeded(() => synced = true, true);
+				TestGame.RunUntil(() => synced, 5);
+				LeaderboardInfo season = Env.leaderboards.GetCurrentEventLeaderboardinfo(EventType.ClanWarsSeasonEvent);
+				Assert.Equal("clan_war_season_1", season.leaderboard);
+				Assert.True(Env.clan.rules.HasActiveClanSeason());
+				Assert.Equal("clan_war_season_1", Env.clan.rules.GetClanState().seasonRef);
+				Assert.Equal(season.end, Env.clan.rules.GetClanState().seasonEnd);
+
+				// The clans screen announces the season, once; the store marks the season's rewards.
+				Env.clan.TryToShowClanSeasonStart();
+				Env.clan.TryToShowClanSeasonStart();
+				Assert.Single(UnityEngine.Object.FindObjectsOfType<Zenmetor.ContractKiller3.ClanWarStartDialog>());
+				Assert.Equal("clan_war_season_1", Env.play.GetCurrentClanEventWithReward(Env.play.reference.Get<StoreItemRef>("si_w_energy_01")).id);
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{

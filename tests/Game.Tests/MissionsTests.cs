@@ -2,12 +2,15 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
+using zenmetor.Gluon;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Gameplay;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.SupportDrone;
 using Zenmetor.GameplayUtils;
+using EventType = Zenmetor.ContractKiller3.Model.EventType;
+using JSONCodec = Zenmetor.JSON.JSONCodec;
 
 namespace Game.Tests
 {
@@ -708,6 +711,48 @@ namespace Game.Tests
 				Assert.Equal(sc + 500, State.Inventory.SoftCurrency);
 				Assert.Equal(2, State.PlayerData.Wins);
 				Assert.Equal(1, State.PlayerData.Loses);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void TheBracketEventOnThisWeekCountsADuelWinsVictoryPointsAndItsEndGivesThePlacesReward()
+		{
+			try
+			{
+				TestPrefabs.BootWithoutTutorial(null);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.ScreensPath + "SettingsScreen", TestPrefabs.SettingsScreen);
+				TestPrefabs.OpenMenu<SettingsScreen>();
+
+				// The event screen's sync: the weekly PvP event's bracket event is on, and the player is
+				// in its bronze bracket.
+				bool synced = false;
+				Env.leaderboards.SyncIfNeeded(() => synced = true, true);
+				TestGame.RunUntil(() => synced, 5);
+				Assert.Equal("pvp_bracket_event_1", Env.leaderboards.GetCurrentEventId(EventType.PVPBracketEvent));
+				Assert.Equal("pvp_bracket_1_bronze", State.PlayerData.CurrentBracketEventBracketRefId);
+
+				// A won duel's 3 victory points are the bracket event's points too.
+				State.ActiveMissionID = "pvp_bot_1";
+				Rules.FinishMission(true, false, Env.serverTime.UtcNow, "reward_pvp_win", new List<StoreItemRef>());
+				Assert.Equal(3, State.bracketEventPoints);
+
+				// At its end the server's mail tells the player's place in the bracket (3rd): the mailbox's
+				// poll gives the reward of places 2 to 50 (500 sc) and shows it.
+				long sc = State.Inventory.SoftCurrency;
+				var end = new PVPBracketEventFinishedBody { leaderboard = "pvp_bracket_event_1", bracketId = "pvp_bracket_1_bronze", leaderboardRank = 3 };
+				PlayerPrefs.SetString("MailOffline.Mailbox", JSONCodec.Encode(new List<MailMessage>
+					{ new MailMessage { id = "bracket-end", subject = Consts.PVP_BRACKET_EVENT_FINISHED_MAIL_SUBJECT, body = JSONCodec.Encode(end, false) } }, false));
+				Env.mail.Poll();
+				TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<PVPEventRewardDialog>() != null, 30);
+				Assert.Equal(sc + 500, State.Inventory.SoftCurrency);
+				PVPEventRewardDialog shown = UnityEngine.Object.FindObjectOfType<PVPEventRewardDialog>();
+				Assert.Equal("Bracket event reward", shown.Title.nonLocalizedText);
+				Assert.Equal("You reached rank 3!", shown.Message.nonLocalizedText);
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{

@@ -59,8 +59,8 @@ namespace Game.Tests
 				Assert.Equal(CmdState.PendingForStart, directive.state);
 
 				EngineHost.RunFrame();
-				// The leaderboards sync lists the weekly PvP event.
-				Assert.Equal(new[] { "startMission OK", "leaderboardsSync 1" }, answers);
+				// The leaderboards sync lists the weekly PvP event, its bracket event and the clan war season.
+				Assert.Equal(new[] { "startMission OK", "leaderboardsSync 3" }, answers);
 				Assert.Equal(CmdState.ReceivedResponse, directive.state);
 
 				EngineHost.RunFrame();

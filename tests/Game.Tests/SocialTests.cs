@@ -134,24 +134,32 @@ namespace Game.Tests
 		#region Leaderboards
 
 		[Fact]
-		public void TheOfflineServerListsTheEventTheReferenceSchedulesForThisWeek()
+		public void TheOfflineServerListsTheEventsTheReferenceSchedulesNow()
 		{
 			TestGame.Boot();
 			try
 			{
-				// The shipped override runs the PvP event every week, from Monday 00:00 UTC to the next.
+				// The shipped overrides run the PvP event and its bracket event every week, from Monday
+				// 00:00 UTC to the next, and the clan war season for four weeks from 4 January 2016 on.
 				bool synced = false;
 				Env.leaderboards.SyncIfNeeded(() => synced = true);
 				TestGame.RunUntil(() => synced, 5);
 				DateTime now = Env.serverTime.UtcNow;
 				DateTime monday = now.Date.AddDays(-(((int)now.DayOfWeek + 6) % 7));
+				DateTime seasonStart = new DateTime(2016, 1, 4).AddDays((now - new DateTime(2016, 1, 4)).Days / 28 * 28);
 
-				LeaderboardInfo info = Env.leaderboards.GetCurrentEventLeaderboardinfo(EventType.PVPEvent);
-				Assert.Equal("pvp_event_1", info.leaderboard);
-				Assert.Equal(monday, info.start);
-				Assert.Equal(monday.AddDays(7), info.end);
+				foreach (EventType eventType in new[] { EventType.PVPEvent, EventType.PVPBracketEvent })
+				{
+					LeaderboardInfo info = Env.leaderboards.GetCurrentEventLeaderboardinfo(eventType);
+					Assert.Equal(monday, info.start);
+					Assert.Equal(monday.AddDays(7), info.end);
+				}
 				Assert.Equal("pvp_event_1", Env.play.rules.gameState.PlayerData.CurrentEventName);
-				Assert.Null(Env.leaderboards.GetCurrentEventLeaderboardinfo(EventType.PVPBracketEvent));
+				Assert.Equal("pvp_bracket_event_1", Env.play.rules.gameState.PlayerData.CurrentBracketEventName);
+				LeaderboardInfo season = Env.leaderboards.GetCurrentEventLeaderboardinfo(EventType.ClanWarsSeasonEvent);
+				Assert.Equal("clan_war_season_1", season.leaderboard);
+				Assert.Equal(seasonStart, season.start);
+				Assert.Equal(seasonStart.AddDays(28), season.end);
 			}
 			finally
 			{

@@ -3,6 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 
 namespace Game.Tests
@@ -414,6 +415,35 @@ namespace Game.Tests
 				StartVIPEventAndOpenMenu();
 				Env.events.TryShowNewVIPEventPopup();
 				Assert.Empty(UnityEngine.Object.FindObjectsOfType<VIPEventDetailsDialog>());
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void HardCurrencySpentInTheVIPEventReachesItsGoalsWhoseRewardsTheMenuGivesWithTheNewLevel()
+		{
+			try
+			{
+				TestPrefabs.BootWithoutTutorial(null);
+				StartVIPEventAndOpenMenu();
+				var rules = Env.play.rules;
+				rules.AddCurrency(300, CountableItemType.hc, EventSource.Game, false);
+				long sc = rules.SoftCurrency;
+
+				// 210 hc spent in the store pass the goals of 100 and 200 hc, the last of VIP level 1:
+				// back in the menu the server verifies them, and their rewards (500 and 1000 sc) and
+				// VIP level 2 are shown.
+				Env.play.TryToBuy(Env.play.reference.Get<StoreItemRef>("si_skin_agent"), CountableItemType.hc, 150, true, Env.play.BuyBodySkin);
+				Env.play.TryToBuy(Env.play.reference.Get<StoreItemRef>("si_w_heavy_01"), CountableItemType.hc, 60, true, Env.play.BuyWeapon);
+				TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<VIPEventNewLevelDialog>() != null, 30);
+				Assert.Equal(sc + 500 + 1000, rules.SoftCurrency);
+				Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<VIPEventRewardDialog>().Length);
+				Assert.Equal("VIP level 2", UnityEngine.Object.FindObjectOfType<VIPEventNewLevelDialog>().Title.nonLocalizedText);
+				Assert.Empty(rules.gameState.PlayerData.PendingVIPEventRewards);
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
