@@ -270,7 +270,9 @@ namespace Game.Tests
 				// The clans screen announces the season, once; the store marks the season's rewards.
 				Env.clan.TryToShowClanSeasonStart();
 				Env.clan.TryToShowClanSeasonStart();
-				Assert.Single(UnityEngine.Object.FindObjectsOfType<Zenmetor.ContractKiller3.ClanWarStartDialog>());
+				var announcement = Assert.Single(UnityEngine.Object.FindObjectsOfType<Zenmetor.ContractKiller3.ClanWarStartDialog>());
+				Assert.Equal(Zenmetor.Localization.Strings.GetStringFormat("LID_CLAN_WARS_SEASON_START_MESSAGE", 1), announcement.Message.currentText);
+				Assert.DoesNotContain("LID_", announcement.Message.currentText);
 				Assert.Equal("clan_war_season_1", Env.play.GetCurrentClanEventWithReward(Env.play.reference.Get<StoreItemRef>("si_w_energy_01")).id);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
