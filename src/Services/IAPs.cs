@@ -100,6 +100,11 @@ namespace Services
 
 		private Action OnRestoreFinished;
 
+		/// <summary>
+		/// Raised with the command that validates a received receipt on the server, once it is queued.
+		/// </summary>
+		public event Action<Cmd> ValidationQueued;
+
 		[CompilerGenerated]
 		private static Func<IAPRef, string> cmb;
 
@@ -254,6 +259,7 @@ namespace Services
 
 		public override void ShutDown()
 		{
+			this.Restart();
 			// The store's events and the store outlive this service: a restarted game must not answer them twice.
 			AInAppPurchase.ReceiptReceived -= new EventHandler<ReceiptReceivedEventArgs>(this.OnReceiptReceived);
 			AInAppPurchase.PurchaseFailed -= new EventHandler<ReceiptReceivedEventArgs>(this.OnPurchaseFailed);
@@ -495,9 +501,10 @@ namespace Services
 			if (iapRef != null)
 			{
 				this.productsBeingValidatedOnServer.Add(productId);
+				Cmd validation;
 				if (this.UseGVSValidation())
 				{
-					Env.cgs.SendCmd_IAPValidateGVS(new Parameters
+					validation = Env.cgs.SendCmd_IAPValidateGVS(new Parameters
 					{
 						data = this.GetValidationData(productId, transactionId, receipt),
 						productId = productId
@@ -507,7 +514,7 @@ namespace Services
 					});
 				}
 				else
-					Env.cgs.SendCmd_validateIAP(new Zenmetor.ContractKiller3.Game.Server.Cmd_validateIAP.Request.Parameters
+					validation = Env.cgs.SendCmd_validateIAP(new Zenmetor.ContractKiller3.Game.Server.Cmd_validateIAP.Request.Parameters
 					{
 						platform = PlatformType.ANDROID,
 						data = new Zenmetor.ContractKiller3.Game.Server.Cmd_validateIAP.Request.Parameters.GluonValidationData
@@ -519,6 +526,7 @@ namespace Services
 					{
 						this.ProcessIAPResponse(response, iapRef, productId, transactionId, receipt, null);
 					});
+				LangUtils.InvokeEvent(this.ValidationQueued, validation);
 			}
 			else
 			{

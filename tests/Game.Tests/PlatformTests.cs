@@ -148,8 +148,18 @@ namespace Game.Tests
 			get { return Env.play.rules.gameState.Inventory.HardCurrency; }
 		}
 
+		/// <summary>The bank's purchase handler buys the IAP; gives the unknown command that is sent once the purchase has ended, one frame later.</summary>
+		static ServerTests.UnknownCmd PurchaseIAPThenSend(Func<bool> ended)
+		{
+			Env.play.PurchaseIAP(HardCurrencyIAP, false, null);
+			TestGame.RunUntil(ended, 300);
+			ServerTests.UnknownCmd cmd = Env.cgs.Send(new ServerTests.UnknownCmd());
+			EngineHost.RunFrame();
+			return cmd;
+		}
+
 		[Fact]
-		public void APurchaseIsNotPaidAndFailsBackToTheCaller()
+		public void APurchaseIsNotPaidItsFailureIsShownAndTheAutoResolverIsOnAgain()
 		{
 			TestGame.Boot();
 			try
@@ -158,17 +168,11 @@ namespace Game.Tests
 				Assert.Throws<Exception>(() => Env.iaps.BuyIAP(HardCurrencyIAP, null, null, null));
 
 				long hc = HardCurrency;
-				bool paid = false;
-				int failure = -1;
-				Env.netflow.ExecuteOperation(new IAPPurchase(HardCurrencyIAP)
-				{
-					OnSucceed = () => paid = true,
-					OnTransactionFailed = code => failure = code
-				});
-				TestGame.RunUntil(() => failure >= 0 || paid, 300);
+				ServerTests.UnknownCmd cmd = PurchaseIAPThenSend(() => UnityEngine.Object.FindObjectOfType<StandardDialog>() != null);
 
-				Assert.False(paid);
-				Assert.Equal(0, failure);
+				Assert.Equal("The purchase of Handful of gold failed.", UnityEngine.Object.FindObjectOfType<StandardDialog>().Text.nonLocalizedText);
+				// With the auto resolver on, a command that gets no reply is asked again.
+				Assert.Equal(CmdState.PendingForStart, cmd.state);
 				Assert.Equal(hc, HardCurrency);
 				Assert.Equal(0, Env.play.rules.gameState.PlayerData.IAPsPurchased);
 				Assert.Empty(Env.androidreceipt);
@@ -180,29 +184,35 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void APaidReceiptIsKeptAndNotGivenWhileTheServerDoesNotValidateIt()
+		public void APaidPurchaseEndsWhenTheServersValidationAnswersGivesNothingAndItsKeptReceiptOutlivesARestart()
 		{
 			TestGame.Boot();
 			AInAppPurchase.purchaseAnswer = (sku, type) => new Receipt(sku, type, "order-1", "{\"orderId\":\"order-1\"}");
 			try
 			{
 				long hc = HardCurrency;
-				bool paid = false;
-				Env.netflow.ExecuteOperation(new IAPPurchase(HardCurrencyIAP) { OnSucceed = () => paid = true });
-				TestGame.RunUntil(() => paid, 300);
+				ServerTests.UnknownCmd cmd = PurchaseIAPThenSend(() => Env.androidreceipt.Count > 0);
 
 				// The Google Play build gives a purchase when the server's validation says so. The offline
-				// build's validation command has only its default reply, which doesn't: the receipt is kept,
-				// to be validated again every 5 s, and nothing is given.
+				// build's validation command has only its default reply, which doesn't: the purchase ends with
+				// the auto resolver on again, the receipt is kept, to be validated again every 5 s, and nothing
+				// is given.
+				Assert.Equal(CmdState.PendingForStart, cmd.state);
 				GameplayTests.RunFor(12f);
 				Assert.True(Env.androidreceipt.ContainsKey(HardCurrencyIAP.Get_product_id()));
 				Assert.Equal(hc, HardCurrency);
 				Assert.Equal(0, Env.play.rules.gameState.PlayerData.IAPsPurchased);
 				Assert.Equal(0f, Env.play.rules.gameState.PlayerData.RealMoneySpent);
+
+				// A restart cancels the old service's re-checks of the kept receipt.
+				Env.Restart();
+				GameplayTests.RunFor(12f);
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
 				AInAppPurchase.purchaseAnswer = null;
+				Env.androidreceipt.Clear();
 				TestGame.Quit();
 			}
 		}

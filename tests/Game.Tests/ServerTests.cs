@@ -169,7 +169,7 @@ namespace Game.Tests
 		/// <summary>
 		/// A command of the server's that the offline build has no answer for.
 		/// </summary>
-		class UnknownCmd : Cmd
+		internal class UnknownCmd : Cmd
 		{
 			class Request : CmdRequest
 			{

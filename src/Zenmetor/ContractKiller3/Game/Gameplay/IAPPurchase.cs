@@ -8,7 +8,8 @@ namespace Zenmetor.ContractKiller3.Game.Gameplay
     /// One in-app purchase as a network operation: it opens the store (IAPs.BeginIAPs), buys the
     /// product, reports how the store's transaction ended through exactly one of the callbacks, and
     /// finishes. The store's receipt is validated on the server by IAPs itself, which queues the
-    /// validation command when the receipt arrives; the store stand-ins report no parental denial.
+    /// validation command when the receipt arrives and hands it to OnValidationQueued while the purchase
+    /// runs; the store stand-ins report no parental denial.
     /// </summary>
     public class IAPPurchase : GameAction
     {
@@ -42,6 +43,7 @@ namespace Zenmetor.ContractKiller3.Game.Gameplay
         public override void Start()
         {
             base.Start();
+            Env.iaps.ValidationQueued += OnValidationQueued;
             Env.iaps.BeginIAPs(Buy, () => Fail(0, null));
         }
 
@@ -55,6 +57,12 @@ namespace Zenmetor.ContractKiller3.Game.Gameplay
                 Env.iaps.EndIAPs();
             }
             base.Terminate();
+        }
+
+        protected override void Release()
+        {
+            Env.iaps.ValidationQueued -= OnValidationQueued;
+            base.Release();
         }
 
         private void Buy()
