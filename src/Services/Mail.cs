@@ -31,6 +31,7 @@ namespace Services
 			Consts.PVP_EVENT_FINISHED_MAIL_SUBJECT,
 			Consts.PVP_BRACKET_EVENT_FINISHED_MAIL_SUBJECT,
 			Consts.PVP_EVENT_LOST_DUEL_MAIL_SUBJECT,
+			Consts.CLAN_WARS_SEASON_FINISHED_MAIL_SUBJECT,
 		};
 
 		private const string BODY_TYPES_NAMESPACE = "Zenmetor.ContractKiller3.Game.Server.";
@@ -239,6 +240,10 @@ namespace Services
 			else if (message.subject == Consts.PVP_EVENT_LOST_DUEL_MAIL_SUBJECT)
 			{
 				Env.play.PVPEventLostDuel(JSONCodec.Decode<PVPEventLostDuelBody>(message.body, BODY_TYPES_NAMESPACE), message.id);
+			}
+			else if (message.subject == Consts.CLAN_WARS_SEASON_FINISHED_MAIL_SUBJECT)
+			{
+				Env.play.ClanWarsSeasonFinished(JSONCodec.Decode<ClanWarsSeasonFinishedBody>(message.body, BODY_TYPES_NAMESPACE), message.id);
 			}
 		}
 	}

@@ -600,6 +600,25 @@ namespace Services
             }
         }
 
+        /// <summary>
+        /// The season's end mail: the reward whose places hold the clan's rank is queued and shown once
+        /// the mail is marked read; its items are the server's grant.
+        /// </summary>
+        public void ClanWarsSeasonFinished(ClanWarsSeasonFinishedBody body, string mailID)
+        {
+            ClanWarSeasonRef seasonRef = reference.Find<ClanWarSeasonRef>(body.season);
+            Env.mail.MarkMailAsReadCGS(mailID, () =>
+            {
+                Env.mail.ValidateRemovedMail(mailID);
+                var reward = seasonRef == null ? null : seasonRef.rewards.Find(r => r.place_from <= body.rank && body.rank <= r.place_to);
+                if (reward != null)
+                {
+                    AddClanWarsSeasonRewardToList(reward.id, body.rank, body.season);
+                    TryToShowClanWarsRewardDialog();
+                }
+            });
+        }
+
         public void AddClanWarsSeasonRewardToList(string rewardId, long rank, string eventId)
         {
             string rewardsIdsList = PlayerPrefs.GetString(CLANWARS_SEASON_REWARDS_FOR_SHOW);

@@ -8,6 +8,7 @@ using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Game.Server.ClanWars.Races;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Diagnostics;
+using JSONCodec = Zenmetor.JSON.JSONCodec;
 using EventType = Zenmetor.ContractKiller3.Model.EventType;
 
 namespace Game.Tests
@@ -279,6 +280,46 @@ namespace Game.Tests
 			finally
 			{
 				Quit();
+			}
+		}
+
+		/// <summary>The server's mail of the season's end for the clan's rank, put in the device's mailbox and polled.</summary>
+		static void SeasonFinished(string mailId, long rank)
+		{
+			var body = new ClanWarsSeasonFinishedBody { rank = rank, season = "clan_war_season_1" };
+			PlayerPrefs.SetString("MailOffline.Mailbox", JSONCodec.Encode(new List<MailMessage>
+				{ new MailMessage { id = mailId, subject = Consts.CLAN_WARS_SEASON_FINISHED_MAIL_SUBJECT, body = JSONCodec.Encode(body, false) } }, false));
+			bool polled = false;
+			Env.mail.Poll(() => polled = true);
+			TestGame.RunUntil(() => polled, 5);
+			EngineHost.RunFrame();
+		}
+
+		[Fact]
+		public void TheSeasonsEndMailQueuesTheRewardOfTheClansPlaceAndItsDialogShowsItsItems()
+		{
+			try
+			{
+				TestPrefabs.BootWithoutTutorial(null);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.ScreensPath + "SettingsScreen", TestPrefabs.SettingsScreen);
+				TestPrefabs.OpenMenu<SettingsScreen>();
+
+				// The season rewards places 1 to 10: the 11th gets nothing.
+				SeasonFinished("season-end-11", 11);
+				Assert.Equal(string.Empty, PlayerPrefs.GetString("CLANWARS_SEASON_REWARDS_FOR_SHOW"));
+				Assert.Null(UnityEngine.Object.FindObjectOfType<ClanWarsSeasonRewardDialog>());
+
+				// The 1st place's reward is queued and shown with its items.
+				SeasonFinished("season-end-1", 1);
+				Assert.Equal("rewardId-clan_war_season_1_place_1,rank-1,eventId-clan_war_season_1", PlayerPrefs.GetString("CLANWARS_SEASON_REWARDS_FOR_SHOW"));
+				ClanWarsSeasonRewardDialog shown = UnityEngine.Object.FindObjectOfType<ClanWarsSeasonRewardDialog>();
+				Assert.Equal("Your clan finished the season at rank 1.", shown.Message.nonLocalizedText);
+				Assert.Equal("Pulse rifle", shown.GetComponentInChildren<EventRewardConsumableItemPlate>().Name.nonLocalizedText);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
 			}
 		}
 
