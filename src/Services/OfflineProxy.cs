@@ -533,12 +533,14 @@ namespace Services
 		}
 
 		/// <summary>
-		/// A player in a clan has one already; no other clan exists offline to join.
+		/// A player in a clan has one already, one who left it waits out the lock on joining again; no other
+		/// clan exists offline to join.
 		/// </summary>
 		private static object AnswerJoinClan(Cmd cmd)
 		{
 			Cmd_joinClan.Response response = new Cmd_joinClan.Response();
-			response.status = Clan.IsInClan() ? Cmd_joinClan.Status.HAVE_CLAN_ALREADY : Cmd_joinClan.Status.GROUP_DOES_NOT_EXIST;
+			response.status = Clan.IsInClan() ? Cmd_joinClan.Status.HAVE_CLAN_ALREADY
+				: !Clan.IHavePermitByClanLeavingTime(Now) ? Cmd_joinClan.Status.LEAVE_TIME_NOT_EXPIRED : Cmd_joinClan.Status.GROUP_DOES_NOT_EXIST;
 			return response;
 		}
 

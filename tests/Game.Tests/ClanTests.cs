@@ -390,7 +390,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LeavingTakesThePlayerOutOfTheClanAndOfflineNoOtherClanCanBeJoined()
+		public void LeavingTakesThePlayerOutOfTheClanAndTheLockRefusesAJoin()
 		{
 			Boot();
 			try
@@ -412,11 +412,11 @@ namespace Game.Tests
 				Assert.Equal(left.clanLeaveTime, Env.play.rules.gameState.lastClanLeaveTime);
 				Assert.False(Env.clan.rules.IHavePermitByClanLeavingTime(Env.serverTime.UtcNow));
 
-				// Out of it, the clan isn't found to join (no other clan exists offline), nor left again.
+				// Out of it, the lock refuses a join, and the clan isn't left again.
 				join();
 				leave();
 				TestGame.RunUntil(() => answers.Count == 4, 5);
-				Assert.Equal(Cmd_joinClan.Status.GROUP_DOES_NOT_EXIST, answers[2]);
+				Assert.Equal(Cmd_joinClan.Status.LEAVE_TIME_NOT_EXPIRED, answers[2]);
 				Assert.Equal(RemoveFromClanCmdResponse.Status.NoClan, ((RemoveFromClanCmdResponse)answers[3]).status);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
