@@ -465,7 +465,9 @@ namespace Game.Tests
 				TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<VIPEventNewLevelDialog>() != null, 30);
 				Assert.Equal(sc + 500 + 1000, rules.SoftCurrency);
 				Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<VIPEventRewardDialog>().Length);
-				Assert.Equal("VIP level 2", UnityEngine.Object.FindObjectOfType<VIPEventNewLevelDialog>().Title.nonLocalizedText);
+				VIPEventNewLevelDialog newLevel = UnityEngine.Object.FindObjectOfType<VIPEventNewLevelDialog>();
+				Assert.Equal("VIP level 2", newLevel.Title.nonLocalizedText);
+				Assert.Equal("You reached VIP level 2!", newLevel.Congrats.nonLocalizedText);
 				Assert.Empty(rules.gameState.PlayerData.PendingVIPEventRewards);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
