@@ -147,7 +147,12 @@ namespace Zenmetor.ContractKiller3
 			foreach (string weaponId in Env.play.rules.gameState.Inventory.GetEquippedWeaponIds())
 			{
 				PlayerWeaponDescriptor descriptor = Env.player.GetWeapon(weaponId);
-				if (descriptor == null || !PrototypeGame.Mission.Ref.room_wave_sets.Exists(w => w.Weapon1 == descriptor.type || w.Weapon2 == descriptor.type))
+				if (descriptor == null)
+					continue;
+
+				bool allowsWeapon(RoomWaveSet ws) { return ws.Weapon1 == descriptor.type || ws.Weapon2 == descriptor.type; }
+
+				if (!PrototypeGame.Mission.Ref.room_wave_sets.Exists(allowsWeapon))
 					continue;
 
 				PlayerWeapon weapon = WeaponConfigurator.CreatePlayerWeaponInstance(descriptor, Protagonist);
