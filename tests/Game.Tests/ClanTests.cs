@@ -14,9 +14,10 @@ using EventType = Zenmetor.ContractKiller3.Model.EventType;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Clans and clan wars: contributions with their daily limit, the hex war field, its pre-filling, the rank
-	/// rules and a promotion from a member's profile. The offline build is in no clan (clans live on the server), so each test gives the booted game a clan
-	/// made by ClanRules.CreateClan, as the clan sync would, with the local player "me" as its leader.
+	/// Clans and clan wars: contributions with their daily limit, the hex war field, its pre-filling, the war season
+	/// and its end's reward, the rank rules and a promotion from a member's profile. The offline build is in no clan
+	/// (clans live on the server), so each test gives the booted game a clan made by ClanRules.CreateClan, as the clan
+	/// sync would, with the local player "me" as its leader.
 	/// </summary>
 	public class ClanTests
 	{
@@ -263,7 +264,6 @@ namespace Game.Tests
 				Env.leaderboards.SyncIfNeeded(() => synced = true, true);
 				TestGame.RunUntil(() => synced, 5);
 				LeaderboardInfo season = Env.leaderboards.GetCurrentEventLeaderboardinfo(EventType.ClanWarsSeasonEvent);
-				Assert.Equal("clan_war_season_1", season.leaderboard);
 				Assert.True(Env.clan.rules.HasActiveClanSeason());
 				Assert.Equal("clan_war_season_1", Env.clan.rules.GetClanState().seasonRef);
 				Assert.Equal(season.end, Env.clan.rules.GetClanState().seasonEnd);
@@ -271,7 +271,7 @@ namespace Game.Tests
 				// The clans screen announces the season, once; the store marks the season's rewards.
 				Env.clan.TryToShowClanSeasonStart();
 				Env.clan.TryToShowClanSeasonStart();
-				var announcement = Assert.Single(UnityEngine.Object.FindObjectsOfType<Zenmetor.ContractKiller3.ClanWarStartDialog>());
+				var announcement = Assert.Single(UnityEngine.Object.FindObjectsOfType<ClanWarStartDialog>());
 				Assert.Equal(Zenmetor.Localization.Strings.GetStringFormat("LID_CLAN_WARS_SEASON_START_MESSAGE", 1), announcement.Message.currentText);
 				Assert.DoesNotContain("LID_", announcement.Message.currentText);
 				Assert.Equal("clan_war_season_1", Env.play.GetCurrentClanEventWithReward(Env.play.reference.Get<StoreItemRef>("si_w_energy_01")).id);

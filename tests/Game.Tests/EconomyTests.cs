@@ -187,6 +187,57 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>The labels, buttons and plates that both of the store screen's weapon and skin contents fill.</summary>
+		const string ContentParts =
+			"{'name':'Name','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
+			"{'name':'Equip','components':[{'$type':'UIButton'}]},{'name':'Equipped'},{'name':'Craft','components':[{'$type':'UIButton'}]}," +
+			"{'name':'Redirect','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
+			"{'name':'Or','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
+			"{'name':'Info','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
+			"{'name':'Locked','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]},{'name':'Icon'}";
+
+		const string ContentFields =
+			"'ItemName':'#Name','EquipButton':'#Equip','EquippedPlate':'#Equipped','CraftButton':'#Craft','RedirectButton':'#Redirect'," +
+			"'RedirectButtonLabel':'#Redirect','OrLabel':'#Or','InfoLabel':'#Info','LockedPlate':'#Locked','LockedLabel':'#Locked'," +
+			"'TopButtonPosition':'#','BottomButtonPosition':'#','CraftProgressOffset':'#','IconContainer':'#Icon'";
+
+		const string SkinContent =
+			"{'name':'SkinContent','components':[{'$type':'Zenmetor.ContractKiller3.StoreScreenContentSkin'," + ContentFields +
+			",'DescriptionLabel':'#Name'}],'children':[" + ContentParts + "]}";
+
+		/// <summary>A parameter plate of the weapon content: its name, value and bar.</summary>
+		const string ParameterPlate =
+			"'components':[{'$type':'Zenmetor.ContractKiller3.WeaponParameterPlate','Name':'#Parameters/Value','Value':'#Parameters/Value'," +
+			"'ProgressBar':'#Parameters/Bar'}]";
+
+		const string WeaponContent =
+			"{'name':'WeaponContent','components':[{'$type':'Zenmetor.ContractKiller3.StoreScreenContentWeapon'," + ContentFields +
+			",'PowerLabelLocalization':'#Name','MaxPowerLabelLocalization':'#Name','PowerLabel':'#Name','TierPlate':'#Locked','TierLabel':'#Locked'," +
+			"'ParametersBlock':'#Parameters','Parameters':['#Parameters','#Parameters','#Parameters','#Parameters'],'UpgradeButton':'#Equipped'," +
+			"'SpecialInfoBlock':'#Special','SpecialInfoLabel':'#Name','SpecialInfoBack':'#Special','SpecialInfoIconOffset':'#Icon'," +
+			"'WeaponPlateForTypeIcons':'#TypeIcons','Stars':'#Stars','ModelRotator':'#Model','SupportDroneWeaponBlock':'#Drone'}]," +
+			"'children':[" + ContentParts + ",{'name':'Drone'}," +
+			"{'name':'Parameters'," + ParameterPlate + ",'children':[{'name':'Value','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
+			"{'name':'Bar','components':[{'$type':'UISlider'}]}]}," +
+			"{'name':'Special','components':[{'$type':'UIWidget'},{'$type':'Zenmetor.UIAnimation.UIAnimationAlpha'}]}," +
+			"{'name':'TypeIcons','components':[{'$type':'Zenmetor.ContractKiller3.BaseWeaponPlate','TypeIcons':[]}]}," +
+			"{'name':'Stars','components':[{'$type':'Zenmetor.ContractKiller3.ItemStarsPlate','Stars':'#Stars','StarsBack':'#Stars','MultLabel':'#Name'}," +
+			"{'$type':'UISprite','mAtlas':'GUI/Common/Atlases/Common','mSpriteName':'star'}]}," +
+			"{'name':'Model','components':[{'$type':'Zenmetor.ContractKiller3.StoreScreenModelRotator','RotationPivot':'#Model','StaticPivot':'#Model'," +
+			"'ShowAnimation':'#Special'}]}]}";
+
+		/// <summary>
+		/// The store screen's content for the item (its weapon or skin content, which the menu scene holds), shown as the
+		/// screen shows it; its equip button equips the item.
+		/// </summary>
+		static void EquipFromStore(string storeItemId)
+		{
+			StoreItemRef item = Ref<StoreItemRef>(storeItemId);
+			StoreScreenContent content = Utils.LoadAndInstantiate(item.item is PlayerWeaponRef ? "Test/WeaponContent" : "Test/SkinContent").GetComponent<StoreScreenContent>();
+			content.Init(item, DLC.AssetBundlePack.Status.UpToDate, null, null);
+			content.OnEquip();
+			UnityEngine.Object.Destroy(content.gameObject);
+		}
 
 		[Fact]
 		public void TheStoresEquipPutsOnAnOwnedWeaponAndBodySkinAndNotAnItemThePlayerHasNot()
@@ -194,32 +245,28 @@ namespace Game.Tests
 			TestGame.Boot();
 			try
 			{
-				// As the store's weapon and skin contents equip (EquipIfPossible): the store's check, then the equip.
-				Func<string, bool> equip = id =>
-				{
-					bool allowed = Env.store.CanItemBeEquipped(id, 0);
-					Env.play.EquipItem(id, 0);
-					return allowed;
-				};
-				Assert.False(equip("w_assault_01"));
-				Assert.False(equip("skin_agent"));
+				TestPrefabs.Use("Test/WeaponContent", WeaponContent, "Test/SkinContent", SkinContent);
+				EquipFromStore("si_w_assault_01");
+				EquipFromStore("si_skin_agent");
 				Assert.Equal(new[] { "w_sniper_01" }, Inventory.GetEquippedWeaponIds());
 				Assert.Equal("skin_default", Inventory.GetEquippedBodySkin());
 
 				Env.store.AddStoreItemGeneric(Ref<StoreItemRef>("si_w_assault_01"), false, false, EventSource.Store);
 				Env.store.AddStoreItemGeneric(Ref<StoreItemRef>("si_skin_agent"), false, false, EventSource.Store);
-				Assert.True(equip("w_assault_01"));
-				Assert.True(equip("skin_agent"));
+				EquipFromStore("si_w_assault_01");
+				EquipFromStore("si_skin_agent");
 				Assert.Equal(new[] { "w_sniper_01", "w_assault_01" }, Inventory.GetEquippedWeaponIds());
 				Assert.Equal("skin_agent", Inventory.GetEquippedBodySkin());
 				NextFrame();
 				Assert.True(CommandsAnswered());
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
 				TestGame.Quit();
 			}
 		}
+
 		#endregion
 
 		#region Upgrades
@@ -344,7 +391,6 @@ namespace Game.Tests
 			}
 		}
 
-
 		[Fact]
 		public void EvolvingATrapAtTheStoreTakesItsPriceAndTrapsAndRaisesItsLevel()
 		{
@@ -377,6 +423,7 @@ namespace Game.Tests
 				TestGame.Quit();
 			}
 		}
+
 		#endregion
 
 		#region Energy, mystery box, supply

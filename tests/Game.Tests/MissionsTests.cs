@@ -484,6 +484,17 @@ namespace Game.Tests
 
 		#region PvP
 
+		/// <summary>
+		/// The matchup screen sends the player against the walled-garden bot found (GoToPvPBot), and the player shoots
+		/// the bot's boss; returns the offline server's answer to finishMission.
+		/// </summary>
+		static Cmd_finishMission.Response BeatWalledGardenBot(PVPWalledGardenBotRef bot, OpponentStatsPVP opponent, DuelData duel)
+		{
+			return PlayMission(MissionDescriptor.CreatePVPWalledGarden(
+				new BaseDescriptorPVP(duel.opponentRoomSetId, opponent.baseData.UnitSetId, new List<BaseUpgradeRef>()),
+				opponent.opponentSkin, opponent.sniperPower, opponent.assaultPower, bot.id), ShootTheBoss);
+		}
+
 		[Fact]
 		public void WalledGardenDuelIsFoundForThePvpFindPriceItsStartSpendsEnergyAndShootingItsBossWinsIt()
 		{
@@ -508,11 +519,8 @@ namespace Game.Tests
 				DuelData duel = Rules.CreateWalledGardenDuelData(bot);
 				Rules.StoreDuelData(duel);
 
-				// The matchup screen sends the player against it (GoToPvPBot): the start spends a bar of
-				// energy, and the player shoots the bot's boss.
-				Cmd_finishMission.Response answer = PlayMission(MissionDescriptor.CreatePVPWalledGarden(
-					new BaseDescriptorPVP(duel.opponentRoomSetId, opponent.baseData.UnitSetId, new List<BaseUpgradeRef>()),
-					opponent.opponentSkin, opponent.sniperPower, opponent.assaultPower, bot.id), ShootTheBoss);
+				// The start spends a bar of energy.
+				Cmd_finishMission.Response answer = BeatWalledGardenBot(bot, opponent, duel);
 
 				Assert.True(answer.win);
 				Assert.Equal("reward_pvp_win", answer.rewardId);
@@ -790,7 +798,6 @@ namespace Game.Tests
 			{
 				TestPrefabs.BootWithoutTutorial(null);
 				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.ScreensPath + "SettingsScreen", TestPrefabs.SettingsScreen);
-				TestPrefabs.OpenMenu<SettingsScreen>();
 
 				// The event screen's sync: the weekly PvP event's bracket event is on, and the player is
 				// in its bronze bracket.
@@ -801,13 +808,20 @@ namespace Game.Tests
 				Assert.Equal("pvp_bracket_1_bronze", State.PlayerData.CurrentBracketEventBracketRefId);
 
 				// A won duel's 3 victory points are the bracket event's points too.
-				State.ActiveMissionID = "pvp_bot_1";
-				Rules.FinishMission(true, false, Env.serverTime.UtcNow, "reward_pvp_win", new List<StoreItemRef>());
+				State.TutorialData.SetCurrentStep(TutorialData.Step.Completed);
+				TakeTheAssaultRifle();
+				PVPWalledGardenBotRef bot = Rules.GetCurrentWalledGardenBot();
+				OpponentStatsPVP opponent = FindWalledGardenOpponent();
+				DuelData duel = Rules.CreateWalledGardenDuelData(bot);
+				Rules.StoreDuelData(duel);
+				Assert.True(BeatWalledGardenBot(bot, opponent, duel).win);
+				ContinueFromDuelResult<ResultPVPDialog>("ButtonContinue", true);
 				Assert.Equal(3, State.bracketEventPoints);
 
 				// At its end the server's mail tells the player's place in the bracket (3rd): the mailbox's
 				// poll gives the reward of places 2 to 50 (500 sc) and shows it.
 				long sc = State.Inventory.SoftCurrency;
+				TestPrefabs.OpenMenu<SettingsScreen>();
 				var end = new PVPBracketEventFinishedBody { leaderboard = "pvp_bracket_event_1", bracketId = "pvp_bracket_1_bronze", leaderboardRank = 3 };
 				PlayerPrefs.SetString("MailOffline.Mailbox", JSONCodec.Encode(new List<MailMessage>
 					{ new MailMessage { id = "bracket-end", subject = Consts.PVP_BRACKET_EVENT_FINISHED_MAIL_SUBJECT, body = JSONCodec.Encode(end, false) } }, false));

@@ -281,13 +281,15 @@ namespace Game.Tests
 				List<string> purchase = Streamed(() => Env.play.PurchaseIAP(HardCurrencyIAP, false, null), "IAP/IAP_FAIL");
 				Assert.Equal(new[] { "IAP/IAP_PURCHASE_CLICKED", "IAP/IAP_FAIL" }, purchase.Select(e => e.Substring(0, e.LastIndexOf('/'))));
 
-				// A mission's start reports the mission by its chapter, number and type.
+				// A mission's start, as the screen starts it, reports the mission by its chapter, number and type once
+				// the server answers.
 				List<KontagentEvent> started = Sent(() =>
 				{
 					foreach (string id in new[] { "Mission_1", "Mission_5" })
 					{
 						PrototypeGame.Mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>(id));
-						Env.gameAnalytics.PROG__MISSION_STARTED();
+						Env.play.StartMission(id);
+						EngineHost.RunFrame();
 					}
 				});
 				Assert.Equal(new[] { "01_0001_Normal", "01_0005_boss" },
@@ -547,7 +549,6 @@ namespace Game.Tests
 				TestGame.Quit();
 			}
 		}
-
 
 		/// <summary>
 		/// The question to turn notifications on, as the campaign screen asks it when it opens.

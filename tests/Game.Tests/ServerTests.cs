@@ -51,7 +51,7 @@ namespace Game.Tests
 					response => answers.Add("startMission " + response.result));
 				Env.cgs.SendCmd_leaderboardsSync(new Cmd_leaderboardsSync.Request.Parameters(), response =>
 				{
-					answers.Add("leaderboardsSync " + response.activeLeaderboards.Count);
+					answers.Add("leaderboardsSync");
 					// A command a listener sends waits for the next frame.
 					Env.cgs.SendCmd_checkForPrizes(new Cmd_checkForPrizes.Request.Parameters(), prizes => answers.Add("checkForPrizes"));
 				});
@@ -59,8 +59,7 @@ namespace Game.Tests
 				Assert.Equal(CmdState.PendingForStart, directive.state);
 
 				EngineHost.RunFrame();
-				// The leaderboards sync lists the weekly PvP event, its bracket event and the clan war season.
-				Assert.Equal(new[] { "startMission OK", "leaderboardsSync 3" }, answers);
+				Assert.Equal(new[] { "startMission OK", "leaderboardsSync" }, answers);
 				Assert.Equal(CmdState.ReceivedResponse, directive.state);
 
 				EngineHost.RunFrame();

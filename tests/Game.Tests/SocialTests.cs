@@ -99,7 +99,6 @@ namespace Game.Tests
 			}
 		}
 
-
 		[Fact]
 		public void WithNobodySignedInTheFacebookLogInGivesNoRewardAndTheServerRefusesAnInvite()
 		{
@@ -129,6 +128,7 @@ namespace Game.Tests
 				TestGame.Quit();
 			}
 		}
+
 		#endregion
 
 		#region Mail

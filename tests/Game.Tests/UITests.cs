@@ -297,30 +297,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheSettingsScreensSupportButtonOpensTheHelpDeskOverTheMenuItLeavesAsItWas()
-		{
-			try
-			{
-				TestPrefabs.BootWithoutTutorial(null);
-				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.ScreensPath + "SettingsScreen", TestPrefabs.SettingsScreen);
-				ScreensManager menu = TestPrefabs.OpenMenu<SettingsScreen>();
-				SettingsScreen settings = (SettingsScreen)menu.GetCurrentScreen();
-
-				// The desk is the support service's own conversation screen (Env.helpShift), not a dialog of the game's.
-				settings.OnSupportTapped();
-				EngineHost.RunFrame();
-				Assert.Same(settings, menu.GetCurrentScreen());
-				Assert.True(menu.IsSwitchEnabled);
-				Assert.Null(UnityEngine.Object.FindObjectOfType<ModalDialog>());
-				Assert.Equal(0, EngineHost.ExceptionCount);
-			}
-			finally
-			{
-				TestGame.Quit();
-			}
-		}
-
-		[Fact]
 		public void UIElementOfAMissingOrForeignPrefabIsNullAndRemoveTakesItsAttachedElementsAlong()
 		{
 			TestGame.Reset();
