@@ -8,7 +8,6 @@ using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Game.Server.ClanWars.Races;
 using Zenmetor.ContractKiller3.Model;
 using Zenmetor.Diagnostics;
-using JSONCodec = Zenmetor.JSON.JSONCodec;
 using EventType = Zenmetor.ContractKiller3.Model.EventType;
 
 namespace Game.Tests
@@ -286,13 +285,8 @@ namespace Game.Tests
 		/// <summary>The server's mail of the season's end for the clan's rank, put in the device's mailbox and polled.</summary>
 		static void SeasonFinished(string mailId, long rank)
 		{
-			var body = new ClanWarsSeasonFinishedBody { rank = rank, season = "clan_war_season_1" };
-			PlayerPrefs.SetString("MailOffline.Mailbox", JSONCodec.Encode(new List<MailMessage>
-				{ new MailMessage { id = mailId, subject = Consts.CLAN_WARS_SEASON_FINISHED_MAIL_SUBJECT, body = JSONCodec.Encode(body, false) } }, false));
-			bool polled = false;
-			Env.mail.Poll(() => polled = true);
-			TestGame.RunUntil(() => polled, 5);
-			EngineHost.RunFrame();
+			TestGame.SendMail(mailId, Consts.CLAN_WARS_SEASON_FINISHED_MAIL_SUBJECT, new ClanWarsSeasonFinishedBody { rank = rank, season = "clan_war_season_1" });
+			TestGame.PollMail();
 		}
 
 		[Fact]

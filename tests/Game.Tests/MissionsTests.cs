@@ -10,7 +10,6 @@ using Zenmetor.ContractKiller3.Model;
 using Zenmetor.ContractKiller3.SupportDrone;
 using Zenmetor.GameplayUtils;
 using EventType = Zenmetor.ContractKiller3.Model.EventType;
-using JSONCodec = Zenmetor.JSON.JSONCodec;
 
 namespace Game.Tests
 {
@@ -822,9 +821,8 @@ namespace Game.Tests
 				// poll gives the reward of places 2 to 50 (500 sc) and shows it.
 				long sc = State.Inventory.SoftCurrency;
 				TestPrefabs.OpenMenu<SettingsScreen>();
-				var end = new PVPBracketEventFinishedBody { leaderboard = "pvp_bracket_event_1", bracketId = "pvp_bracket_1_bronze", leaderboardRank = 3 };
-				PlayerPrefs.SetString("MailOffline.Mailbox", JSONCodec.Encode(new List<MailMessage>
-					{ new MailMessage { id = "bracket-end", subject = Consts.PVP_BRACKET_EVENT_FINISHED_MAIL_SUBJECT, body = JSONCodec.Encode(end, false) } }, false));
+				TestGame.SendMail("bracket-end", Consts.PVP_BRACKET_EVENT_FINISHED_MAIL_SUBJECT,
+					new PVPBracketEventFinishedBody { leaderboard = "pvp_bracket_event_1", bracketId = "pvp_bracket_1_bronze", leaderboardRank = 3 });
 				Env.mail.Poll();
 				TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<PVPEventRewardDialog>() != null, 30);
 				Assert.Equal(sc + 500, State.Inventory.SoftCurrency);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using zenmetor.Gluon;
 using Zenmetor.AssetBundles;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Gameplay;
@@ -13,7 +12,6 @@ using Zenmetor.Plugins.AAmazon;
 using Zenmetor.Plugins.AInAppPurchase;
 using Zenmetor.Plugins.AStats;
 using Zenmetor.ZenmetorAnalytic;
-using JSONCodec = Zenmetor.JSON.JSONCodec;
 using PackStatus = DLC.AssetBundlePack.Status;
 
 namespace Game.Tests
@@ -487,15 +485,10 @@ namespace Game.Tests
 			try
 			{
 				// The server's answer to a watched video, in the device's mailbox.
-				string body = JSONCodec.Encode(new CVAOfferNotifyBody { offersIds = new List<string> { "cva_free_items" } }, false);
-				PlayerPrefs.SetString("MailOffline.Mailbox", JSONCodec.Encode(new List<MailMessage>
-					{ new MailMessage { id = "cva-1", subject = Consts.CVAOFFER_MAIL_SUBJECT, body = body } }, false));
+				TestGame.SendMail("cva-1", Consts.CVAOFFER_MAIL_SUBJECT, new CVAOfferNotifyBody { offersIds = new List<string> { "cva_free_items" } });
 				for (int poll = 0; poll < 2; poll++)
 				{
-					bool polled = false;
-					Env.mail.Poll(() => polled = true);
-					TestGame.RunUntil(() => polled, 5);
-					EngineHost.RunFrame();
+					TestGame.PollMail();
 					Assert.Equal(CVAOfferDialog.DialogType.FREE_ITEMS, Assert.Single(UnityEngine.Object.FindObjectsOfType<CVAOfferDialog>()).cvaDialogType);
 					Assert.Equal(1, Env.play.rules.gameState.Inventory.GetCountableItemCount("mbox_basic_free_spin"));
 				}

@@ -175,13 +175,7 @@ namespace Game.Tests
 			try
 			{
 				// The mailbox as the device keeps it, with one unread gift of 25 hc.
-				var gift = new MailMessage
-				{
-					id = "gift-1",
-					subject = Consts.CURRENCY_MAIL_SUBJECT,
-					body = JSONCodec.Encode(new CurrencyNotifyBody { gainHc = 25 }, false),
-				};
-				PlayerPrefs.SetString("MailOffline.Mailbox", JSONCodec.Encode(new List<MailMessage> { gift }, false));
+				TestGame.SendMail("gift-1", Consts.CURRENCY_MAIL_SUBJECT, new CurrencyNotifyBody { gainHc = 25 });
 				long hc = Env.play.rules.HardCurrency;
 
 				// The landing screen polls the mailbox each time it opens.

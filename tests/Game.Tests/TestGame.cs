@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using zenmetor.Gluon;
 using Zenmetor.ContractKiller3;
+using JSONCodec = Zenmetor.JSON.JSONCodec;
 
 namespace Game.Tests
 {
@@ -37,6 +40,22 @@ namespace Game.Tests
 				}
 				EngineHost.RunFrame();
 			}
+		}
+
+		/// <summary>Puts the server's mail, its body encoded as the server sends it, in the device's mailbox (MailOffline).</summary>
+		public static void SendMail(string id, string subject, object body)
+		{
+			PlayerPrefs.SetString("MailOffline.Mailbox", JSONCodec.Encode(new List<MailMessage>
+				{ new MailMessage { id = id, subject = subject, body = JSONCodec.Encode(body, false) } }, false));
+		}
+
+		/// <summary>Polls the mailbox, then runs a frame for the answers to what the poll handed on.</summary>
+		public static void PollMail()
+		{
+			bool polled = false;
+			Env.mail.Poll(() => polled = true);
+			RunUntil(() => polled, 5);
+			EngineHost.RunFrame();
 		}
 
 		/// <summary>Quits the game and clears the scene.</summary>
