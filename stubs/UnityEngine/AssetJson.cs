@@ -78,6 +78,15 @@ namespace UnityEngine
 				type = assembly.GetType(plain, false);
 				if (type != null) return type;
 			}
+			// a type of an assembly that no code has touched yet (NGUI before the first widget)
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+			{
+				foreach (AssemblyName reference in assembly.GetReferencedAssemblies())
+				{
+					type = Assembly.Load(reference).GetType(plain, false);
+					if (type != null) return type;
+				}
+			}
 			return null;
 		}
 

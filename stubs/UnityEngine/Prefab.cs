@@ -88,7 +88,8 @@ namespace UnityEngine
 				{
 					JObject fields = (JObject)components[i].DeepClone();
 					fields.Remove("$type");
-					AssetJson.Populate(go._components[i + 1], fields);
+					if (fields.Count > 0)
+						AssetJson.Populate(go._components[i + 1], fields);
 				}
 			}
 			JArray children = node["children"] as JArray;

@@ -295,7 +295,7 @@ namespace Game.Tests
 			try
 			{
 				TestPrefabs.BootWithoutTutorial(null);
-				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.ScreensPath + "SettingsScreen", TestPrefabs.SettingsScreen);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
 				TestPrefabs.OpenMenu<SettingsScreen>();
 
 				// The season rewards places 1 to 10: the 11th gets nothing.

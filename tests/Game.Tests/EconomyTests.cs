@@ -187,74 +187,35 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>The labels, buttons and plates that both of the store screen's weapon and skin contents fill.</summary>
-		const string ContentParts =
-			"{'name':'Name','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
-			"{'name':'Equip','components':[{'$type':'UIButton'}]},{'name':'Equipped'},{'name':'Craft','components':[{'$type':'UIButton'}]}," +
-			"{'name':'Redirect','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
-			"{'name':'Or','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
-			"{'name':'Info','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
-			"{'name':'Locked','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]},{'name':'Icon'}";
-
-		const string ContentFields =
-			"'ItemName':'#Name','EquipButton':'#Equip','EquippedPlate':'#Equipped','CraftButton':'#Craft','RedirectButton':'#Redirect'," +
-			"'RedirectButtonLabel':'#Redirect','OrLabel':'#Or','InfoLabel':'#Info','LockedPlate':'#Locked','LockedLabel':'#Locked'," +
-			"'TopButtonPosition':'#','BottomButtonPosition':'#','CraftProgressOffset':'#','IconContainer':'#Icon'";
-
-		const string SkinContent =
-			"{'name':'SkinContent','components':[{'$type':'Zenmetor.ContractKiller3.StoreScreenContentSkin'," + ContentFields +
-			",'DescriptionLabel':'#Name'}],'children':[" + ContentParts + "]}";
-
-		/// <summary>A parameter plate of the weapon content: its name, value and bar.</summary>
-		const string ParameterPlate =
-			"'components':[{'$type':'Zenmetor.ContractKiller3.WeaponParameterPlate','Name':'#Parameters/Value','Value':'#Parameters/Value'," +
-			"'ProgressBar':'#Parameters/Bar'}]";
-
-		const string WeaponContent =
-			"{'name':'WeaponContent','components':[{'$type':'Zenmetor.ContractKiller3.StoreScreenContentWeapon'," + ContentFields +
-			",'PowerLabelLocalization':'#Name','MaxPowerLabelLocalization':'#Name','PowerLabel':'#Name','TierPlate':'#Locked','TierLabel':'#Locked'," +
-			"'ParametersBlock':'#Parameters','Parameters':['#Parameters','#Parameters','#Parameters','#Parameters'],'UpgradeButton':'#Equipped'," +
-			"'SpecialInfoBlock':'#Special','SpecialInfoLabel':'#Name','SpecialInfoBack':'#Special','SpecialInfoIconOffset':'#Icon'," +
-			"'WeaponPlateForTypeIcons':'#TypeIcons','Stars':'#Stars','ModelRotator':'#Model','SupportDroneWeaponBlock':'#Drone'}]," +
-			"'children':[" + ContentParts + ",{'name':'Drone'}," +
-			"{'name':'Parameters'," + ParameterPlate + ",'children':[{'name':'Value','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
-			"{'name':'Bar','components':[{'$type':'UISlider'}]}]}," +
-			"{'name':'Special','components':[{'$type':'UIWidget'},{'$type':'Zenmetor.UIAnimation.UIAnimationAlpha'}]}," +
-			"{'name':'TypeIcons','components':[{'$type':'Zenmetor.ContractKiller3.BaseWeaponPlate','TypeIcons':[]}]}," +
-			"{'name':'Stars','components':[{'$type':'Zenmetor.ContractKiller3.ItemStarsPlate','Stars':'#Stars','StarsBack':'#Stars','MultLabel':'#Name'}," +
-			"{'$type':'UISprite','mAtlas':'GUI/Common/Atlases/Common','mSpriteName':'star'}]}," +
-			"{'name':'Model','components':[{'$type':'Zenmetor.ContractKiller3.StoreScreenModelRotator','RotationPivot':'#Model','StaticPivot':'#Model'," +
-			"'ShowAnimation':'#Special'}]}]}";
-
 		/// <summary>
-		/// The store screen's content for the item (its weapon or skin content, which the menu scene holds), shown as the
-		/// screen shows it; its equip button equips the item.
+		/// The store on the item's category, opened from the menu, with the item's plate tapped: its content (the weapon's
+		/// or the outfit's) shows the item, and its equip button while the player has the item and it isn't equipped.
 		/// </summary>
-		static void EquipFromStore(string storeItemId)
+		static GameObject StoreEquipButton(ScreensManager menu, string storeItemId)
 		{
 			StoreItemRef item = Ref<StoreItemRef>(storeItemId);
-			StoreScreenContent content = Utils.LoadAndInstantiate(item.item is PlayerWeaponRef ? "Test/WeaponContent" : "Test/SkinContent").GetComponent<StoreScreenContent>();
-			content.Init(item, DLC.AssetBundlePack.Status.UpToDate, null, null);
-			content.OnEquip();
-			UnityEngine.Object.Destroy(content.gameObject);
+			StoreScreen store = TestPrefabs.OpenStore(menu, item.category_id);
+			TestPrefabs.Tap(store.GetComponentsInChildren<BaseItemPlate>().Single(plate => plate.Item == item).gameObject);
+			StoreScreenContent content = store.GetCurrentStoreScreenContent();
+			StoreScreenContentWeapon weapon = content as StoreScreenContentWeapon;
+			return weapon != null ? weapon.EquipButton : ((StoreScreenContentSkin)content).EquipButton;
 		}
 
 		[Fact]
 		public void TheStoresEquipPutsOnAnOwnedWeaponAndBodySkinAndNotAnItemThePlayerHasNot()
 		{
-			TestGame.Boot();
 			try
 			{
-				TestPrefabs.Use("Test/WeaponContent", WeaponContent, "Test/SkinContent", SkinContent);
-				EquipFromStore("si_w_assault_01");
-				EquipFromStore("si_skin_agent");
-				Assert.Equal(new[] { "w_sniper_01" }, Inventory.GetEquippedWeaponIds());
-				Assert.Equal("skin_default", Inventory.GetEquippedBodySkin());
+				TestPrefabs.BootWithoutTutorial(null);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+				ScreensManager menu = TestPrefabs.OpenMenu<LandingScreen>();
+				Assert.False(StoreEquipButton(menu, "si_w_assault_01").activeSelf);
+				Assert.False(StoreEquipButton(menu, "si_skin_agent").activeSelf);
 
 				Env.store.AddStoreItemGeneric(Ref<StoreItemRef>("si_w_assault_01"), false, false, EventSource.Store);
 				Env.store.AddStoreItemGeneric(Ref<StoreItemRef>("si_skin_agent"), false, false, EventSource.Store);
-				EquipFromStore("si_w_assault_01");
-				EquipFromStore("si_skin_agent");
+				TestPrefabs.Tap(StoreEquipButton(menu, "si_w_assault_01"));
+				TestPrefabs.Tap(StoreEquipButton(menu, "si_skin_agent"));
 				Assert.Equal(new[] { "w_sniper_01", "w_assault_01" }, Inventory.GetEquippedWeaponIds());
 				Assert.Equal("skin_agent", Inventory.GetEquippedBodySkin());
 				NextFrame();

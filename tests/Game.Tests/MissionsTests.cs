@@ -796,7 +796,7 @@ namespace Game.Tests
 			try
 			{
 				TestPrefabs.BootWithoutTutorial(null);
-				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.ScreensPath + "SettingsScreen", TestPrefabs.SettingsScreen);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
 
 				// The event screen's sync: the weekly PvP event's bracket event is on, and the player is
 				// in its bronze bracket.

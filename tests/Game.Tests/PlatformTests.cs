@@ -454,15 +454,17 @@ namespace Game.Tests
 		[Fact]
 		public void WithNoVideoToShowTheMysteryBoxsWatchVideoSaysSoAndOffersNoFreeItems()
 		{
-			TestGame.Boot();
 			try
 			{
+				TestPrefabs.BootWithoutTutorial(null);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
 				Assert.False(Env.freeItems.IsAvailable);
 
-				// The mystery box's store content, as its watch-video button calls it.
-				GameObject content = new GameObject("MysteryBoxContent");
-				content.SetActive(false);
-				content.AddComponent<StoreScreenContentMysteryBox>().OnWatchVideoClick();
+				// The mystery box's store content, with no free spin, offers to watch a video.
+				StoreScreen store = TestPrefabs.OpenStore(TestPrefabs.OpenMenu<LandingScreen>(), "mystery_boxes");
+				StoreScreenContentMysteryBox box = (StoreScreenContentMysteryBox)store.GetCurrentStoreScreenContent();
+				Assert.Equal("Mystery box", box.ItemName.nonLocalizedText);
+				TestPrefabs.Tap(box.WatchMoreVideos);
 
 				StandardDialog noVideo = Assert.Single(UnityEngine.Object.FindObjectsOfType<StandardDialog>());
 				Assert.Equal(Zenmetor.Localization.Strings.GetString("LID_NO_VIDEO_AVAILABLE_TITLE"), noVideo.Title.currentText);

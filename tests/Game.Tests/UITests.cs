@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
@@ -14,17 +16,16 @@ namespace Game.Tests
 	/// </summary>
 	static class TestPrefabs
 	{
-		public const string ScreensPath = "GUI/Menu/Prefabs/Screens/";
 		public const string MenuPath = "Test/Menu";
 
 		/// <summary>
-		/// The menu scene's ScreensManager with its boards. The top board stays inactive: its own Start fills the
-		/// currency counters and the bank's glow, which need art that isn't here.
+		/// The menu scene's ScreensManager with its boards and its camera (the UI's and the main one). The top board
+		/// stays inactive: its own Start fills the currency counters and the bank's glow, which need art that isn't here.
 		/// </summary>
 		public const string Menu =
 			"{'name':'Menu','components':[{'$type':'Zenmetor.ContractKiller3.ScreensManager','MenuMusicID':''," +
 			"'GUIParent':'#GUI','TopBoard':'#TopBoard','BottomBoard':'#BottomBoard','ChatView':'#ChatView'}]," +
-			"'children':[{'name':'GUI'}," +
+			"'children':[{'name':'GUI'},{'name':'Camera','tag':'MainCamera','components':[{'$type':'UnityEngine.Camera'},{'$type':'UICamera'}]}," +
 			"{'name':'TopBoard','active':false,'components':[{'$type':'Zenmetor.ContractKiller3.TopBoard','Title':'#TopBoard/Title'," +
 			"'LvlLabel':'#TopBoard/Level','ExpProgressBar':'#TopBoard/Exp','BackButton':'#TopBoard/Back','BankButton':'#TopBoard/Bank'," +
 			"'SettingsButton':'#TopBoard/Settings'}],'children':[" +
@@ -35,13 +36,6 @@ namespace Game.Tests
 			"{'name':'Settings','components':[{'$type':'Zenmetor.ContractKiller3.LockableButton'}]}]}," +
 			"{'name':'BottomBoard','components':[{'$type':'Zenmetor.ContractKiller3.BottomBoard'}]}," +
 			"{'name':'ChatView','components':[{'$type':'Zenmetor.ContractKiller3.ChatView'}]}]}";
-
-		public const string SettingsScreen =
-			"{'name':'SettingsScreen','components':[{'$type':'Zenmetor.ContractKiller3.SettingsSelectors'}," +
-			"{'$type':'Zenmetor.ContractKiller3.SettingsScreen','SettingsSelectors':'#'}]}";
-
-		public const string StoreCategoriesScreen =
-			"{'name':'StoreCategoriesScreen','components':[{'$type':'Zenmetor.ContractKiller3.StoreCategoriesScreen'}]}";
 
 		/// <summary>
 		/// Points Resources.Load at a copy of the game's Resources with the given prefabs (path, JSON, path, JSON...).
@@ -83,6 +77,36 @@ namespace Game.Tests
 			Utils.LoadAndInstantiate(MenuPath);
 			TestGame.RunUntil(() => ScreensManager.Exists() && ScreensManager.Instance.GetCurrentScreen() is T && ScreensManager.Instance.IsSwitchEnabled, 30);
 			return ScreensManager.Instance;
+		}
+
+		/// <summary>A tap on the object: NGUI sends OnClick to the one whose collider was touched.</summary>
+		public static void Tap(GameObject button)
+		{
+			button.SendMessage("OnClick");
+		}
+
+		/// <summary>
+		/// Runs frames until the switch that the menu started has shown its screen, and returns it.
+		/// </summary>
+		public static T Shown<T>(ScreensManager menu) where T : BaseScreen
+		{
+			TestGame.RunUntil(() => menu.IsSwitchEnabled && menu.GetCurrentScreen() is T, 30);
+			EngineHost.RunFrame();
+			return (T)menu.GetCurrentScreen();
+		}
+
+		/// <summary>
+		/// The store on the category, as the player opens it: the bottom board's store button, then the category's plate.
+		/// </summary>
+		public static StoreScreen OpenStore(ScreensManager menu, string categoryId)
+		{
+			menu.BottomBoard.OnStoreTapped();
+			foreach (CategoryPlate plate in Shown<StoreCategoriesScreen>(menu).GetComponentsInChildren<CategoryPlate>())
+			{
+				if (plate.CategoryRefId == categoryId)
+					Tap(plate.gameObject);
+			}
+			return Shown<StoreScreen>(menu);
 		}
 
 		static void Copy(string from, string to)
@@ -259,9 +283,7 @@ namespace Game.Tests
 			try
 			{
 				TestPrefabs.BootWithoutTutorial(null);
-				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu,
-					TestPrefabs.ScreensPath + "SettingsScreen", TestPrefabs.SettingsScreen,
-					TestPrefabs.ScreensPath + "StoreCategoriesScreen", TestPrefabs.StoreCategoriesScreen);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
 
 				// Opened deep, the settings screen has the landing screen to go back to.
 				ScreensManager menu = TestPrefabs.OpenMenu<SettingsScreen>();
@@ -288,6 +310,62 @@ namespace Game.Tests
 				Assert.Same(store, menu.GetCurrentScreen());
 				Assert.True(store.IsActive());
 				Assert.Same(menu.GUIParent, store.transform.parent);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void TheMenuOpensOnTheLandingScreenWithThePlayersStateAndEachScreenOpensFromItsButton()
+		{
+			try
+			{
+				TestPrefabs.BootWithoutTutorial(null);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+
+				// The menu scene starts on the landing screen: the supply and base panels show the player's state, the
+				// weapons panel the equipped sniper rifle.
+				Utils.LoadAndInstantiate(TestPrefabs.MenuPath);
+				TestGame.RunUntil(() => ScreensManager.Exists(), 5);
+				ScreensManager menu = ScreensManager.Instance;
+				LandingScreen landing = TestPrefabs.Shown<LandingScreen>(menu);
+				Assert.Equal("0", landing.faucetsCountLabel.nonLocalizedText);
+				Assert.Equal("100", landing.faucetsMaxLabel.nonLocalizedText);
+				Assert.Equal("Tier 1 base", landing.BaseNameLabel.nonLocalizedText);
+				Assert.Equal("100", landing.BasePowerLabel.nonLocalizedText);
+				Assert.Equal("Sniper rifle", ((WeaponPlate)landing.WeaponPanel.GetPlateForType(WeaponType.Sniper)).Name.nonLocalizedText);
+
+				// The store's category plate opens the store on its category; Back leads to the categories.
+				StoreScreen store = TestPrefabs.OpenStore(menu, "weapons_assault");
+				Assert.Equal("LID_CATEGORY_ASSAULT", store.TopPanelTitle);
+				Assert.IsType<StoreScreenContentWeapon>(store.GetCurrentStoreScreenContent());
+				Switch(menu, m => m.GoBack());
+				Assert.IsType<StoreCategoriesScreen>(menu.GetCurrentScreen());
+
+				menu.TopBoard.OnSettingsTapped();
+				TestPrefabs.Shown<SettingsScreen>(menu);
+				menu.BottomBoard.OnCraftTapped();
+				TestPrefabs.Shown<CraftCategoriesScreen>(menu);
+				menu.BottomBoard.OnBaseTapped();
+				TestPrefabs.Shown<BaseCategoriesScreen>(menu);
+
+				// The landing screen's outfit button opens the outfits' store, Back the landing screen again.
+				menu.BottomBoard.OnHomeTapped();
+				TestPrefabs.Tap(TestPrefabs.Shown<LandingScreen>(menu).SkinStoreButton.InactiveLTOState);
+				BodySkinStoreScreen skins = TestPrefabs.Shown<BodySkinStoreScreen>(menu);
+				Assert.Equal(new[] { "Operative", "Agent" }, skins.GetComponentsInChildren<BodySkinItemPlate>().Select(p => p.NameLabelLocalization.nonLocalizedText));
+				Switch(menu, m => m.GoBack());
+				Assert.Same(landing, menu.GetCurrentScreen());
+
+				// The drone's fuse button opens the fuse screen with the drone's parts.
+				Env.store.AddStoreItemGeneric(Env.play.reference.Get<StoreItemRef>("si_drone_01"), false, false, EventSource.Store);
+				SupportDroneRef drone = Env.play.reference.Get<SupportDroneRef>("drone_01");
+				menu.SwitchTo<FuseItemsScreen>(screen => (screen as FuseItemsScreen).Init(drone, 0, new List<FuseItemData>()));
+				FuseItemPlate part = Assert.Single(TestPrefabs.Shown<FuseItemsScreen>(menu).Plates);
+				Assert.Equal("5", part.AmountMaxLabel.nonLocalizedText);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
@@ -458,8 +536,7 @@ namespace Game.Tests
 		/// </summary>
 		static void StartVIPEventAndOpenMenu()
 		{
-			TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.ScreensPath + "SettingsScreen", TestPrefabs.SettingsScreen,
-				VIPEventDialogPath, VIPEventDialogJson);
+			TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, VIPEventDialogPath, VIPEventDialogJson);
 			Zenmetor.ContractKiller3.Game.Server.PlayRulesVIPEvent.CheckForVIPEventsForMission(Env.play.rules,
 				Env.play.reference.Get<MissionRef>("Mission_3"), Env.serverTime.UtcNow);
 			Assert.NotNull(Env.play.rules.RefreshAndGetCurrentVIPEvent());
