@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using zenmetor.Gluon;
 using Zenmetor.ContractKiller3;
@@ -13,12 +14,16 @@ namespace Game.Tests
 	/// </summary>
 	static class TestGame
 	{
-		/// <summary>A fresh scene and time, a new saved-data folder unless one is given; Env's flags cleared.</summary>
+		/// <summary>
+		/// A fresh scene and time, a new saved-data folder unless one is given; Env's flags cleared, and the game's
+		/// global host (Singleton), which marks itself destroyed for good when a test's game quits, can be made again.
+		/// </summary>
 		public static void Reset(string dataFolder = null)
 		{
 			EngineHost.Reset();
 			EngineHost.PersistentDataPath = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 			Env.flags = new FlagsWrapper<EnvFlags>();
+			typeof(Singleton).GetField("_destroyed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 		}
 
 		/// <summary>Boots the game and runs frames until it has started (the reference, the game state and the packs loaded).</summary>
