@@ -15,8 +15,9 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Campaign missions, PvP duels and the endless mode, offline, through Env.play and the commands the
-	/// screens send. A mission is played from its start (PrototypeGame.Start, as the screen that starts
-	/// it) in a level its loader loads (GameplayTests.PlayMission), to its finish and result.
+	/// screens send (a walled-garden duel through the PvP screens themselves). A mission is played from its
+	/// start (PrototypeGame.Start, as the screen that starts it) in a level its loader loads
+	/// (GameplayTests.PlayMission), to its finish and result.
 	/// </summary>
 	public class MissionsTests
 	{
@@ -88,19 +89,28 @@ namespace Game.Tests
 		/// </summary>
 		static Cmd_finishMission.Response PlayMission(MissionDescriptor mission, Action<GameObject> addNodes, Action play)
 		{
+			return PlayMission(() =>
+			{
+				PrototypeGame.Mission = mission;
+				PrototypeGame.Start();
+			}, addNodes, play);
+		}
+
+		/// <summary>
+		/// The same, for the mission that the screen's start starts (it sets PrototypeGame.Mission and calls
+		/// PrototypeGame.Start).
+		/// </summary>
+		static Cmd_finishMission.Response PlayMission(Action start, Action<GameObject> addNodes, Action play)
+		{
 			Cmd_finishMission.Response answer = null;
 			Action<BaseResponse> listener = response => { if (response is Cmd_finishMission.Response) answer = (Cmd_finishMission.Response)response; };
 			Env.netflow.cmdResponseReceived += listener;
 			try
 			{
-				Play(() =>
-				{
-					PrototypeGame.Mission = mission;
-					PrototypeGame.Start();
-				}, addNodes, () =>
+				Play(start, addNodes, () =>
 				{
 					// The start went to the server: the mission is active.
-					Assert.Equal(mission.Ref.id, State.ActiveMissionID);
+					Assert.Equal(PrototypeGame.Mission.Ref.id, State.ActiveMissionID);
 					play();
 				});
 				TestGame.RunUntil(() => answer != null && State.ActiveMissionID == null, 900);
@@ -497,34 +507,37 @@ namespace Game.Tests
 		[Fact]
 		public void WalledGardenDuelIsFoundForThePvpFindPriceItsStartSpendsEnergyAndShootingItsBossWinsIt()
 		{
-			Boot();
 			try
 			{
-				State.TutorialData.SetCurrentStep(TutorialData.Step.Completed);
+				TestPrefabs.BootWithoutTutorial(null);
+				Env.netflow.DisableExceptionsHandling();
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.ScreensPath + "SettingsScreen", TestPrefabs.SettingsScreen);
 				State.consecutivePvpFinds = 1;
 				// The bot's room allows assault and heavy weapons.
 				TakeTheAssaultRifle();
 				long sc = State.Inventory.SoftCurrency;
 				long tc = State.Inventory.ThirdCurrency;
 				int energy = State.PlayerData.EnergyBars;
-
-				// The PvP panel: the next walled-garden bot is found, for 10 sc (second find, level 1).
 				PVPWalledGardenBotRef bot = Rules.GetCurrentWalledGardenBot();
 				Assert.Equal("pvp_bot_1", bot.id);
-				OpponentStatsPVP opponent = FindWalledGardenOpponent();
+
+				// The PvP landing screen's find button: the next walled-garden bot is found, for 10 sc (second
+				// find, level 1), and the matchup screen shows it.
+				ScreensManager menu = TestPrefabs.OpenMenu<SettingsScreen>();
+				PVPLandingScreen landing = UITests.Open<PVPLandingScreen>(menu.BottomBoard.OnPVPTapped);
+				Assert.Equal("10", landing.CommonPanel.Price.currentText);
+				PVPMatchupScreen matchup = UITests.Open<PVPMatchupScreen>(landing.CommonPanel.OnFindMatch);
 				Assert.Equal(sc - 10, State.Inventory.SoftCurrency);
 				Assert.Equal(2, State.consecutivePvpFinds);
-				Assert.Equal(bot.VP, opponent.victoryPoints);
-				DuelData duel = Rules.CreateWalledGardenDuelData(bot);
-				Rules.StoreDuelData(duel);
+				Assert.Equal("Rookie", matchup.EnemyName.currentText);
+				Assert.Equal(bot.VP.ToString(), matchup.EnemyVictoryPointsValue.currentText);
 
-				// The start spends a bar of energy.
-				Cmd_finishMission.Response answer = BeatWalledGardenBot(bot, opponent, duel);
+				// Its attack spends a bar of energy.
+				Cmd_finishMission.Response answer = PlayMission(matchup.OnAttack, OneEnemy(PvpBoss), () => ShootTheBoss(GameplayTests.Enemies[0]));
 
 				Assert.True(answer.win);
 				Assert.Equal("reward_pvp_win", answer.rewardId);
 				Assert.Equal(energy - 1, State.PlayerData.EnergyBars);
-				Assert.Equal(duel.resultSelf.victoryPointsOnWin, State.pvpWinPoints);
 				Assert.Equal(3, State.pvpWinPoints);
 				Assert.Equal(1, State.PlayerData.Wins);
 				Assert.Equal(0, State.PlayerData.Loses);
@@ -536,6 +549,11 @@ namespace Game.Tests
 				Assert.Equal("pvp_event_1", State.PlayerData.CurrentEventName);
 				Assert.Equal(10, State.AP);
 				ContinueFromDuelResult<ResultPVPDialog>("ButtonContinue", true);
+
+				// The menu scene's menu opens again on the PvP landing screen, as the attack asked, with the
+				// player's new victory points.
+				landing = UITests.Open<PVPLandingScreen>(() => Utils.LoadAndInstantiate(TestPrefabs.MenuPath));
+				Assert.Equal("3", landing.CommonPanel.PlayerVictoryPointsValue.currentText);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally

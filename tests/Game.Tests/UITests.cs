@@ -327,6 +327,18 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// Taps what opens the menu's screen T (or makes the menu scene's menu, which opens on it) and runs frames
+		/// until it is shown and has started.
+		/// </summary>
+		internal static T Open<T>(Action tap) where T : BaseScreen
+		{
+			tap();
+			TestGame.RunUntil(() => ScreensManager.Exists() && ScreensManager.Instance.GetCurrentScreen() is T && ScreensManager.Instance.IsSwitchEnabled, 30);
+			EngineHost.RunFrame();
+			return (T)ScreensManager.Instance.GetCurrentScreen();
+		}
+
 		static void Switch(ScreensManager menu, Action<ScreensManager> switching)
 		{
 			switching(menu);
