@@ -435,7 +435,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void HardCurrencySpentInTheVIPEventReachesItsGoalsWhoseRewardsTheMenuGivesWithTheNewLevel()
+		public void HardCurrencySpentInTheVIPEventReachesItsGoalsWhoseRewardsTheMenuGivesWithTheNewLevelAndTheEventScreenShowsObtained()
 		{
 			try
 			{
@@ -457,6 +457,21 @@ namespace Game.Tests
 				Assert.Equal("VIP level 2", newLevel.Title.nonLocalizedText);
 				Assert.Equal("You reached VIP level 2!", newLevel.Congrats.nonLocalizedText);
 				Assert.Empty(rules.gameState.PlayerData.PendingVIPEventRewards);
+
+				// Its view opens the VIP event screen on the event's goals.
+				VIPEventScreen screen = Open<VIPEventScreen>(newLevel.OnViewEventTapped);
+				Assert.Equal("VIP event", screen.EventName.currentText);
+				Assert.Equal("210", screen.HCSpent.currentText);
+				Assert.Equal("190", screen.HCToNextReward.currentText);
+				Assert.Equal("2", screen.VIPLevel.currentText);
+				// A plate and a score marker per goal: the two reached are obtained; the third, the energy weapon
+				// of VIP level 2, still shows its badge.
+				VIPEventRewardPlate[] goals = screen.RewardsGrid.GetComponentsInChildren<VIPEventRewardPlate>();
+				Assert.Equal(new[] { true, true, false }, Array.ConvertAll(goals, goal => goal.Obtained.activeSelf));
+				VIPEventWeaponRewardPlate weapon = Assert.IsType<VIPEventWeaponRewardPlate>(goals[2]);
+				Assert.Equal("Pulse rifle", weapon.NameLabel.currentText);
+				Assert.Equal("VIP 2", weapon.BadgeText.currentText);
+				Assert.Equal(new[] { "100", "200", "400" }, Array.ConvertAll(screen.ScoresGrid.GetComponentsInChildren<VIPEventScorePlate>(), score => score.Amount.currentText));
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
