@@ -15,7 +15,7 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The online side of the offline build: the cloud client (ZenmetorOnOffline over a Gluon without a server), the
-	/// device's mailbox (MailOffline) and the leaderboards' timed events.
+	/// device's mailbox (MailOffline), the leaderboards' timed events and the social screen.
 	/// </summary>
 	public class SocialTests
 	{
@@ -280,6 +280,33 @@ namespace Game.Tests
 				Assert.Null(Env.leaderboards.GetCurrentEventRemainingTime(EventType.PVPEvent));
 				Assert.Null(remaining[EventType.PVPEvent]);
 				Assert.Empty(Env.leaderboards.GetCurrentPVPEventsRefs());
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region The social screen
+
+		[Fact]
+		public void TheSocialScreenOpenedFromTheBottomBoardShowsItsBattleLogPage()
+		{
+			try
+			{
+				TestPrefabs.BootWithoutTutorial(null);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.ScreensPath + "SettingsScreen", TestPrefabs.SettingsScreen);
+				ScreensManager menu = TestPrefabs.OpenMenu<SettingsScreen>();
+
+				SocialScreen social = UITests.Open<SocialScreen>(menu.BottomBoard.OnSocialTapped);
+				Assert.Equal(BottomBoard.Category.Social, menu.BottomBoard.Selected);
+				// Its first tab and page, the battle log, are shown, and no other page.
+				Assert.Same(social.TabControl.Items[0], social.TabControl.SelectedItem);
+				ScreenPage shown = Assert.Single(social.Pages, page => page.gameObject.activeSelf);
+				Assert.Equal(SocialScreenPage.PageType.BattleLog, ((SocialScreenPage)shown).TypeOfPage);
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
