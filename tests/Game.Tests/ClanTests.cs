@@ -14,7 +14,7 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Clans and clan wars: contributions with their daily limit, the hex war field, its pre-filling, the war season
-	/// and its end's reward, the rank rules and a promotion from a member's profile. The offline build is in no clan
+	/// and its end's reward, the clans screen, the rank rules and a promotion from a member's profile. The offline build is in no clan
 	/// (clans live on the server), so each test gives the booted game a clan made by ClanRules.CreateClan, as the clan
 	/// sync would, with the local player "me" as its leader.
 	/// </summary>
@@ -22,9 +22,19 @@ namespace Game.Tests
 	{
 		private PlayerInfo _loggedOut;
 
-		private void Boot()
+		/// <summary>
+		/// Boots the game (without the main tutorial, as the menu's screens need it, if asked) and logs the player in.
+		/// </summary>
+		private void Boot(bool withoutTutorial = false)
 		{
-			TestGame.Boot();
+			if (withoutTutorial)
+			{
+				TestPrefabs.BootWithoutTutorial(null);
+			}
+			else
+			{
+				TestGame.Boot();
+			}
 			// The player's id on the online service, as a log-in fills it.
 			_loggedOut = Gluon.Instance.playerInfo;
 			Gluon.Instance.playerInfo = new PlayerInfo("me", "Me");
@@ -259,9 +269,7 @@ namespace Game.Tests
 
 				// The season leaderboard page's sync: the server lists the season's leaderboard, which
 				// becomes the clan's season until the leaderboard's end.
-				bool synced = false;
-				Env.leaderboards.SyncIfNeeded(() => synced = true, true);
-				TestGame.RunUntil(() => synced, 5);
+				SyncLeaderboards();
 				LeaderboardInfo season = Env.leaderboards.GetCurrentEventLeaderboardinfo(EventType.ClanWarsSeasonEvent);
 				Assert.True(Env.clan.rules.HasActiveClanSeason());
 				Assert.Equal("clan_war_season_1", Env.clan.rules.GetClanState().seasonRef);
@@ -280,6 +288,13 @@ namespace Game.Tests
 			{
 				Quit();
 			}
+		}
+
+		private static void SyncLeaderboards()
+		{
+			bool synced = false;
+			Env.leaderboards.SyncIfNeeded(() => synced = true, true);
+			TestGame.RunUntil(() => synced, 5);
 		}
 
 		/// <summary>The server's mail of the season's end for the clan's rank, put in the device's mailbox and polled.</summary>
@@ -314,6 +329,41 @@ namespace Game.Tests
 			finally
 			{
 				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void TheClansScreenOpensOnItsFirstPageAndTheStoresLinkToASeasonPrizeOnItsSeasonPage()
+		{
+			Boot(true);
+			try
+			{
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.ScreensPath + "SettingsScreen", TestPrefabs.SettingsScreen);
+				NewClan();
+				SyncLeaderboards();
+				ScreensManager menu = TestPrefabs.OpenMenu<SettingsScreen>();
+
+				// Opened as a deep link opens a screen, it shows its first tab's page.
+				ClansScreen clans = UITests.Open<ClansScreen>(() => menu.SwitchTo<ClansScreen>());
+				Assert.Equal("ClanPageButton", clans.TabControl.SelectedItem.name);
+				Assert.Equal(new[] { true, false }, clans.Pages.ConvertAll(page => page.gameObject.activeSelf));
+
+				// The store's link of the pulse rifle, a prize of the season on now, opens it on the season's tab.
+				UITests.Open<SettingsScreen>(menu.GoBack);
+				string text;
+				Action redirect;
+				Assert.True(StoreScreenContent.GetRedirectInfo(Env.play.reference.Get<StoreItemRef>("si_w_energy_01"), out text, out redirect));
+				Assert.Equal(Zenmetor.Localization.Strings.GetString("LID_GO_TO_SEASON"), text);
+				clans = UITests.Open<ClansScreen>(redirect);
+				Assert.Equal("SeasonPageButton", clans.TabControl.SelectedItem.name);
+				Assert.Equal(new[] { false, true }, clans.Pages.ConvertAll(page => page.gameObject.activeSelf));
+				// The season's start was announced once.
+				Assert.Single(UnityEngine.Object.FindObjectsOfType<ClanWarStartDialog>());
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				Quit();
 			}
 		}
 
