@@ -86,13 +86,15 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Runs frames until the switch that the menu started has shown its screen, and returns it.
+		/// Taps what opens the menu's screen T (or makes the menu scene's menu, which opens on it) and runs frames
+		/// until it is shown and has started.
 		/// </summary>
-		public static T Shown<T>(ScreensManager menu) where T : BaseScreen
+		public static T Open<T>(Action tap) where T : BaseScreen
 		{
-			TestGame.RunUntil(() => menu.IsSwitchEnabled && menu.GetCurrentScreen() is T, 30);
+			tap();
+			TestGame.RunUntil(() => ScreensManager.Exists() && ScreensManager.Instance.GetCurrentScreen() is T && ScreensManager.Instance.IsSwitchEnabled, 30);
 			EngineHost.RunFrame();
-			return (T)menu.GetCurrentScreen();
+			return (T)ScreensManager.Instance.GetCurrentScreen();
 		}
 
 		/// <summary>
@@ -100,13 +102,9 @@ namespace Game.Tests
 		/// </summary>
 		public static StoreScreen OpenStore(ScreensManager menu, string categoryId)
 		{
-			menu.BottomBoard.OnStoreTapped();
-			foreach (CategoryPlate plate in Shown<StoreCategoriesScreen>(menu).GetComponentsInChildren<CategoryPlate>())
-			{
-				if (plate.CategoryRefId == categoryId)
-					Tap(plate.gameObject);
-			}
-			return Shown<StoreScreen>(menu);
+			CategoryPlate plate = Open<StoreCategoriesScreen>(menu.BottomBoard.OnStoreTapped).GetComponentsInChildren<CategoryPlate>()
+				.Single(p => p.CategoryRefId == categoryId);
+			return Open<StoreScreen>(() => Tap(plate.gameObject));
 		}
 
 		static void Copy(string from, string to)
@@ -328,10 +326,8 @@ namespace Game.Tests
 
 				// The menu scene starts on the landing screen: the supply and base panels show the player's state, the
 				// weapons panel the equipped sniper rifle.
-				Utils.LoadAndInstantiate(TestPrefabs.MenuPath);
-				TestGame.RunUntil(() => ScreensManager.Exists(), 5);
+				LandingScreen landing = TestPrefabs.Open<LandingScreen>(() => Utils.LoadAndInstantiate(TestPrefabs.MenuPath));
 				ScreensManager menu = ScreensManager.Instance;
-				LandingScreen landing = TestPrefabs.Shown<LandingScreen>(menu);
 				Assert.Equal("0", landing.faucetsCountLabel.nonLocalizedText);
 				Assert.Equal("100", landing.faucetsMaxLabel.nonLocalizedText);
 				Assert.Equal("Tier 1 base", landing.BaseNameLabel.nonLocalizedText);
@@ -345,17 +341,13 @@ namespace Game.Tests
 				Switch(menu, m => m.GoBack());
 				Assert.IsType<StoreCategoriesScreen>(menu.GetCurrentScreen());
 
-				menu.TopBoard.OnSettingsTapped();
-				TestPrefabs.Shown<SettingsScreen>(menu);
-				menu.BottomBoard.OnCraftTapped();
-				TestPrefabs.Shown<CraftCategoriesScreen>(menu);
-				menu.BottomBoard.OnBaseTapped();
-				TestPrefabs.Shown<BaseCategoriesScreen>(menu);
+				TestPrefabs.Open<SettingsScreen>(menu.TopBoard.OnSettingsTapped);
+				TestPrefabs.Open<CraftCategoriesScreen>(menu.BottomBoard.OnCraftTapped);
+				TestPrefabs.Open<BaseCategoriesScreen>(menu.BottomBoard.OnBaseTapped);
 
 				// The landing screen's outfit button opens the outfits' store, Back the landing screen again.
-				menu.BottomBoard.OnHomeTapped();
-				TestPrefabs.Tap(TestPrefabs.Shown<LandingScreen>(menu).SkinStoreButton.InactiveLTOState);
-				BodySkinStoreScreen skins = TestPrefabs.Shown<BodySkinStoreScreen>(menu);
+				TestPrefabs.Open<LandingScreen>(menu.BottomBoard.OnHomeTapped);
+				BodySkinStoreScreen skins = TestPrefabs.Open<BodySkinStoreScreen>(() => TestPrefabs.Tap(landing.SkinStoreButton.InactiveLTOState));
 				Assert.Equal(new[] { "Operative", "Agent" }, skins.GetComponentsInChildren<BodySkinItemPlate>().Select(p => p.NameLabelLocalization.nonLocalizedText));
 				Switch(menu, m => m.GoBack());
 				Assert.Same(landing, menu.GetCurrentScreen());
@@ -363,8 +355,9 @@ namespace Game.Tests
 				// The drone's fuse button opens the fuse screen with the drone's parts.
 				Env.store.AddStoreItemGeneric(Env.play.reference.Get<StoreItemRef>("si_drone_01"), false, false, EventSource.Store);
 				SupportDroneRef drone = Env.play.reference.Get<SupportDroneRef>("drone_01");
-				menu.SwitchTo<FuseItemsScreen>(screen => (screen as FuseItemsScreen).Init(drone, 0, new List<FuseItemData>()));
-				FuseItemPlate part = Assert.Single(TestPrefabs.Shown<FuseItemsScreen>(menu).Plates);
+				FuseItemsScreen fuse = TestPrefabs.Open<FuseItemsScreen>(() =>
+					menu.SwitchTo<FuseItemsScreen>(screen => (screen as FuseItemsScreen).Init(drone, 0, new List<FuseItemData>())));
+				FuseItemPlate part = Assert.Single(fuse.Plates);
 				Assert.Equal("5", part.AmountMaxLabel.nonLocalizedText);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
@@ -501,7 +494,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void HardCurrencySpentInTheVIPEventReachesItsGoalsWhoseRewardsTheMenuGivesWithTheNewLevel()
+		public void HardCurrencySpentInTheVIPEventReachesItsGoalsWhoseRewardsTheMenuGivesWithTheNewLevelAndTheEventScreenShowsObtained()
 		{
 			try
 			{
@@ -523,6 +516,21 @@ namespace Game.Tests
 				Assert.Equal("VIP level 2", newLevel.Title.nonLocalizedText);
 				Assert.Equal("You reached VIP level 2!", newLevel.Congrats.nonLocalizedText);
 				Assert.Empty(rules.gameState.PlayerData.PendingVIPEventRewards);
+
+				// Its view opens the VIP event screen on the event's goals.
+				VIPEventScreen screen = TestPrefabs.Open<VIPEventScreen>(newLevel.OnViewEventTapped);
+				Assert.Equal("VIP event", screen.EventName.currentText);
+				Assert.Equal("210", screen.HCSpent.currentText);
+				Assert.Equal("190", screen.HCToNextReward.currentText);
+				Assert.Equal("2", screen.VIPLevel.currentText);
+				// A plate and a score marker per goal: the two reached are obtained; the third, the energy weapon
+				// of VIP level 2, still shows its badge.
+				VIPEventRewardPlate[] goals = screen.RewardsGrid.GetComponentsInChildren<VIPEventRewardPlate>();
+				Assert.Equal(new[] { true, true, false }, Array.ConvertAll(goals, goal => goal.Obtained.activeSelf));
+				VIPEventWeaponRewardPlate weapon = Assert.IsType<VIPEventWeaponRewardPlate>(goals[2]);
+				Assert.Equal("Pulse rifle", weapon.NameLabel.currentText);
+				Assert.Equal("VIP 2", weapon.BadgeText.currentText);
+				Assert.Equal(new[] { "100", "200", "400" }, Array.ConvertAll(screen.ScoresGrid.GetComponentsInChildren<VIPEventScorePlate>(), score => score.Amount.currentText));
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
