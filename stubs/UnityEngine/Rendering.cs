@@ -365,7 +365,8 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		Material[] _materials = new Material[0];
+		// a prefab names its renderer's materials by their Resources paths
+		[SerializeField] Material[] _materials = new Material[0];
 		bool _instanced;
 
 		public bool enabled { get; set; }

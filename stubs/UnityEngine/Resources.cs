@@ -1,9 +1,12 @@
 // Part of the engine stand-in (UnityEngine): Resources.Load reads <EngineHost.ResourcesPath>/<path>.<any extension>:
-// a TextAsset from a text or bytes file, a ScriptableObject from a JSON file of its fields. Prefabs, textures,
-// sounds, materials... don't exist here: loading one gives null.
+// a TextAsset from a text or bytes file, a ScriptableObject from a JSON file of its fields, a prefab from a .prefab
+// file (Prefab.cs), a Material from a JSON file of its shader's name and its textures' sizes:
+//   {"shader": "Name", "textures": {"Property": {"width": 64, "height": 64}}}
+// Textures, sounds... don't exist here: loading one gives null.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
@@ -76,7 +79,8 @@ namespace UnityEngine
 			bool wantsText = type == typeof(TextAsset);
 			bool untyped = type == typeof(Object);
 			bool wantsPrefab = type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type);
-			if (!wantsScriptable && !wantsText && !untyped && !wantsPrefab) return null;
+			bool wantsMaterial = type == typeof(Material);
+			if (!wantsScriptable && !wantsText && !untyped && !wantsPrefab && !wantsMaterial) return null;
 
 			List<string> files = FindFiles(path);
 			if (files.Count == 0) return null;
@@ -91,6 +95,23 @@ namespace UnityEngine
 					return type == typeof(GameObject) || untyped ? (Object)prefab : prefab.GetComponent(type);
 				}
 				if (wantsPrefab) return null;
+			}
+
+			if (wantsMaterial)
+			{
+				foreach (string file in files)
+				{
+					if (!Path.GetExtension(file).Equals(".json", StringComparison.OrdinalIgnoreCase)) continue;
+					JObject fields = JObject.Parse(File.ReadAllText(file));
+					Material material = new Material(Shader.Find((string)fields["shader"]));
+					material.name = name;
+					JObject textures = fields["textures"] as JObject;
+					if (textures != null)
+						foreach (JProperty texture in textures.Properties())
+							material.SetTexture(texture.Name, new Texture2D((int)texture.Value["width"], (int)texture.Value["height"]));
+					return material;
+				}
+				return null;
 			}
 
 			if (wantsScriptable || untyped)
