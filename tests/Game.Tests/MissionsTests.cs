@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using zenmetor.Gluon;
@@ -16,7 +17,8 @@ namespace Game.Tests
 	/// <summary>
 	/// Campaign missions, PvP duels and the endless mode, offline, through Env.play and the commands the
 	/// screens send. A mission is played from its start (PrototypeGame.Start, as the screen that starts
-	/// it) in a level its loader loads (GameplayTests.PlayMission), to its finish and result.
+	/// it, or the campaign map's briefing itself) in a level its loader loads (GameplayTests.PlayMission),
+	/// to its finish and result.
 	/// </summary>
 	public class MissionsTests
 	{
@@ -38,6 +40,74 @@ namespace Game.Tests
 		{
 			TestGame.Boot();
 			Env.netflow.DisableExceptionsHandling();
+		}
+
+		/// <summary>
+		/// Boots as Boot does, with the main tutorial skipped, for a test that goes through the menu (the
+		/// tutorial would lead it).
+		/// </summary>
+		static void BootForTheMenu()
+		{
+			TestPrefabs.BootWithoutTutorial(null);
+			Env.netflow.DisableExceptionsHandling();
+		}
+
+		/// <summary>
+		/// The menu scene's main camera (the scene is the tests' part), which the map's nodes are seen through.
+		/// </summary>
+		static void AddMenuCamera()
+		{
+			var camera = new GameObject("Camera");
+			camera.tag = "MainCamera";
+			camera.AddComponent<Camera>().orthographic = true;
+		}
+
+		/// <summary>
+		/// The campaign map as the player opens it: the menu (on the settings screen), then the bottom
+		/// board's campaign button.
+		/// </summary>
+		internal static PVECampaignScreen OpenCampaign()
+		{
+			TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.ScreensPath + "SettingsScreen", TestPrefabs.SettingsScreen);
+			AddMenuCamera();
+			TestPrefabs.OpenMenu<SettingsScreen>().BottomBoard.OnCampaignTapped();
+			return CampaignShown();
+		}
+
+		/// <summary>
+		/// Runs frames until the menu shows the campaign map, its nodes laid out and taking taps.
+		/// </summary>
+		static PVECampaignScreen CampaignShown()
+		{
+			TestGame.RunUntil(() => ScreensManager.Exists() && ScreensManager.Instance.IsSwitchEnabled && ScreensManager.Instance.GetCurrentScreen() is PVECampaignScreen
+				&& !((PVECampaignScreen)ScreensManager.Instance.GetCurrentScreen()).IsReorganizing, 300);
+			return (PVECampaignScreen)ScreensManager.Instance.GetCurrentScreen();
+		}
+
+		/// <summary>
+		/// The missions of the map's nodes that are shown, by id.
+		/// </summary>
+		static string[] Nodes(PVECampaignScreen map)
+		{
+			return map.GetComponentsInChildren<MissionNodePlate>().Select(node => node.CurrentMission.id).OrderBy(id => id, StringComparer.Ordinal).ToArray();
+		}
+
+		/// <summary>
+		/// The map's node that shows the mission.
+		/// </summary>
+		static MissionNodePlate Node(PVECampaignScreen map, string missionId)
+		{
+			return map.GetComponentsInChildren<MissionNodePlate>().Single(node => node.CurrentMission.id == missionId);
+		}
+
+		/// <summary>
+		/// The player's tap on the mission's node; returns the side panel that it opens, once in place.
+		/// </summary>
+		internal static T TapNode<T>(PVECampaignScreen map, string missionId) where T : CampaignScreenSidePanel
+		{
+			Node(map, missionId).OnPlateClicked();
+			TestGame.RunUntil(() => map.GetComponentInChildren<T>() != null && !map.GetComponentInChildren<T>().IsAnimating(), 60);
+			return map.GetComponentInChildren<T>();
 		}
 
 		/// <summary>
@@ -88,19 +158,27 @@ namespace Game.Tests
 		/// </summary>
 		static Cmd_finishMission.Response PlayMission(MissionDescriptor mission, Action<GameObject> addNodes, Action play)
 		{
+			return PlayMission(() =>
+			{
+				PrototypeGame.Mission = mission;
+				PrototypeGame.Start();
+			}, mission.Ref.id, addNodes, play);
+		}
+
+		/// <summary>
+		/// The same, for the mission that the screen's action starts.
+		/// </summary>
+		static Cmd_finishMission.Response PlayMission(Action start, string missionId, Action<GameObject> addNodes, Action play)
+		{
 			Cmd_finishMission.Response answer = null;
 			Action<BaseResponse> listener = response => { if (response is Cmd_finishMission.Response) answer = (Cmd_finishMission.Response)response; };
 			Env.netflow.cmdResponseReceived += listener;
 			try
 			{
-				Play(() =>
-				{
-					PrototypeGame.Mission = mission;
-					PrototypeGame.Start();
-				}, addNodes, () =>
+				Play(start, addNodes, () =>
 				{
 					// The start went to the server: the mission is active.
-					Assert.Equal(mission.Ref.id, State.ActiveMissionID);
+					Assert.Equal(missionId, State.ActiveMissionID);
 					play();
 				});
 				TestGame.RunUntil(() => answer != null && State.ActiveMissionID == null, 900);
@@ -213,9 +291,9 @@ namespace Game.Tests
 		#region Campaign
 
 		[Fact]
-		public void AChapterOneMissionWonByShootingItsGuardGivesTheRewardAndDropUnlocksTheNextAndReturnsFromItsResult()
+		public void AChapterOneMissionStartedFromItsNodeOnTheMapAndWonByShootingItsGuardGivesTheRewardAndDropAndTheMapShowsTheNext()
 		{
-			Boot();
+			BootForTheMenu();
 			try
 			{
 				Assert.True(Rules.IsMissionLocked("Mission_2", State.PlayerData.CompletedMissions_02));
@@ -224,7 +302,16 @@ namespace Game.Tests
 				int energy = State.PlayerData.EnergyBars;
 				Dictionary<string, long> before = Counts(new[] { "si_medkit", "si_frag_grenade", "si_part_drone_01" });
 
-				Cmd_finishMission.Response answer = PlayMission(Campaign("Mission_1"), ShootInTheHead);
+				// The map, opened from the bottom board, shows the first mission and the endless one; the
+				// first one's node opens its briefing, with the win's 40 xp and 150 sc, and the briefing's
+				// Play (the bottom board's play button) starts it.
+				PVECampaignScreen map = OpenCampaign();
+				Assert.Equal(new[] { "Mission_1", "m_endless_1" }, Nodes(map));
+				CampaignScreenSidePanelBriefing briefing = TapNode<CampaignScreenSidePanelBriefing>(map, "Mission_1");
+				Assert.Equal("First contact", briefing.MissionDescriptionTitleRegular.nonLocalizedText);
+				Assert.Equal(new[] { "40", "150" }, briefing.GetComponentsInChildren<RewardPlate>().Select(plate => plate.rewardAmountLabel.nonLocalizedText));
+				Cmd_finishMission.Response answer = PlayMission(ScreensManager.Instance.BottomBoard.OnPlayTapped, "Mission_1", OneEnemy("guard_assault_l1"),
+					() => ShootInTheHead(GameplayTests.Enemies[0]));
 
 				// The offline server gives the mission's win reward and a drop of its drop group.
 				Assert.True(answer.win);
@@ -258,6 +345,14 @@ namespace Game.Tests
 				Assert.True(GameplayController.Present);
 				dialog.transform.Find("ButtonContinue").GetComponent<UIEventTrigger>().OnClick();
 				AssertBackInMenu();
+
+				// The menu comes back on the map, where the won mission's node gives way to the next one's,
+				// which is selected.
+				AddMenuCamera();
+				Utils.LoadAndInstantiate(TestPrefabs.MenuPath);
+				map = CampaignShown();
+				Assert.Equal(new[] { "Mission_2", "m_endless_1" }, Nodes(map));
+				Assert.True(Node(map, "Mission_2").Selected);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using zenmetor.Gluon;
 using Zenmetor.ContractKiller3;
@@ -13,10 +14,15 @@ namespace Game.Tests
 	/// </summary>
 	static class TestGame
 	{
-		/// <summary>A fresh scene and time, a new saved-data folder unless one is given; Env's flags cleared.</summary>
+		/// <summary>
+		/// A fresh scene and time, a new saved-data folder unless one is given; Env's flags cleared; the game's global
+		/// host (Singleton), which refuses to come back once destroyed (as at the application's quit), may be made
+		/// anew, as in a new process.
+		/// </summary>
 		public static void Reset(string dataFolder = null)
 		{
 			EngineHost.Reset();
+			typeof(Singleton).GetField("_destroyed", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			EngineHost.PersistentDataPath = dataFolder ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 			Env.flags = new FlagsWrapper<EnvFlags>();
 		}

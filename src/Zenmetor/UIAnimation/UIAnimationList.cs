@@ -81,9 +81,10 @@ namespace Zenmetor.UIAnimation
 		}
 
 		/// <summary>
-		/// The animation that ends last, so a callback put on it comes after all the others.
-		/// Looped animations never end, so they count only when every animation loops. Null for an
-		/// empty list.
+		/// The animation that ends last, so a callback put on it comes after all the others. Of
+		/// animations as long, the later one ends later in its frame (it updates after). Looped
+		/// animations never end, so they count only when every animation loops. Null for an empty
+		/// list.
 		/// </summary>
 		public UIAnimation GetLongest()
 		{
@@ -96,7 +97,7 @@ namespace Zenmetor.UIAnimation
 				}
 				if (longest == null
 					|| (longest.looped && !animation.looped)
-					|| (longest.looped == animation.looped && animation.GetTotalTime() > longest.GetTotalTime()))
+					|| (longest.looped == animation.looped && animation.GetTotalTime() >= longest.GetTotalTime()))
 				{
 					longest = animation;
 				}
