@@ -531,31 +531,40 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void RepeatableMissionIsLockedUntilItsResetTimerOrItsBoughtResetAndRequirementsNeedTheWeaponPower()
+		public void RepeatableMissionIsLockedUntilItsResetTimerOrTheResetBoughtOnItsTimerPanelAndRequirementsNeedTheWeaponPower()
 		{
-			Boot();
+			BootForTheMenu();
 			try
 			{
-				// Mission_4 resets after 24 s: a win keeps its completion time and one record.
+				// Missions 1 to 3 are done, and the support drone tutorial that follows the third; Mission_4,
+				// which resets after 24 s, is won now.
+				foreach (string done in new[] { "Mission_1", "Mission_2", "Mission_3" })
+					State.PlayerData.CompletedMissions_02.Add(new CompletedMissionData(done));
+				State.SupportDroneTutorialCompleted = true;
+				Env.UpdateSupportDroneTutorialService();
 				DateTime now = Env.serverTime.UtcNow;
 				State.ActiveMissionID = "Mission_4";
 				Rules.FinishMission(true, false, now, null, new List<StoreItemRef>());
+
+				// Locked, its node on the map shows the timer panel, whose button sells the reset of the
+				// mission's set (10 hc): bought, its timer is over at once, and the node shows its briefing.
+				PVECampaignScreen map = OpenCampaign();
+				CampaignScreenSidePanelTimer timer = TapNode<CampaignScreenSidePanelTimer>(map, "Mission_4");
+				Assert.InRange(TimeSpan.Parse(timer.TimerLabel.nonLocalizedText).TotalSeconds, 1, 24);
+				long hc = State.Inventory.HardCurrency;
+				timer.BuyButtonPlace.GetComponentInChildren<StoreBuyButton>().OnButtonClicked();
+				Assert.Equal(hc - 10, State.Inventory.HardCurrency);
+				MissionRef repeatable = Env.play.reference.Get<MissionRef>("Mission_4");
+				Assert.Equal(now, Env.play.GetTimeWhenMissionResets(repeatable));
+				TestGame.RunUntil(() => map.GetComponentInChildren<CampaignScreenSidePanelBriefing>() != null, 60);
+				Assert.Equal("Demolition", map.GetComponentInChildren<CampaignScreenSidePanelBriefing>().MissionDescriptionTitleRegular.nonLocalizedText);
+
+				// Won again 30 s later: still one record, which locks it for 24 s from then.
 				State.ActiveMissionID = "Mission_4";
 				Rules.FinishMission(true, false, now.AddSeconds(30), null, new List<StoreItemRef>());
 				Assert.Single(State.PlayerData.CompletedMissions_02.FindAll(m => m.Id == "Mission_4"));
 				Assert.True(Rules.IsMissionLockedByTimer("Mission_4", now.AddSeconds(53)));
 				Assert.False(Rules.IsMissionLockedByTimer("Mission_4", now.AddSeconds(54)));
-				// Locked, it shows the timer panel (CampaignScreenSidePanelTimer.Init), whose button sells
-				// the reset of the mission's set: bought, its timer is over at once.
-				MissionRef repeatable = Env.play.reference.Get<MissionRef>("Mission_4");
-				Assert.Equal(now.AddSeconds(54), Env.play.GetTimeWhenMissionResets(repeatable));
-				StoreItemRef reset = Env.play.GetStoreItemFor(repeatable.missions_set_ref);
-				long hc = State.Inventory.HardCurrency;
-				Env.play.TryToBuy(reset, CountableItemType.hc, 10, true,
-					(item, currency, price, withConversion) => Env.play.UnlockRepeatableMissionsSet(item.id, currency, withConversion));
-				Assert.Equal(hc - 10, State.Inventory.HardCurrency);
-				Assert.Equal(now.AddSeconds(30), Env.play.GetTimeWhenMissionResets(repeatable));
-				Assert.False(Rules.IsMissionLockedByTimer("Mission_4", now.AddSeconds(30)));
 				// Mission_5 has no timer: it never locks by time.
 				State.ActiveMissionID = "Mission_5";
 				Rules.FinishMission(true, false, now, null, new List<StoreItemRef>());
@@ -567,6 +576,7 @@ namespace Game.Tests
 				Assert.True(Rules.IsMissionRequirementsMet("Mission_7"));
 				State.Inventory.GetEquippedWeaponIds().Clear();
 				Assert.False(Rules.IsMissionRequirementsMet("Mission_6"));
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
@@ -939,7 +949,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnEndlessRunWithATicketIsChargedStartsAgainFromTheTicketsFloorAndScoresEachKillToTheRoomsLastByHeadshotAndCombo()
 		{
-			Boot();
+			BootForTheMenu();
 			try
 			{
 				EndlessModeRules endless = Rules.GetEndlessModeRules();
@@ -950,7 +960,9 @@ namespace Game.Tests
 				endless.CheckPoint(900, 5, new List<string>(), now, true, 0);
 				endless.CheckPoint(300, 6, new List<string>(), now, true, 0);
 				endless.ResetCooldown(0);
-				// The endless room allows assault and heavy weapons.
+				// The tutorial's mission is behind the player; the endless room allows assault and heavy
+				// weapons.
+				State.PlayerData.CompletedMissions_02.Add(new CompletedMissionData("Mission_1"));
 				TakeTheAssaultRifle();
 				long hc = State.Inventory.HardCurrency;
 				long sc = State.Inventory.SoftCurrency;
@@ -993,13 +1005,18 @@ namespace Game.Tests
 				Assert.Equal(7, State.endlessModeFloorFromLastCheckpoint);
 				Assert.Equal(1035 + 20 + 30, State.endlessModeScoreFromLastCheckpoint);
 
-				// The endless panel's reset button ends the cooldown for its hc price.
+				// The endless mission's node on the map opens its panel, which waits for the cooldown; its
+				// reset button ends the cooldown for its hc price, and the panel turns to the play.
 				hc = State.Inventory.HardCurrency;
-				GameObject panel = new GameObject("EndlessPanel");
-				panel.SetActive(false);
-				panel.AddComponent<CampaignScreenSidePanelEndlessMode>().OnResetCooldownClicked();
+				CampaignScreenSidePanelEndlessMode panel = TapNode<CampaignScreenSidePanelEndlessMode>(OpenCampaign(), "m_endless_1");
+				Assert.Equal(CampaignScreenSidePanelEndlessMode.Type.WAIT_FOR_COOLDOWN, panel.type);
+				Assert.Equal("Your best score: 1,200", panel.hiScoreLabel.nonLocalizedText);
+				Assert.Equal("10", panel.unlockPrice.nonLocalizedText);
+				panel.OnResetCooldownClicked();
 				TestGame.RunUntil(() => endless.CanPlayNow(Env.serverTime.UtcNow), 5);
 				Assert.Equal(hc - 10, State.Inventory.HardCurrency);
+				TestGame.RunUntil(() => panel.type == CampaignScreenSidePanelEndlessMode.Type.READY_TO_PLAY, 60);
+				Assert.True(panel.playGroup.activeSelf);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
