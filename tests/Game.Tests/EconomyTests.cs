@@ -10,9 +10,10 @@ using Zenmetor.ContractKiller3.Model;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The economy of the offline game, through Env.play as the screens call it: the store, upgrades,
-	/// crafting and fusing, energy, the mystery box and the supply. The new game state starts with
-	/// 1000 sc, 50 hc, 100 tc, 0 fc, the sniper w_sniper_01, 5 energy bars, one ep item and 5 drone parts.
+	/// The economy of the offline game, through Env.play as the screens call it, or through the screen
+	/// itself where it ships: the store, upgrades, crafting and fusing, the support drone, energy, the
+	/// mystery box and the supply. The new game state starts with 1000 sc, 50 hc, 100 tc, 0 fc, the
+	/// sniper w_sniper_01, 5 energy bars, one ep item and 5 drone parts.
 	/// </summary>
 	public class EconomyTests
 	{
@@ -272,31 +273,36 @@ namespace Game.Tests
 		#region Upgrades
 
 		[Fact]
-		public void BuyingAWeaponUpgradeRaisesTheWeaponsDamageAndPower()
+		public void AWeaponUpgradeBoughtOnTheUpgradesScreenRaisesTheWeaponsDamageAndPower()
 		{
-			TestGame.Boot();
+			TestPrefabs.BootWithoutTutorial(null);
 			try
 			{
 				PlayerWeaponDescriptor sniper = Env.player.GetWeapon("w_sniper_01");
-				WeaponUpgradeRef upgrade = Ref<WeaponUpgradeRef>("wu_sniper_01_damage_1");
-				StoreItemRef item = sniper.GetStoreItemForUpgrade(upgrade);
 				Assert.Equal(100, sniper.damage_value);
 				Assert.Equal(100, Env.play.GetPower(sniper));
-				Assert.True(CanBuy(item.id, "w_sniper_01", CountableItemType.sc, 200, false));
-				bool finished = false;
+				Assert.True(CanBuy("si_wu_sniper_01_damage_1", "w_sniper_01", CountableItemType.sc, 200, false));
 
-				// As UpgradesScreen.OnBuyButtonPressed buys it.
-				Env.play.TryToBuy(upgrade, sniper.WeaponRef, item, CountableItemType.sc, 200, true,
-					(i, c, p, w) => sniper.Buy(upgrade, i, c, p, w, () => finished = true));
-
-				Assert.Equal(800, Inventory.SoftCurrency);
-				Assert.False(finished);
-
+				// The first mission's briefing on the map shows the equipped sniper, whose plate's upgrade
+				// button opens its upgrades: the first damage upgrade (to 120) is selected, for 200 sc.
+				CampaignScreenSidePanelBriefing briefing = MissionsTests.TapNode<CampaignScreenSidePanelBriefing>(MissionsTests.OpenCampaign(), "Mission_1");
+				briefing.LeftWeaponParent.GetComponentInChildren<WeaponPlate>().OnUpgrade();
+				TestGame.RunUntil(() => ScreensManager.Instance.GetCurrentScreen() is UpgradesScreen && ScreensManager.Instance.IsSwitchEnabled, 30);
+				UpgradesScreen screen = (UpgradesScreen)ScreensManager.Instance.GetCurrentScreen();
+				TestGame.RunUntil(() => screen.GetPlateForUpgradeId("wu_sniper_01_damage_1").Selected, 5);
 				NextFrame();
-				Assert.True(finished);
-				Assert.True(Rules.IsUpgradePurchaised("w_sniper_01", upgrade.id));
+				Assert.Equal("Sniper rifle", screen.Name.nonLocalizedText);
+				Assert.Equal("120", screen.UpgradeInfoPlate.ValueLabel.nonLocalizedText);
+
+				// Its buy button buys it.
+				screen.UpgradeInfoPlate.BuyButtons.ButtonOffsetTop.GetComponentInChildren<StoreBuyButton>().OnButtonClicked();
+				Assert.Equal(800, Inventory.SoftCurrency);
+				NextFrame();
+				Assert.True(Rules.IsUpgradePurchaised("w_sniper_01", "wu_sniper_01_damage_1"));
 				Assert.Equal(120, Env.player.GetWeapon("w_sniper_01").damage_value);
 				Assert.Equal(120, Env.play.GetPower(sniper));
+				Assert.Equal(TreeNodePlateState.EARNED, screen.GetPlateForUpgradeId("wu_sniper_01_damage_1").State);
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
