@@ -398,6 +398,51 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheSupportDroneScreenShowsTheDroneAndItsSlotsAndTheEquippedWeaponsPlateOpensItsScreen()
+		{
+			TestPrefabs.BootWithoutTutorial(null);
+			try
+			{
+				// A drone with its minigun equipped.
+				Env.store.AddStoreItemGeneric(Ref<StoreItemRef>("si_drone_01"), false, false, EventSource.Store);
+				Env.store.AddStoreItemGeneric(Ref<StoreItemRef>("si_dw_minigun_01"), false, false, EventSource.Store);
+				Rules.EquipItem("dw_minigun_01", Inventory.GetSupportDroneWeapons()[0].Inventory_index);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.ScreensPath + "SettingsScreen", TestPrefabs.SettingsScreen);
+				ScreensManager menu = TestPrefabs.OpenMenu<SettingsScreen>();
+
+				// The base categories' drone plate opens the drone screen (BaseCategoriesScreen.OnDronesSelected): the
+				// level-1 drone (power 50 of 120, 300 health), whose model carries the minigun in its slot, the
+				// minigun's plate in the first slot (power 20) and the second slot locked until level 3.
+				menu.SwitchTo<SupportDroneScreen>(s => (s as SupportDroneScreen).Init());
+				TestGame.RunUntil(() => menu.GetCurrentScreen() is SupportDroneScreen && menu.IsSwitchEnabled, 30);
+				SupportDroneScreen drone = (SupportDroneScreen)menu.GetCurrentScreen();
+				Assert.Equal("Support drone", drone.ItemName.nonLocalizedText);
+				Assert.Equal("50", drone.PowerLabel.nonLocalizedText);
+				Assert.Equal("120", drone.MaxPowerLabel.nonLocalizedText);
+				Assert.Equal("300", drone.HealthLabel.nonLocalizedText);
+				Assert.Equal(1, drone.ModelRotator.RotationPivot.Find("MinigunSlot").childCount);
+				SupportDroneWeaponPlate[] slots = drone.SlotsContainer.GetComponentsInChildren<SupportDroneWeaponPlate>();
+				Assert.Equal(new[] { "Minigun slot", "Rocket launcher slot" }, slots.Select(slot => slot.SlotName.nonLocalizedText));
+				Assert.Equal("20", slots[0].PowerLabel.nonLocalizedText);
+				Assert.True(slots[1].LockedBlock.activeSelf);
+				Assert.Equal("Level 3", slots[1].LockedDroneLevel.nonLocalizedText);
+
+				// The minigun's plate opens the drone weapon's screen: damage 4, a 5 s cooldown.
+				slots[0].OnUpgrade();
+				TestGame.RunUntil(() => menu.GetCurrentScreen() is SupportDroneWeaponScreen && menu.IsSwitchEnabled, 30);
+				SupportDroneWeaponScreen weapon = (SupportDroneWeaponScreen)menu.GetCurrentScreen();
+				Assert.Equal("Drone minigun", weapon.ItemName.nonLocalizedText);
+				Assert.Equal("4", weapon.DamageLabel.nonLocalizedText);
+				Assert.Equal("5", weapon.CooldownLabel.nonLocalizedText);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
 		public void EvolvingATrapAtTheStoreTakesItsPriceAndTrapsAndRaisesItsLevel()
 		{
 			TestGame.Boot();
