@@ -50,7 +50,15 @@ namespace UnityEngine
 		public float fieldOfView { get; set; }
 		public float nearClipPlane { get; set; }
 		public float farClipPlane { get; set; }
-		public bool orthographic { get; set; }
+		// a scene or prefab sets the camera's projection
+		[SerializeField] bool _orthographic;
+
+		public bool orthographic
+		{
+			get { return _orthographic; }
+			set { _orthographic = value; }
+		}
+
 		public float orthographicSize { get; set; }
 		public float depth { get; set; }
 		public Rect rect { get; set; }

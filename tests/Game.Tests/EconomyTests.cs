@@ -10,9 +10,10 @@ using Zenmetor.ContractKiller3.Model;
 namespace Game.Tests
 {
 	/// <summary>
-	/// The economy of the offline game, through Env.play as the screens call it: the store, upgrades,
-	/// crafting and fusing, energy, the mystery box and the supply. The new game state starts with
-	/// 1000 sc, 50 hc, 100 tc, 0 fc, the sniper w_sniper_01, 5 energy bars, one ep item and 5 drone parts.
+	/// The economy of the offline game, through Env.play as the screens call it, or through the screen
+	/// itself where it ships: the store, upgrades, crafting and fusing, the support drone, energy, the
+	/// mystery box and the supply. The new game state starts with 1000 sc, 50 hc, 100 tc, 0 fc, the
+	/// sniper w_sniper_01, 5 energy bars, one ep item and 5 drone parts.
 	/// </summary>
 	public class EconomyTests
 	{
@@ -233,31 +234,36 @@ namespace Game.Tests
 		#region Upgrades
 
 		[Fact]
-		public void BuyingAWeaponUpgradeRaisesTheWeaponsDamageAndPower()
+		public void AWeaponUpgradeBoughtOnTheUpgradesScreenRaisesTheWeaponsDamageAndPower()
 		{
-			TestGame.Boot();
+			TestPrefabs.BootWithoutTutorial(null);
 			try
 			{
 				PlayerWeaponDescriptor sniper = Env.player.GetWeapon("w_sniper_01");
-				WeaponUpgradeRef upgrade = Ref<WeaponUpgradeRef>("wu_sniper_01_damage_1");
-				StoreItemRef item = sniper.GetStoreItemForUpgrade(upgrade);
 				Assert.Equal(100, sniper.damage_value);
 				Assert.Equal(100, Env.play.GetPower(sniper));
-				Assert.True(CanBuy(item.id, "w_sniper_01", CountableItemType.sc, 200, false));
-				bool finished = false;
+				Assert.True(CanBuy("si_wu_sniper_01_damage_1", "w_sniper_01", CountableItemType.sc, 200, false));
 
-				// As UpgradesScreen.OnBuyButtonPressed buys it.
-				Env.play.TryToBuy(upgrade, sniper.WeaponRef, item, CountableItemType.sc, 200, true,
-					(i, c, p, w) => sniper.Buy(upgrade, i, c, p, w, () => finished = true));
-
-				Assert.Equal(800, Inventory.SoftCurrency);
-				Assert.False(finished);
-
+				// The first mission's briefing on the map shows the equipped sniper, whose plate's upgrade
+				// button opens its upgrades: the first damage upgrade (to 120) is selected, for 200 sc.
+				CampaignScreenSidePanelBriefing briefing = MissionsTests.TapNode<CampaignScreenSidePanelBriefing>(MissionsTests.OpenCampaign(), "Mission_1");
+				briefing.LeftWeaponParent.GetComponentInChildren<WeaponPlate>().OnUpgrade();
+				TestGame.RunUntil(() => ScreensManager.Instance.GetCurrentScreen() is UpgradesScreen && ScreensManager.Instance.IsSwitchEnabled, 30);
+				UpgradesScreen screen = (UpgradesScreen)ScreensManager.Instance.GetCurrentScreen();
+				TestGame.RunUntil(() => screen.GetPlateForUpgradeId("wu_sniper_01_damage_1").Selected, 5);
 				NextFrame();
-				Assert.True(finished);
-				Assert.True(Rules.IsUpgradePurchaised("w_sniper_01", upgrade.id));
+				Assert.Equal("Sniper rifle", screen.Name.nonLocalizedText);
+				Assert.Equal("120", screen.UpgradeInfoPlate.ValueLabel.nonLocalizedText);
+
+				// Its buy button buys it.
+				screen.UpgradeInfoPlate.BuyButtons.ButtonOffsetTop.GetComponentInChildren<StoreBuyButton>().OnButtonClicked();
+				Assert.Equal(800, Inventory.SoftCurrency);
+				NextFrame();
+				Assert.True(Rules.IsUpgradePurchaised("w_sniper_01", "wu_sniper_01_damage_1"));
 				Assert.Equal(120, Env.player.GetWeapon("w_sniper_01").damage_value);
 				Assert.Equal(120, Env.play.GetPower(sniper));
+				Assert.Equal(TreeNodePlateState.EARNED, screen.GetPlateForUpgradeId("wu_sniper_01_damage_1").State);
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
@@ -345,6 +351,48 @@ namespace Game.Tests
 				Assert.Equal(held - 4, Inventory.GetCountableItemCount("part_drone_01"));
 				Assert.Equal(200, Rules.GetUpgradableLevelItemXP(drone));
 				Assert.Equal(2, Rules.GetCurrentUpgradableLevel<SupportDroneLevelRef>(drone).level);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void TheSupportDroneScreenShowsTheDroneAndItsSlotsAndTheEquippedWeaponsPlateOpensItsScreen()
+		{
+			TestPrefabs.BootWithoutTutorial(null);
+			try
+			{
+				// A drone with its minigun equipped.
+				Env.store.AddStoreItemGeneric(Ref<StoreItemRef>("si_drone_01"), false, false, EventSource.Store);
+				Env.store.AddStoreItemGeneric(Ref<StoreItemRef>("si_dw_minigun_01"), false, false, EventSource.Store);
+				Rules.EquipItem("dw_minigun_01", Inventory.GetSupportDroneWeapons()[0].Inventory_index);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+				ScreensManager menu = TestPrefabs.OpenMenu<LandingScreen>();
+
+				// The base categories' drone plate opens the drone screen: the level-1 drone (power 50 of 120,
+				// 300 health), whose model carries the minigun in its slot, the minigun's plate in the first slot
+				// (power 20) and the second slot locked until level 3.
+				BaseCategoriesScreen categories = TestPrefabs.Open<BaseCategoriesScreen>(menu.BottomBoard.OnBaseTapped);
+				SupportDroneScreen drone = TestPrefabs.Open<SupportDroneScreen>(() => TestPrefabs.Tap(categories.DronesPlate.gameObject));
+				Assert.Equal("Support drone", drone.ItemName.nonLocalizedText);
+				Assert.Equal("50", drone.PowerLabel.nonLocalizedText);
+				Assert.Equal("120", drone.MaxPowerLabel.nonLocalizedText);
+				Assert.Equal("300", drone.HealthLabel.nonLocalizedText);
+				Assert.Equal(1, drone.ModelRotator.RotationPivot.Find("MinigunSlot").childCount);
+				SupportDroneWeaponPlate[] slots = drone.SlotsContainer.GetComponentsInChildren<SupportDroneWeaponPlate>();
+				Assert.Equal(new[] { "Minigun slot", "Rocket launcher slot" }, slots.Select(slot => slot.SlotName.nonLocalizedText));
+				Assert.Equal("20", slots[0].PowerLabel.nonLocalizedText);
+				Assert.True(slots[1].LockedBlock.activeSelf);
+				Assert.Equal("Level 3", slots[1].LockedDroneLevel.nonLocalizedText);
+
+				// The minigun's plate opens the drone weapon's screen: damage 4, a 5 s cooldown.
+				SupportDroneWeaponScreen weapon = TestPrefabs.Open<SupportDroneWeaponScreen>(slots[0].OnUpgrade);
+				Assert.Equal("Drone minigun", weapon.ItemName.nonLocalizedText);
+				Assert.Equal("4", weapon.DamageLabel.nonLocalizedText);
+				Assert.Equal("5", weapon.CooldownLabel.nonLocalizedText);
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using zenmetor.Gluon;
@@ -15,8 +16,8 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Campaign missions, PvP duels and the endless mode, offline, through Env.play and the commands the
-	/// screens send (a walled-garden duel through the PvP screens themselves). A mission is played from its
-	/// start (PrototypeGame.Start, as the screen that starts it) in a level its loader loads
+	/// screens send (a campaign mission and a walled-garden duel through the screens themselves). A mission is
+	/// played from its start (PrototypeGame.Start, as the screen that starts it) in a level its loader loads
 	/// (GameplayTests.PlayMission), to its finish and result.
 	/// </summary>
 	public class MissionsTests
@@ -39,6 +40,63 @@ namespace Game.Tests
 		{
 			TestGame.Boot();
 			Env.netflow.DisableExceptionsHandling();
+		}
+
+		/// <summary>
+		/// Boots as Boot does, with the main tutorial skipped, for a test that goes through the menu (the
+		/// tutorial would lead it).
+		/// </summary>
+		static void BootForTheMenu()
+		{
+			TestPrefabs.BootWithoutTutorial(null);
+			Env.netflow.DisableExceptionsHandling();
+		}
+
+		/// <summary>
+		/// The campaign map as the player opens it: the menu (on the landing screen), then the bottom
+		/// board's campaign button.
+		/// </summary>
+		internal static PVECampaignScreen OpenCampaign()
+		{
+			TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+			TestPrefabs.OpenMenu<LandingScreen>().BottomBoard.OnCampaignTapped();
+			return CampaignShown();
+		}
+
+		/// <summary>
+		/// Runs frames until the menu shows the campaign map, its nodes laid out and taking taps.
+		/// </summary>
+		static PVECampaignScreen CampaignShown()
+		{
+			TestGame.RunUntil(() => ScreensManager.Exists() && ScreensManager.Instance.IsSwitchEnabled && ScreensManager.Instance.GetCurrentScreen() is PVECampaignScreen
+				&& !((PVECampaignScreen)ScreensManager.Instance.GetCurrentScreen()).IsReorganizing, 300);
+			return (PVECampaignScreen)ScreensManager.Instance.GetCurrentScreen();
+		}
+
+		/// <summary>
+		/// The missions of the map's nodes that are shown, by id.
+		/// </summary>
+		static string[] Nodes(PVECampaignScreen map)
+		{
+			return map.GetComponentsInChildren<MissionNodePlate>().Select(node => node.CurrentMission.id).OrderBy(id => id, StringComparer.Ordinal).ToArray();
+		}
+
+		/// <summary>
+		/// The map's node that shows the mission.
+		/// </summary>
+		static MissionNodePlate Node(PVECampaignScreen map, string missionId)
+		{
+			return map.GetComponentsInChildren<MissionNodePlate>().Single(node => node.CurrentMission.id == missionId);
+		}
+
+		/// <summary>
+		/// The player's tap on the mission's node; returns the side panel that it opens, once in place.
+		/// </summary>
+		internal static T TapNode<T>(PVECampaignScreen map, string missionId) where T : CampaignScreenSidePanel
+		{
+			Node(map, missionId).OnPlateClicked();
+			TestGame.RunUntil(() => map.GetComponentInChildren<T>() != null && !map.GetComponentInChildren<T>().IsAnimating(), 60);
+			return map.GetComponentInChildren<T>();
 		}
 
 		/// <summary>
@@ -223,9 +281,9 @@ namespace Game.Tests
 		#region Campaign
 
 		[Fact]
-		public void AChapterOneMissionWonByShootingItsGuardGivesTheRewardAndDropUnlocksTheNextAndReturnsFromItsResult()
+		public void AChapterOneMissionStartedFromItsNodeOnTheMapAndWonByShootingItsGuardGivesTheRewardAndDropAndTheMapShowsTheNext()
 		{
-			Boot();
+			BootForTheMenu();
 			try
 			{
 				Assert.True(Rules.IsMissionLocked("Mission_2", State.PlayerData.CompletedMissions_02));
@@ -234,7 +292,16 @@ namespace Game.Tests
 				int energy = State.PlayerData.EnergyBars;
 				Dictionary<string, long> before = Counts(new[] { "si_medkit", "si_frag_grenade", "si_part_drone_01" });
 
-				Cmd_finishMission.Response answer = PlayMission(Campaign("Mission_1"), ShootInTheHead);
+				// The map, opened from the bottom board, shows the first mission and the endless one; the
+				// first one's node opens its briefing, with the win's 40 xp and 150 sc, and the briefing's
+				// Play (the bottom board's play button) starts it.
+				PVECampaignScreen map = OpenCampaign();
+				Assert.Equal(new[] { "Mission_1", "m_endless_1" }, Nodes(map));
+				CampaignScreenSidePanelBriefing briefing = TapNode<CampaignScreenSidePanelBriefing>(map, "Mission_1");
+				Assert.Equal("First contact", briefing.MissionDescriptionTitleRegular.nonLocalizedText);
+				Assert.Equal(new[] { "40", "150" }, briefing.GetComponentsInChildren<RewardPlate>().Select(plate => plate.rewardAmountLabel.nonLocalizedText));
+				Cmd_finishMission.Response answer = PlayMission(ScreensManager.Instance.BottomBoard.OnPlayTapped, OneEnemy("guard_assault_l1"),
+					() => ShootInTheHead(GameplayTests.Enemies[0]));
 
 				// The offline server gives the mission's win reward and a drop of its drop group.
 				Assert.True(answer.win);
@@ -268,6 +335,13 @@ namespace Game.Tests
 				Assert.True(GameplayController.Present);
 				dialog.transform.Find("ButtonContinue").GetComponent<UIEventTrigger>().OnClick();
 				AssertBackInMenu();
+
+				// The menu comes back on the map, where the won mission's node gives way to the next one's,
+				// which is selected.
+				Utils.LoadAndInstantiate(TestPrefabs.MenuPath);
+				map = CampaignShown();
+				Assert.Equal(new[] { "Mission_2", "m_endless_1" }, Nodes(map));
+				Assert.True(Node(map, "Mission_2").Selected);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
@@ -446,31 +520,40 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void RepeatableMissionIsLockedUntilItsResetTimerOrItsBoughtResetAndRequirementsNeedTheWeaponPower()
+		public void RepeatableMissionIsLockedUntilItsResetTimerOrTheResetBoughtOnItsTimerPanelAndRequirementsNeedTheWeaponPower()
 		{
-			Boot();
+			BootForTheMenu();
 			try
 			{
-				// Mission_4 resets after 24 s: a win keeps its completion time and one record.
+				// Missions 1 to 3 are done, and the support drone tutorial that follows the third; Mission_4,
+				// which resets after 24 s, is won now.
+				foreach (string done in new[] { "Mission_1", "Mission_2", "Mission_3" })
+					State.PlayerData.CompletedMissions_02.Add(new CompletedMissionData(done));
+				State.SupportDroneTutorialCompleted = true;
+				Env.UpdateSupportDroneTutorialService();
 				DateTime now = Env.serverTime.UtcNow;
 				State.ActiveMissionID = "Mission_4";
 				Rules.FinishMission(true, false, now, null, new List<StoreItemRef>());
+
+				// Locked, its node on the map shows the timer panel, whose button sells the reset of the
+				// mission's set (10 hc): bought, its timer is over at once, and the node shows its briefing.
+				PVECampaignScreen map = OpenCampaign();
+				CampaignScreenSidePanelTimer timer = TapNode<CampaignScreenSidePanelTimer>(map, "Mission_4");
+				Assert.InRange(TimeSpan.Parse(timer.TimerLabel.nonLocalizedText).TotalSeconds, 1, 24);
+				long hc = State.Inventory.HardCurrency;
+				timer.BuyButtonPlace.GetComponentInChildren<StoreBuyButton>().OnButtonClicked();
+				Assert.Equal(hc - 10, State.Inventory.HardCurrency);
+				MissionRef repeatable = Env.play.reference.Get<MissionRef>("Mission_4");
+				Assert.Equal(now, Env.play.GetTimeWhenMissionResets(repeatable));
+				TestGame.RunUntil(() => map.GetComponentInChildren<CampaignScreenSidePanelBriefing>() != null, 60);
+				Assert.Equal("Demolition", map.GetComponentInChildren<CampaignScreenSidePanelBriefing>().MissionDescriptionTitleRegular.nonLocalizedText);
+
+				// Won again 30 s later: still one record, which locks it for 24 s from then.
 				State.ActiveMissionID = "Mission_4";
 				Rules.FinishMission(true, false, now.AddSeconds(30), null, new List<StoreItemRef>());
 				Assert.Single(State.PlayerData.CompletedMissions_02.FindAll(m => m.Id == "Mission_4"));
 				Assert.True(Rules.IsMissionLockedByTimer("Mission_4", now.AddSeconds(53)));
 				Assert.False(Rules.IsMissionLockedByTimer("Mission_4", now.AddSeconds(54)));
-				// Locked, it shows the timer panel (CampaignScreenSidePanelTimer.Init), whose button sells
-				// the reset of the mission's set: bought, its timer is over at once.
-				MissionRef repeatable = Env.play.reference.Get<MissionRef>("Mission_4");
-				Assert.Equal(now.AddSeconds(54), Env.play.GetTimeWhenMissionResets(repeatable));
-				StoreItemRef reset = Env.play.GetStoreItemFor(repeatable.missions_set_ref);
-				long hc = State.Inventory.HardCurrency;
-				Env.play.TryToBuy(reset, CountableItemType.hc, 10, true,
-					(item, currency, price, withConversion) => Env.play.UnlockRepeatableMissionsSet(item.id, currency, withConversion));
-				Assert.Equal(hc - 10, State.Inventory.HardCurrency);
-				Assert.Equal(now.AddSeconds(30), Env.play.GetTimeWhenMissionResets(repeatable));
-				Assert.False(Rules.IsMissionLockedByTimer("Mission_4", now.AddSeconds(30)));
 				// Mission_5 has no timer: it never locks by time.
 				State.ActiveMissionID = "Mission_5";
 				Rules.FinishMission(true, false, now, null, new List<StoreItemRef>());
@@ -482,6 +565,7 @@ namespace Game.Tests
 				Assert.True(Rules.IsMissionRequirementsMet("Mission_7"));
 				State.Inventory.GetEquippedWeaponIds().Clear();
 				Assert.False(Rules.IsMissionRequirementsMet("Mission_6"));
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
@@ -862,7 +946,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnEndlessRunWithATicketIsChargedStartsAgainFromTheTicketsFloorAndScoresEachKillToTheRoomsLastByHeadshotAndCombo()
 		{
-			Boot();
+			BootForTheMenu();
 			try
 			{
 				EndlessModeRules endless = Rules.GetEndlessModeRules();
@@ -873,7 +957,9 @@ namespace Game.Tests
 				endless.CheckPoint(900, 5, new List<string>(), now, true, 0);
 				endless.CheckPoint(300, 6, new List<string>(), now, true, 0);
 				endless.ResetCooldown(0);
-				// The endless room allows assault and heavy weapons.
+				// The tutorial's mission is behind the player; the endless room allows assault and heavy
+				// weapons.
+				State.PlayerData.CompletedMissions_02.Add(new CompletedMissionData("Mission_1"));
 				TakeTheAssaultRifle();
 				long hc = State.Inventory.HardCurrency;
 				long sc = State.Inventory.SoftCurrency;
@@ -916,13 +1002,18 @@ namespace Game.Tests
 				Assert.Equal(7, State.endlessModeFloorFromLastCheckpoint);
 				Assert.Equal(1035 + 20 + 30, State.endlessModeScoreFromLastCheckpoint);
 
-				// The endless panel's reset button ends the cooldown for its hc price.
+				// The endless mission's node on the map opens its panel, which waits for the cooldown; its
+				// reset button ends the cooldown for its hc price, and the panel turns to the play.
 				hc = State.Inventory.HardCurrency;
-				GameObject panel = new GameObject("EndlessPanel");
-				panel.SetActive(false);
-				panel.AddComponent<CampaignScreenSidePanelEndlessMode>().OnResetCooldownClicked();
+				CampaignScreenSidePanelEndlessMode panel = TapNode<CampaignScreenSidePanelEndlessMode>(OpenCampaign(), "m_endless_1");
+				Assert.Equal(CampaignScreenSidePanelEndlessMode.Type.WAIT_FOR_COOLDOWN, panel.type);
+				Assert.Equal("Your best score: 1,200", panel.hiScoreLabel.nonLocalizedText);
+				Assert.Equal("10", panel.unlockPrice.nonLocalizedText);
+				panel.OnResetCooldownClicked();
 				TestGame.RunUntil(() => endless.CanPlayNow(Env.serverTime.UtcNow), 5);
 				Assert.Equal(hc - 10, State.Inventory.HardCurrency);
+				TestGame.RunUntil(() => panel.type == CampaignScreenSidePanelEndlessMode.Type.READY_TO_PLAY, 60);
+				Assert.True(panel.playGroup.activeSelf);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -25,7 +24,7 @@ namespace Game.Tests
 		public const string Menu =
 			"{'name':'Menu','components':[{'$type':'Zenmetor.ContractKiller3.ScreensManager','MenuMusicID':''," +
 			"'GUIParent':'#GUI','TopBoard':'#TopBoard','BottomBoard':'#BottomBoard','ChatView':'#ChatView'}]," +
-			"'children':[{'name':'GUI'},{'name':'Camera','tag':'MainCamera','components':[{'$type':'UnityEngine.Camera'},{'$type':'UICamera'}]}," +
+			"'children':[{'name':'GUI'},{'name':'Camera','tag':'MainCamera','components':[{'$type':'UnityEngine.Camera','_orthographic':true},{'$type':'UICamera'}]}," +
 			"{'name':'TopBoard','active':false,'components':[{'$type':'Zenmetor.ContractKiller3.TopBoard','Title':'#TopBoard/Title'," +
 			"'LvlLabel':'#TopBoard/Level','ExpProgressBar':'#TopBoard/Exp','BackButton':'#TopBoard/Back','BankButton':'#TopBoard/Bank'," +
 			"'SettingsButton':'#TopBoard/Settings'}],'children':[" +
@@ -343,7 +342,10 @@ namespace Game.Tests
 
 				TestPrefabs.Open<SettingsScreen>(menu.TopBoard.OnSettingsTapped);
 				TestPrefabs.Open<CraftCategoriesScreen>(menu.BottomBoard.OnCraftTapped);
-				TestPrefabs.Open<BaseCategoriesScreen>(menu.BottomBoard.OnBaseTapped);
+				// The base's plate opens the base's upgrades.
+				BaseCategoriesScreen categories = TestPrefabs.Open<BaseCategoriesScreen>(menu.BottomBoard.OnBaseTapped);
+				UpgradesScreen upgrades = TestPrefabs.Open<UpgradesScreen>(() => TestPrefabs.Tap(categories.BasePlate.gameObject));
+				Assert.Equal("Tier 1 base", upgrades.Name.nonLocalizedText);
 
 				// The landing screen's outfit button opens the outfits' store, Back the landing screen again.
 				TestPrefabs.Open<LandingScreen>(menu.BottomBoard.OnHomeTapped);
@@ -352,11 +354,11 @@ namespace Game.Tests
 				Switch(menu, m => m.GoBack());
 				Assert.Same(landing, menu.GetCurrentScreen());
 
-				// The drone's fuse button opens the fuse screen with the drone's parts.
+				// With a drone, the drone screen's fuse button opens the fuse screen with the drone's parts.
 				Env.store.AddStoreItemGeneric(Env.play.reference.Get<StoreItemRef>("si_drone_01"), false, false, EventSource.Store);
-				SupportDroneRef drone = Env.play.reference.Get<SupportDroneRef>("drone_01");
-				FuseItemsScreen fuse = TestPrefabs.Open<FuseItemsScreen>(() =>
-					menu.SwitchTo<FuseItemsScreen>(screen => (screen as FuseItemsScreen).Init(drone, 0, new List<FuseItemData>())));
+				TestPrefabs.Open<BaseCategoriesScreen>(menu.BottomBoard.OnBaseTapped);
+				SupportDroneScreen drone = TestPrefabs.Open<SupportDroneScreen>(() => TestPrefabs.Tap(categories.DronesPlate.gameObject));
+				FuseItemsScreen fuse = TestPrefabs.Open<FuseItemsScreen>(() => TestPrefabs.Tap(drone.FuseButton.gameObject));
 				FuseItemPlate part = Assert.Single(fuse.Plates);
 				Assert.Equal("5", part.AmountMaxLabel.nonLocalizedText);
 				Assert.Equal(0, EngineHost.ExceptionCount);
