@@ -53,6 +53,17 @@ namespace Game.Tests
 		}
 
 		/// <summary>
+		/// The missions are behind the player, and so is the support drone tutorial that follows the third.
+		/// </summary>
+		static void MissionsDone(params string[] missions)
+		{
+			foreach (string done in missions)
+				State.PlayerData.CompletedMissions_02.Add(new CompletedMissionData(done));
+			State.SupportDroneTutorialCompleted = true;
+			Env.UpdateSupportDroneTutorialService();
+		}
+
+		/// <summary>
 		/// The campaign map as the player opens it: the menu (on the landing screen), then the bottom
 		/// board's campaign button.
 		/// </summary>
@@ -447,11 +458,12 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheChapterOneBossMissionIsPlayedThroughItsTwoRoomsAndWonByItsBossWhichOpensChapterTwo()
+		public void TheChapterOneBossMissionIsPlayedThroughItsTwoRoomsAndWonByItsBossWhichOpensChapterTwoOnTheMap()
 		{
-			Boot();
+			BootForTheMenu();
 			try
 			{
+				MissionsDone("Mission_1", "Mission_2", "Mission_3", "Mission_4");
 				long hc = State.Inventory.HardCurrency;
 				Assert.True(Rules.IsMissionLocked("Mission_6", State.PlayerData.CompletedMissions_02));
 
@@ -511,6 +523,14 @@ namespace Game.Tests
 				Assert.True(Rules.IsMissionCompleted("Mission_5"));
 				Assert.True(Env.play.IsChapterCompleted(Env.play.reference.Get<ChapterRef>("chapter_1")));
 				Assert.False(Rules.IsMissionLocked("Mission_6", State.PlayerData.CompletedMissions_02));
+
+				// Back in the menu, the map plays the boss's node away and gives the player control back: chapter 1
+				// keeps its endless mission.
+				ResultDialog().transform.Find("ButtonContinue").GetComponent<UIEventTrigger>().OnClick();
+				TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpDialog>() != null, 5);
+				UnityEngine.Object.FindObjectOfType<LevelUpDialog>().transform.Find("ButtonContinue").GetComponent<UIEventTrigger>().OnClick();
+				AssertBackInMenu();
+				Assert.Equal(new[] { "m_endless_1" }, Nodes(OpenCampaign()));
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
@@ -525,12 +545,8 @@ namespace Game.Tests
 			BootForTheMenu();
 			try
 			{
-				// Missions 1 to 3 are done, and the support drone tutorial that follows the third; Mission_4,
-				// which resets after 24 s, is won now.
-				foreach (string done in new[] { "Mission_1", "Mission_2", "Mission_3" })
-					State.PlayerData.CompletedMissions_02.Add(new CompletedMissionData(done));
-				State.SupportDroneTutorialCompleted = true;
-				Env.UpdateSupportDroneTutorialService();
+				// Missions 1 to 3 are done; Mission_4, which resets after 24 s, is won now.
+				MissionsDone("Mission_1", "Mission_2", "Mission_3");
 				DateTime now = Env.serverTime.UtcNow;
 				State.ActiveMissionID = "Mission_4";
 				Rules.FinishMission(true, false, now, null, new List<StoreItemRef>());

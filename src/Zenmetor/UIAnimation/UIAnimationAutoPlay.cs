@@ -4,11 +4,17 @@ namespace Zenmetor.UIAnimation
 {
 	/// <summary>
 	/// Plays as one the animations it collects on its object and below it (inactive ones
-	/// included), e.g. the show-and-hide of a hint.
+	/// included) when it wakes, e.g. the show-and-hide of a hint; one added later counts after a
+	/// Rescan.
 	/// </summary>
 	public class UIAnimationAutoPlay : MonoBehaviour
 	{
 		private UIAnimationList _collectedAnimations;
+
+		private void Awake()
+		{
+			Rescan();
+		}
 
 		public UIAnimationList collectedAnimations
 		{
