@@ -247,9 +247,7 @@ namespace Game.Tests
 				// The first mission's briefing on the map shows the equipped sniper, whose plate's upgrade
 				// button opens its upgrades: the first damage upgrade (to 120) is selected, for 200 sc.
 				CampaignScreenSidePanelBriefing briefing = MissionsTests.TapNode<CampaignScreenSidePanelBriefing>(MissionsTests.OpenCampaign(), "Mission_1");
-				briefing.LeftWeaponParent.GetComponentInChildren<WeaponPlate>().OnUpgrade();
-				TestGame.RunUntil(() => ScreensManager.Instance.GetCurrentScreen() is UpgradesScreen && ScreensManager.Instance.IsSwitchEnabled, 30);
-				UpgradesScreen screen = (UpgradesScreen)ScreensManager.Instance.GetCurrentScreen();
+				UpgradesScreen screen = TestPrefabs.Open<UpgradesScreen>(briefing.LeftWeaponParent.GetComponentInChildren<WeaponPlate>().OnUpgrade);
 				TestGame.RunUntil(() => screen.GetPlateForUpgradeId("wu_sniper_01_damage_1").Selected, 5);
 				NextFrame();
 				Assert.Equal("Sniper rifle", screen.Name.nonLocalizedText);

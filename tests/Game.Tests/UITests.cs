@@ -73,8 +73,7 @@ namespace Game.Tests
 		public static ScreensManager OpenMenu<T>() where T : BaseScreen
 		{
 			ScreensManager.StartFrom<T>();
-			Utils.LoadAndInstantiate(MenuPath);
-			TestGame.RunUntil(() => ScreensManager.Exists() && ScreensManager.Instance.GetCurrentScreen() is T && ScreensManager.Instance.IsSwitchEnabled, 30);
+			Open<T>(() => Utils.LoadAndInstantiate(MenuPath));
 			return ScreensManager.Instance;
 		}
 
