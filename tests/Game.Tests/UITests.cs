@@ -336,8 +336,7 @@ namespace Game.Tests
 				StoreScreen store = TestPrefabs.OpenStore(menu, "weapons_assault");
 				Assert.Equal("LID_CATEGORY_ASSAULT", store.TopPanelTitle);
 				Assert.IsType<StoreScreenContentWeapon>(store.GetCurrentStoreScreenContent());
-				Switch(menu, m => m.GoBack());
-				Assert.IsType<StoreCategoriesScreen>(menu.GetCurrentScreen());
+				TestPrefabs.Open<StoreCategoriesScreen>(menu.GoBack);
 
 				TestPrefabs.Open<SettingsScreen>(menu.TopBoard.OnSettingsTapped);
 				TestPrefabs.Open<CraftCategoriesScreen>(menu.BottomBoard.OnCraftTapped);
@@ -350,8 +349,7 @@ namespace Game.Tests
 				TestPrefabs.Open<LandingScreen>(menu.BottomBoard.OnHomeTapped);
 				BodySkinStoreScreen skins = TestPrefabs.Open<BodySkinStoreScreen>(() => TestPrefabs.Tap(landing.SkinStoreButton.InactiveLTOState));
 				Assert.Equal(new[] { "Operative", "Agent" }, skins.GetComponentsInChildren<BodySkinItemPlate>().Select(p => p.NameLabelLocalization.nonLocalizedText));
-				Switch(menu, m => m.GoBack());
-				Assert.Same(landing, menu.GetCurrentScreen());
+				Assert.Same(landing, TestPrefabs.Open<LandingScreen>(menu.GoBack));
 
 				// With a drone, the drone screen's fuse button opens the fuse screen with the drone's parts.
 				Env.store.AddStoreItemGeneric(Env.play.reference.Get<StoreItemRef>("si_drone_01"), false, false, EventSource.Store);
