@@ -54,15 +54,22 @@ public class EventDelegate
 		{
 			return false;
 		}
-		MethodInfo method = _target.GetType().GetMethod(_methodName,
-			BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
-		if (method == null)
+		// a saved delegate names the script it calls; a prefab's "#path" names only the object, so where the target
+		// lacks the method it is the first of the object's scripts that has it
+		List<MonoBehaviour> scripts = new List<MonoBehaviour> { _target };
+		scripts.AddRange(_target.GetComponents<MonoBehaviour>());
+		foreach (MonoBehaviour script in scripts)
 		{
-			Debug.LogError("EventDelegate: no method " + _methodName + "() on " + _target.GetType().Name);
-			return false;
+			MethodInfo method = script.GetType().GetMethod(_methodName,
+				BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
+			if (method != null)
+			{
+				method.Invoke(script, null);
+				return true;
+			}
 		}
-		method.Invoke(_target, null);
-		return true;
+		Debug.LogError("EventDelegate: no method " + _methodName + "() on " + _target.name);
+		return false;
 	}
 
 	/// <summary>

@@ -105,7 +105,7 @@ namespace Game.Tests
 		/// </summary>
 		internal static T TapNode<T>(PVECampaignScreen map, string missionId) where T : CampaignScreenSidePanel
 		{
-			Node(map, missionId).OnPlateClicked();
+			TestPrefabs.Tap(Node(map, missionId).gameObject);
 			TestGame.RunUntil(() => map.GetComponentInChildren<T>() != null && !map.GetComponentInChildren<T>().IsAnimating(), 60);
 			return map.GetComponentInChildren<T>();
 		}
@@ -1025,7 +1025,7 @@ namespace Game.Tests
 				Assert.Equal(CampaignScreenSidePanelEndlessMode.Type.WAIT_FOR_COOLDOWN, panel.type);
 				Assert.Equal("Your best score: 1,200", panel.hiScoreLabel.nonLocalizedText);
 				Assert.Equal("10", panel.unlockPrice.nonLocalizedText);
-				panel.OnResetCooldownClicked();
+				TestPrefabs.Tap(panel.unlockButton);
 				TestGame.RunUntil(() => endless.CanPlayNow(Env.serverTime.UtcNow), 5);
 				Assert.Equal(hc - 10, State.Inventory.HardCurrency);
 				TestGame.RunUntil(() => panel.type == CampaignScreenSidePanelEndlessMode.Type.READY_TO_PLAY, 60);
