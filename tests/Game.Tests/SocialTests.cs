@@ -100,6 +100,44 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ThePvpPanelsNameChangesTheNicknameForItsPrice()
+		{
+			try
+			{
+				TestPrefabs.BootWithoutTutorial(null);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+				GameState state = Env.play.rules.gameState;
+				// The free change is spent: the next costs 50 hc, all the player has.
+				state.nicknameChanged = true;
+				Assert.Equal(50, Env.play.rules.HardCurrency);
+				ScreensManager menu = TestPrefabs.OpenMenu<LandingScreen>();
+				PVPLandingScreen landing = TestPrefabs.Open<PVPLandingScreen>(menu.BottomBoard.OnPVPTapped);
+
+				TestPrefabs.Tap(landing.CommonPanel.Name.gameObject);
+				EngineHost.RunFrame();
+				ChangeNicknameDialog dialog = UnityEngine.Object.FindObjectOfType<ChangeNicknameDialog>();
+				Assert.Equal(state.nickname, dialog.InputControl.value);
+				Assert.False(dialog.OkButtonFree.activeSelf);
+				Assert.Equal("50", dialog.price.currentText);
+				// The unchanged name can't be bought.
+				Assert.False(dialog.OkButtonBuy.GetComponent<Collider>().enabled);
+
+				dialog.InputControl.value = "Viper";
+				EngineHost.RunFrame();
+				TestPrefabs.Tap(dialog.OkButtonBuy);
+				TestGame.RunUntil(() => dialog == null, 5);
+				Assert.Equal("Viper", state.nickname);
+				Assert.Equal(0, Env.play.rules.HardCurrency);
+				Assert.Equal("Viper", landing.CommonPanel.Name.currentText);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
 		public void WithNobodySignedInTheFacebookLogInGivesNoRewardAndTheServerRefusesAnInvite()
 		{
 			TestGame.Boot();
