@@ -663,6 +663,46 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ThePvpPanelsViewDropShowsTheDropOfEachBaseTierFromTheEquippedOneAndItsCloseShutsIt()
+		{
+			try
+			{
+				TestPrefabs.BootWithoutTutorial(null);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+				State.nicknameChanged = true;
+				ScreensManager menu = TestPrefabs.OpenMenu<LandingScreen>();
+				PVPLandingScreen landing = TestPrefabs.Open<PVPLandingScreen>(menu.BottomBoard.OnPVPTapped);
+
+				TestPrefabs.Tap(landing.CommonPanel.ViewDropButton);
+				EngineHost.RunFrame();
+				PVPDropTableDialog dialog = UnityEngine.Object.FindObjectOfType<PVPDropTableDialog>();
+				// A plate for tiers 1 (the equipped base's) and 2, each with its base's icon.
+				LootItemBaseTierPlate[] tiers = dialog.BaseGrid.GetComponentsInChildren<LootItemBaseTierPlate>();
+				Assert.Equal(new[] { "tier1", "tier2" }, tiers.Select(t => t.BaseIconOffset.GetChild(0).name));
+				Assert.Equal("Base tier 1", tiers[0].MyBaseTierLabel.currentText);
+				Assert.True(tiers[0].MyBaseTier.activeSelf);
+				Assert.Equal("Upgrade your base to tier 2", tiers[1].NotMyBaseTierLabel.currentText);
+				Assert.False(tiers[1].MyBaseTier.activeSelf);
+				// The equipped tier's drop first, then the next tier's.
+				Assert.Equal(Zenmetor.Localization.Strings.GetString("LID_SC_SMALL"), Assert.Single(dialog.DropGrid.GetComponentsInChildren<DropItemPlate>()).NameLabel.currentText);
+				TestPrefabs.Tap(dialog.BaseRightArrow);
+				EngineHost.RunFrame();
+				DropItemPlate part = Assert.Single(dialog.DropGrid.GetComponentsInChildren<DropItemPlate>());
+				Assert.Equal(Zenmetor.Localization.Strings.GetString("LID_PART_W_HEAVY_01"), part.NameLabel.currentText);
+				Assert.Equal("Weapon part", part.InfoLabel.currentText);
+
+				TestPrefabs.Tap(dialog.transform.Find("CloseButton").gameObject);
+				EngineHost.RunFrame();
+				Assert.Null(UnityEngine.Object.FindObjectOfType<PVPDropTableDialog>());
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
 		public void AMissionWonIntoANewLevelShowsItsResultThenTheLevelUpDialogAndThenLeavesTheLevel()
 		{
 			Boot();
