@@ -325,6 +325,44 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>The menu scene's PvP event button, with its timer.</summary>
+		private const string EventButtonPath = "Test/PVPEventButton";
+		private const string EventButtonJson = "{'name':'PVPEventButton','components':[{'$type':'Zenmetor.ContractKiller3.PVPEventButtonInfo'," +
+			"'EventState':'#State','TimerLabel':'#State/Timer'}],'children':[{'name':'State','children':[" +
+			"{'name':'Timer','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}]}]}";
+
+		[Fact]
+		public void TheMenusEventButtonAnnouncesEachRunningPvpEventWithItsRulesOnceAndTheirOKLeadsToThePvpScreen()
+		{
+			try
+			{
+				TestPrefabs.BootWithoutTutorial(null);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, EventButtonPath, EventButtonJson);
+				Env.play.rules.gameState.nicknameChanged = true;
+				TestPrefabs.OpenMenu<LandingScreen>();
+				Utils.LoadAndInstantiate(EventButtonPath);
+
+				// As it shows, the global event's rules (the content it names); the next second, the bracket event's (the
+				// default content). Each OK leads to the PvP landing screen.
+				foreach (string content in new[] { "PvPEventRules", "PVPEventRulesContent" })
+				{
+					PVPEventRulesDialog rules = UnityEngine.Object.FindObjectOfType<PVPEventRulesDialog>();
+					Assert.Equal(content == "PvPEventRules" ? "Arena rules" : "Bracket arena rules", rules.Title.currentText);
+					Assert.Equal(content + "(Clone)", rules.ScrollView.GetComponentInChildren<PVPEventRulesDialogContent>().name);
+					TestPrefabs.Open<PVPLandingScreen>(() => TestPrefabs.Tap(rules.transform.Find("ButtonOK").gameObject));
+					Thread.Sleep(1100);
+					EngineHost.RunFrame();
+				}
+				// Each was announced once: the next second shows none.
+				Assert.Null(UnityEngine.Object.FindObjectOfType<PVPEventRulesDialog>());
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
 		#endregion
 
 		#region The social screen
