@@ -511,6 +511,12 @@ namespace Game.Tests
 			get { return UnityEngine.Object.FindObjectsOfType<RateMeDialog>().Length; }
 		}
 
+		static void TapRateMe(string button)
+		{
+			TestPrefabs.Tap(UnityEngine.Object.FindObjectOfType<RateMeDialog>().transform.Find("Buttons/" + button).gameObject);
+			EngineHost.RunFrame();
+		}
+
 		[Fact]
 		public void RateMeAsksOnceAfterACompletedMissionThatTriggersItAndNeverAfterAnAnswer()
 		{
@@ -531,8 +537,16 @@ namespace Game.Tests
 				Env.rateMe.TryToShow();
 				Assert.Equal(1, RateMeDialogs);
 
+				// "Remind me later" closes it and records nothing: the next session asks again.
+				TapRateMe("ButtonRemind");
+				Assert.Equal(0, RateMeDialogs);
+				Assert.False(state.RatedOrDenied);
+				Env.staticData.RateMeShowed = false;
+				Env.rateMe.TryToShow();
+				Assert.Equal(1, RateMeDialogs);
+
 				// "Don't remind me" is recorded by the server's answer; no later session asks again.
-				UnityEngine.Object.FindObjectOfType<RateMeDialog>().OnDontRemindTapped();
+				TapRateMe("ButtonDontRemind");
 				TestGame.RunUntil(() => state.RatedOrDenied, 10);
 				Env.staticData.RateMeShowed = false;
 				Env.rateMe.TryToShow();

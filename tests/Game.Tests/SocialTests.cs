@@ -182,13 +182,14 @@ namespace Game.Tests
 				Env.localMail.ShowLocalMail();
 				Env.localMail.ShowLocalMail();
 				HardCurrencyDialog offered = Assert.Single(UnityEngine.Object.FindObjectsOfType<HardCurrencyDialog>());
-				offered.OnClose();
+				Assert.Equal("25", offered.Amount.currentText);
+				TestPrefabs.Tap(offered.transform.Find("CloseButton").gameObject);
 				EngineHost.RunFrame();
 				Assert.Equal(hc, Env.play.rules.HardCurrency);
 
 				Env.localMail.ShowLocalMail();
 				offered = Assert.Single(UnityEngine.Object.FindObjectsOfType<HardCurrencyDialog>());
-				offered.OnNext();
+				TestPrefabs.Tap(offered.transform.Find("ButtonNext").gameObject);
 				bool flushed = false;
 				Env.netflow.FlushOperationsQueue(() => flushed = true);
 				TestGame.RunUntil(() => flushed, 10);
