@@ -53,6 +53,18 @@ public class UIToggle : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The click message (a tap): flips the value, as NGUI's toggle does; a switch of a group is not turned
+	/// off by its own tap.
+	/// </summary>
+	public void OnClick()
+	{
+		if (enabled && (group == 0 || !mValue))
+		{
+			value = !value;
+		}
+	}
+
 	void Awake()
 	{
 		_all.Add(this);

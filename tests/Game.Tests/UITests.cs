@@ -397,6 +397,35 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void MusicTurnedOffWithTheSettingsScreensToggleGoesSilentAndStaysOffAfterARestart()
+		{
+			try
+			{
+				TestPrefabs.BootWithoutTutorial(null);
+				string data = EngineHost.PersistentDataPath;
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+				SettingsSelectors selectors = TestPrefabs.Open<SettingsScreen>(TestPrefabs.OpenMenu<LandingScreen>().TopBoard.OnSettingsTapped).SettingsSelectors;
+				Assert.True(selectors.Music.value);
+				TestPrefabs.Tap(selectors.Music.gameObject);
+				Assert.Equal(0f, Zenmetor.SoundManager.SoundManager.Instance.VolumeMusic);
+				Assert.Equal(1f, Zenmetor.SoundManager.SoundManager.Instance.VolumeSounds);
+				EngineHost.RunFrame();
+
+				TestGame.Quit();
+				TestPrefabs.BootWithoutTutorial(data);
+				Assert.Equal(0f, Zenmetor.SoundManager.SoundManager.Instance.VolumeMusic);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+				selectors = ((SettingsScreen)TestPrefabs.OpenMenu<SettingsScreen>().GetCurrentScreen()).SettingsSelectors;
+				Assert.Equal(new[] { false, true }, new[] { selectors.Music.value, selectors.Sounds.value });
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
 		static void Switch(ScreensManager menu, Action<ScreensManager> switching)
 		{
 			switching(menu);
