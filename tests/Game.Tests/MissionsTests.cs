@@ -663,6 +663,41 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AnAllInAttackFromTheMatchupScreenWantsFullEnergySpendsItAllAndItsWonDuelDoublesTheVictoryPoints()
+		{
+			try
+			{
+				BootForTheMenu();
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+				// With the walled-garden bot beaten, the PvP landing screen's find goes to the server, which finds a bot.
+				State.PlayerData.CompletedMissions_02.Add(new CompletedMissionData("pvp_bot_1"));
+				TakeTheAssaultRifle();
+				int max = Rules.GetMaxEnergy();
+				PVPLandingScreen landing = TestPrefabs.Open<PVPLandingScreen>(TestPrefabs.OpenMenu<LandingScreen>().BottomBoard.OnPVPTapped);
+				GameObject allIn = TestPrefabs.Open<PVPMatchupScreen>(landing.CommonPanel.OnFindMatch).transform.Find("AllInButton").gameObject;
+
+				// Short of full energy, it offers energy and starts nothing.
+				State.PlayerData.EnergyBars = max - 1;
+				TestPrefabs.Tap(allIn);
+				EnergyDialog offer = Assert.Single(UnityEngine.Object.FindObjectsOfType<EnergyDialog>());
+				Assert.False(Env.flags.Has(EnvFlags.GameplayRunning));
+				TestPrefabs.Tap(offer.transform.Find("CloseButton").gameObject);
+
+				State.PlayerData.EnergyBars = max;
+				Play(() => TestPrefabs.Tap(allIn), PvpBoss, ShootTheBoss);
+				TestGame.RunUntil(() => State.ActiveDuelData == null, 900);
+				ContinueFromDuelResult<ResultPVPDialog>("ButtonContinue", true);
+				Assert.Equal(0, State.PlayerData.EnergyBars);
+				Assert.Equal(2 * 3, State.pvpWinPoints);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
 		public void AMissionWonIntoANewLevelShowsItsResultThenTheLevelUpDialogAndThenLeavesTheLevel()
 		{
 			Boot();
