@@ -426,6 +426,34 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void TheLandingScreensTrapsInfoOpensAndClosesAndItsNicknameRenamesThePlayer()
+		{
+			try
+			{
+				TestPrefabs.BootWithoutTutorial(null);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+				Transform landing = TestPrefabs.OpenMenu<LandingScreen>().GetCurrentScreen().transform;
+				TestPrefabs.Tap(landing.Find("TrapsInfo").gameObject);
+				TrapsInformationDialog info = Assert.Single(UnityEngine.Object.FindObjectsOfType<TrapsInformationDialog>());
+				TestPrefabs.Tap(info.transform.Find("CloseButton").gameObject);
+
+				TestPrefabs.Tap(landing.Find("Nickname").gameObject);
+				NicknameDialog rename = Assert.Single(UnityEngine.Object.FindObjectsOfType<NicknameDialog>());
+				EngineHost.RunFrame();
+				rename.InputControl.value = "Newname";
+				TestPrefabs.Tap(rename.transform.Find("ButtonOK").gameObject);
+				TestGame.RunUntil(() => rename == null, 10);
+				Assert.Equal("Newname", Env.play.rules.gameState.nickname);
+				Assert.Null(UnityEngine.Object.FindObjectOfType<TrapsInformationDialog>());
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
 		static void Switch(ScreensManager menu, Action<ScreensManager> switching)
 		{
 			switching(menu);
