@@ -517,9 +517,6 @@ namespace Game.Tests
 
 		#region Events and offers
 
-		const string VIPEventDialogPath = "GUI/Menu/Prefabs/VIPEventDetailsDialog";
-		const string VIPEventDialogJson = "{'name':'VIPEventDetailsDialog','components':[{'$type':'Zenmetor.ContractKiller3.VIPEventDetailsDialog'}]}";
-
 		[Fact]
 		public void ANewVIPEventIsAnnouncedOnceInTheMenuAlsoAfterARestart()
 		{
@@ -532,7 +529,7 @@ namespace Game.Tests
 				Env.events.TryShowNewVIPEventPopup();
 				VIPEventDetailsDialog[] shown = UnityEngine.Object.FindObjectsOfType<VIPEventDetailsDialog>();
 				Assert.Single(shown);
-				shown[0].OnContinue();
+				TestPrefabs.Tap(shown[0].transform.Find("Button").gameObject);
 				EngineHost.RunFrame();
 				Env.events.TryShowNewVIPEventPopup();
 				Assert.Empty(UnityEngine.Object.FindObjectsOfType<VIPEventDetailsDialog>());
@@ -550,7 +547,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void HardCurrencySpentInTheVIPEventReachesItsGoalsWhoseRewardsTheMenuGivesWithTheNewLevelAndTheEventScreenShowsObtained()
+		public void HardCurrencySpentInTheVIPEventReachesItsGoalsWhoseRewardsTheMenuGivesWithTheNewLevelAndTheEventScreenShowsObtainedAndOpensTheDetails()
 		{
 			try
 			{
@@ -587,6 +584,18 @@ namespace Game.Tests
 				Assert.Equal("Pulse rifle", weapon.NameLabel.currentText);
 				Assert.Equal("VIP 2", weapon.BadgeText.currentText);
 				Assert.Equal(new[] { "100", "200", "400" }, Array.ConvertAll(screen.ScoresGrid.GetComponentsInChildren<VIPEventScorePlate>(), score => score.Amount.currentText));
+
+				// The weapon's details show it; their exit closes them. The event's details open from the screen.
+				TestPrefabs.Tap(weapon.transform.Find("DetailsButton").gameObject);
+				VIPEventWeaponDetailsDialog details = Assert.Single(UnityEngine.Object.FindObjectsOfType<VIPEventWeaponDetailsDialog>());
+				Assert.Equal("Pulse rifle", details.Name.currentText);
+				Assert.Equal("250", details.Power.currentText);
+				Assert.Equal(new[] { true, false }, new[] { details.WeaponBlock.activeSelf, details.Exclusive.activeSelf });
+				TestPrefabs.Tap(details.transform.Find("ButtonExit").gameObject);
+				TestPrefabs.Tap(screen.transform.Find("DetailsButton").gameObject);
+				EngineHost.RunFrame();
+				Assert.Null(UnityEngine.Object.FindObjectOfType<VIPEventWeaponDetailsDialog>());
+				Assert.Single(UnityEngine.Object.FindObjectsOfType<VIPEventDetailsDialog>());
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
@@ -600,7 +609,7 @@ namespace Game.Tests
 		/// </summary>
 		static void StartVIPEventAndOpenMenu()
 		{
-			TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, VIPEventDialogPath, VIPEventDialogJson);
+			TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
 			Zenmetor.ContractKiller3.Game.Server.PlayRulesVIPEvent.CheckForVIPEventsForMission(Env.play.rules,
 				Env.play.reference.Get<MissionRef>("Mission_3"), Env.serverTime.UtcNow);
 			Assert.NotNull(Env.play.rules.RefreshAndGetCurrentVIPEvent());
