@@ -626,14 +626,14 @@ namespace Game.Tests
 				ScreensManager menu = TestPrefabs.OpenMenu<LandingScreen>();
 				PVPLandingScreen landing = TestPrefabs.Open<PVPLandingScreen>(menu.BottomBoard.OnPVPTapped);
 				Assert.Equal("10", landing.CommonPanel.Price.currentText);
-				PVPMatchupScreen matchup = TestPrefabs.Open<PVPMatchupScreen>(landing.CommonPanel.OnFindMatch);
+				PVPMatchupScreen matchup = TestPrefabs.Open<PVPMatchupScreen>(() => TestPrefabs.Tap(landing.CommonPanel.transform.Find("FindButton").gameObject));
 				Assert.Equal(sc - 10, State.Inventory.SoftCurrency);
 				Assert.Equal(2, State.consecutivePvpFinds);
 				Assert.Equal("Rookie", matchup.EnemyName.currentText);
 				Assert.Equal(bot.VP.ToString(), matchup.EnemyVictoryPointsValue.currentText);
 
 				// Its attack spends a bar of energy.
-				Cmd_finishMission.Response answer = PlayMission(matchup.OnAttack, OneEnemy(PvpBoss), () => ShootTheBoss(GameplayTests.Enemies[0]));
+				Cmd_finishMission.Response answer = PlayMission(() => TestPrefabs.Tap(matchup.AttackButton), OneEnemy(PvpBoss), () => ShootTheBoss(GameplayTests.Enemies[0]));
 
 				Assert.True(answer.win);
 				Assert.Equal("reward_pvp_win", answer.rewardId);
@@ -694,6 +694,41 @@ namespace Game.Tests
 				TestPrefabs.Tap(dialog.transform.Find("CloseButton").gameObject);
 				EngineHost.RunFrame();
 				Assert.Null(UnityEngine.Object.FindObjectOfType<PVPDropTableDialog>());
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void AnAllInAttackFromTheMatchupScreenWantsFullEnergySpendsItAllAndItsWonDuelDoublesTheVictoryPoints()
+		{
+			try
+			{
+				BootForTheMenu();
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+				// With the walled-garden bot beaten, the PvP landing screen's find goes to the server, which finds a bot.
+				State.PlayerData.CompletedMissions_02.Add(new CompletedMissionData("pvp_bot_1"));
+				TakeTheAssaultRifle();
+				int max = Rules.GetMaxEnergy();
+				PVPLandingScreen landing = TestPrefabs.Open<PVPLandingScreen>(TestPrefabs.OpenMenu<LandingScreen>().BottomBoard.OnPVPTapped);
+				GameObject allIn = TestPrefabs.Open<PVPMatchupScreen>(() => TestPrefabs.Tap(landing.CommonPanel.transform.Find("FindButton").gameObject)).transform.Find("AllInButton").gameObject;
+
+				// Short of full energy, it offers energy and starts nothing.
+				State.PlayerData.EnergyBars = max - 1;
+				TestPrefabs.Tap(allIn);
+				EnergyDialog offer = Assert.Single(UnityEngine.Object.FindObjectsOfType<EnergyDialog>());
+				Assert.False(Env.flags.Has(EnvFlags.GameplayRunning));
+				TestPrefabs.Tap(offer.transform.Find("CloseButton").gameObject);
+
+				State.PlayerData.EnergyBars = max;
+				Play(() => TestPrefabs.Tap(allIn), PvpBoss, ShootTheBoss);
+				TestGame.RunUntil(() => State.ActiveDuelData == null, 900);
+				ContinueFromDuelResult<ResultPVPDialog>("ButtonContinue", true);
+				Assert.Equal(0, State.PlayerData.EnergyBars);
+				Assert.Equal(2 * 3, State.pvpWinPoints);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
