@@ -229,6 +229,53 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>The item's big plate on the equipment store, and a tap on its buy button (the sale's while on sale).</summary>
+		static BigItemPlate BuyOnBigPlate(EquipmentStoreScreen store, string storeItemId)
+		{
+			BigItemPlate plate = store.GetComponentsInChildren<BigItemPlate>().Single(p => p.Item.id == storeItemId);
+			TestPrefabs.Tap(plate.BuyButton.gameObject.activeSelf ? plate.BuyButton.gameObject : plate.BuyButtonSale.gameObject);
+			return plate;
+		}
+
+		[Fact]
+		public void AMedkitAndTheArmorBoughtOnTheEquipmentStoreTakeTheirPriceAndAddToTheInventory()
+		{
+			try
+			{
+				TestPrefabs.BootWithoutTutorial(null);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+				ScreensManager menu = TestPrefabs.OpenMenu<LandingScreen>();
+				CategoryPlate consumables = TestPrefabs.Open<StoreCategoriesScreen>(menu.BottomBoard.OnStoreTapped)
+					.GetComponentsInChildren<CategoryPlate>().Single(p => p.CategoryRefId == "consumables");
+				EquipmentStoreScreen store = TestPrefabs.Open<EquipmentStoreScreen>(() => TestPrefabs.Tap(consumables.gameObject));
+				Assert.Equal("Consumables", menu.TopBoard.Title.nonLocalizedText);
+
+				// The medkits' tab comes first; a medkit's hard currency price (2) goes before its soft one.
+				long medkits = Inventory.GetCountableItemCount("medkit");
+				BigItemPlate medkit = BuyOnBigPlate(store, "si_medkit");
+				Assert.Equal("Medkit", medkit.Name.nonLocalizedText);
+				Assert.Equal(48, Inventory.HardCurrency);
+				Assert.Equal(medkits + 1, Inventory.GetCountableItemCount("medkit"));
+				Assert.Equal(1000, Inventory.SoftCurrency);
+
+				// The armor's tab: bought for 300 sc, it is owned and put on.
+				TestPrefabs.Tap(store.CategoriesControl.Items.Single(t => t.name == "armor").gameObject);
+				NextFrame();
+				BigItemPlate armor = BuyOnBigPlate(store, "si_armor_01");
+				Assert.Equal("300", armor.BuyButton.Number.nonLocalizedText);
+				Assert.Equal(700, Inventory.SoftCurrency);
+				Assert.Equal("armor_01", Inventory.GetEquippedArmor().Id);
+				Assert.True(armor.OwnedPlate.activeSelf);
+				NextFrame();
+				Assert.True(CommandsAnswered());
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
 		#endregion
 
 		#region Upgrades

@@ -59,6 +59,8 @@ namespace Zenmetor.ContractKiller3 {
                     .ForcePlay();
             }
 
+            CategoriesControl.SelectItem(CategoriesControl.InitiallySelectedItem, true, true);
+
             // Skip restarting the transition if one is already running, so two coroutines never
             // rebuild the plates at once.
             if(!_isChanging)

@@ -73,6 +73,10 @@ namespace Zenmetor.ContractKiller3
 			{
 				ScreensManager.Instance.SwitchTo<SupportDroneScreen>( s => ( s as SupportDroneScreen ).Init() );
 			}
+			else if( CategoryRefId == Config.EQUIPMENT_CATEGORY_ID )
+			{
+				ScreensManager.Instance.SwitchTo<EquipmentStoreScreen>();
+			}
 			else
 			{
 				var inventory = Env.play.rules.gameState.Inventory;
