@@ -1,5 +1,6 @@
 using System;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Model;
 
 namespace Services
 {
@@ -7,11 +8,17 @@ namespace Services
 	/// Links that open the game at one of its screens: "...?screen=StoreScreen&amp;select=si_id" names the screen by
 	/// its class and what to select there (a store item, on the store screen). ScreensManager processes a pending
 	/// link when the menus run; the analytics record it. The platform hands over the link that the game was launched
-	/// with (the intent on Android); this build has no such launch, so no link is ever pending.
+	/// with (the intent on Android), which is pending from the start.
 	/// </summary>
 	public class DeepLinking : Service
 	{
 		private string _link;
+
+		public override void StartUp()
+		{
+			base.StartUp();
+			_link = AJavaTools.GameInfo.GetIntentData();
+		}
 
 		public bool HaveLink
 		{
@@ -36,7 +43,15 @@ namespace Services
 				return;
 			}
 
-			ScreensManager.Instance.SwitchTo(screenType, null, true, false, false, s =>
+			// The store shows the category of the item to select.
+			StoreItemRef item = string.IsNullOrEmpty(select) ? null : Env.play.reference.Find<StoreItemRef>(select);
+			ScreensManager.Instance.SwitchTo(screenType, s =>
+			{
+				if (s is StoreScreen && item != null)
+				{
+					StoreScreen.SetupAsDefault(item.Get_category_id());
+				}
+			}, true, false, false, s =>
 			{
 				StoreScreen storeScreen = s as StoreScreen;
 				if (storeScreen != null && !string.IsNullOrEmpty(select))

@@ -1,7 +1,7 @@
 // Stand-in for the Android Java tools plugin: the Google Play build that the game ships as, this machine's locale,
-// an external files folder under the game's data folder, no network, and the signature check of a build that was
-// not signed for a store, no Android string resources and no native progress indicator. Only the calls that the
-// game makes.
+// an external files folder under the game's data folder, the launch link from the environment, no network, and the
+// signature check of a build that was not signed for a store, no Android string resources and no native progress
+// indicator. Only the calls that the game makes.
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -51,6 +51,12 @@ namespace AJavaTools
 		public static string GetExternalFilesPath()
 		{
 			return Path.Combine(Application.persistentDataPath, "Android/data/com.zenmetor.contractkiller3/files");
+		}
+
+		/// <summary>The data of the intent that launched the game (a deep link): $GAME_LAUNCH_LINK, else none.</summary>
+		public static string GetIntentData()
+		{
+			return System.Environment.GetEnvironmentVariable("GAME_LAUNCH_LINK") ?? string.Empty;
 		}
 	}
 

@@ -136,6 +136,52 @@ namespace Game.Tests
 
 		#endregion
 
+		#region Deep links
+
+		/// <summary>Boots the game as launched with the link (the platform's launch link from its setting).</summary>
+		static void BootLaunchedWith(string link)
+		{
+			Environment.SetEnvironmentVariable("GAME_LAUNCH_LINK", link);
+			try
+			{
+				TestPrefabs.BootWithoutTutorial(null);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAME_LAUNCH_LINK", null);
+			}
+			TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+		}
+
+		[Fact]
+		public void TheLaunchLinksScreenOpensOnItsItemWhenTheMenuRunsAndALinkThatNamesNoScreenOpensNothing()
+		{
+			try
+			{
+				// The menu starts on the landing screen, and the pending link then opens the store on the heavy weapon.
+				BootLaunchedWith("ck3://open?screen=StoreScreen&select=si_w_heavy_01");
+				ScreensManager.StartFrom<LandingScreen>();
+				StoreScreen store = TestPrefabs.Open<StoreScreen>(() => Utils.LoadAndInstantiate(TestPrefabs.MenuPath));
+				Assert.Equal("si_w_heavy_01", store.GetCurrentStoreScreenContent().ItemRef.id);
+				Assert.False(Env.deepLinking.HaveLink);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+				TestGame.Quit();
+
+				BootLaunchedWith("ck3://open?select=si_w_heavy_01");
+				ScreensManager menu = TestPrefabs.OpenMenu<LandingScreen>();
+				EngineHost.RunFrame();
+				Assert.IsType<LandingScreen>(menu.GetCurrentScreen());
+				Assert.False(Env.deepLinking.HaveLink);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
 		#region In-app purchases
 
 		static IAPRef HardCurrencyIAP
