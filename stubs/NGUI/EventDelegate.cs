@@ -1,5 +1,6 @@
 // Part of the NGUI stand-in: a callback that NGUI components keep in lists (onClick, onChange, onFinished). A prefab
-// keeps one as its target component and method name: {"_target": "#", "_methodName": "OnOK"}.
+// keeps one as its target component and method name: {"_target": "#", "_methodName": "OnOK"}, and the object that it
+// passes to a method of one parameter, if any ("_parameter": "#Page").
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -12,6 +13,7 @@ public class EventDelegate
 	private Callback _callback;
 	[SerializeField] private MonoBehaviour _target;
 	[SerializeField] private string _methodName;
+	[SerializeField] private GameObject _parameter;
 
 	public EventDelegate()
 	{
@@ -58,13 +60,14 @@ public class EventDelegate
 		// lacks the method it is the first of the object's scripts that has it
 		List<MonoBehaviour> scripts = new List<MonoBehaviour> { _target };
 		scripts.AddRange(_target.GetComponents<MonoBehaviour>());
+		System.Type[] parameterTypes = _parameter != null ? new[] { typeof(GameObject) } : System.Type.EmptyTypes;
 		foreach (MonoBehaviour script in scripts)
 		{
 			MethodInfo method = script.GetType().GetMethod(_methodName,
-				BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, System.Type.EmptyTypes, null);
+				BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, parameterTypes, null);
 			if (method != null)
 			{
-				method.Invoke(script, null);
+				method.Invoke(script, _parameter != null ? new object[] { _parameter } : null);
 				return true;
 			}
 		}

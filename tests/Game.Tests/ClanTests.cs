@@ -23,11 +23,16 @@ namespace Game.Tests
 		private PlayerInfo _loggedOut;
 
 		/// <summary>
-		/// Boots the game (without the main tutorial, as the menu's screens need it, if asked) and logs the player in.
+		/// Boots the game (without the main tutorial, as the menu's screens need it, if asked, or launched with a link)
+		/// and logs the player in.
 		/// </summary>
-		private void Boot(bool withoutTutorial = false)
+		private void Boot(bool withoutTutorial = false, string launchLink = null)
 		{
-			if (withoutTutorial)
+			if (launchLink != null)
+			{
+				PlatformTests.BootLaunchedWith(launchLink);
+			}
+			else if (withoutTutorial)
 			{
 				TestPrefabs.BootWithoutTutorial(null);
 			}
@@ -91,6 +96,38 @@ namespace Game.Tests
 				Assert.Equal(130, Env.clan.rules.GetClanXP());
 				Assert.Equal(hc - 3, play.HardCurrency);
 				Assert.Equal(1, levelUps);
+			}
+			finally
+			{
+				Quit();
+			}
+		}
+
+		[Fact]
+		public void AMemberOpensTheContributionScreenByALinkAndContributesCash()
+		{
+			Boot(launchLink: "ck3://open?screen=ClanContributionScreen");
+			try
+			{
+				NewClan();
+				long sc = Env.play.rules.SoftCurrency;
+				ScreensManager.StartFrom<LandingScreen>();
+				ClanContributionScreen screen = TestPrefabs.Open<ClanContributionScreen>(() => Utils.LoadAndInstantiate(TestPrefabs.MenuPath));
+
+				// The currency tab shows its page, where the player picks cash and drags the slider to 60 of the day's
+				// 150 clan XP, for 120 sc.
+				TestPrefabs.Tap(screen.TabControl.InitiallySelectedItem.gameObject);
+				ClanContributionCurrencyPage page = (ClanContributionCurrencyPage)screen.Pages[0];
+				page.currencyFilter.value = "Cash";
+				page.currencySlider.value = 0.4f;
+				Assert.Equal("120", page.currencyLabel.nonLocalizedText);
+
+				TestPrefabs.Tap(screen.contributeButton);
+				Assert.Equal(sc - 120, Env.play.rules.SoftCurrency);
+				Assert.Equal(60, Env.clan.rules.GetClanXP());
+				Assert.Equal("60 / 100", screen.levelingBar.xpLabel.nonLocalizedText);
+				Assert.Equal("Thank you!", Assert.Single(UnityEngine.Object.FindObjectsOfType<StandardDialog>()).Title.nonLocalizedText);
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{

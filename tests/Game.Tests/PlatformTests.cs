@@ -139,7 +139,7 @@ namespace Game.Tests
 		#region Deep links
 
 		/// <summary>Boots the game as launched with the link (the platform's launch link from its setting).</summary>
-		static void BootLaunchedWith(string link)
+		internal static void BootLaunchedWith(string link)
 		{
 			Environment.SetEnvironmentVariable("GAME_LAUNCH_LINK", link);
 			try
