@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using zenmetor.Gluon;
@@ -127,6 +128,12 @@ namespace Game.Tests
 				Assert.Equal(60, Env.clan.rules.GetClanXP());
 				Assert.Equal("60 / 100", screen.levelingBar.xpLabel.nonLocalizedText);
 				Assert.Equal("Thank you!", Assert.Single(UnityEngine.Object.FindObjectsOfType<StandardDialog>()).Title.nonLocalizedText);
+
+				// The personal contribution's details list the contribution levels above the player's.
+				TestPrefabs.Tap(screen.transform.Find("PersonalContribution/Details").gameObject);
+				PersonalContributionInfoDialog details = Assert.Single(UnityEngine.Object.FindObjectsOfType<PersonalContributionInfoDialog>());
+				Assert.Equal("You have contributed 60 clan XP.\nYour contribution level is 0.", details.firstMessageLabel.nonLocalizedText);
+				Assert.Equal(new[] { "1", "2" }, details.GetComponentsInChildren<PersonalContributionLevelInfoPlate>().Select(p => p.levelLabel.nonLocalizedText));
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
