@@ -540,6 +540,44 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheSupportDroneMissionsFirstWinGivesTheDroneAndItsMinigun()
+		{
+			BootForTheMenu();
+			try
+			{
+				State.PlayerData.CompletedMissions_02.Add(new CompletedMissionData("Mission_1"));
+				State.PlayerData.CompletedMissions_02.Add(new CompletedMissionData("Mission_2"));
+				Assert.False(State.Inventory.HasAnySupportDrone());
+
+				// Mission_3 from its node: its story, then its boss shot.
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+				TestPrefabs.OpenMenu<LandingScreen>().BottomBoard.OnCampaignTapped();
+				TapNode<CampaignScreenSidePanelBriefing>(CampaignShown(), "Mission_3");
+				Cmd_finishMission.Response answer = PlayMission(ScreensManager.Instance.BottomBoard.OnPlayTapped,
+					nodes => GameplayTests.Spawn(nodes, "boss_assault_lvl5", GameplayTests.Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 8))), () =>
+					{
+						TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<StoryDialog>() != null, 60);
+						TestPrefabs.Tap(UnityEngine.Object.FindObjectOfType<StoryDialog>().transform.Find("Button").gameObject);
+						ShootTheBoss(GameplayTests.Enemies[0]);
+					});
+
+				// The first win gives the mission's rewards: the drone and its minigun.
+				Assert.True(answer.win);
+				Assert.True(State.Inventory.HasSupportDrone("drone_01"));
+				SupportDroneWeaponData64 minigun = Assert.Single(State.Inventory.GetSupportDroneWeapons());
+				Assert.Equal("dw_minigun_01", minigun.Id);
+				Assert.Equal(1, minigun.Count);
+				TestPrefabs.Tap(ResultDialog().transform.Find("ButtonContinue").gameObject);
+				AssertBackInMenu();
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
 		public void RepeatableMissionIsLockedUntilItsResetTimerOrTheResetBoughtOnItsTimerPanelAndRequirementsNeedTheWeaponPower()
 		{
 			BootForTheMenu();

@@ -2066,6 +2066,10 @@ namespace Zenmetor.ContractKiller3.Game.Server
                 if (id >= 0)
                     gameState.PlayerData.CompletedMissions_02.RemoveAt(id);
                 gameState.PlayerData.CompletedMissions_02.Add(completedMission);
+                // The support drone mission's first win gives its rewards, as the 3.0.0 conversion gives
+                // them to a save that has it done.
+                if (id < 0 && mission.id == RefUtils.GetString(reference, Consts.CONVERSION_SUPPORT_DRONE_MISSION))
+                    new GameVersionConverter_3_0_0().Convert(gameState, reference);
 
                 CheckForNewLimitedTimeOffersForMission(mission, completeTime);
                 PlayRulesVIPEvent.CheckForVIPEventsForMission(this, mission, completeTime);
