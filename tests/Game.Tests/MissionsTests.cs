@@ -540,7 +540,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheSupportDroneMissionsFirstWinGivesTheDroneAndItsMinigun()
+		public void TheSupportDroneMissionsFirstWinGivesTheDroneAndItsMinigunsAndItsTutorialLeadsFromTheMenuThroughItsTapsToItsEnd()
 		{
 			BootForTheMenu();
 			try
@@ -550,7 +550,7 @@ namespace Game.Tests
 				Assert.False(State.Inventory.HasAnySupportDrone());
 
 				// Mission_3 from its node: its story, then its boss shot.
-				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TutorialTests.TutorialHUDPath, TutorialTests.TutorialHUD);
 				TestPrefabs.OpenMenu<LandingScreen>().BottomBoard.OnCampaignTapped();
 				TapNode<CampaignScreenSidePanelBriefing>(CampaignShown(), "Mission_3");
 				Cmd_finishMission.Response answer = PlayMission(ScreensManager.Instance.BottomBoard.OnPlayTapped,
@@ -561,14 +561,63 @@ namespace Game.Tests
 						ShootTheBoss(GameplayTests.Enemies[0]);
 					});
 
-				// The first win gives the mission's rewards: the drone and its minigun.
+				// The first win gives the mission's rewards: the drone and three miniguns, in one stack.
 				Assert.True(answer.win);
 				Assert.True(State.Inventory.HasSupportDrone("drone_01"));
 				SupportDroneWeaponData64 minigun = Assert.Single(State.Inventory.GetSupportDroneWeapons());
 				Assert.Equal("dw_minigun_01", minigun.Id);
-				Assert.Equal(1, minigun.Count);
+				Assert.Equal(3, minigun.Count);
 				TestPrefabs.Tap(ResultDialog().transform.Find("ButtonContinue").gameObject);
 				AssertBackInMenu();
+
+				// Back in the menu (its scene with the tutorial HUD), the drone tutorial starts 2 s later.
+				Utils.LoadAndInstantiate(TutorialTests.TutorialHUDPath);
+				Utils.LoadAndInstantiate(TestPrefabs.MenuPath);
+				CampaignShown();
+				TestGame.RunUntil(() => TutorialProps.SupportDroneTutorialInProgress, 300);
+
+				// Each step leaves on only the button it points at (its TutorialElement), and the test taps that.
+				Action<GameObject> tap = button =>
+				{
+					Assert.True(button.GetComponent<Collider>().enabled);
+					TestPrefabs.Tap(button);
+				};
+
+				// It brings the landing screen, where it points at the drone's panel.
+				LandingScreen landing = TestPrefabs.Open<LandingScreen>(() => { });
+				Assert.Equal("Check your support drone.", UnityEngine.Object.FindObjectOfType<TutorialHUD>().Message.Label.nonLocalizedText);
+				SupportDroneScreen drone = TestPrefabs.Open<SupportDroneScreen>(() => tap(landing.DroneAvailablePanel));
+
+				// On the drone screen, its Info: the help, closed by its OK.
+				EngineHost.RunFrame();
+				tap(drone.transform.Find("Info").gameObject);
+				tap(UnityEngine.Object.FindObjectOfType<SupportDroneHelpDialog>().transform.Find("OkButton").gameObject);
+				EngineHost.RunFrame();
+
+				// The minigun's empty slot opens the store on the miniguns: Equip, then Upgrade, the minigun's screen.
+				SupportDroneWeaponPlate slot = drone.SlotsContainer.GetComponentsInChildren<SupportDroneWeaponPlate>()[0];
+				StoreScreen store = TestPrefabs.Open<StoreScreen>(() => tap(slot.transform.Find("EmptyBlock/ButtonStore").gameObject));
+				Transform content = store.transform.Find("Contents/Weapon");
+				tap(content.Find("Equip").gameObject);
+				SupportDroneWeaponScreen weapon = TestPrefabs.Open<SupportDroneWeaponScreen>(() => tap(content.Find("Upgrade").gameObject));
+
+				// Its first fuse cell opens the fuse screen: the spare miniguns' plate twice, then Fuse.
+				EngineHost.RunFrame();
+				FuseItemsScreen fuse = TestPrefabs.Open<FuseItemsScreen>(() => tap(weapon.GetComponentsInChildren<AddFuseItemButton>()[0].gameObject));
+				EngineHost.RunFrame();
+				tap(fuse.Plates[0].gameObject);
+				tap(fuse.Plates[0].gameObject);
+				weapon = TestPrefabs.Open<SupportDroneWeaponScreen>(() => tap(fuse.transform.Find("Bottom/Fuse").gameObject));
+
+				// The fuse, free, and once its animation is over the tutorial's end: the server's completion
+				// equips the minigun with the two spare ones fused into it.
+				tap(weapon.BuyButtonTC.gameObject);
+				TestGame.RunUntil(() => Env.supportDroneTutorial == null, 600);
+				minigun = Assert.Single(State.Inventory.GetSupportDroneWeapons());
+				Assert.Equal(1, minigun.Count);
+				Assert.Equal(80, minigun.Xp);
+				Assert.True(State.Inventory.IsSupportDroneWeaponEquipped(minigun.Inventory_index));
+				Assert.True(State.SupportDroneTutorialCompleted);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
