@@ -20,7 +20,19 @@ namespace Services
 		private TutorialHUD _thud;
 		private TutorialSteps _steps;
 
-		public TutorialHUD hud { get { return _thud; } }
+		/// <summary>
+		/// The HUD of the scene shown now (the menu's or the level's): each scene brings its own, so one
+		/// gone with its scene is looked for again.
+		/// </summary>
+		public TutorialHUD hud
+		{
+			get
+			{
+				if (_thud == null)
+					_thud = UnityEngine.Object.FindObjectOfType<TutorialHUD>();
+				return _thud;
+			}
+		}
 
 		/// <summary>
 		/// The type of the step that runs now; null when no step runs.

@@ -1,8 +1,11 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
 using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
+using Services;
 using Zenmetor.GameplayUtils;
 using Step = Zenmetor.ContractKiller3.Game.Server.TutorialData.Step;
 
@@ -183,6 +186,81 @@ namespace Game.Tests
 			Env.play.rules.gameState.TutorialData.SetCurrentStep(chapter);
 			Env.tutorial.Restart();
 			EngineHost.RunFrame();
+		}
+
+		#endregion
+
+		#region Main tutorial's menu steps
+
+		[Fact]
+		public void AfterTheFirstMissionTheTutorialLeadsThroughTheStoreToBuyTheAssaultRifleAndOnToTheNextMission()
+		{
+			try
+			{
+				// The landing screen's empty assault slot opens the store on the assault rifle, whose buy button the
+				// tutorial points at: its tap leaves the purchase to the next saved step.
+				ScreensManager menu = MenuAt(Step.After_Mission_001);
+				WaitForStep(typeof(TutorialStep_WaitForAssaultStore), "Get an assault rifle in the store");
+				WeaponPlateEmpty slot = (WeaponPlateEmpty)((LandingScreen)menu.GetCurrentScreen()).WeaponPanel.GetPlateForType(WeaponType.Assault);
+				TestPrefabs.Open<StoreScreen>(() => TestPrefabs.Tap(slot.StoreButton));
+				WaitForStep(typeof(TutorialStep_WaitForAssaultBuy), "Buy the assault rifle");
+				TutorialElement buy = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.SCBuy);
+				Assert.True(IsPointedAt(buy));
+				TestPrefabs.Tap(buy.gameObject);
+
+				// Back on the landing screen, the assault rifle is the player's; the campaign button opens the map on
+				// the second mission's briefing, whose Play starts it.
+				WaitForStep(typeof(TutorialStep_BackFromStore), "Go back to the base map");
+				TestPrefabs.Open<LandingScreen>(menu.TopBoard.OnBackTapped);
+				WaitForStep(typeof(TutorialStep_After_Mission_001_Finish), "Open the campaign map");
+				Assert.Contains(PlayRulesTutorial.GetAssaultWeaponId(Env.play.reference), Env.play.rules.gameState.Inventory.GetEquippedWeaponIds());
+				TestPrefabs.Open<PVECampaignScreen>(() => TestPrefabs.Tap(GameObject.Find("7. ButtonCampaign")));
+				WaitForStep(typeof(TutorialStep_Mission_002), "Play the next mission");
+				TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelBriefing>() != null, 60);
+				GameplayTests.PlayMission(menu.BottomBoard.OnPlayTapped, nodes => { });
+				Assert.Equal("Mission_2", PrototypeGame.Mission.Ref.id);
+				TestGame.RunUntil(() => Env.tutorial.CurrentStepType == typeof(TutorialStep_ChangeCoverRight02), 30);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		/// <summary>
+		/// The game on the saved step, then the menu scene with its tutorial HUD, open on its first screen.
+		/// </summary>
+		static ScreensManager MenuAt(Step step)
+		{
+			TestGame.Boot();
+			PlayTutorial.SetStep(Env.play.rules, step);
+			Env.tutorial.Restart();
+			TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.TutorialHUDPath, TestPrefabs.TutorialHUD);
+			Utils.LoadAndInstantiate(TestPrefabs.TutorialHUDPath);
+			TestPrefabs.Open<LandingScreen>(() => Utils.LoadAndInstantiate(TestPrefabs.MenuPath));
+			return ScreensManager.Instance;
+		}
+
+		/// <summary>
+		/// Runs until the step runs and shows its message (null: none), then the frames that the tutorial's plates and buy
+		/// buttons wait before they take a tap.
+		/// </summary>
+		static void WaitForStep(Type step, string message)
+		{
+			TestGame.RunUntil(() => Env.tutorial.CurrentStepType == step, 30);
+			for (int frame = 0; frame < 5; frame++)
+				EngineHost.RunFrame();
+			GUIMessage shown = Env.tutorial.hud.Message;
+			Assert.Equal(message, shown.gameObject.activeSelf ? shown.Label.currentText : null);
+		}
+
+		/// <summary>
+		/// The button (a widget of it) blinks and the arrow points at it.
+		/// </summary>
+		static bool IsPointedAt(Component button)
+		{
+			return button.GetComponentInChildren<Zenmetor.UIAnimation.UIAnimationAlpha>() != null && TutorialArrow.Instance.gameObject.activeSelf;
 		}
 
 		#endregion

@@ -18,8 +18,9 @@ namespace Game.Tests
 		public const string MenuPath = "Test/Menu";
 
 		/// <summary>
-		/// The menu scene's ScreensManager with its boards and its camera (the UI's and the main one). The top board
-		/// stays inactive: its own Start fills the currency counters and the bank's glow, which need art that isn't here.
+		/// The menu scene's ScreensManager with its boards and its camera (the UI's and the main one), the bottom board's
+		/// buttons named as the tutorial finds them. The top board stays inactive: its own Start fills the currency
+		/// counters and the bank's glow, which need art that isn't here.
 		/// </summary>
 		public const string Menu =
 			"{'name':'Menu','components':[{'$type':'Zenmetor.ContractKiller3.ScreensManager','MenuMusicID':''," +
@@ -30,11 +31,30 @@ namespace Game.Tests
 			"'SettingsButton':'#TopBoard/Settings'}],'children':[" +
 			"{'name':'Title','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
 			"{'name':'Level','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
-			"{'name':'Exp','components':[{'$type':'UISlider'}]},{'name':'Back'}," +
+			"{'name':'Exp','components':[{'$type':'UISlider'}]},{'name':'Back','components':[{'$type':'UIWidget'}]}," +
 			"{'name':'Bank','components':[{'$type':'Zenmetor.ContractKiller3.LockableButton'},{'$type':'Zenmetor.UIAnimation.UIAnimationAutoPlay'}]}," +
 			"{'name':'Settings','components':[{'$type':'Zenmetor.ContractKiller3.LockableButton'}]}]}," +
-			"{'name':'BottomBoard','components':[{'$type':'Zenmetor.ContractKiller3.BottomBoard'}]}," +
+			"{'name':'BottomBoard','components':[{'$type':'Zenmetor.ContractKiller3.BottomBoard'}],'children':[" +
+			"{'name':'0. ButtonHome','components':[{'$type':'UIWidget'},{'$type':'UnityEngine.BoxCollider'},{'$type':'UIButton','onClick':[{'_target':'#BottomBoard','_methodName':'OnHomeTapped'}]}]}," +
+			"{'name':'1. ButtonStore','components':[{'$type':'UIWidget'},{'$type':'UnityEngine.BoxCollider'},{'$type':'UIButton','onClick':[{'_target':'#BottomBoard','_methodName':'OnStoreTapped'}]}]}," +
+			"{'name':'3. ButtonBaseManagment','components':[{'$type':'UIWidget'},{'$type':'UnityEngine.BoxCollider'},{'$type':'UIButton','onClick':[{'_target':'#BottomBoard','_methodName':'OnBaseTapped'}]}]}," +
+			"{'name':'5. ButtonPVP','components':[{'$type':'UIWidget'},{'$type':'UnityEngine.BoxCollider'},{'$type':'UIButton','onClick':[{'_target':'#BottomBoard','_methodName':'OnPVPTapped'}]}]}," +
+			"{'name':'7. ButtonCampaign','components':[{'$type':'UIWidget'},{'$type':'UnityEngine.BoxCollider'},{'$type':'UIButton','onClick':[{'_target':'#BottomBoard','_methodName':'OnCampaignTapped'}]}]}]}," +
 			"{'name':'ChatView','components':[{'$type':'Zenmetor.ContractKiller3.ChatView'}]}]}";
+
+		public const string TutorialHUDPath = "Test/TutorialHUD";
+
+		/// <summary>
+		/// The menu's and the level HUD's scene object of the tutorial: its message, elements, touch input and focus
+		/// (the hands are left out: they play animation clips, which are art).
+		/// </summary>
+		public const string TutorialHUD =
+			"{'name':'TutorialHUD','components':[{'$type':'Zenmetor.ContractKiller3.TutorialHUD','Message':'#Message','Elements':'#'," +
+			"'TouchInput':'#TouchInput','Focus':'#Focus'},{'$type':'Zenmetor.ContractKiller3.TutorialElements'}],'children':[" +
+			"{'name':'Message','active':false,'components':[{'$type':'Zenmetor.ContractKiller3.GUIMessage','Label':'#Message/Label'}]," +
+			"'children':[{'name':'Label','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}]}," +
+			"{'name':'TouchInput','components':[{'$type':'Zenmetor.ContractKiller3.TutorialTouchInput'},{'$type':'UnityEngine.BoxCollider'}]}," +
+			"{'name':'Focus','active':false,'components':[{'$type':'Zenmetor.ContractKiller3.TutorialFocus'}]}]}";
 
 		/// <summary>
 		/// Points Resources.Load at a copy of the game's Resources with the given prefabs (path, JSON, path, JSON...).

@@ -1,3 +1,4 @@
+using UnityEngine;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.Localization;
 using Zenmetor.UIAnimation;
@@ -169,6 +170,20 @@ namespace Zenmetor.ContractKiller3
 			UIWidget widget = element.Sprite;
 			if (widget == null)
 				widget = element.GetComponent<UIWidget>();
+			PointAt(widget, pivot);
+			return widget;
+		}
+
+		/// <summary>
+		/// Turns the colliders under the button on again after TutorialColliders.Disable and points
+		/// at its first widget, which it returns.
+		/// </summary>
+		protected UIWidget UnlockAndPointAt(GameObject button, UIWidget.Pivot pivot)
+		{
+			foreach (Collider collider in button.GetComponentsInChildren<Collider>(true))
+				collider.enabled = true;
+
+			UIWidget widget = button.GetComponentInChildren<UIWidget>();
 			PointAt(widget, pivot);
 			return widget;
 		}

@@ -1,12 +1,13 @@
 namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
-	/// Leads from the store back to the landing screen.
+	/// Leads from the store back to the landing screen through the top board's back button (the
+	/// store hides the bottom board).
 	/// </summary>
-	public class TutorialStep_BackFromStore : TutorialStep_BottomBoardButton
+	public class TutorialStep_BackFromStore : TutorialStep_BackButton
 	{
 		public TutorialStep_BackFromStore()
-			: base(TutorialBottomBoard.Button.Home, typeof(LandingScreen), "LID_TUT_BACK_HOME")
+			: base(typeof(LandingScreen), "LID_TUT_BACK_HOME")
 		{
 		}
 	}

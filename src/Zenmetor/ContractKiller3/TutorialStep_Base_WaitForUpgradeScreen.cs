@@ -1,5 +1,3 @@
-using UnityEngine;
-
 namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
@@ -17,12 +15,7 @@ namespace Zenmetor.ContractKiller3
 		protected override void PointToTheWay()
 		{
 			BaseCategoriesScreen screen = (BaseCategoriesScreen)ScreensManager.Instance.GetCurrentScreen();
-
-			foreach (Collider collider in screen.BasePlate.GetComponentsInChildren<Collider>(true))
-				collider.enabled = true;
-
-			_basePlate = screen.BasePlate.GetComponentInChildren<UIWidget>();
-			PointAt(_basePlate, UIWidget.Pivot.TopRight);
+			_basePlate = UnlockAndPointAt(screen.BasePlate.gameObject, UIWidget.Pivot.TopRight);
 		}
 
 		protected override void StopPointingToTheWay()

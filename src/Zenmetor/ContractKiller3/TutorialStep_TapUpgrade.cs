@@ -1,5 +1,3 @@
-using UnityEngine;
-
 namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
@@ -55,11 +53,7 @@ namespace Zenmetor.ContractKiller3
 			if (_plate == null)
 				return;
 
-			foreach (Collider collider in _plate.GetComponentsInChildren<Collider>(true))
-				collider.enabled = true;
-
-			_plateWidget = _plate.GetComponentInChildren<UIWidget>();
-			PointAt(_plateWidget, UIWidget.Pivot.BottomRight);
+			_plateWidget = UnlockAndPointAt(_plate.gameObject, UIWidget.Pivot.BottomRight);
 		}
 	}
 }
