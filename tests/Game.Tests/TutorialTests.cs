@@ -228,6 +228,57 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void TheTutorialsSupplyStepTakesTheLandingScreensCollectTapAndLeadsOnToTheBase()
+		{
+			try
+			{
+				ScreensManager menu = MenuAt(Step.Collect);
+				WaitForStep(typeof(TutorialStep_Collect_WaitForButton), "Collect your supply");
+				TutorialElement collect = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.Collect);
+				Assert.True(IsPointedAt(collect));
+				TestPrefabs.Tap(collect.gameObject);
+				WaitForStep(typeof(TutorialStep_Base_WaitForBaseCategoryScreen), "Open your base");
+				Assert.True(IsPointedAt(GameObject.Find("3. ButtonBaseManagment").transform));
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void TheTutorialsBaseStepsLeadThroughTheBaseToItsUpgradesPointedBuyAndBackToTheLandingScreen()
+		{
+			try
+			{
+				ScreensManager menu = MenuAt(Step.Base);
+				WaitForStep(typeof(TutorialStep_Base_WaitForBaseCategoryScreen), "Open your base");
+				BaseCategoriesScreen categories = TestPrefabs.Open<BaseCategoriesScreen>(() => TestPrefabs.Tap(GameObject.Find("3. ButtonBaseManagment")));
+				WaitForStep(typeof(TutorialStep_Base_WaitForUpgradeScreen), "Open the base's upgrades");
+				Assert.True(IsPointedAt(categories.BasePlate));
+				UpgradesScreen upgrades = TestPrefabs.Open<UpgradesScreen>(() => TestPrefabs.Tap(categories.BasePlate.gameObject));
+
+				// The tutorial's upgrade is selected from its plate, then bought from the pointed buy button.
+				WaitForStep(typeof(TutorialStep_Base_TapStat), "Select the upgrade");
+				TreeNodePlate plate = upgrades.GetPlateForUpgradeId(PlayRulesTutorial.GetBaseUpgrade(Env.play.reference));
+				Assert.True(IsPointedAt(plate));
+				TestPrefabs.Tap(plate.gameObject);
+				WaitForStep(typeof(TutorialStep_Base_WaitForUpgradeBuy), "Buy the upgrade");
+				TutorialElement buy = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.UpgradeBuy);
+				Assert.True(IsPointedAt(buy));
+				TestPrefabs.Tap(buy.GetComponentInChildren<StoreBuyButton>().gameObject);
+				TestGame.RunUntil(() => menu.GetCurrentScreen() is LandingScreen, 60);
+				WaitForStep(typeof(TutorialStep_PVP_WaitForLanding), "Open PvP");
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
 		/// <summary>
 		/// The game on the saved step, then the menu scene with its tutorial HUD, open on its first screen.
 		/// </summary>

@@ -28,7 +28,7 @@ namespace Game.Tests
 			"'children':[{'name':'GUI'},{'name':'Camera','tag':'MainCamera','components':[{'$type':'UnityEngine.Camera','_orthographic':true},{'$type':'UICamera'}]}," +
 			"{'name':'TopBoard','active':false,'components':[{'$type':'Zenmetor.ContractKiller3.TopBoard','Title':'#TopBoard/Title'," +
 			"'LvlLabel':'#TopBoard/Level','ExpProgressBar':'#TopBoard/Exp','BackButton':'#TopBoard/Back','BankButton':'#TopBoard/Bank'," +
-			"'SettingsButton':'#TopBoard/Settings'}],'children':[" +
+			"'SettingsButton':'#TopBoard/Settings','ThirdCurrencyIcon':'#TopBoard/TC'}],'children':[{'name':'TC'}," +
 			"{'name':'Title','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
 			"{'name':'Level','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}," +
 			"{'name':'Exp','components':[{'$type':'UISlider'}]},{'name':'Back','components':[{'$type':'UIWidget'}]}," +
