@@ -279,6 +279,32 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void TheTutorialsPvPStepsLeadThroughThePointedFindAndAttackToTheDuel()
+		{
+			try
+			{
+				MenuAt(Step.PVP);
+				WaitForStep(typeof(TutorialStep_PVP_WaitForLanding), "Open PvP");
+				TestPrefabs.Open<PVPLandingScreen>(() => TestPrefabs.Tap(GameObject.Find("5. ButtonPVP")));
+				WaitForStep(typeof(TutorialStep_PVP_WaitForMatch), "Find an opponent");
+				TutorialElement find = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.PVPFind);
+				Assert.True(IsPointedAt(find));
+				TestPrefabs.Open<PVPMatchupScreen>(() => TestPrefabs.Tap(find.gameObject));
+				WaitForStep(typeof(TutorialStep_PVP_WaitForAttack), "Attack your opponent!");
+				TutorialElement attack = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.PVPAttack);
+				Assert.True(IsPointedAt(attack));
+				GameplayTests.PlayMission(() => TestPrefabs.Tap(attack.gameObject), nodes => { });
+				Assert.True(PrototypeGame.Mission.IsPVP);
+				TestGame.RunUntil(() => Env.tutorial.CurrentStepType == typeof(TutorialStep_PVP_WaitForMissionFinish), 30);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
 		/// <summary>
 		/// The game on the saved step, then the menu scene with its tutorial HUD, open on its first screen.
 		/// </summary>
