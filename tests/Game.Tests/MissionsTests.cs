@@ -55,7 +55,7 @@ namespace Game.Tests
 		/// <summary>
 		/// The missions are behind the player, and so is the support drone tutorial that follows the third.
 		/// </summary>
-		static void MissionsDone(params string[] missions)
+		internal static void MissionsDone(params string[] missions)
 		{
 			foreach (string done in missions)
 				State.PlayerData.CompletedMissions_02.Add(new CompletedMissionData(done));
@@ -77,7 +77,7 @@ namespace Game.Tests
 		/// <summary>
 		/// Runs frames until the menu shows the campaign map, its nodes laid out and taking taps.
 		/// </summary>
-		static PVECampaignScreen CampaignShown()
+		internal static PVECampaignScreen CampaignShown()
 		{
 			TestGame.RunUntil(() => ScreensManager.Exists() && ScreensManager.Instance.IsSwitchEnabled && ScreensManager.Instance.GetCurrentScreen() is PVECampaignScreen
 				&& !((PVECampaignScreen)ScreensManager.Instance.GetCurrentScreen()).IsReorganizing, 300);
@@ -114,12 +114,12 @@ namespace Game.Tests
 		/// The unit that a duel room's spawn names: the PvP boss, whose minds the mission's boss data
 		/// chooses.
 		/// </summary>
-		const string PvpBoss = "sniper_boss_pvp_1";
+		internal const string PvpBoss = "sniper_boss_pvp_1";
 
 		/// <summary>
 		/// A room with one enemy of the type on a post 8 m ahead.
 		/// </summary>
-		static Action<GameObject> OneEnemy(string enemyType)
+		internal static Action<GameObject> OneEnemy(string enemyType)
 		{
 			return nodes => GameplayTests.Spawn(nodes, enemyType, GameplayTests.Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 8)));
 		}
@@ -194,7 +194,7 @@ namespace Game.Tests
 		/// <summary>
 		/// Shoots the boss in the body (its head takes no headshots) until it dies.
 		/// </summary>
-		static void ShootTheBoss(Unit boss)
+		internal static void ShootTheBoss(Unit boss)
 		{
 			Assert.True(boss.IsBoss);
 			GameplayTests.Kill(boss, () => boss.aimPoint);
@@ -204,7 +204,7 @@ namespace Game.Tests
 		/// The duel's result dialog (a challenge's has its own), once the finish has shown it, shows the
 		/// win or the loss; its continue button leaves the level.
 		/// </summary>
-		static void ContinueFromDuelResult<T>(string continueButton, bool win) where T : ModalDialogContent
+		internal static void ContinueFromDuelResult<T>(string continueButton, bool win) where T : ModalDialogContent
 		{
 			TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<T>() != null, 120);
 			Transform dialog = UnityEngine.Object.FindObjectOfType<T>().transform;

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Gameplay;
 using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Services;
@@ -199,7 +200,8 @@ namespace Game.Tests
 			{
 				// The landing screen's empty assault slot opens the store on the assault rifle, whose buy button the
 				// tutorial points at: its tap leaves the purchase to the next saved step.
-				ScreensManager menu = MenuAt(Step.After_Mission_001);
+				Saved(Step.After_Mission_001);
+				ScreensManager menu = Menu();
 				WaitForStep(typeof(TutorialStep_WaitForAssaultStore), "Get an assault rifle in the store");
 				WeaponPlateEmpty slot = (WeaponPlateEmpty)((LandingScreen)menu.GetCurrentScreen()).WeaponPanel.GetPlateForType(WeaponType.Assault);
 				TestPrefabs.Open<StoreScreen>(() => TestPrefabs.Tap(slot.StoreButton));
@@ -229,11 +231,48 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AfterTheThirdMissionTheTutorialLeadsFromTheNextBriefingToTheAssaultRiflesUpgradeAndBackToTheMission()
+		{
+			try
+			{
+				// The next mission's briefing shows the assault rifle, whose upgrade button the tutorial points at.
+				Saved(Step.After_Mission_001_WithAssault, Step.After_Mission_003);
+				MissionsTests.MissionsDone("Mission_1", "Mission_2", "Mission_3");
+				ScreensManager menu = Menu();
+				WaitForStep(typeof(TutorialStep_WaitForWeaponUpgradeScreen), null);
+				PVECampaignScreen map = MissionsTests.CampaignShown();
+				CampaignScreenSidePanelBriefing briefing = MissionsTests.TapNode<CampaignScreenSidePanelBriefing>(map, "Mission_4");
+				EngineHost.RunFrame();
+				WeaponPlate assault = briefing.GetComponentsInChildren<WeaponPlate>().Single(plate => plate.Ref.id == PlayRulesTutorial.GetAssaultWeaponId(Env.play.reference));
+				Assert.True(IsPointedAt(assault.UpgradeButton.transform));
+				for (int frame = 0; frame < 5; frame++)
+					EngineHost.RunFrame();
+				UpgradesScreen upgrades = TestPrefabs.Open<UpgradesScreen>(() => TestPrefabs.Tap(assault.UpgradeButton));
+
+				// Its upgrade is selected and bought as the base's is; the top board's back leads to the map.
+				WaitForStep(typeof(TutorialStep_TapWeaponStat), "Select the upgrade");
+				TestPrefabs.Tap(upgrades.GetPlateForUpgradeId(PlayRulesTutorial.GetWeaponUpgrade(Env.play.reference)).gameObject);
+				WaitForStep(typeof(TutorialStep_WaitForUpgradeBuy), "Buy the upgrade");
+				TestPrefabs.Tap(Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.UpgradeBuy).GetComponentInChildren<StoreBuyButton>().gameObject);
+				WaitForStep(typeof(TutorialStep_BackFromWeaponUpgrade), "Go back to the campaign map");
+				TestPrefabs.Open<PVECampaignScreen>(menu.TopBoard.OnBackTapped);
+				WaitForStep(typeof(TutorialStep_Mission_004), "Play the next mission");
+				// (The upgrades screen's icon of the assault rifle, GUI/Weapons/Assault01/Upgrades, doesn't ship yet: its loading throws.)
+				Assert.True(Env.play.rules.IsUpgradePurchaised(PlayRulesTutorial.GetAssaultWeaponId(Env.play.reference), PlayRulesTutorial.GetWeaponUpgrade(Env.play.reference)));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
 		public void TheTutorialsSupplyStepTakesTheLandingScreensCollectTapAndLeadsOnToTheBase()
 		{
 			try
 			{
-				ScreensManager menu = MenuAt(Step.Collect);
+				Saved(Step.Collect);
+				ScreensManager menu = Menu();
 				WaitForStep(typeof(TutorialStep_Collect_WaitForButton), "Collect your supply");
 				TutorialElement collect = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.Collect);
 				Assert.True(IsPointedAt(collect));
@@ -253,7 +292,8 @@ namespace Game.Tests
 		{
 			try
 			{
-				ScreensManager menu = MenuAt(Step.Base);
+				Saved(Step.Base);
+				ScreensManager menu = Menu();
 				WaitForStep(typeof(TutorialStep_Base_WaitForBaseCategoryScreen), "Open your base");
 				BaseCategoriesScreen categories = TestPrefabs.Open<BaseCategoriesScreen>(() => TestPrefabs.Tap(GameObject.Find("3. ButtonBaseManagment")));
 				WaitForStep(typeof(TutorialStep_Base_WaitForUpgradeScreen), "Open the base's upgrades");
@@ -280,11 +320,13 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheTutorialsPvPStepsLeadThroughThePointedFindAndAttackToTheDuel()
+		public void TheTutorialsPvPStepsLeadThroughThePointedFindAndAttackToTheDuelWhoseWinEndsTheTutorial()
 		{
 			try
 			{
-				MenuAt(Step.PVP);
+				// The duel's room allows assault and heavy weapons: the tutorial has given the assault rifle.
+				Saved(Step.After_Mission_001_WithAssault, Step.PVP);
+				Menu();
 				WaitForStep(typeof(TutorialStep_PVP_WaitForLanding), "Open PvP");
 				TestPrefabs.Open<PVPLandingScreen>(() => TestPrefabs.Tap(GameObject.Find("5. ButtonPVP")));
 				WaitForStep(typeof(TutorialStep_PVP_WaitForMatch), "Find an opponent");
@@ -294,9 +336,17 @@ namespace Game.Tests
 				WaitForStep(typeof(TutorialStep_PVP_WaitForAttack), "Attack your opponent!");
 				TutorialElement attack = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.PVPAttack);
 				Assert.True(IsPointedAt(attack));
-				GameplayTests.PlayMission(() => TestPrefabs.Tap(attack.gameObject), nodes => { });
+				GameplayTests.PlayMission(() => TestPrefabs.Tap(attack.gameObject), MissionsTests.OneEnemy(MissionsTests.PvpBoss));
 				Assert.True(PrototypeGame.Mission.IsPVP);
 				TestGame.RunUntil(() => Env.tutorial.CurrentStepType == typeof(TutorialStep_PVP_WaitForMissionFinish), 30);
+
+				// The duel won, the menu comes back on the landing screen and the tutorial ends.
+				MissionsTests.ShootTheBoss(GameplayTests.Enemies[0]);
+				MissionsTests.ContinueFromDuelResult<ResultPVPDialog>("ButtonContinue", true);
+				Utils.LoadAndInstantiate(TestPrefabs.TutorialHUDPath);
+				TestPrefabs.Open<LandingScreen>(() => Utils.LoadAndInstantiate(TestPrefabs.MenuPath));
+				TestGame.RunUntil(() => Env.tutorial == null, 60);
+				Assert.False(Env.play.rules.gameState.TutorialData.InProgress());
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
@@ -306,16 +356,24 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The game on the saved step, then the menu scene with its tutorial HUD, open on its first screen.
+		/// The game on the saved steps (the last is the one it goes on from).
 		/// </summary>
-		static ScreensManager MenuAt(Step step)
+		static void Saved(params Step[] steps)
 		{
 			TestGame.Boot();
-			PlayTutorial.SetStep(Env.play.rules, step);
+			foreach (Step step in steps)
+				PlayTutorial.SetStep(Env.play.rules, step);
 			Env.tutorial.Restart();
+		}
+
+		/// <summary>
+		/// The menu scene with its tutorial HUD, open on the screen that the step leads to.
+		/// </summary>
+		static ScreensManager Menu()
+		{
 			TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.TutorialHUDPath, TestPrefabs.TutorialHUD);
 			Utils.LoadAndInstantiate(TestPrefabs.TutorialHUDPath);
-			TestPrefabs.Open<LandingScreen>(() => Utils.LoadAndInstantiate(TestPrefabs.MenuPath));
+			TestPrefabs.Open<BaseScreen>(() => Utils.LoadAndInstantiate(TestPrefabs.MenuPath));
 			return ScreensManager.Instance;
 		}
 
