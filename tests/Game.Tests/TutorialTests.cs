@@ -8,6 +8,7 @@ using Zenmetor.ContractKiller3.Game.Server;
 using Zenmetor.ContractKiller3.Model;
 using Services;
 using Zenmetor.GameplayUtils;
+using Zenmetor.Localization;
 using Step = Zenmetor.ContractKiller3.Game.Server.TutorialData.Step;
 
 namespace Game.Tests
@@ -202,22 +203,22 @@ namespace Game.Tests
 				// tutorial points at: its tap leaves the purchase to the next saved step.
 				Saved(Step.After_Mission_001);
 				ScreensManager menu = Menu();
-				WaitForStep(typeof(TutorialStep_WaitForAssaultStore), "Get an assault rifle in the store");
+				WaitForStep(typeof(TutorialStep_WaitForAssaultStore), "LID_TUT_OPEN_STORE");
 				WeaponPlateEmpty slot = (WeaponPlateEmpty)((LandingScreen)menu.GetCurrentScreen()).WeaponPanel.GetPlateForType(WeaponType.Assault);
 				TestPrefabs.Open<StoreScreen>(() => TestPrefabs.Tap(slot.StoreButton));
-				WaitForStep(typeof(TutorialStep_WaitForAssaultBuy), "Buy the assault rifle");
+				WaitForStep(typeof(TutorialStep_WaitForAssaultBuy), "LID_TUT_BUY_ASSAULT");
 				TutorialElement buy = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.SCBuy);
 				Assert.True(IsPointedAt(buy));
 				TestPrefabs.Tap(buy.gameObject);
 
 				// Back on the landing screen, the assault rifle is the player's; the campaign button opens the map on
 				// the second mission's briefing, whose Play starts it.
-				WaitForStep(typeof(TutorialStep_BackFromStore), "Go back to the base map");
+				WaitForStep(typeof(TutorialStep_BackFromStore), "LID_TUT_BACK_HOME");
 				TestPrefabs.Open<LandingScreen>(menu.TopBoard.OnBackTapped);
-				WaitForStep(typeof(TutorialStep_After_Mission_001_Finish), "Open the campaign map");
+				WaitForStep(typeof(TutorialStep_After_Mission_001_Finish), "LID_TUT_TO_CAMPAIGN");
 				Assert.Contains(PlayRulesTutorial.GetAssaultWeaponId(Env.play.reference), Env.play.rules.gameState.Inventory.GetEquippedWeaponIds());
 				TestPrefabs.Open<PVECampaignScreen>(() => TestPrefabs.Tap(GameObject.Find("7. ButtonCampaign")));
-				WaitForStep(typeof(TutorialStep_Mission_002), "Play the next mission");
+				WaitForStep(typeof(TutorialStep_Mission_002), "LID_TUT_PLAY_MISSION");
 				TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelBriefing>() != null, 60);
 				GameplayTests.PlayMission(menu.BottomBoard.OnPlayTapped, nodes => { });
 				Assert.Equal("Mission_2", PrototypeGame.Mission.Ref.id);
@@ -250,13 +251,13 @@ namespace Game.Tests
 				UpgradesScreen upgrades = TestPrefabs.Open<UpgradesScreen>(() => TestPrefabs.Tap(assault.UpgradeButton));
 
 				// Its upgrade is selected and bought as the base's is; the top board's back leads to the map.
-				WaitForStep(typeof(TutorialStep_TapWeaponStat), "Select the upgrade");
+				WaitForStep(typeof(TutorialStep_TapWeaponStat), "LID_TUT_SELECT_UPGRADE");
 				TestPrefabs.Tap(upgrades.GetPlateForUpgradeId(PlayRulesTutorial.GetWeaponUpgrade(Env.play.reference)).gameObject);
-				WaitForStep(typeof(TutorialStep_WaitForUpgradeBuy), "Buy the upgrade");
+				WaitForStep(typeof(TutorialStep_WaitForUpgradeBuy), "LID_TUT_BUY_UPGRADE");
 				TestPrefabs.Tap(Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.UpgradeBuy).GetComponentInChildren<StoreBuyButton>().gameObject);
-				WaitForStep(typeof(TutorialStep_BackFromWeaponUpgrade), "Go back to the campaign map");
+				WaitForStep(typeof(TutorialStep_BackFromWeaponUpgrade), "LID_TUT_BACK_TO_CAMPAIGN");
 				TestPrefabs.Open<PVECampaignScreen>(menu.TopBoard.OnBackTapped);
-				WaitForStep(typeof(TutorialStep_Mission_004), "Play the next mission");
+				WaitForStep(typeof(TutorialStep_Mission_004), "LID_TUT_PLAY_MISSION");
 				// (The upgrades screen's icon of the assault rifle, GUI/Weapons/Assault01/Upgrades, doesn't ship yet: its loading throws.)
 				Assert.True(Env.play.rules.IsUpgradePurchaised(PlayRulesTutorial.GetAssaultWeaponId(Env.play.reference), PlayRulesTutorial.GetWeaponUpgrade(Env.play.reference)));
 			}
@@ -273,11 +274,11 @@ namespace Game.Tests
 			{
 				Saved(Step.Collect);
 				ScreensManager menu = Menu();
-				WaitForStep(typeof(TutorialStep_Collect_WaitForButton), "Collect your supply");
+				WaitForStep(typeof(TutorialStep_Collect_WaitForButton), "LID_TUT_COLLECT_SUPPLY");
 				TutorialElement collect = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.Collect);
 				Assert.True(IsPointedAt(collect));
 				TestPrefabs.Tap(collect.gameObject);
-				WaitForStep(typeof(TutorialStep_Base_WaitForBaseCategoryScreen), "Open your base");
+				WaitForStep(typeof(TutorialStep_Base_WaitForBaseCategoryScreen), "LID_TUT_OPEN_BASE");
 				Assert.True(IsPointedAt(GameObject.Find("3. ButtonBaseManagment").transform));
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
@@ -294,23 +295,23 @@ namespace Game.Tests
 			{
 				Saved(Step.Base);
 				ScreensManager menu = Menu();
-				WaitForStep(typeof(TutorialStep_Base_WaitForBaseCategoryScreen), "Open your base");
+				WaitForStep(typeof(TutorialStep_Base_WaitForBaseCategoryScreen), "LID_TUT_OPEN_BASE");
 				BaseCategoriesScreen categories = TestPrefabs.Open<BaseCategoriesScreen>(() => TestPrefabs.Tap(GameObject.Find("3. ButtonBaseManagment")));
-				WaitForStep(typeof(TutorialStep_Base_WaitForUpgradeScreen), "Open the base's upgrades");
+				WaitForStep(typeof(TutorialStep_Base_WaitForUpgradeScreen), "LID_TUT_OPEN_BASE_UPGRADES");
 				Assert.True(IsPointedAt(categories.BasePlate));
 				UpgradesScreen upgrades = TestPrefabs.Open<UpgradesScreen>(() => TestPrefabs.Tap(categories.BasePlate.gameObject));
 
 				// The tutorial's upgrade is selected from its plate, then bought from the pointed buy button.
-				WaitForStep(typeof(TutorialStep_Base_TapStat), "Select the upgrade");
+				WaitForStep(typeof(TutorialStep_Base_TapStat), "LID_TUT_SELECT_UPGRADE");
 				TreeNodePlate plate = upgrades.GetPlateForUpgradeId(PlayRulesTutorial.GetBaseUpgrade(Env.play.reference));
 				Assert.True(IsPointedAt(plate));
 				TestPrefabs.Tap(plate.gameObject);
-				WaitForStep(typeof(TutorialStep_Base_WaitForUpgradeBuy), "Buy the upgrade");
+				WaitForStep(typeof(TutorialStep_Base_WaitForUpgradeBuy), "LID_TUT_BUY_UPGRADE");
 				TutorialElement buy = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.UpgradeBuy);
 				Assert.True(IsPointedAt(buy));
 				TestPrefabs.Tap(buy.GetComponentInChildren<StoreBuyButton>().gameObject);
 				TestGame.RunUntil(() => menu.GetCurrentScreen() is LandingScreen, 60);
-				WaitForStep(typeof(TutorialStep_PVP_WaitForLanding), "Open PvP");
+				WaitForStep(typeof(TutorialStep_PVP_WaitForLanding), "LID_TUT_OPEN_PVP");
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
@@ -327,13 +328,13 @@ namespace Game.Tests
 				// The duel's room allows assault and heavy weapons: the tutorial has given the assault rifle.
 				Saved(Step.After_Mission_001_WithAssault, Step.PVP);
 				Menu();
-				WaitForStep(typeof(TutorialStep_PVP_WaitForLanding), "Open PvP");
+				WaitForStep(typeof(TutorialStep_PVP_WaitForLanding), "LID_TUT_OPEN_PVP");
 				TestPrefabs.Open<PVPLandingScreen>(() => TestPrefabs.Tap(GameObject.Find("5. ButtonPVP")));
-				WaitForStep(typeof(TutorialStep_PVP_WaitForMatch), "Find an opponent");
+				WaitForStep(typeof(TutorialStep_PVP_WaitForMatch), "LID_TUT_FIND_OPPONENT");
 				TutorialElement find = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.PVPFind);
 				Assert.True(IsPointedAt(find));
 				TestPrefabs.Open<PVPMatchupScreen>(() => TestPrefabs.Tap(find.gameObject));
-				WaitForStep(typeof(TutorialStep_PVP_WaitForAttack), "Attack your opponent!");
+				WaitForStep(typeof(TutorialStep_PVP_WaitForAttack), "LID_TUT_ATTACK");
 				TutorialElement attack = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.PVPAttack);
 				Assert.True(IsPointedAt(attack));
 				GameplayTests.PlayMission(() => TestPrefabs.Tap(attack.gameObject), MissionsTests.OneEnemy(MissionsTests.PvpBoss));
@@ -378,16 +379,16 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Runs until the step runs and shows its message (null: none), then the frames that the tutorial's plates and buy
-		/// buttons wait before they take a tap.
+		/// Runs until the step runs and shows its message (the string's id; null: none), then the frames that the
+		/// tutorial's plates and buy buttons wait before they take a tap.
 		/// </summary>
-		static void WaitForStep(Type step, string message)
+		static void WaitForStep(Type step, string messageId)
 		{
 			TestGame.RunUntil(() => Env.tutorial.CurrentStepType == step, 30);
 			for (int frame = 0; frame < 5; frame++)
 				EngineHost.RunFrame();
 			GUIMessage shown = Env.tutorial.hud.Message;
-			Assert.Equal(message, shown.gameObject.activeSelf ? shown.Label.currentText : null);
+			Assert.Equal(messageId == null ? null : Strings.GetString(messageId), shown.gameObject.activeSelf ? shown.Label.currentText : null);
 		}
 
 		/// <summary>
