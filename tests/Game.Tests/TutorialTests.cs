@@ -243,11 +243,8 @@ namespace Game.Tests
 				WaitForStep(typeof(TutorialStep_WaitForWeaponUpgradeScreen), null);
 				PVECampaignScreen map = MissionsTests.CampaignShown();
 				CampaignScreenSidePanelBriefing briefing = MissionsTests.TapNode<CampaignScreenSidePanelBriefing>(map, "Mission_4");
-				EngineHost.RunFrame();
 				WeaponPlate assault = briefing.GetComponentsInChildren<WeaponPlate>().Single(plate => plate.Ref.id == PlayRulesTutorial.GetAssaultWeaponId(Env.play.reference));
 				Assert.True(IsPointedAt(assault.UpgradeButton.transform));
-				for (int frame = 0; frame < 5; frame++)
-					EngineHost.RunFrame();
 				UpgradesScreen upgrades = TestPrefabs.Open<UpgradesScreen>(() => TestPrefabs.Tap(assault.UpgradeButton));
 
 				// Its upgrade is selected and bought as the base's is; the top board's back leads to the map.
@@ -273,7 +270,7 @@ namespace Game.Tests
 			try
 			{
 				Saved(Step.Collect);
-				ScreensManager menu = Menu();
+				Menu();
 				WaitForStep(typeof(TutorialStep_Collect_WaitForButton), "LID_TUT_COLLECT_SUPPLY");
 				TutorialElement collect = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.Collect);
 				Assert.True(IsPointedAt(collect));
