@@ -1,9 +1,14 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Zenmetor.ContractKiller3;
+using Zenmetor.ContractKiller3.Game.Gameplay;
 using Zenmetor.ContractKiller3.Game.Server;
+using Zenmetor.ContractKiller3.Model;
+using Services;
 using Zenmetor.GameplayUtils;
+using Zenmetor.Localization;
 using Step = Zenmetor.ContractKiller3.Game.Server.TutorialData.Step;
 
 namespace Game.Tests
@@ -198,6 +203,212 @@ namespace Game.Tests
 			Env.play.rules.gameState.TutorialData.SetCurrentStep(chapter);
 			Env.tutorial.Restart();
 			EngineHost.RunFrame();
+		}
+
+		#endregion
+
+		#region Main tutorial's menu steps
+
+		[Fact]
+		public void AfterTheFirstMissionTheTutorialLeadsThroughTheStoreToBuyTheAssaultRifleAndOnToTheNextMission()
+		{
+			try
+			{
+				// The landing screen's empty assault slot opens the store on the assault rifle, whose buy button the
+				// tutorial points at: its tap leaves the purchase to the next saved step.
+				Saved(Step.After_Mission_001);
+				ScreensManager menu = Menu();
+				WaitForStep(typeof(TutorialStep_WaitForAssaultStore), "LID_TUT_OPEN_STORE");
+				WeaponPlateEmpty slot = (WeaponPlateEmpty)((LandingScreen)menu.GetCurrentScreen()).WeaponPanel.GetPlateForType(WeaponType.Assault);
+				TestPrefabs.Open<StoreScreen>(() => TestPrefabs.Tap(slot.StoreButton));
+				WaitForStep(typeof(TutorialStep_WaitForAssaultBuy), "LID_TUT_BUY_ASSAULT");
+				TutorialElement buy = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.SCBuy);
+				Assert.True(IsPointedAt(buy));
+				TestPrefabs.Tap(buy.gameObject);
+
+				// Back on the landing screen, the assault rifle is the player's; the campaign button opens the map on
+				// the second mission's briefing, whose Play starts it.
+				WaitForStep(typeof(TutorialStep_BackFromStore), "LID_TUT_BACK_HOME");
+				TestPrefabs.Open<LandingScreen>(menu.TopBoard.OnBackTapped);
+				WaitForStep(typeof(TutorialStep_After_Mission_001_Finish), "LID_TUT_TO_CAMPAIGN");
+				Assert.Contains(PlayRulesTutorial.GetAssaultWeaponId(Env.play.reference), Env.play.rules.gameState.Inventory.GetEquippedWeaponIds());
+				TestPrefabs.Open<PVECampaignScreen>(() => TestPrefabs.Tap(GameObject.Find("7. ButtonCampaign")));
+				WaitForStep(typeof(TutorialStep_Mission_002), "LID_TUT_PLAY_MISSION");
+				TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelBriefing>() != null, 60);
+				GameplayTests.PlayMission(menu.BottomBoard.OnPlayTapped, nodes => { });
+				Assert.Equal("Mission_2", PrototypeGame.Mission.Ref.id);
+				TestGame.RunUntil(() => Env.tutorial.CurrentStepType == typeof(TutorialStep_ChangeCoverRight02), 30);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void AfterTheThirdMissionTheTutorialLeadsFromTheNextBriefingToTheAssaultRiflesUpgradeAndBackToTheMission()
+		{
+			try
+			{
+				// The next mission's briefing shows the assault rifle, whose upgrade button the tutorial points at.
+				Saved(Step.After_Mission_001_WithAssault, Step.After_Mission_003);
+				MissionsTests.MissionsDone("Mission_1", "Mission_2", "Mission_3");
+				ScreensManager menu = Menu();
+				WaitForStep(typeof(TutorialStep_WaitForWeaponUpgradeScreen), null);
+				PVECampaignScreen map = MissionsTests.CampaignShown();
+				CampaignScreenSidePanelBriefing briefing = MissionsTests.TapNode<CampaignScreenSidePanelBriefing>(map, "Mission_4");
+				WeaponPlate assault = briefing.GetComponentsInChildren<WeaponPlate>().Single(plate => plate.Ref.id == PlayRulesTutorial.GetAssaultWeaponId(Env.play.reference));
+				Assert.True(IsPointedAt(assault.UpgradeButton.transform));
+				UpgradesScreen upgrades = TestPrefabs.Open<UpgradesScreen>(() => TestPrefabs.Tap(assault.UpgradeButton));
+
+				// Its upgrade is selected and bought as the base's is; the top board's back leads to the map.
+				WaitForStep(typeof(TutorialStep_TapWeaponStat), "LID_TUT_SELECT_UPGRADE");
+				TestPrefabs.Tap(upgrades.GetPlateForUpgradeId(PlayRulesTutorial.GetWeaponUpgrade(Env.play.reference)).gameObject);
+				WaitForStep(typeof(TutorialStep_WaitForUpgradeBuy), "LID_TUT_BUY_UPGRADE");
+				TestPrefabs.Tap(Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.UpgradeBuy).GetComponentInChildren<StoreBuyButton>().gameObject);
+				WaitForStep(typeof(TutorialStep_BackFromWeaponUpgrade), "LID_TUT_BACK_TO_CAMPAIGN");
+				TestPrefabs.Open<PVECampaignScreen>(menu.TopBoard.OnBackTapped);
+				WaitForStep(typeof(TutorialStep_Mission_004), "LID_TUT_PLAY_MISSION");
+				// (The upgrades screen's icon of the assault rifle, GUI/Weapons/Assault01/Upgrades, doesn't ship yet: its loading throws.)
+				Assert.True(Env.play.rules.IsUpgradePurchaised(PlayRulesTutorial.GetAssaultWeaponId(Env.play.reference), PlayRulesTutorial.GetWeaponUpgrade(Env.play.reference)));
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void TheTutorialsSupplyStepTakesTheLandingScreensCollectTapAndLeadsOnToTheBase()
+		{
+			try
+			{
+				Saved(Step.Collect);
+				Menu();
+				WaitForStep(typeof(TutorialStep_Collect_WaitForButton), "LID_TUT_COLLECT_SUPPLY");
+				TutorialElement collect = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.Collect);
+				Assert.True(IsPointedAt(collect));
+				TestPrefabs.Tap(collect.gameObject);
+				WaitForStep(typeof(TutorialStep_Base_WaitForBaseCategoryScreen), "LID_TUT_OPEN_BASE");
+				Assert.True(IsPointedAt(GameObject.Find("3. ButtonBaseManagment").transform));
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void TheTutorialsBaseStepsLeadThroughTheBaseToItsUpgradesPointedBuyAndBackToTheLandingScreen()
+		{
+			try
+			{
+				Saved(Step.Base);
+				ScreensManager menu = Menu();
+				WaitForStep(typeof(TutorialStep_Base_WaitForBaseCategoryScreen), "LID_TUT_OPEN_BASE");
+				BaseCategoriesScreen categories = TestPrefabs.Open<BaseCategoriesScreen>(() => TestPrefabs.Tap(GameObject.Find("3. ButtonBaseManagment")));
+				WaitForStep(typeof(TutorialStep_Base_WaitForUpgradeScreen), "LID_TUT_OPEN_BASE_UPGRADES");
+				Assert.True(IsPointedAt(categories.BasePlate));
+				UpgradesScreen upgrades = TestPrefabs.Open<UpgradesScreen>(() => TestPrefabs.Tap(categories.BasePlate.gameObject));
+
+				// The tutorial's upgrade is selected from its plate, then bought from the pointed buy button.
+				WaitForStep(typeof(TutorialStep_Base_TapStat), "LID_TUT_SELECT_UPGRADE");
+				TreeNodePlate plate = upgrades.GetPlateForUpgradeId(PlayRulesTutorial.GetBaseUpgrade(Env.play.reference));
+				Assert.True(IsPointedAt(plate));
+				TestPrefabs.Tap(plate.gameObject);
+				WaitForStep(typeof(TutorialStep_Base_WaitForUpgradeBuy), "LID_TUT_BUY_UPGRADE");
+				TutorialElement buy = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.UpgradeBuy);
+				Assert.True(IsPointedAt(buy));
+				TestPrefabs.Tap(buy.GetComponentInChildren<StoreBuyButton>().gameObject);
+				TestGame.RunUntil(() => menu.GetCurrentScreen() is LandingScreen, 60);
+				WaitForStep(typeof(TutorialStep_PVP_WaitForLanding), "LID_TUT_OPEN_PVP");
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void TheTutorialsPvPStepsLeadThroughThePointedFindAndAttackToTheDuelWhoseWinEndsTheTutorial()
+		{
+			try
+			{
+				// The duel's room allows assault and heavy weapons: the tutorial has given the assault rifle.
+				Saved(Step.After_Mission_001_WithAssault, Step.PVP);
+				Menu();
+				WaitForStep(typeof(TutorialStep_PVP_WaitForLanding), "LID_TUT_OPEN_PVP");
+				TestPrefabs.Open<PVPLandingScreen>(() => TestPrefabs.Tap(GameObject.Find("5. ButtonPVP")));
+				WaitForStep(typeof(TutorialStep_PVP_WaitForMatch), "LID_TUT_FIND_OPPONENT");
+				TutorialElement find = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.PVPFind);
+				Assert.True(IsPointedAt(find));
+				TestPrefabs.Open<PVPMatchupScreen>(() => TestPrefabs.Tap(find.gameObject));
+				WaitForStep(typeof(TutorialStep_PVP_WaitForAttack), "LID_TUT_ATTACK");
+				TutorialElement attack = Env.tutorial.hud.Elements.GetFirst(TutorialElements.ItemType.PVPAttack);
+				Assert.True(IsPointedAt(attack));
+				GameplayTests.PlayMission(() => TestPrefabs.Tap(attack.gameObject), MissionsTests.OneEnemy(MissionsTests.PvpBoss));
+				Assert.True(PrototypeGame.Mission.IsPVP);
+				TestGame.RunUntil(() => Env.tutorial.CurrentStepType == typeof(TutorialStep_PVP_WaitForMissionFinish), 30);
+
+				// The duel won, the menu comes back on the landing screen and the tutorial ends.
+				MissionsTests.ShootTheBoss(GameplayTests.Enemies[0]);
+				MissionsTests.ContinueFromDuelResult<ResultPVPDialog>("ButtonContinue", true);
+				Utils.LoadAndInstantiate(TestPrefabs.TutorialHUDPath);
+				TestPrefabs.Open<LandingScreen>(() => Utils.LoadAndInstantiate(TestPrefabs.MenuPath));
+				TestGame.RunUntil(() => Env.tutorial == null, 60);
+				Assert.False(Env.play.rules.gameState.TutorialData.InProgress());
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		/// <summary>
+		/// The game on the saved steps (the last is the one it goes on from).
+		/// </summary>
+		static void Saved(params Step[] steps)
+		{
+			TestGame.Boot();
+			foreach (Step step in steps)
+				PlayTutorial.SetStep(Env.play.rules, step);
+			Env.tutorial.Restart();
+		}
+
+		/// <summary>
+		/// The menu scene with its tutorial HUD, open on the screen that the step leads to.
+		/// </summary>
+		static ScreensManager Menu()
+		{
+			TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.TutorialHUDPath, TestPrefabs.TutorialHUD);
+			Utils.LoadAndInstantiate(TestPrefabs.TutorialHUDPath);
+			TestPrefabs.Open<BaseScreen>(() => Utils.LoadAndInstantiate(TestPrefabs.MenuPath));
+			return ScreensManager.Instance;
+		}
+
+		/// <summary>
+		/// Runs until the step runs and shows its message (the string's id; null: none), then the frames that the
+		/// tutorial's plates and buy buttons wait before they take a tap.
+		/// </summary>
+		static void WaitForStep(Type step, string messageId)
+		{
+			TestGame.RunUntil(() => Env.tutorial.CurrentStepType == step, 30);
+			for (int frame = 0; frame < 5; frame++)
+				EngineHost.RunFrame();
+			GUIMessage shown = Env.tutorial.hud.Message;
+			Assert.Equal(messageId == null ? null : Strings.GetString(messageId), shown.gameObject.activeSelf ? shown.Label.currentText : null);
+		}
+
+		/// <summary>
+		/// The button (a widget of it) blinks and the arrow points at it.
+		/// </summary>
+		static bool IsPointedAt(Component button)
+		{
+			return button.GetComponentInChildren<Zenmetor.UIAnimation.UIAnimationAlpha>() != null && TutorialArrow.Instance.gameObject.activeSelf;
 		}
 
 		#endregion
