@@ -550,7 +550,7 @@ namespace Game.Tests
 				Assert.False(State.Inventory.HasAnySupportDrone());
 
 				// Mission_3 from its node: its story, then its boss shot.
-				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TutorialTests.TutorialHUDPath, TutorialTests.TutorialHUD);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.TutorialHUDPath, TestPrefabs.TutorialHUD);
 				TestPrefabs.OpenMenu<LandingScreen>().BottomBoard.OnCampaignTapped();
 				TapNode<CampaignScreenSidePanelBriefing>(CampaignShown(), "Mission_3");
 				Cmd_finishMission.Response answer = PlayMission(ScreensManager.Instance.BottomBoard.OnPlayTapped,
@@ -571,7 +571,7 @@ namespace Game.Tests
 				AssertBackInMenu();
 
 				// Back in the menu (its scene with the tutorial HUD), the drone tutorial starts 2 s later.
-				Utils.LoadAndInstantiate(TutorialTests.TutorialHUDPath);
+				Utils.LoadAndInstantiate(TestPrefabs.TutorialHUDPath);
 				Utils.LoadAndInstantiate(TestPrefabs.MenuPath);
 				CampaignShown();
 				TestGame.RunUntil(() => TutorialProps.SupportDroneTutorialInProgress, 300);

@@ -15,21 +15,6 @@ namespace Game.Tests
 {
 	public class TutorialTests
 	{
-		public const string TutorialHUDPath = "Test/TutorialHUD";
-
-		/// <summary>
-		/// The menu scene's tutorial HUD: its message, elements, touch input and focus (the hands are their
-		/// animations' art, which isn't here). The steps find it in the scene; the arrow makes itself.
-		/// </summary>
-		public const string TutorialHUD =
-			"{'name':'TutorialHUD','components':[{'$type':'Zenmetor.ContractKiller3.TutorialHUD','Message':'#Message','Elements':'#Elements'," +
-			"'TouchInput':'#TouchInput','Focus':'#Focus'}],'children':[" +
-			"{'name':'Message','components':[{'$type':'Zenmetor.ContractKiller3.GUIMessage','Label':'#Message/Label'}]," +
-			"'children':[{'name':'Label','components':[{'$type':'UILabel'},{'$type':'LabelLocalization'}]}]}," +
-			"{'name':'Elements','components':[{'$type':'Zenmetor.ContractKiller3.TutorialElements'}]}," +
-			"{'name':'TouchInput','components':[{'$type':'Zenmetor.ContractKiller3.TutorialTouchInput'}]}," +
-			"{'name':'Focus','components':[{'$type':'Zenmetor.ContractKiller3.TutorialFocus'}]}]}";
-
 		#region Main tutorial
 
 		[Fact]
