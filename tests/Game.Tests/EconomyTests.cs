@@ -270,6 +270,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheAssaultRiflesUpgradesScreenOpensFromItsPlateWithItsPictureWhoseArrowShowsTheSelectedParameter()
+		{
+			TestPrefabs.BootWithoutTutorial(null);
+			try
+			{
+				// Mission_2's briefing shows the assault rifle that the player owns on its left plate, whose
+				// upgrade button opens its upgrades with the rifle's picture; the first damage upgrade is
+				// selected, and the damage arrow stands out from the fire rate's.
+				MissionsTests.MissionsDone("Mission_1");
+				MissionsTests.TakeTheAssaultRifle();
+				CampaignScreenSidePanelBriefing briefing = MissionsTests.TapNode<CampaignScreenSidePanelBriefing>(MissionsTests.OpenCampaign(), "Mission_2");
+				UpgradesScreen screen = TestPrefabs.Open<UpgradesScreen>(() => TestPrefabs.Tap(briefing.LeftWeaponParent.GetComponentInChildren<WeaponPlate>().transform.Find("UpgradeButton").gameObject));
+				TestGame.RunUntil(() => screen.GetPlateForUpgradeId("wu_assault_01_damage_1").Selected && screen.GetComponentInChildren<UpgradesIcon>() != null, 30);
+				Assert.Equal("Assault rifle", screen.Name.nonLocalizedText);
+				Transform arrows = screen.GetComponentInChildren<UpgradesIcon>().ArrowsPositions;
+				GameplayTests.RunFor(1f);
+				Assert.True(arrows.Find("damage").GetChild(0).localScale.x > arrows.Find("fire_rate").GetChild(0).localScale.x);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
 		public void BuyingABaseUpgradeRaisesTheBasesHealthAndPower()
 		{
 			TestGame.Boot();

@@ -55,7 +55,7 @@ namespace Game.Tests
 		/// <summary>
 		/// The missions are behind the player, and so is the support drone tutorial that follows the third.
 		/// </summary>
-		static void MissionsDone(params string[] missions)
+		internal static void MissionsDone(params string[] missions)
 		{
 			foreach (string done in missions)
 				State.PlayerData.CompletedMissions_02.Add(new CompletedMissionData(done));
@@ -283,7 +283,7 @@ namespace Game.Tests
 		/// The assault rifle besides the first sniper, added as the store adds it and equipped, as the
 		/// tutorial leaves the player.
 		/// </summary>
-		static void TakeTheAssaultRifle()
+		internal static void TakeTheAssaultRifle()
 		{
 			Env.store.AddStoreItemGeneric(Env.play.reference.Get<StoreItemRef>("si_w_assault_01"), false, false, EventSource.Store);
 			Rules.EquipWeapon("w_assault_01");
