@@ -362,6 +362,32 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AMissionsPossibleDropShowsFromItsBriefingAndItsButtonClosesIt()
+		{
+			BootForTheMenu();
+			try
+			{
+				// Mission_1's briefing's view-drop button lists its drop group's items (its "none" is no
+				// item), the rarer first: the grenade and the drone part (weight 1), then the medkit (2).
+				CampaignScreenSidePanelBriefing briefing = TapNode<CampaignScreenSidePanelBriefing>(OpenCampaign(), "Mission_1");
+				TestPrefabs.Tap(briefing.ViewDropButton);
+				DropDialog dialog = UnityEngine.Object.FindObjectOfType<DropDialog>();
+				Assert.Equal("Possible drop", dialog.Title.nonLocalizedText);
+				Assert.Equal("OK", dialog.ButtonLabel.nonLocalizedText);
+				Assert.Equal(new[] { "Frag grenade", "Scout drone part", "Medkit" }, dialog.Grid.GetComponentsInChildren<DropItemPlate>().Select(plate => plate.NameLabel.nonLocalizedText));
+
+				TestPrefabs.Tap(dialog.transform.Find("ButtonClaim").gameObject);
+				EngineHost.RunFrame();
+				Assert.Null(UnityEngine.Object.FindObjectOfType<DropDialog>());
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
 		public void AForfeitedMissionGivesTheLoseRewardWithoutDropOrCompletion()
 		{
 			Boot();
