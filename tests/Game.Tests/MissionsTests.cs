@@ -986,7 +986,7 @@ namespace Game.Tests
 		#region Endless mode
 
 		[Fact]
-		public void AnEndlessRunWithATicketIsChargedStartsAgainFromTheTicketsFloorAndScoresEachKillToTheRoomsLastByHeadshotAndCombo()
+		public void AnEndlessRunWithTheTicketBoughtOnItsPanelIsChargedStartsAgainFromTheTicketsFloorAndScoresEachKillToTheRoomsLastByHeadshotAndCombo()
 		{
 			BootForTheMenu();
 			try
@@ -1006,11 +1006,20 @@ namespace Game.Tests
 				long hc = State.Inventory.HardCurrency;
 				long sc = State.Inventory.SoftCurrency;
 
-				// The endless panel starts the run with the floor-5 ticket: the server charges it, and the
-				// run starts again from the ticket's floor with the score kept for it.
-				MissionDescriptor mission = Campaign("m_endless_1");
-				mission.ticket = Env.play.reference.Get<TicketRef>("endless_1_ticket_5");
-				GameplayTests.PlayMission(mission, nodes =>
+				// The endless node's panel, ready to play, offers its tickets at Play: the floor-5 one shows
+				// the score kept for it, and its buy button starts the run with it; the server charges it,
+				// and the run starts again from the ticket's floor with that score.
+				CampaignScreenSidePanelEndlessMode panel = TapNode<CampaignScreenSidePanelEndlessMode>(OpenCampaign(), "m_endless_1");
+				GameplayTests.PlayMission(() =>
+				{
+					ScreensManager.Instance.BottomBoard.OnPlayTapped();
+					BuyTicketPlate ticket = panel.ticketsGrid.GetComponentInChildren<BuyTicketPlate>();
+					Assert.Equal("Score 900", ticket.scoreLabel.nonLocalizedText);
+					Assert.Equal("10", ticket.buyButton.GetComponent<StoreBuyButton>().CurrencyAmountLabel.nonLocalizedText);
+					// The buy button takes taps from its next frame.
+					EngineHost.RunFrame();
+					TestPrefabs.Tap(ticket.buyButton);
+				}, nodes =>
 				{
 					foreach (float x in new[] { -2f, 2f, 0f })
 						GameplayTests.Spawn(nodes, "guard_assault_l1", GameplayTests.Node<EnemyFiringNode>(nodes, "Post" + x, new Vector3(x, 0, x == 0f ? 12 : 6)));
@@ -1047,7 +1056,7 @@ namespace Game.Tests
 				// The endless mission's node on the map opens its panel, which waits for the cooldown; its
 				// reset button ends the cooldown for its hc price, and the panel turns to the play.
 				hc = State.Inventory.HardCurrency;
-				CampaignScreenSidePanelEndlessMode panel = TapNode<CampaignScreenSidePanelEndlessMode>(OpenCampaign(), "m_endless_1");
+				panel = TapNode<CampaignScreenSidePanelEndlessMode>(OpenCampaign(), "m_endless_1");
 				Assert.Equal(CampaignScreenSidePanelEndlessMode.Type.WAIT_FOR_COOLDOWN, panel.type);
 				Assert.Equal("Your best score: 1,200", panel.hiScoreLabel.nonLocalizedText);
 				Assert.Equal("10", panel.unlockPrice.nonLocalizedText);
