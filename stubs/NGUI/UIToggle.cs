@@ -53,6 +53,18 @@ public class UIToggle : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// The click message (the engine's SendMessage("OnClick")): a tap switches the toggle when it is enabled and its
+	/// object active.
+	/// </summary>
+	void OnClick()
+	{
+		if (enabled && gameObject.activeInHierarchy)
+		{
+			value = !value;
+		}
+	}
+
 	void Awake()
 	{
 		_all.Add(this);

@@ -388,7 +388,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AForfeitedMissionGivesTheLoseRewardWithoutDropOrCompletion()
+		public void AMissionPausedWithTheBackKeyTakesTheMusicOffInThePauseDialogAndItsConfirmedForfeitGivesTheLoseRewardWithoutDropOrCompletion()
 		{
 			Boot();
 			try
@@ -396,7 +396,33 @@ namespace Game.Tests
 				long sc = State.Inventory.SoftCurrency;
 				int xp = Experience();
 
-				Cmd_finishMission.Response answer = PlayMission(Campaign("Mission_1"), Forfeit);
+				Cmd_finishMission.Response answer = PlayMission(Campaign("Mission_1"), guard =>
+				{
+					// The HUD scene's pause handler makes the pause dialog, hidden, beside the HUD's pause
+					// button; the back key opens it over the stopped mission, with the mission's objective.
+					GameObject hud = new GameObject("HUD");
+					hud.AddComponent<PauseHandler>();
+					new GameObject("ButtonPause").transform.parent = hud.transform;
+					EngineHost.RunFrame();
+					Assert.Null(UnityEngine.Object.FindObjectOfType<PauseDialog>());
+					Input.PressKey(KeyCode.Escape);
+					TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<PauseDialog>() != null, 5);
+					PauseDialog pause = UnityEngine.Object.FindObjectOfType<PauseDialog>();
+					Assert.Equal(0f, Time.timeScale);
+					Assert.Equal("Objective: kill all enemies", pause.ObjectiveLabel.nonLocalizedText);
+
+					// Its music toggle turns the music off, and the setting is kept.
+					Assert.True(pause.SettingsSelectors.Music.value);
+					TestPrefabs.Tap(pause.SettingsSelectors.Music.gameObject);
+					Assert.False(State.gameSettingsData.MusicEnabled);
+					Assert.Equal(0f, Zenmetor.SoundManager.SoundManager.Instance.VolumeMusic);
+
+					// Its forfeit asks first; the yes leaves the mission lost.
+					TestPrefabs.Tap(pause.ButtonExit);
+					StandardDialog confirm = UnityEngine.Object.FindObjectOfType<StandardDialog>();
+					Assert.Equal("Quit the mission?", confirm.Title.nonLocalizedText);
+					TestPrefabs.Tap(confirm.ButtonYes);
+				});
 
 				Assert.False(answer.win);
 				Assert.Equal("reward_m_lose", answer.rewardId);
