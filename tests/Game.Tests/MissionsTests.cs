@@ -283,7 +283,7 @@ namespace Game.Tests
 		/// The assault rifle besides the first sniper, added as the store adds it and equipped, as the
 		/// tutorial leaves the player.
 		/// </summary>
-		static void TakeTheAssaultRifle()
+		internal static void TakeTheAssaultRifle()
 		{
 			Env.store.AddStoreItemGeneric(Env.play.reference.Get<StoreItemRef>("si_w_assault_01"), false, false, EventSource.Store);
 			Rules.EquipWeapon("w_assault_01");
@@ -362,7 +362,33 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AForfeitedMissionGivesTheLoseRewardWithoutDropOrCompletion()
+		public void AMissionsPossibleDropShowsFromItsBriefingAndItsButtonClosesIt()
+		{
+			BootForTheMenu();
+			try
+			{
+				// Mission_1's briefing's view-drop button lists its drop group's items (its "none" is no
+				// item), the rarer first: the grenade and the drone part (weight 1), then the medkit (2).
+				CampaignScreenSidePanelBriefing briefing = TapNode<CampaignScreenSidePanelBriefing>(OpenCampaign(), "Mission_1");
+				TestPrefabs.Tap(briefing.ViewDropButton);
+				DropDialog dialog = UnityEngine.Object.FindObjectOfType<DropDialog>();
+				Assert.Equal("Possible drop", dialog.Title.nonLocalizedText);
+				Assert.Equal("OK", dialog.ButtonLabel.nonLocalizedText);
+				Assert.Equal(new[] { "Frag grenade", "Scout drone part", "Medkit" }, dialog.Grid.GetComponentsInChildren<DropItemPlate>().Select(plate => plate.NameLabel.nonLocalizedText));
+
+				TestPrefabs.Tap(dialog.transform.Find("ButtonClaim").gameObject);
+				EngineHost.RunFrame();
+				Assert.Null(UnityEngine.Object.FindObjectOfType<DropDialog>());
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void AMissionPausedWithTheBackKeyTakesTheMusicOffInThePauseDialogAndItsConfirmedForfeitGivesTheLoseRewardWithoutDropOrCompletion()
 		{
 			Boot();
 			try
@@ -370,7 +396,33 @@ namespace Game.Tests
 				long sc = State.Inventory.SoftCurrency;
 				int xp = Experience();
 
-				Cmd_finishMission.Response answer = PlayMission(Campaign("Mission_1"), Forfeit);
+				Cmd_finishMission.Response answer = PlayMission(Campaign("Mission_1"), guard =>
+				{
+					// The HUD scene's pause handler makes the pause dialog, hidden, beside the HUD's pause
+					// button; the back key opens it over the stopped mission, with the mission's objective.
+					GameObject hud = new GameObject("HUD");
+					hud.AddComponent<PauseHandler>();
+					new GameObject("ButtonPause").transform.parent = hud.transform;
+					EngineHost.RunFrame();
+					Assert.Null(UnityEngine.Object.FindObjectOfType<PauseDialog>());
+					Input.PressKey(KeyCode.Escape);
+					TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<PauseDialog>() != null, 5);
+					PauseDialog pause = UnityEngine.Object.FindObjectOfType<PauseDialog>();
+					Assert.Equal(0f, Time.timeScale);
+					Assert.Equal("Objective: kill all enemies", pause.ObjectiveLabel.nonLocalizedText);
+
+					// Its music toggle turns the music off, and the setting is kept.
+					Assert.True(pause.SettingsSelectors.Music.value);
+					TestPrefabs.Tap(pause.SettingsSelectors.Music.gameObject);
+					Assert.False(State.gameSettingsData.MusicEnabled);
+					Assert.Equal(0f, Zenmetor.SoundManager.SoundManager.Instance.VolumeMusic);
+
+					// Its forfeit asks first; the yes leaves the mission lost.
+					TestPrefabs.Tap(pause.ButtonExit);
+					StandardDialog confirm = UnityEngine.Object.FindObjectOfType<StandardDialog>();
+					Assert.Equal("Quit the mission?", confirm.Title.nonLocalizedText);
+					TestPrefabs.Tap(confirm.ButtonYes);
+				});
 
 				Assert.False(answer.win);
 				Assert.Equal("reward_m_lose", answer.rewardId);
@@ -1122,7 +1174,7 @@ namespace Game.Tests
 		#region Endless mode
 
 		[Fact]
-		public void AnEndlessRunWithATicketIsChargedStartsAgainFromTheTicketsFloorAndScoresEachKillToTheRoomsLastByHeadshotAndCombo()
+		public void AnEndlessRunWithTheTicketBoughtOnItsPanelIsChargedStartsAgainFromTheTicketsFloorAndScoresEachKillToTheRoomsLastByHeadshotAndCombo()
 		{
 			BootForTheMenu();
 			try
@@ -1142,11 +1194,20 @@ namespace Game.Tests
 				long hc = State.Inventory.HardCurrency;
 				long sc = State.Inventory.SoftCurrency;
 
-				// The endless panel starts the run with the floor-5 ticket: the server charges it, and the
-				// run starts again from the ticket's floor with the score kept for it.
-				MissionDescriptor mission = Campaign("m_endless_1");
-				mission.ticket = Env.play.reference.Get<TicketRef>("endless_1_ticket_5");
-				GameplayTests.PlayMission(mission, nodes =>
+				// The endless node's panel, ready to play, offers its tickets at Play: the floor-5 one shows
+				// the score kept for it, and its buy button starts the run with it; the server charges it,
+				// and the run starts again from the ticket's floor with that score.
+				CampaignScreenSidePanelEndlessMode panel = TapNode<CampaignScreenSidePanelEndlessMode>(OpenCampaign(), "m_endless_1");
+				GameplayTests.PlayMission(() =>
+				{
+					ScreensManager.Instance.BottomBoard.OnPlayTapped();
+					BuyTicketPlate ticket = panel.ticketsGrid.GetComponentInChildren<BuyTicketPlate>();
+					Assert.Equal("Score 900", ticket.scoreLabel.nonLocalizedText);
+					Assert.Equal("10", ticket.buyButton.GetComponent<StoreBuyButton>().CurrencyAmountLabel.nonLocalizedText);
+					// The buy button takes taps from its next frame.
+					EngineHost.RunFrame();
+					TestPrefabs.Tap(ticket.buyButton);
+				}, nodes =>
 				{
 					foreach (float x in new[] { -2f, 2f, 0f })
 						GameplayTests.Spawn(nodes, "guard_assault_l1", GameplayTests.Node<EnemyFiringNode>(nodes, "Post" + x, new Vector3(x, 0, x == 0f ? 12 : 6)));
@@ -1183,7 +1244,7 @@ namespace Game.Tests
 				// The endless mission's node on the map opens its panel, which waits for the cooldown; its
 				// reset button ends the cooldown for its hc price, and the panel turns to the play.
 				hc = State.Inventory.HardCurrency;
-				CampaignScreenSidePanelEndlessMode panel = TapNode<CampaignScreenSidePanelEndlessMode>(OpenCampaign(), "m_endless_1");
+				panel = TapNode<CampaignScreenSidePanelEndlessMode>(OpenCampaign(), "m_endless_1");
 				Assert.Equal(CampaignScreenSidePanelEndlessMode.Type.WAIT_FOR_COOLDOWN, panel.type);
 				Assert.Equal("Your best score: 1,200", panel.hiScoreLabel.nonLocalizedText);
 				Assert.Equal("10", panel.unlockPrice.nonLocalizedText);
