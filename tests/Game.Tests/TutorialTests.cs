@@ -255,8 +255,8 @@ namespace Game.Tests
 				WaitForStep(typeof(TutorialStep_BackFromWeaponUpgrade), "LID_TUT_BACK_TO_CAMPAIGN");
 				TestPrefabs.Open<PVECampaignScreen>(menu.TopBoard.OnBackTapped);
 				WaitForStep(typeof(TutorialStep_Mission_004), "LID_TUT_PLAY_MISSION");
-				// (The upgrades screen's icon of the assault rifle, GUI/Weapons/Assault01/Upgrades, doesn't ship yet: its loading throws.)
 				Assert.True(Env.play.rules.IsUpgradePurchaised(PlayRulesTutorial.GetAssaultWeaponId(Env.play.reference), PlayRulesTutorial.GetWeaponUpgrade(Env.play.reference)));
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
