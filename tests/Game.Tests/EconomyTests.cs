@@ -294,14 +294,14 @@ namespace Game.Tests
 				// The first mission's briefing on the map shows the equipped sniper, whose plate's upgrade
 				// button opens its upgrades: the first damage upgrade (to 120) is selected, for 200 sc.
 				CampaignScreenSidePanelBriefing briefing = MissionsTests.TapNode<CampaignScreenSidePanelBriefing>(MissionsTests.OpenCampaign(), "Mission_1");
-				UpgradesScreen screen = TestPrefabs.Open<UpgradesScreen>(briefing.LeftWeaponParent.GetComponentInChildren<WeaponPlate>().OnUpgrade);
+				UpgradesScreen screen = TestPrefabs.Open<UpgradesScreen>(() => TestPrefabs.Tap(briefing.LeftWeaponParent.GetComponentInChildren<WeaponPlate>().UpgradeButton));
 				TestGame.RunUntil(() => screen.GetPlateForUpgradeId("wu_sniper_01_damage_1").Selected, 5);
 				NextFrame();
 				Assert.Equal("Sniper rifle", screen.Name.nonLocalizedText);
 				Assert.Equal("120", screen.UpgradeInfoPlate.ValueLabel.nonLocalizedText);
 
 				// Its buy button buys it.
-				screen.UpgradeInfoPlate.BuyButtons.ButtonOffsetTop.GetComponentInChildren<StoreBuyButton>().OnButtonClicked();
+				TestPrefabs.Tap(screen.UpgradeInfoPlate.BuyButtons.ButtonOffsetTop.GetComponentInChildren<StoreBuyButton>().gameObject);
 				Assert.Equal(800, Inventory.SoftCurrency);
 				NextFrame();
 				Assert.True(Rules.IsUpgradePurchaised("w_sniper_01", "wu_sniper_01_damage_1"));
@@ -459,7 +459,7 @@ namespace Game.Tests
 				Assert.Equal("Level 3", slots[1].LockedDroneLevel.nonLocalizedText);
 
 				// The minigun's plate opens the drone weapon's screen: damage 4, a 5 s cooldown.
-				SupportDroneWeaponScreen weapon = TestPrefabs.Open<SupportDroneWeaponScreen>(slots[0].OnUpgrade);
+				SupportDroneWeaponScreen weapon = TestPrefabs.Open<SupportDroneWeaponScreen>(() => TestPrefabs.Tap(slots[0].WeaponBlock));
 				Assert.Equal("Drone minigun", weapon.ItemName.nonLocalizedText);
 				Assert.Equal("4", weapon.DamageLabel.nonLocalizedText);
 				Assert.Equal("5", weapon.CooldownLabel.nonLocalizedText);

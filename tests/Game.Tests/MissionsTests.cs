@@ -696,7 +696,7 @@ namespace Game.Tests
 				CampaignScreenSidePanelTimer timer = TapNode<CampaignScreenSidePanelTimer>(map, "Mission_4");
 				Assert.InRange(TimeSpan.Parse(timer.TimerLabel.nonLocalizedText).TotalSeconds, 1, 24);
 				long hc = State.Inventory.HardCurrency;
-				timer.BuyButtonPlace.GetComponentInChildren<StoreBuyButton>().OnButtonClicked();
+				TestPrefabs.Tap(timer.BuyButtonPlace.GetComponentInChildren<StoreBuyButton>().gameObject);
 				Assert.Equal(hc - 10, State.Inventory.HardCurrency);
 				MissionRef repeatable = Env.play.reference.Get<MissionRef>("Mission_4");
 				Assert.Equal(now, Env.play.GetTimeWhenMissionResets(repeatable));

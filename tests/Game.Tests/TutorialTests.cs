@@ -219,7 +219,9 @@ namespace Game.Tests
 				Assert.Contains(PlayRulesTutorial.GetAssaultWeaponId(Env.play.reference), Env.play.rules.gameState.Inventory.GetEquippedWeaponIds());
 				TestPrefabs.Open<PVECampaignScreen>(() => TestPrefabs.Tap(GameObject.Find("7. ButtonCampaign")));
 				WaitForStep(typeof(TutorialStep_Mission_002), "LID_TUT_PLAY_MISSION");
-				TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelBriefing>() != null, 60);
+				// The map takes taps once its blocker is off: the briefing is in place and the map has stopped.
+				PVECampaignScreen map = MissionsTests.CampaignShown();
+				TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelBriefing>() != null && !map.Blocker.activeSelf, 60);
 				GameplayTests.PlayMission(menu.BottomBoard.OnPlayTapped, nodes => { });
 				Assert.Equal("Mission_2", PrototypeGame.Mission.Ref.id);
 				TestGame.RunUntil(() => Env.tutorial.CurrentStepType == typeof(TutorialStep_ChangeCoverRight02), 30);

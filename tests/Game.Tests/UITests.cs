@@ -591,7 +591,7 @@ namespace Game.Tests
 				Assert.Empty(rules.gameState.PlayerData.PendingVIPEventRewards);
 
 				// Its view opens the VIP event screen on the event's goals.
-				VIPEventScreen screen = TestPrefabs.Open<VIPEventScreen>(newLevel.OnViewEventTapped);
+				VIPEventScreen screen = TestPrefabs.Open<VIPEventScreen>(() => TestPrefabs.Tap(newLevel.transform.Find("ViewEventButton").gameObject));
 				Assert.Equal("VIP event", screen.EventName.currentText);
 				Assert.Equal("210", screen.HCSpent.currentText);
 				Assert.Equal("190", screen.HCToNextReward.currentText);
