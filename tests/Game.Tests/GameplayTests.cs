@@ -131,10 +131,11 @@ namespace Game.Tests
 
 		/// <summary>
 		/// The player's finger: keeps the view (the protagonist's look, which the shots follow from the
-		/// camera) on the point and holds the trigger until done.
+		/// camera) on the point and holds the trigger until done, once a tap has zoomed the view in.
 		/// </summary>
 		internal static void FireAt(Func<Vector3> point, Func<bool> done, int maxFrames)
 		{
+			ZoomIn();
 			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, true);
 			for (int frame = 0; !done(); frame++)
 			{
@@ -145,6 +146,18 @@ namespace Game.Tests
 				EngineHost.RunFrame();
 			}
 			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, false);
+		}
+
+		/// <summary>
+		/// The fire button's tap that zooms the view in, when it isn't.
+		/// </summary>
+		internal static void ZoomIn()
+		{
+			if (GameplayController.PlayerController.PlayerCameraController.isZoomed)
+				return;
+			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, true);
+			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, false);
+			EngineHost.RunFrame();
 		}
 
 		/// <summary>
@@ -179,7 +192,7 @@ namespace Game.Tests
 		/// <summary>
 		/// A spawn of the room: the guards of the given types on the given nodes.
 		/// </summary>
-		internal static void Spawn(GameObject nodes, string unitType, params UnitNode[] at)
+		internal static SS.Action_Spawn Spawn(GameObject nodes, string unitType, params UnitNode[] at)
 		{
 			var spawn = new GameObject("Spawn").AddComponent<SS.Action_Spawn>();
 			spawn.transform.parent = nodes.transform;
@@ -188,6 +201,7 @@ namespace Game.Tests
 				spawn.enemyTypes.Add(unitType);
 				spawn.spawnNodes.Add(node);
 			}
+			return spawn;
 		}
 
 		internal static List<Unit> Enemies
@@ -373,12 +387,13 @@ namespace Game.Tests
 			Recorder recorder = null;
 			try
 			{
-				recorder = StartMission("Mission_2", NoNodes);
+				recorder = StartMission("Mission_6", NoNodes);
 				PlayerWeapon gun = PlayerGun;
 				// w_sniper_01: 48 rounds a minute, a clip of 5, 2.5 s to reload.
 				Assert.Equal(1.25f, gun.shotInterval, 3);
 				Assert.Equal(5, gun.ammo);
 
+				ZoomIn();
 				GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Fire, true);
 				RunFor(7f);
 				List<float> shots = recorder.ShotsOf(gun);
@@ -431,7 +446,7 @@ namespace Game.Tests
 			Recorder recorder = null;
 			try
 			{
-				recorder = StartMission("Mission_2", NoNodes);
+				recorder = StartMission("Mission_6", NoNodes);
 				// w_heavy_01 overheats after 6 s of shooting and cools down in 3 s.
 				PlayerWeapon gun = WeaponConfigurator.CreatePlayerWeaponInstance(new PlayerWeaponDescriptor("w_heavy_01", null),
 					GameplayController.PlayerController.Protagonist);
@@ -471,7 +486,7 @@ namespace Game.Tests
 				sniper.Buy(Env.play.reference.Get<WeaponUpgradeRef>("wu_sniper_01_damage_1"), Env.play.reference.Get<StoreItemRef>("si_wu_sniper_01_damage_1"),
 					CountableItemType.sc, 200, false, null);
 				EngineHost.RunFrame();
-				PlayMission(MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_2")), nodes =>
+				PlayMission(MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_6")), nodes =>
 					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 8))));
 				Unit guard = Enemies[0];
 				float damage = 0f;
@@ -527,7 +542,7 @@ namespace Game.Tests
 			try
 			{
 				EnemyFiringNode post = null, free = null, otherZone = null, otherFrontline = null, taken = null;
-				recorder = StartMission("Mission_2", nodes =>
+				recorder = StartMission("Mission_6", nodes =>
 				{
 					post = Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 20));
 					free = Node<EnemyFiringNode>(nodes, "Free", new Vector3(5, 0, 20));
@@ -576,7 +591,7 @@ namespace Game.Tests
 				Env.store.AddStoreItemGeneric(Env.play.reference.Get<StoreItemRef>("si_dw_minigun_01"), false, false, EventSource.Store);
 				Env.play.rules.EquipItem("dw_minigun_01", Env.play.rules.gameState.Inventory.GetSupportDroneWeapons()[0].Inventory_index);
 				recorder = new Recorder();
-				PlayMission(MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_2")), nodes =>
+				PlayMission(MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_6")), nodes =>
 					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 20))));
 				float activated = Time.time;
 				SupportDrone drone = Assert.Single(UnityEngine.Object.FindObjectsOfType<SupportDrone>());
@@ -656,7 +671,7 @@ namespace Game.Tests
 			try
 			{
 				EnemyDroneNode flyTo = null;
-				recorder = StartMission("Mission_2", nodes =>
+				recorder = StartMission("Mission_6", nodes =>
 				{
 					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 20)));
 					Spawn(nodes, "sentry_gun_l1", Node<EnemyFiringNode>(nodes, "Turret", new Vector3(-3, 0, 12)));
@@ -715,7 +730,7 @@ namespace Game.Tests
 			Recorder recorder = null;
 			try
 			{
-				recorder = StartMission("Mission_2", nodes =>
+				recorder = StartMission("Mission_6", nodes =>
 					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post1", new Vector3(-3, 0, 20)),
 						Node<EnemyFiringNode>(nodes, "Post2", new Vector3(3, 0, 20))));
 				Assert.IsType<ObjectiveKillAll>(GameplayController.ObjectiveController.Objective);

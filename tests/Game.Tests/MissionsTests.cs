@@ -447,7 +447,7 @@ namespace Game.Tests
 		/// <summary>
 		/// A door point of the room's node set, where the loader joins it to the room before or after it.
 		/// </summary>
-		static void ConnectionPoint(GameObject nodes, RoomConnectionPoint.PointType type, Vector3 position)
+		internal static void ConnectionPoint(GameObject nodes, RoomConnectionPoint.PointType type, Vector3 position)
 		{
 			var point = new GameObject(type.ToString());
 			point.transform.parent = nodes.transform;
@@ -456,17 +456,17 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The player's swipe forward, to the next node on the way out of the room. The moves between
+		/// The player's swipe (forward, left or right) to the next node that way. The moves between
 		/// nodes are the player's animations, and their animator controller is art that doesn't exist
 		/// here (the Animator stand-in runs no states), so the test plays their part: the exit from cover
 		/// raises its curve that starts the run, the root runs the path to the node, and the arrival
 		/// places the protagonist on it (at a door node, the door's curve starts its opening).
 		/// </summary>
-		static PlayerNode MoveForward()
+		internal static PlayerNode Move(MessageInput.Type direction)
 		{
 			PlayerUnit player = GameplayController.PlayerController.Protagonist;
-			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Forward, true);
-			GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Forward, false);
+			GameMessenger.Get<MessageInput>().Send(direction, true);
+			GameMessenger.Get<MessageInput>().Send(direction, false);
 			var node = (PlayerNode)player.travelingBehaviour.TargetNode;
 			Assert.NotSame(player.travelingBehaviour.CurrentNode, node);
 			Animator animator = player.animationBehaviour.animator;
@@ -553,14 +553,14 @@ namespace Game.Tests
 					GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Forward, true);
 					Assert.Same(player.travelingBehaviour.CurrentNode, player.travelingBehaviour.TargetNode);
 					ShootInTheHead(guard);
-					Assert.Equal(PlayerNode.NodeType.Finish, MoveForward().Type);
-					Assert.True(MoveForward().IsDoorNode);
+					Assert.Equal(PlayerNode.NodeType.Finish, Move(MessageInput.Type.Forward).Type);
+					Assert.True(Move(MessageInput.Type.Forward).IsDoorNode);
 					Assert.True(door.IsOpened);
 					Assert.True(yard.ExitDoorOpened);
 
 					// Through the door to the roof's start: the roof comes alive with its boss, and the
 					// door closes behind the player.
-					MoveForward();
+					Move(MessageInput.Type.Forward);
 					Assert.Same(roof, player.roomBehaviour.CurrentRoom);
 					Assert.True(roof.gameObject.activeSelf);
 					Assert.False(door.IsOpened);

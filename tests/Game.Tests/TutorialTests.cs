@@ -222,7 +222,7 @@ namespace Game.Tests
 				// The map takes taps once its blocker is off: the briefing is in place and the map has stopped.
 				PVECampaignScreen map = MissionsTests.CampaignShown();
 				TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelBriefing>() != null && !map.Blocker.activeSelf, 60);
-				GameplayTests.PlayMission(menu.BottomBoard.OnPlayTapped, nodes => { });
+				GameplayTests.PlayMission(menu.BottomBoard.OnPlayTapped, Mission2Rooms);
 				Assert.Equal("Mission_2", PrototypeGame.Mission.Ref.id);
 				TestGame.RunUntil(() => Env.tutorial.CurrentStepType == typeof(TutorialStep_ChangeCoverRight02), 30);
 				Assert.Equal(0, EngineHost.ExceptionCount);
@@ -396,6 +396,172 @@ namespace Game.Tests
 		static bool IsPointedAt(Component button)
 		{
 			return button.GetComponentInChildren<Zenmetor.UIAnimation.UIAnimationAlpha>() != null && TutorialArrow.Instance.gameObject.activeSelf;
+		}
+
+		#endregion
+
+		#region Main tutorial's missions
+
+		[Fact]
+		public void ANewGamesFirstMissionTeachesTheLookTheZoomTheShotAndTheCoverThroughThePlayersInput()
+		{
+			try
+			{
+				// Mission_1: two guards on posts ahead; the tutorial opens its briefing.
+				TestGame.Boot();
+				PlayTutorialMission(nodes =>
+				{
+					GameplayTests.Spawn(nodes, "guard_assault_l1", GameplayTests.Node<EnemyFiringNode>(nodes, "Post1", new Vector3(-1, 0, 8)),
+						GameplayTests.Node<EnemyFiringNode>(nodes, "Post2", new Vector3(1, 0, 8)));
+				});
+				Assert.Equal("Mission_1", PrototypeGame.Mission.Ref.id);
+
+				// The swipe turns the view, the fire button's first tap zooms it in, the next ones shoot.
+				PlayerUnit player = GameplayController.PlayerController.Protagonist;
+				WaitForStep(typeof(TutorialStep_ShowHands), "LID_TUT_LOOK_AROUND");
+				player.aimingBehaviour.lookOrientation = Quaternion.Euler(0, 10, 0) * player.aimingBehaviour.lookOrientation;
+				WaitForStep(typeof(TutorialStep_TapFireToZoom), "LID_TUT_TAP_FIRE_TO_ZOOM");
+				Press(TutorialElements.ItemType.ZoomButton, MessageInput.Type.Fire);
+				WaitForStep(typeof(TutorialStep_TapShootToKill), "LID_TUT_TAP_SHOOT_TO_KILL");
+				Assert.True(GameplayController.PlayerController.PlayerCameraController.isZoomed);
+				Unit first = GameplayTests.Enemies[0];
+				GameplayTests.Kill(first, () => GameplayTests.HeadOf(first));
+
+				// The cover button takes cover and zooms out; the last guard's death ends the mission.
+				WaitForStep(typeof(TutorialStep_TapCoverButton), "LID_TUT_TAP_COVER");
+				Press(TutorialElements.ItemType.CoverButton, MessageInput.Type.Crouch);
+				Assert.False(GameplayController.PlayerController.PlayerCameraController.isZoomed);
+				WaitForStep(typeof(TutorialStep_Mission_001_Finish), null);
+				Unit last = GameplayTests.Enemies.Single(enemy => enemy != first);
+				GameplayTests.Kill(last, () => GameplayTests.HeadOf(last));
+				ContinueFromResult();
+				TestGame.RunUntil(() => Env.tutorial.CurrentStepType == typeof(TutorialStep_After_Mission_001), 120);
+				Assert.Equal(Step.After_Mission_001, Env.play.rules.gameState.TutorialData.GetCurrentStep());
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				PrototypeGame.Mission = null;
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void TheSecondMissionsStepsLeadThroughItsCoversAndWavesIntoItsSecondRoom()
+		{
+			try
+			{
+				Saved(Step.After_Mission_001_WithAssault, Step.Mission_002);
+				PlayTutorialMission(Mission2Rooms);
+				Assert.Equal(new[] { "room_hall", "room_yard" }, Level.Instance.Rooms.Select(room => room.name));
+
+				// The cover on the right, the first wave, the cover ahead, the second wave (a guard 5 s into the room).
+				WaitForStep(typeof(TutorialStep_ChangeCoverRight02), "LID_TUT_CHANGE_COVER_RIGHT");
+				Assert.Equal("Right", MissionsTests.Move(MessageInput.Type.Right).name);
+				WaitForStep(typeof(TutorialStep_Mission02KillWave1), "LID_TUT_KILL_ALL");
+				KillAll();
+				WaitForStep(typeof(TutorialStep_ChangeCoverForward02), "LID_TUT_CHANGE_COVER_FORWARD");
+				Assert.Equal("Cover", MissionsTests.Move(MessageInput.Type.Forward).name);
+				WaitForStep(typeof(TutorialStep_Mission02KillWave2), "LID_TUT_KILL_ALL");
+				TestGame.RunUntil(() => GameplayTests.Enemies.Count > 0, 600);
+				KillAll();
+
+				// On to the finish and through the door into the yard, whose guard's death ends the mission.
+				WaitForStep(typeof(TutorialStep_ChangeCoverForward03), "LID_TUT_CHANGE_COVER_FORWARD");
+				Assert.Equal(PlayerNode.NodeType.Finish, MissionsTests.Move(MessageInput.Type.Forward).Type);
+				WaitForStep(typeof(TutorialStep_Mission02RoomChanged), "LID_TUT_GO_TO_NEXT_ROOM");
+				Assert.True(MissionsTests.Move(MessageInput.Type.Forward).IsDoorNode);
+				MissionsTests.Move(MessageInput.Type.Forward);
+				WaitForStep(typeof(TutorialStep_Mission_002_Finish), null);
+				Assert.Equal("room_yard", GameplayController.CurrentRoom.name);
+				KillAll();
+				ContinueFromResult();
+				TestGame.RunUntil(() => Env.tutorial.CurrentStepType == typeof(TutorialStep_After_Mission_002), 120);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				PrototypeGame.Mission = null;
+				TestGame.Quit();
+			}
+		}
+
+		/// <summary>
+		/// Mission_2's rooms: the hall (m02a) with a cover right of the start, one ahead of that and the finish ahead
+		/// of it before the exit, its first wave's guard and the second wave's 5 s later; the yard (m02b) with a guard.
+		/// </summary>
+		static void Mission2Rooms(GameObject nodes)
+		{
+			if (nodes.name == "m02a")
+			{
+				PlayerNode right = GameplayTests.Node<PlayerNode>(nodes, "Right", new Vector3(3, 0, 0));
+				PlayerNode cover = GameplayTests.Node<PlayerNode>(nodes, "Cover", new Vector3(3, 0, 5));
+				PlayerNode finish = GameplayTests.Node<PlayerNode>(nodes, "Finish", new Vector3(3, 0, 10));
+				finish.Type = PlayerNode.NodeType.Finish;
+				UnitNode.Connect(nodes.transform.Find("Start").GetComponent<PlayerNode>(), right);
+				UnitNode.Connect(right, cover);
+				UnitNode.Connect(cover, finish);
+				MissionsTests.ConnectionPoint(nodes, RoomConnectionPoint.PointType.Exit, new Vector3(3, 0, 12));
+				GameplayTests.Spawn(nodes, "guard_assault_l1", GameplayTests.Node<EnemyFiringNode>(nodes, "Post1", new Vector3(0, 0, 20)));
+				GameplayTests.Spawn(nodes, "guard_assault_l1", GameplayTests.Node<EnemyFiringNode>(nodes, "Post2", new Vector3(6, 0, 20))).delayAfterStart = 5f;
+			}
+			else
+			{
+				MissionsTests.ConnectionPoint(nodes, RoomConnectionPoint.PointType.Enter, new Vector3(0, 0, -2));
+				GameplayTests.Spawn(nodes, "guard_assault_l1", GameplayTests.Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 8)));
+			}
+		}
+
+		/// <summary>
+		/// Shoots the room's enemies in the head, one after another.
+		/// </summary>
+		static void KillAll()
+		{
+			foreach (Unit enemy in GameplayTests.Enemies.ToList())
+				GameplayTests.Kill(enemy, () => GameplayTests.HeadOf(enemy));
+		}
+
+		/// <summary>
+		/// The tutorial's mission from the menu: the step opens its briefing, whose Play starts it in rooms of the given
+		/// nodes, with the level HUD's tutorial HUD and the HUD's buttons that the steps point at.
+		/// </summary>
+		static void PlayTutorialMission(Action<GameObject> addNodes)
+		{
+			ScreensManager menu = Menu();
+			PVECampaignScreen map = MissionsTests.CampaignShown();
+			TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelBriefing>() != null && !map.Blocker.activeSelf, 60);
+			GameplayTests.PlayMission(menu.BottomBoard.OnPlayTapped, nodes =>
+			{
+				if (UnityEngine.Object.FindObjectOfType<TutorialHUD>() == null)
+				{
+					Utils.LoadAndInstantiate(TestPrefabs.TutorialHUDPath);
+					foreach (TutorialElements.ItemType button in new[] { TutorialElements.ItemType.ZoomButton, TutorialElements.ItemType.CoverButton,
+						TutorialElements.ItemType.RightButton, TutorialElements.ItemType.ForwardButton, TutorialElements.ItemType.KnifeButton,
+						TutorialElements.ItemType.RocketButton, TutorialElements.ItemType.BombButton })
+						new GameObject(button.ToString()).AddComponent<TutorialElement>().ItemType = button;
+				}
+				addNodes(nodes);
+			});
+		}
+
+		/// <summary>
+		/// The won mission's result dialog, once shown, and its continue, which leaves the level.
+		/// </summary>
+		static void ContinueFromResult()
+		{
+			TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<ResultPVEDialog>() != null, 600);
+			TestPrefabs.Tap(UnityEngine.Object.FindObjectOfType<ResultPVEDialog>().transform.Find("ButtonContinue").gameObject);
+		}
+
+		/// <summary>
+		/// The level HUD's button: its tap, which sends its input as the HUD does.
+		/// </summary>
+		static void Press(TutorialElements.ItemType button, MessageInput.Type input)
+		{
+			TestPrefabs.Tap(Env.tutorial.hud.Elements.GetFirst(button).gameObject);
+			GameMessenger.Get<MessageInput>().Send(input, true);
+			GameMessenger.Get<MessageInput>().Send(input, false);
+			EngineHost.RunFrame();
 		}
 
 		#endregion

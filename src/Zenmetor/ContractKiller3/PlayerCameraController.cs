@@ -5,7 +5,8 @@ namespace Zenmetor.ContractKiller3
 	/// <summary>
 	/// The player's cameras: the world camera and the first-person camera that sits in the hands
 	/// (which hang under HandsRoot). While control is off, the player's look does not move them (in
-	/// cutscenes and at the end of a mission).
+	/// cutscenes and at the end of a mission). The view zooms in to the weapon's field of view and
+	/// back out.
 	/// </summary>
 	public class PlayerCameraController : MonoBehaviour
 	{
@@ -17,6 +18,13 @@ namespace Zenmetor.ContractKiller3
 		public Transform HandsRoot;
 
 		public bool isControlled { get; private set; }
+
+		/// <summary>
+		/// True from the start of a zoom in until the zoom out.
+		/// </summary>
+		public bool isZoomed { get; private set; }
+
+		float _unzoomedFieldOfView;
 
 		void Awake()
 		{
@@ -34,6 +42,30 @@ namespace Zenmetor.ContractKiller3
 		public void SetControl(bool control)
 		{
 			isControlled = control;
+		}
+
+		/// <summary>
+		/// The hands play their zoom and the camera takes the field of view; the zoomed view is on
+		/// when the hands are done.
+		/// </summary>
+		public void ZoomIn(FirstPersonBehaviour hands, float fieldOfView)
+		{
+			isZoomed = true;
+			hands.ZoomIn(() => GameMessenger.Get<MessageViewChangeFinished>().Send(ViewType.FirstPersonZooming));
+			_unzoomedFieldOfView = Camera.fieldOfView;
+			Camera.fieldOfView = fieldOfView;
+			GameMessenger.Get<MessageViewChangeStarted>().Send(ViewType.FirstPersonZooming);
+		}
+
+		public void ZoomOut(FirstPersonBehaviour hands)
+		{
+			if (!isZoomed)
+				return;
+
+			isZoomed = false;
+			hands.ZoomOut(() => GameMessenger.Get<MessageViewChangeFinished>().Send(ViewType.FirstPerson));
+			Camera.fieldOfView = _unzoomedFieldOfView;
+			GameMessenger.Get<MessageViewChangeStarted>().Send(ViewType.FirstPerson);
 		}
 
 		GameObject NewChild(string childName)

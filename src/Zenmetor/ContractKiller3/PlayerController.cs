@@ -14,8 +14,9 @@ namespace Zenmetor.ContractKiller3
 	/// the nodes it can go to, its throwable weapons and the equipped support drone) and reports it
 	/// loaded; on level load it puts the protagonist on the first room's start node and sends the
 	/// drone with it. It turns the input into moves between nodes (forward, left, right along the
-	/// node's links), fire and reload, changes rooms as the protagonist enters them, reports the
-	/// protagonist's death, and at the end plays the mission's final sequences one after another.
+	/// node's links), the zoom (the fire button's first tap; cover and moves zoom out), fire and
+	/// reload, changes rooms as the protagonist enters them, reports the protagonist's death, and at
+	/// the end plays the mission's final sequences one after another.
 	/// </summary>
 	public class PlayerController : MonoBehaviour, Message.ISubscriber, MessageInput.ISubscriber,
 		LevelLoadedMessage.ISubscriber, MessageObjectiveResult.ISubscriber
@@ -175,6 +176,11 @@ namespace Zenmetor.ContractKiller3
 
 		#endregion
 
+		FirstPersonBehaviour Hands
+		{
+			get { return ((PlayerWeaponBehaviour)Protagonist.weaponBehaviour).firstPersonBehaviour; }
+		}
+
 		#region Public interface
 
 		/// <summary>
@@ -268,7 +274,11 @@ namespace Zenmetor.ContractKiller3
 			switch (inputType)
 			{
 				case MessageInput.Type.Fire:
-					SetFiring(pressed);
+					// The fire button zooms the view in first; zoomed, it shoots.
+					if (pressed && _currentWeapon != null && !PlayerCameraController.isZoomed)
+						PlayerCameraController.ZoomIn(Hands, _currentWeapon.zoomingFov);
+					else
+						SetFiring(pressed);
 					break;
 				case MessageInput.Type.Reload:
 					if (pressed && _currentWeapon != null)
@@ -276,7 +286,10 @@ namespace Zenmetor.ContractKiller3
 					break;
 				case MessageInput.Type.Crouch:
 					if (pressed)
+					{
+						PlayerCameraController.ZoomOut(Hands);
 						Protagonist.coveringBehaviour.SetExposed(!Protagonist.coveringBehaviour.isExposed);
+					}
 					break;
 				case MessageInput.Type.Forward:
 				case MessageInput.Type.Left:
@@ -367,6 +380,7 @@ namespace Zenmetor.ContractKiller3
 				return;
 
 			SetFiring(false);
+			PlayerCameraController.ZoomOut(Hands);
 			GameMessenger.Get<MessagePlayerMoveToNode>().Send(node);
 			GameMessenger.Get<MessagePlayerNodeChangeStarted>().Send(node);
 			Protagonist.travelingBehaviour.MoveToNode(node, Protagonist.runSpeed);

@@ -106,9 +106,17 @@ namespace Zenmetor.ContractKiller3
 			Vector3 aim = target != null ? target.aimPoint - _player.aimPoint : direction;
 			projectile.ReachedDestinationEvent += p => OnReached(p, target);
 			projectile.Throw(aim, target, ProjectileSpeed, PROJECTILE_LIFETIME);
+			OnThrown(projectile, new Ray(projectile.transform.position, aim));
 
 			if (onComplete != null)
 				onComplete();
+		}
+
+		/// <summary>
+		/// The projectile has left the hand on its flight.
+		/// </summary>
+		protected virtual void OnThrown(ThrowableObject projectile, Ray flight)
+		{
 		}
 
 		/// <summary>
@@ -250,6 +258,14 @@ namespace Zenmetor.ContractKiller3
 		public void Init(LawRocketWeaponRef weaponRef, Unit player, ThrowableWeaponSounds sounds)
 		{
 			base.Init(weaponRef, player, sounds);
+		}
+
+		/// <summary>
+		/// Like the enemies' rockets, it tells everyone it flies.
+		/// </summary>
+		protected override void OnThrown(ThrowableObject projectile, Ray flight)
+		{
+			GameMessenger.Get<MessageMissileStartedFlight>().Send(projectile, flight);
 		}
 
 		protected override void OnReached(ThrowableObject projectile, Unit target)

@@ -1,11 +1,15 @@
+using UnityEngine;
+
 namespace Zenmetor.ContractKiller3
 {
 	/// <summary>
-	/// Shows the swiping hands and completes when the player turns the camera.
+	/// Shows the swiping hands and completes when the player turns the camera (the protagonist's
+	/// look, which the HUD's swipe turns).
 	/// </summary>
 	public class TutorialStep_ShowHands : TutorialStep_InMission
-		, MessagePlayerControllCamera.ISubscriber
 	{
+		private Quaternion _look;
+
 		public TutorialStep_ShowHands()
 			: base("LID_TUT_LOOK_AROUND")
 		{
@@ -29,13 +33,17 @@ namespace Zenmetor.ContractKiller3
 
 		protected override void SubscribeToAction()
 		{
-			GameMessenger.Get<MessagePlayerControllCamera>().Subscribe(this);
+			_look = Look;
 		}
 
-		public void OnPlayerControllCamera(bool controlled)
+		protected override bool IsComplete()
 		{
-			if (controlled)
-				Done();
+			return base.IsComplete() || Look != _look;
+		}
+
+		private static Quaternion Look
+		{
+			get { return GameplayController.PlayerController.Protagonist.aimingBehaviour.lookOrientation; }
 		}
 	}
 }
