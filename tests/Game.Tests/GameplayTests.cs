@@ -419,6 +419,39 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheFireButtonsFirstTapZoomsTheViewInWithTheWeaponsZoomAccuracyAndTheCoverButtonZoomsItOut()
+		{
+			Recorder recorder = null;
+			try
+			{
+				recorder = StartMission("Mission_6", NoNodes);
+				PlayerWeapon gun = PlayerGun;
+				Camera camera = GameplayController.PlayerController.PlayerCameraController.Camera;
+				float fieldOfView = camera.fieldOfView;
+				Assert.Equal(0.5f, gun.Accuracy.dispersion);
+
+				// w_sniper_01 zooms to 20 degrees, where its shots have no dispersion; the tap fires none.
+				ZoomIn();
+				EngineHost.RunFrame();
+				Assert.True(gun.zoomMode);
+				Assert.Equal(20f, camera.fieldOfView);
+				Assert.Equal(0f, gun.Accuracy.dispersion);
+				Assert.Empty(recorder.shots);
+
+				GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Crouch, true);
+				GameMessenger.Get<MessageInput>().Send(MessageInput.Type.Crouch, false);
+				Assert.False(gun.zoomMode);
+				Assert.Equal(fieldOfView, camera.fieldOfView);
+				Assert.Equal(0.5f, gun.Accuracy.dispersion);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				EndMission(recorder);
+			}
+		}
+
+		[Fact]
 		public void AnEquippedWeaponOfATypeTheRoomDoesNotAllowStaysOutOfItSoThePlayerHasNoneToFire()
 		{
 			Recorder recorder = null;
@@ -758,7 +791,7 @@ namespace Game.Tests
 			}
 		}
 
-		static PlayerNode BombNode(GameObject nodes, string name, Vector3 position)
+		internal static PlayerNode BombNode(GameObject nodes, string name, Vector3 position)
 		{
 			PlayerNode node = Node<PlayerNode>(nodes, name, position);
 			node.Type = PlayerNode.NodeType.Objective;

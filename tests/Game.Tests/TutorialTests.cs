@@ -486,6 +486,125 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void TheFourthMissionsStepsTeachTheKnifeOnTwoGuardsAndThePlantedBombEndsIt()
+		{
+			try
+			{
+				// Mission_4 offers the knife, of which a new player has two; its hall has two guards and the bomb ahead.
+				Saved(Step.After_Mission_001_WithAssault, Step.Mission_004);
+				MissionsTests.MissionsDone("Mission_1", "Mission_2", "Mission_3");
+				long knives = Env.play.rules.gameState.Inventory.GetCountableItemCount("knife");
+				PlayerNode bombNode = null;
+				PlayTutorialMission(nodes =>
+				{
+					bombNode = GameplayTests.BombNode(nodes, "BombNode", new Vector3(0, 0, 5));
+					UnitNode.Connect(nodes.transform.Find("Start").GetComponent<PlayerNode>(), bombNode);
+					GameplayTests.Spawn(nodes, "guard_assault_l1", GameplayTests.Node<EnemyFiringNode>(nodes, "Post1", new Vector3(-2, 0, 10)),
+						GameplayTests.Node<EnemyFiringNode>(nodes, "Post2", new Vector3(2, 0, 10)));
+				});
+				Assert.Contains(CountableItemType.knife, GameplayController.CurrentRoom.GetAvailableConsumables());
+
+				// The knife button, then the knife thrown at a guard kills him, twice.
+				for (int kill = 0; kill < 2; kill++)
+				{
+					WaitForStep(kill == 0 ? typeof(TutorialStep_Mission_004_TapKnifeButton1) : typeof(TutorialStep_Mission_004_TapKnifeButton2), "LID_TUT_TAP_KNIFE");
+					Unit guard = GameplayTests.Enemies[0];
+					ThrowAt(TutorialElements.ItemType.KnifeButton, CountableItemType.knife, guard);
+					WaitForStep(kill == 0 ? typeof(TutorialStep_Mission_004_KillWithKnife1) : typeof(TutorialStep_Mission_004_KillWithKnife2), "LID_TUT_KILL_WITH_KNIFE");
+					TestGame.RunUntil(() => guard.destructible.isDestructed, 120);
+				}
+
+				// Forward to the bomb's node, whose mark the player taps: the bomb planted wins the mission.
+				WaitForStep(typeof(TutorialStep_Mission_004_ChangeCoverForward), "LID_TUT_CHANGE_COVER_FORWARD");
+				Assert.Same(bombNode, MissionsTests.Move(MessageInput.Type.Forward));
+				WaitForStep(typeof(TutorialStep_Mission_004_PlantBomb), "LID_TUT_PLANT_BOMB");
+				Vector3 onMark = Camera.main.WorldToScreenPoint(bombNode.GetComponentInChildren<Bomb>().transform.position);
+				GameMessenger.Get<MessageTouch>().Send(MessageTouch.Type.Clicked, new Vector2(onMark.x, onMark.y));
+				WaitForStep(typeof(TutorialStep_Mission_004_Finish), null);
+				ContinueFromResult();
+				TestGame.RunUntil(() => Env.tutorial.CurrentStepType == typeof(TutorialStep_Wait_For_Mission_005), 120);
+				Assert.Equal(knives, Env.play.rules.gameState.Inventory.GetCountableItemCount("knife"));
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				PrototypeGame.Mission = null;
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
+		public void TheFifthMissionsStepsWaitForItsSecondWaveAndTeachTheRocketBeforeItsBoss()
+		{
+			try
+			{
+				// Mission_5's yard offers the LAW rocket, which a new player has: a guard, then the second wave's 5 s in.
+				Saved(Step.After_Mission_001_WithAssault, Step.Mission_005);
+				MissionsTests.MissionsDone("Mission_1", "Mission_2", "Mission_3", "Mission_4");
+				Assert.Equal(1, Env.play.rules.gameState.Inventory.GetCountableItemCount("law_rocket"));
+				PlayTutorialMission(nodes =>
+				{
+					if (nodes.name == "m05a")
+					{
+						GameplayTests.Spawn(nodes, "guard_assault_l2", GameplayTests.Node<EnemyFiringNode>(nodes, "Post1", new Vector3(0, 0, 10)));
+						GameplayTests.Spawn(nodes, "guard_assault_l2", GameplayTests.Node<EnemyFiringNode>(nodes, "Post2", new Vector3(0, 0, 20))).delayAfterStart = 5f;
+						var finish = GameplayTests.Node<PlayerNode>(nodes, "Finish", new Vector3(0, 0, 8));
+						finish.Type = PlayerNode.NodeType.Finish;
+						UnitNode.Connect(nodes.transform.Find("Start").GetComponent<PlayerNode>(), finish);
+						MissionsTests.ConnectionPoint(nodes, RoomConnectionPoint.PointType.Exit, new Vector3(0, 0, 9));
+					}
+					else
+					{
+						MissionsTests.ConnectionPoint(nodes, RoomConnectionPoint.PointType.Enter, new Vector3(0, 0, -2));
+						GameplayTests.Spawn(nodes, "boss_assault_lvl5", GameplayTests.Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 8)));
+					}
+				});
+				Assert.Contains(CountableItemType.law_rocket, GameplayController.CurrentRoom.GetAvailableConsumables());
+
+				// The first wave fought alone, the next comes: the rocket button, and the rocket fired at it.
+				WaitForStep(typeof(TutorialStep_Mission_005_WaitForSecondWave), null);
+				KillAll();
+				TestGame.RunUntil(() => Env.tutorial.CurrentStepType == typeof(TutorialStep_Mission_005_ChooseRocket), 600);
+				WaitForStep(typeof(TutorialStep_Mission_005_ChooseRocket), "LID_TUT_CHOOSE_ROCKET");
+				Unit guard = GameplayTests.Enemies.Single();
+				ThrowAt(TutorialElements.ItemType.RocketButton, CountableItemType.law_rocket, guard);
+				WaitForStep(typeof(TutorialStep_Mission_005_Finish), null);
+				TestGame.RunUntil(() => guard.destructible.isDestructed, 120);
+
+				// Through the door to the roof, whose boss's death ends the mission.
+				MissionsTests.Move(MessageInput.Type.Forward);
+				MissionsTests.Move(MessageInput.Type.Forward);
+				MissionsTests.Move(MessageInput.Type.Forward);
+				MissionsTests.ShootTheBoss(GameplayTests.Enemies.Single());
+				ContinueFromResult();
+				// The boss's reward reaches level 2, whose dialog comes next.
+				TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpDialog>() != null, 5);
+				TestPrefabs.Tap(UnityEngine.Object.FindObjectOfType<LevelUpDialog>().transform.Find("ButtonContinue").gameObject);
+				TestGame.RunUntil(() => Env.tutorial.CurrentStepType == typeof(TutorialStep_Until_After_Mission_006), 120);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				PrototypeGame.Mission = null;
+				TestGame.Quit();
+			}
+		}
+
+		/// <summary>
+		/// The level HUD's throwable button: its tap takes the weapon in hand, and once it is ready the tap on the
+		/// enemy throws it at him.
+		/// </summary>
+		static void ThrowAt(TutorialElements.ItemType button, CountableItemType weapon, Unit target)
+		{
+			TestPrefabs.Tap(Env.tutorial.hud.Elements.GetFirst(button).gameObject);
+			var usable = GameplayController.PlayerController.GetComponent<PlayerUsableWeaponController>();
+			bool ready = false;
+			usable.StartUsing(weapon, () => ready = true);
+			TestGame.RunUntil(() => ready, 60);
+			usable.Throw(target.aimPoint - GameplayController.PlayerController.Protagonist.aimPoint, target, null);
+		}
+
 		/// <summary>
 		/// Mission_2's rooms: the hall (m02a) with a cover right of the start, one ahead of that and the finish ahead
 		/// of it before the exit, its first wave's guard and the second wave's 5 s later; the yard (m02b) with a guard.
