@@ -743,7 +743,7 @@ namespace Game.Tests
 			}
 		}
 
-		static PlayerNode BombNode(GameObject nodes, string name, Vector3 position)
+		internal static PlayerNode BombNode(GameObject nodes, string name, Vector3 position)
 		{
 			PlayerNode node = Node<PlayerNode>(nodes, name, position);
 			node.Type = PlayerNode.NodeType.Objective;

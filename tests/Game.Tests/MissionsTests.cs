@@ -362,6 +362,42 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AfterMissionFourIsWonFromItsNodeTheBossMissionsKeyNodeAppearsOnTheMapAndItsTapOpensItsBriefing()
+		{
+			BootForTheMenu();
+			try
+			{
+				// Mission_4 from its node, won by planting its bomb: the player reaches the bomb node and taps its mark.
+				MissionsDone("Mission_1", "Mission_2", "Mission_3");
+				TapNode<CampaignScreenSidePanelBriefing>(OpenCampaign(), "Mission_4");
+				PlayerNode bombNode = null;
+				Cmd_finishMission.Response answer = PlayMission(ScreensManager.Instance.BottomBoard.OnPlayTapped,
+					nodes => bombNode = GameplayTests.BombNode(nodes, "BombNode", new Vector3(0, 0, 8)), () =>
+					{
+						GameMessenger.Get<MessagePlayerNodeChangeFinished>().Send(bombNode);
+						Vector3 onMark = Camera.main.WorldToScreenPoint(bombNode.GetComponentInChildren<Bomb>(true).transform.position);
+						GameMessenger.Get<MessageTouch>().Send(MessageTouch.Type.Clicked, new Vector2(onMark.x, onMark.y));
+					});
+				Assert.True(answer.win);
+				TestPrefabs.Tap(ResultDialog().transform.Find("ButtonContinue").gameObject);
+				AssertBackInMenu();
+
+				// Back on the map, the boss mission's node appears with its key block, which plays and goes; then
+				// the map's blocker is off and the node opens its briefing.
+				Utils.LoadAndInstantiate(TestPrefabs.MenuPath);
+				PVECampaignScreen map = CampaignShown();
+				Assert.False(map.Blocker.activeSelf);
+				CampaignScreenSidePanelBriefing briefing = TapNode<CampaignScreenSidePanelBriefing>(map, "Mission_5");
+				Assert.Equal("The warlord", briefing.MissionDescriptionTitleRegular.nonLocalizedText);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
 		public void AMissionsPossibleDropShowsFromItsBriefingAndItsButtonClosesIt()
 		{
 			BootForTheMenu();
