@@ -638,7 +638,7 @@ namespace Game.Tests
 				Assert.False(State.Inventory.HasAnySupportDrone());
 
 				// Mission_3 from its node: its story, then its boss shot.
-				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.TutorialHUDPath, TestPrefabs.TutorialHUD);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
 				TestPrefabs.OpenMenu<LandingScreen>().BottomBoard.OnCampaignTapped();
 				TapNode<CampaignScreenSidePanelBriefing>(CampaignShown(), "Mission_3");
 				Cmd_finishMission.Response answer = PlayMission(ScreensManager.Instance.BottomBoard.OnPlayTapped,
@@ -658,8 +658,8 @@ namespace Game.Tests
 				TestPrefabs.Tap(ResultDialog().transform.Find("ButtonContinue").gameObject);
 				AssertBackInMenu();
 
-				// Back in the menu (its scene with the tutorial HUD), the drone tutorial starts 2 s later.
-				Utils.LoadAndInstantiate(TestPrefabs.TutorialHUDPath);
+				// Back in the menu, the drone tutorial starts 2 s later; each step shows its message on the tutorial HUD
+				// of the screen on show.
 				Utils.LoadAndInstantiate(TestPrefabs.MenuPath);
 				CampaignShown();
 				TestGame.RunUntil(() => TutorialProps.SupportDroneTutorialInProgress, 300);
@@ -673,29 +673,35 @@ namespace Game.Tests
 
 				// It brings the landing screen, where it points at the drone's panel.
 				LandingScreen landing = TestPrefabs.Open<LandingScreen>(() => { });
-				Assert.Equal("Check your support drone.", UnityEngine.Object.FindObjectOfType<TutorialHUD>().Message.Label.nonLocalizedText);
+				DroneTutorialShows("LID_SDT_CHECK_DRONE");
 				SupportDroneScreen drone = TestPrefabs.Open<SupportDroneScreen>(() => tap(landing.DroneAvailablePanel));
 
 				// On the drone screen, its Info: the help, closed by its OK.
 				EngineHost.RunFrame();
+				DroneTutorialShows("LID_SDT_TAP_INFO");
 				tap(drone.transform.Find("Info").gameObject);
 				tap(UnityEngine.Object.FindObjectOfType<SupportDroneHelpDialog>().transform.Find("OkButton").gameObject);
 				EngineHost.RunFrame();
+				DroneTutorialShows("LID_SDT_LETS_EQUIP");
 
 				// The minigun's empty slot opens the store on the miniguns: Equip, then Upgrade, the minigun's screen.
 				SupportDroneWeaponPlate slot = drone.SlotsContainer.GetComponentsInChildren<SupportDroneWeaponPlate>()[0];
 				StoreScreen store = TestPrefabs.Open<StoreScreen>(() => tap(slot.transform.Find("EmptyBlock/ButtonStore").gameObject));
 				Transform content = store.transform.Find("Contents/Weapon");
 				tap(content.Find("Equip").gameObject);
+				DroneTutorialShows("LID_SDT_LETS_UPGRADE");
 				SupportDroneWeaponScreen weapon = TestPrefabs.Open<SupportDroneWeaponScreen>(() => tap(content.Find("Upgrade").gameObject));
 
 				// Its first fuse cell opens the fuse screen: the spare miniguns' plate twice, then Fuse.
 				EngineHost.RunFrame();
+				DroneTutorialShows("LID_SDT_USE_EXTRA_GUNS");
 				FuseItemsScreen fuse = TestPrefabs.Open<FuseItemsScreen>(() => tap(weapon.GetComponentsInChildren<AddFuseItemButton>()[0].gameObject));
 				EngineHost.RunFrame();
 				tap(fuse.Plates[0].gameObject);
 				tap(fuse.Plates[0].gameObject);
+				DroneTutorialShows("LID_SDT_TAP_ON_FUSE");
 				weapon = TestPrefabs.Open<SupportDroneWeaponScreen>(() => tap(fuse.transform.Find("Bottom/Fuse").gameObject));
+				DroneTutorialShows("LID_SDT_TAP_ON_TC");
 
 				// The fuse, free, and once its animation is over the tutorial's end: the server's completion
 				// equips the minigun with the two spare ones fused into it.
@@ -712,6 +718,16 @@ namespace Game.Tests
 			{
 				TestGame.Quit();
 			}
+		}
+
+		/// <summary>
+		/// The support drone tutorial's message shows on the tutorial HUD of the screen on show.
+		/// </summary>
+		static void DroneTutorialShows(string messageId)
+		{
+			TutorialHUD hud = ScreensManager.Instance.GetCurrentScreen().TutorialHUD;
+			Assert.Same(hud, Env.supportDroneTutorial.hud);
+			Assert.Equal(Zenmetor.Localization.Strings.GetString(messageId), hud.Message.gameObject.activeSelf ? hud.Message.Label.nonLocalizedText : null);
 		}
 
 		[Fact]

@@ -343,7 +343,6 @@ namespace Game.Tests
 				// The duel won, the menu comes back on the landing screen and the tutorial ends.
 				MissionsTests.ShootTheBoss(GameplayTests.Enemies[0]);
 				MissionsTests.ContinueFromDuelResult<ResultPVPDialog>("ButtonContinue", true);
-				Utils.LoadAndInstantiate(TestPrefabs.TutorialHUDPath);
 				TestPrefabs.Open<LandingScreen>(() => Utils.LoadAndInstantiate(TestPrefabs.MenuPath));
 				TestGame.RunUntil(() => Env.tutorial == null, 60);
 				Assert.False(Env.play.rules.gameState.TutorialData.InProgress());
@@ -367,25 +366,25 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The menu scene with its tutorial HUD, open on the screen that the step leads to.
+		/// The menu scene, open on the screen that the step leads to.
 		/// </summary>
 		static ScreensManager Menu()
 		{
-			TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.TutorialHUDPath, TestPrefabs.TutorialHUD);
-			Utils.LoadAndInstantiate(TestPrefabs.TutorialHUDPath);
+			TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
 			TestPrefabs.Open<BaseScreen>(() => Utils.LoadAndInstantiate(TestPrefabs.MenuPath));
 			return ScreensManager.Instance;
 		}
 
 		/// <summary>
-		/// Runs until the step runs and shows its message (the string's id; null: none), then the frames that the
-		/// tutorial's plates and buy buttons wait before they take a tap.
+		/// Runs until the step runs and shows its message (the string's id; null: none) on the tutorial HUD of the
+		/// screen on show, then the frames that the tutorial's plates and buy buttons wait before they take a tap.
 		/// </summary>
 		static void WaitForStep(Type step, string messageId)
 		{
 			TestGame.RunUntil(() => Env.tutorial.CurrentStepType == step, 30);
 			for (int frame = 0; frame < 5; frame++)
 				EngineHost.RunFrame();
+			Assert.Same(ScreensManager.Instance.GetCurrentScreen().TutorialHUD, Env.tutorial.hud);
 			GUIMessage shown = Env.tutorial.hud.Message;
 			Assert.Equal(messageId == null ? null : Strings.GetString(messageId), shown.gameObject.activeSelf ? shown.Label.currentText : null);
 		}

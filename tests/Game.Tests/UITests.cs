@@ -45,8 +45,8 @@ namespace Game.Tests
 		public const string TutorialHUDPath = "Test/TutorialHUD";
 
 		/// <summary>
-		/// The menu's and the level HUD's scene object of the tutorial: its message, elements, touch input and focus
-		/// (the hands are left out: they play animation clips, which are art).
+		/// The level HUD's scene object of the tutorial: its message, elements, touch input and focus (the hands are
+		/// left out: they play animation clips, which are art).
 		/// </summary>
 		public const string TutorialHUD =
 			"{'name':'TutorialHUD','components':[{'$type':'Zenmetor.ContractKiller3.TutorialHUD','Message':'#Message','Elements':'#'," +
