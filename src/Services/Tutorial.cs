@@ -21,8 +21,8 @@ namespace Services
 		private TutorialSteps _steps;
 
 		/// <summary>
-		/// The HUD of the scene shown now (the menu's or the level's): each scene brings its own, so one
-		/// gone with its scene is looked for again.
+		/// The HUD of the screen or level shown now: a screen's comes with TutorialHUDStartedMessage when
+		/// the screen opens; the level's, which nothing starts, is looked for in its scene.
 		/// </summary>
 		public TutorialHUD hud
 		{
@@ -48,9 +48,6 @@ namespace Services
 
 			GameMessenger.Get<TutorialHUDStartedMessage>().Subscribe(this);
 			GameMessenger.Get<TutorialHUDDestroyedMessage>().Subscribe(this);
-
-			// A screen may have started its HUD before this service subscribed.
-			_thud = UnityEngine.Object.FindObjectOfType<TutorialHUD>();
 
 			StartSteps();
 		}
