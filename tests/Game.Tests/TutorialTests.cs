@@ -366,25 +366,26 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The menu scene, open on the screen that the step leads to.
+		/// The menu scene (and the level HUD's tutorial HUD for the missions), open on the screen that the step leads to.
 		/// </summary>
 		static ScreensManager Menu()
 		{
-			TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+			TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu, TestPrefabs.TutorialHUDPath, TestPrefabs.TutorialHUD);
 			TestPrefabs.Open<BaseScreen>(() => Utils.LoadAndInstantiate(TestPrefabs.MenuPath));
 			return ScreensManager.Instance;
 		}
 
 		/// <summary>
 		/// Runs until the step runs and shows its message (the string's id; null: none) on the tutorial HUD of the
-		/// screen on show, then the frames that the tutorial's plates and buy buttons wait before they take a tap.
+		/// screen on show (or the level's), then the frames that the tutorial's plates and buy buttons wait before they take a tap.
 		/// </summary>
 		static void WaitForStep(Type step, string messageId)
 		{
 			TestGame.RunUntil(() => Env.tutorial.CurrentStepType == step, 30);
 			for (int frame = 0; frame < 5; frame++)
 				EngineHost.RunFrame();
-			Assert.Same(ScreensManager.Instance.GetCurrentScreen().TutorialHUD, Env.tutorial.hud);
+			if (ScreensManager.Exists())
+				Assert.Same(ScreensManager.Instance.GetCurrentScreen().TutorialHUD, Env.tutorial.hud);
 			GUIMessage shown = Env.tutorial.hud.Message;
 			Assert.Equal(messageId == null ? null : Strings.GetString(messageId), shown.gameObject.activeSelf ? shown.Label.currentText : null);
 		}
