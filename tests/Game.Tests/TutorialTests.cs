@@ -219,10 +219,7 @@ namespace Game.Tests
 				Assert.Contains(PlayRulesTutorial.GetAssaultWeaponId(Env.play.reference), Env.play.rules.gameState.Inventory.GetEquippedWeaponIds());
 				TestPrefabs.Open<PVECampaignScreen>(() => TestPrefabs.Tap(GameObject.Find("7. ButtonCampaign")));
 				WaitForStep(typeof(TutorialStep_Mission_002), "LID_TUT_PLAY_MISSION");
-				// The map takes taps once its blocker is off: the briefing is in place and the map has stopped.
-				PVECampaignScreen map = MissionsTests.CampaignShown();
-				TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelBriefing>() != null && !map.Blocker.activeSelf, 60);
-				GameplayTests.PlayMission(menu.BottomBoard.OnPlayTapped, Mission2Rooms);
+				PlayFromBriefing(menu, Mission2Rooms);
 				Assert.Equal("Mission_2", PrototypeGame.Mission.Ref.id);
 				TestGame.RunUntil(() => Env.tutorial.CurrentStepType == typeof(TutorialStep_ChangeCoverRight02), 30);
 				Assert.Equal(0, EngineHost.ExceptionCount);
@@ -409,7 +406,7 @@ namespace Game.Tests
 			{
 				// Mission_1: two guards on posts ahead; the tutorial opens its briefing.
 				TestGame.Boot();
-				PlayTutorialMission(nodes =>
+				PlayFromBriefing(Menu(), nodes =>
 				{
 					GameplayTests.Spawn(nodes, "guard_assault_l1", GameplayTests.Node<EnemyFiringNode>(nodes, "Post1", new Vector3(-1, 0, 8)),
 						GameplayTests.Node<EnemyFiringNode>(nodes, "Post2", new Vector3(1, 0, 8)));
@@ -452,7 +449,7 @@ namespace Game.Tests
 			try
 			{
 				Saved(Step.After_Mission_001_WithAssault, Step.Mission_002);
-				PlayTutorialMission(Mission2Rooms);
+				PlayFromBriefing(Menu(), Mission2Rooms);
 				Assert.Equal(new[] { "room_hall", "room_yard" }, Level.Instance.Rooms.Select(room => room.name));
 
 				// The cover on the right, the first wave, the cover ahead, the second wave (a guard 5 s into the room).
@@ -496,7 +493,7 @@ namespace Game.Tests
 				MissionsTests.MissionsDone("Mission_1", "Mission_2", "Mission_3");
 				long knives = Env.play.rules.gameState.Inventory.GetCountableItemCount("knife");
 				PlayerNode bombNode = null;
-				PlayTutorialMission(nodes =>
+				PlayFromBriefing(Menu(), nodes =>
 				{
 					bombNode = GameplayTests.BombNode(nodes, "BombNode", new Vector3(0, 0, 5));
 					UnitNode.Connect(nodes.transform.Find("Start").GetComponent<PlayerNode>(), bombNode);
@@ -543,7 +540,7 @@ namespace Game.Tests
 				Saved(Step.After_Mission_001_WithAssault, Step.Mission_005);
 				MissionsTests.MissionsDone("Mission_1", "Mission_2", "Mission_3", "Mission_4");
 				Assert.Equal(1, Env.play.rules.gameState.Inventory.GetCountableItemCount("law_rocket"));
-				PlayTutorialMission(nodes =>
+				PlayFromBriefing(Menu(), nodes =>
 				{
 					if (nodes.name == "m05a")
 					{
@@ -641,12 +638,12 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The tutorial's mission from the menu: the step opens its briefing, whose Play starts it in rooms of the given
-		/// nodes, with the level HUD's tutorial HUD and the HUD's buttons that the steps point at.
+		/// The tutorial's mission from the menu: the step opens its briefing, whose Play (once the map's blocker is off:
+		/// the briefing in place and the map stopped) starts it in rooms of the given nodes, with the level HUD's tutorial
+		/// HUD and the HUD's buttons that the steps point at, each taking its tap.
 		/// </summary>
-		static void PlayTutorialMission(Action<GameObject> addNodes)
+		static void PlayFromBriefing(ScreensManager menu, Action<GameObject> addNodes)
 		{
-			ScreensManager menu = Menu();
 			PVECampaignScreen map = MissionsTests.CampaignShown();
 			TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<CampaignScreenSidePanelBriefing>() != null && !map.Blocker.activeSelf, 60);
 			GameplayTests.PlayMission(menu.BottomBoard.OnPlayTapped, nodes =>
@@ -657,7 +654,11 @@ namespace Game.Tests
 					foreach (TutorialElements.ItemType button in new[] { TutorialElements.ItemType.ZoomButton, TutorialElements.ItemType.CoverButton,
 						TutorialElements.ItemType.RightButton, TutorialElements.ItemType.ForwardButton, TutorialElements.ItemType.KnifeButton,
 						TutorialElements.ItemType.RocketButton, TutorialElements.ItemType.BombButton })
-						new GameObject(button.ToString()).AddComponent<TutorialElement>().ItemType = button;
+					{
+						GameObject hudButton = new GameObject(button.ToString());
+						hudButton.AddComponent<TutorialElement>().ItemType = button;
+						UIEventListener.Get(hudButton);
+					}
 				}
 				addNodes(nodes);
 			});
