@@ -230,7 +230,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The item's big plate on the equipment store, and a tap on its buy button (the sale's while on sale).</summary>
-		static BigItemPlate BuyOnBigPlate(EquipmentStoreScreen store, string storeItemId)
+		internal static BigItemPlate BuyOnBigPlate(EquipmentStoreScreen store, string storeItemId)
 		{
 			BigItemPlate plate = store.GetComponentsInChildren<BigItemPlate>().Single(p => p.Item.id == storeItemId);
 			TestPrefabs.Tap(plate.BuyButton.gameObject.activeSelf ? plate.BuyButton.gameObject : plate.BuyButtonSale.gameObject);
@@ -245,9 +245,7 @@ namespace Game.Tests
 				TestPrefabs.BootWithoutTutorial(null);
 				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
 				ScreensManager menu = TestPrefabs.OpenMenu<LandingScreen>();
-				CategoryPlate consumables = TestPrefabs.Open<StoreCategoriesScreen>(menu.BottomBoard.OnStoreTapped)
-					.GetComponentsInChildren<CategoryPlate>().Single(p => p.CategoryRefId == "consumables");
-				EquipmentStoreScreen store = TestPrefabs.Open<EquipmentStoreScreen>(() => TestPrefabs.Tap(consumables.gameObject));
+				EquipmentStoreScreen store = TestPrefabs.OpenEquipmentStore(menu);
 				Assert.Equal("Consumables", menu.TopBoard.Title.nonLocalizedText);
 
 				// The medkits' tab comes first; a medkit's hard currency price (2) goes before its soft one.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using Zenmetor.Actor;
@@ -188,6 +189,19 @@ namespace Game.Tests
 				spawn.enemyTypes.Add(unitType);
 				spawn.spawnNodes.Add(node);
 			}
+		}
+
+		/// <summary>
+		/// The level HUD's grenade button (the HUD is a scene): the sticky grenade taken in hand and, once it is ready,
+		/// thrown at the unit.
+		/// </summary>
+		internal static void ThrowStickyGrenadeAt(Unit target)
+		{
+			var usable = GameplayController.PlayerController.GetComponent<PlayerUsableWeaponController>();
+			bool ready = false;
+			usable.StartUsing(CountableItemType.sticky_grenade, () => ready = true);
+			TestGame.RunUntil(() => ready, 30);
+			usable.Throw(Camera.main.transform.forward, target, null);
 		}
 
 		internal static List<Unit> Enemies
@@ -513,6 +527,46 @@ namespace Game.Tests
 			finally
 			{
 				TestGame.Quit();
+			}
+		}
+
+		#endregion
+
+		#region Consumables
+
+		[Fact]
+		public void AStickyGrenadeBoughtInTheStoreAndThrownInARoomThatOffersItKillsTheGuardItSticksToAndOneInItsRadius()
+		{
+			Recorder recorder = null;
+			try
+			{
+				// Two for 200 sc, on the equipment store's grenades tab.
+				TestPrefabs.BootWithoutTutorial(null);
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+				EquipmentStoreScreen store = TestPrefabs.OpenEquipmentStore(TestPrefabs.OpenMenu<LandingScreen>());
+				TestPrefabs.Tap(store.CategoriesControl.Items.Single(t => t.name == "grenades").gameObject);
+				EngineHost.RunFrame();
+				var inventory = Env.play.rules.gameState.Inventory;
+				long grenades = inventory.GetCountableItemCount("sticky_grenade");
+				EconomyTests.BuyOnBigPlate(store, "si_sticky_grenade");
+				Assert.Equal(800, inventory.SoftCurrency);
+				Assert.Equal(grenades + 2, inventory.GetCountableItemCount("sticky_grenade"));
+
+				// Mission_7's hall offers it; the guard 3 m beside the one it sticks to is within its 5 m blast.
+				recorder = new Recorder();
+				PlayMission(MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_7")), nodes =>
+					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post1", new Vector3(0, 0, 10)),
+						Node<EnemyFiringNode>(nodes, "Post2", new Vector3(3, 0, 10))));
+				Unit target = Enemies[0], beside = Enemies[1];
+				ThrowStickyGrenadeAt(target);
+				Assert.Equal(grenades + 1, inventory.GetCountableItemCount("sticky_grenade"));
+				TestGame.RunUntil(() => recorder.died.Count == 2, 300);
+				Assert.Equal(new[] { target, beside }, recorder.died);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				EndMission(recorder);
 			}
 		}
 

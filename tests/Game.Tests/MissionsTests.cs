@@ -301,7 +301,7 @@ namespace Game.Tests
 				long sc = State.Inventory.SoftCurrency;
 				int xp = Experience();
 				int energy = State.PlayerData.EnergyBars;
-				Dictionary<string, long> before = Counts(new[] { "si_medkit", "si_frag_grenade", "si_part_drone_01" });
+				Dictionary<string, long> before = Counts(new[] { "si_medkit", "si_sticky_grenade", "si_part_drone_01" });
 
 				// The map, opened from the bottom board, shows the first mission and the endless one; the
 				// first one's node opens its briefing, with the win's 40 xp and 150 sc, and the briefing's
@@ -374,7 +374,7 @@ namespace Game.Tests
 				DropDialog dialog = UnityEngine.Object.FindObjectOfType<DropDialog>();
 				Assert.Equal("Possible drop", dialog.Title.nonLocalizedText);
 				Assert.Equal("OK", dialog.ButtonLabel.nonLocalizedText);
-				Assert.Equal(new[] { "Frag grenade", "Scout drone part", "Medkit" }, dialog.Grid.GetComponentsInChildren<DropItemPlate>().Select(plate => plate.NameLabel.nonLocalizedText));
+				Assert.Equal(new[] { "Sticky grenade", "Scout drone part", "Medkit" }, dialog.Grid.GetComponentsInChildren<DropItemPlate>().Select(plate => plate.NameLabel.nonLocalizedText));
 
 				TestPrefabs.Tap(dialog.transform.Find("ButtonClaim").gameObject);
 				EngineHost.RunFrame();

@@ -125,6 +125,16 @@ namespace Game.Tests
 			return Open<StoreScreen>(() => Tap(plate.gameObject));
 		}
 
+		/// <summary>
+		/// The equipment store, as the player opens it: the bottom board's store button, then the consumables' plate.
+		/// </summary>
+		public static EquipmentStoreScreen OpenEquipmentStore(ScreensManager menu)
+		{
+			CategoryPlate consumables = Open<StoreCategoriesScreen>(menu.BottomBoard.OnStoreTapped).GetComponentsInChildren<CategoryPlate>()
+				.Single(p => p.CategoryRefId == "consumables");
+			return Open<EquipmentStoreScreen>(() => Tap(consumables.gameObject));
+		}
+
 		static void Copy(string from, string to)
 		{
 			Directory.CreateDirectory(to);
