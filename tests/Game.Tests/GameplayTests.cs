@@ -570,6 +570,46 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void TheMedkitButtonHealsByTheMedkitsHealthAndTheMissionsBonusThenWaitsItsCooldownAndWithNoneLeftDoesNothing()
+		{
+			try
+			{
+				// A medkit bonus of a half on the player's side of the mission, as a perk gives it.
+				TestGame.Boot();
+				MissionDescriptor mission = MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>("Mission_2"));
+				mission.playerEffects.Add(new GameplayEffect(new GameplayEffectRef { type = GameplayEffectType.BetterMedkit, valuesByLevel = new List<float> { 0.5f } }, 1));
+				PlayMission(mission, NoNodes);
+				PlayerController controller = GameplayController.PlayerController;
+				var health = controller.Protagonist.destructible;
+				var inventory = Env.play.rules.gameState.Inventory;
+				long medkits = inventory.GetCountableItemCount("medkit");
+
+				// medkit: 50 health, and half as much again; the next one 5 s later.
+				health.ReceiveUnavoidableDamage(health.hp - 10f);
+				controller.UseMedkit();
+				Assert.Equal(85f, health.hp);
+				health.ReceiveUnavoidableDamage(80f);
+				controller.UseMedkit();
+				Assert.Equal(5f, health.hp);
+				Assert.Equal(medkits - 1, inventory.GetCountableItemCount("medkit"));
+				RunFor(5f);
+				controller.UseMedkit();
+				Assert.Equal(80f, health.hp);
+
+				// With none left, it does nothing.
+				inventory.ConsumeItem("medkit", medkits - 2);
+				RunFor(5f);
+				controller.UseMedkit();
+				Assert.Equal(80f, health.hp);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				EndMission(null);
+			}
+		}
+
 		#endregion
 
 		#region Enemy AI

@@ -248,11 +248,13 @@ namespace Zenmetor.ContractKiller3
 				_missionTimer.Deactivate();
 			}
 			
+            GameObject go = LoadPlayerController();
+			_playerController = go.transform.GetComponent<PlayerController>();
+
+			// Started once the player controller hears the medkit bonus, and before the player spawns.
 			_gameplayEffectsController = new GameplayEffectsController();
             _gameplayEffectsController.Start();
 
-            GameObject go = LoadPlayerController();
-			_playerController = go.transform.GetComponent<PlayerController>();
             // Later steps read the protagonist, so this waits until the player is fully loaded.
             while (!_playerController.Loaded)
                 yield return null;

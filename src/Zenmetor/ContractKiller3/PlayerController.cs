@@ -14,11 +14,12 @@ namespace Zenmetor.ContractKiller3
 	/// the nodes it can go to, its throwable weapons and the equipped support drone) and reports it
 	/// loaded; on level load it puts the protagonist on the first room's start node and sends the
 	/// drone with it. It turns the input into moves between nodes (forward, left, right along the
-	/// node's links), fire and reload, changes rooms as the protagonist enters them, reports the
-	/// protagonist's death, and at the end plays the mission's final sequences one after another.
+	/// node's links), fire and reload, and the HUD's medkit button into a medkit used, changes rooms
+	/// as the protagonist enters them, reports the protagonist's death, and at the end plays the
+	/// mission's final sequences one after another.
 	/// </summary>
 	public class PlayerController : MonoBehaviour, Message.ISubscriber, MessageInput.ISubscriber,
-		LevelLoadedMessage.ISubscriber, MessageObjectiveResult.ISubscriber
+		LevelLoadedMessage.ISubscriber, MessageObjectiveResult.ISubscriber, MessageMedkitBonusEffect.ISubscriber
 	{
 		const string PROTAGONIST_NAME = "Protagonist";
 
@@ -28,6 +29,9 @@ namespace Zenmetor.ContractKiller3
 		bool _fireHeld;
 		float _nextShotTime;
 		bool _finalSequenceStarted;
+		readonly PlayerSounds _sounds = new PlayerSounds();
+		float _medkitBonus;
+		float _medkitReadyTime;
 
 		public PlayerUnit Protagonist { get; private set; }
 
@@ -63,6 +67,8 @@ namespace Zenmetor.ContractKiller3
 			GameMessenger.Get<MessageInput>().Subscribe(this);
 			GameMessenger.Get<LevelLoadedMessage>().Subscribe(this);
 			GameMessenger.Get<MessageObjectiveResult>().Subscribe(this);
+			GameMessenger.Get<MessageMedkitBonusEffect>().Subscribe(this);
+			_sounds.Init();
 		}
 
 		void Start()
@@ -73,6 +79,7 @@ namespace Zenmetor.ContractKiller3
 		void OnDestroy()
 		{
 			GameMessenger.UnsubscribeFromAll(this);
+			_sounds.Release();
 			if (Protagonist != null)
 			{
 				Protagonist.destructedEvent -= OnProtagonistDestructed;
@@ -227,6 +234,24 @@ namespace Zenmetor.ContractKiller3
 		}
 
 		/// <summary>
+		/// The HUD's medkit button: a medkit heals the protagonist by its health and the mission's bonus,
+		/// and the next one waits its cooldown. With none left, or while it cools down, nothing happens.
+		/// </summary>
+		public void UseMedkit()
+		{
+			string medkitId = CountableItem.id(CountableItemType.medkit);
+			if (Time.time < _medkitReadyTime || Env.play.rules.gameState.Inventory.GetCountableItemCount(medkitId) == 0)
+				return;
+
+			var medkit = Env.play.reference.Get<MedkitRef>(medkitId);
+			Protagonist.destructible.Heal(medkit.health * (1 + _medkitBonus));
+			GameMessenger.Get<MessageUnitHealthChanged>().Send(Protagonist);
+			_sounds.Play(PlayerSounds.Sound.UseMedkit);
+			GameplayController.ConsumeItem(medkitId);
+			_medkitReadyTime = Time.time + medkit.cooldown;
+		}
+
+		/// <summary>
 		/// Shows or hides the protagonist's own body (it is hidden in the first-person view).
 		/// </summary>
 		public void SetPlayerModelVisibility(bool visible)
@@ -285,6 +310,14 @@ namespace Zenmetor.ContractKiller3
 						MoveTo(FindLinkedNode(inputType));
 					break;
 			}
+		}
+
+		/// <summary>
+		/// The mission's medkit bonus, a share of the medkit's health added to it.
+		/// </summary>
+		public void OnMedkitBonusEffect(float value)
+		{
+			_medkitBonus = value;
 		}
 
 		public void OnObjectiveResult(ObjectiveResult result)
