@@ -403,69 +403,87 @@ namespace Game.Tests
 		#region Contextual tutorial
 
 		[Fact]
-		public void TheMedkitHintGivesOneFreeMedkitAndTakesItBackUnusedAtFinishMission()
+		public void InAMissionAtLowHealthUnderFireTheMedkitHintsFreeMedkitUsedThroughTheMedkitButtonHealsThePlayerAndIsDoneForGood()
 		{
 			try
 			{
 				TestPrefabs.BootWithoutTutorial(null);
 				var inventory = Env.play.rules.gameState.Inventory;
 				long medkits = inventory.GetCountableItemCount("medkit");
+				GUIMessage message = PlayWithTheTutorialHUD("Mission_2", 2);
+				PlayerUnit player = GameplayController.PlayerController.Protagonist;
 
-				Env.contextualTutorial.StartMission();
-				LowOnHealth();
-				Assert.Equal(medkits + 1, inventory.GetCountableItemCount("medkit"));
+				// The guards, alerted, shoot the player below 30% of its health: the hint hands out a medkit.
+				GameplayTests.Enemies[0].destructible.ReceiveDamage(null, new Zenmetor.Destructible.DamageDescription(1f), null);
+				TestGame.RunUntil(() => Env.contextualTutorial.GetActiveTutorial() != null, 6000);
 				Assert.IsType<ContextualTutorialStep_Medkit>(Env.contextualTutorial.GetActiveTutorial());
+				float health = player.destructible.hp;
+				Assert.InRange(health, 1f, player.destructible.maxHP * 0.3f);
+				Assert.Equal(medkits + 1, inventory.GetCountableItemCount("medkit"));
+				Assert.Equal(Strings.GetString("LID_CT_USE_MEDKIT"), message.gameObject.activeSelf ? message.Label.currentText : null);
 
-				Env.contextualTutorial.FinishMission();
+				// The medkit button uses it: 50 health back, and the hint is gone for good.
+				GameplayController.PlayerController.UseMedkit();
+				Assert.Equal(health + 50f, player.destructible.hp);
 				Assert.Equal(medkits, inventory.GetCountableItemCount("medkit"));
 				Assert.Null(Env.contextualTutorial.GetActiveTutorial());
+				Assert.False(message.gameObject.activeSelf);
+				Assert.True(new ContextualTutorialStep_Medkit().WasShown);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
+				PrototypeGame.Mission = null;
 				TestGame.Quit();
 			}
 		}
 
 		[Fact]
-		public void AMedkitHintUsedIsDoneForGoodAndKeepsNothingBack()
+		public void InAMissionTheGrenadeHintShowsInARoomOfThreeEnemiesThatOffersTheStickyGrenadeAndIsDoneOnceItsGrenadeIsThrown()
 		{
 			try
 			{
 				TestPrefabs.BootWithoutTutorial(null);
 				var inventory = Env.play.rules.gameState.Inventory;
-				long medkits = inventory.GetCountableItemCount("medkit");
+				long grenades = inventory.GetCountableItemCount("sticky_grenade");
+				GUIMessage message = PlayWithTheTutorialHUD("Mission_7", 3);
 
-				Env.contextualTutorial.StartMission();
-				PlayerUnit player = LowOnHealth();
-				GameplayController.ConsumeItem("medkit");
-				Assert.Null(Env.contextualTutorial.GetActiveTutorial());
-				Env.contextualTutorial.FinishMission();
-				Assert.Equal(medkits, inventory.GetCountableItemCount("medkit"));
+				TestGame.RunUntil(() => Env.contextualTutorial.GetActiveTutorial() != null, 60);
+				Assert.IsType<ContextualTutorialStep_Grenade>(Env.contextualTutorial.GetActiveTutorial());
+				Assert.Equal(grenades + 1, inventory.GetCountableItemCount("sticky_grenade"));
+				Assert.Equal(Strings.GetString("LID_CT_USE_GRENADE"), message.gameObject.activeSelf ? message.Label.currentText : null);
 
-				// The next mission doesn't show it again, even at low health.
-				Env.contextualTutorial.StartMission();
-				GameMessenger.Get<MessageUnitHealthChanged>().Send(player);
+				// The grenade button throws it.
+				GameplayTests.ThrowStickyGrenadeAt(GameplayTests.Enemies[0]);
+				Assert.Equal(grenades, inventory.GetCountableItemCount("sticky_grenade"));
 				Assert.Null(Env.contextualTutorial.GetActiveTutorial());
-				Assert.Equal(medkits, inventory.GetCountableItemCount("medkit"));
+				Assert.False(message.gameObject.activeSelf);
+				Assert.True(new ContextualTutorialStep_Grenade().WasShown);
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
+				PrototypeGame.Mission = null;
 				TestGame.Quit();
 			}
 		}
 
 		/// <summary>
-		/// The player's unit at a fifth of its health, as the effects controller reports it.
+		/// The mission, with the given number of guards 8 m ahead and as many free posts behind them (a guard at war
+		/// goes to another post before it shoots; the level 2 guard always fights as a normal one, whose shooting sessions
+		/// the level 1's other behaviour lacks), and the level HUD's tutorial HUD, whose message the hints show.
 		/// </summary>
-		static PlayerUnit LowOnHealth()
+		static GUIMessage PlayWithTheTutorialHUD(string missionId, int guards)
 		{
-			GameObject go = new GameObject("Player");
-			var destructible = go.AddComponent<Zenmetor.Destructible.Destructible>();
-			PlayerUnit player = go.AddComponent<PlayerUnit>();
-			destructible.ReceiveUnavoidableDamage(destructible.maxHP * 0.8f);
-			GameMessenger.Get<MessageUnitHealthChanged>().Send(player);
-			return player;
+			GameplayTests.PlayMission(MissionDescriptor.CreatePVE(Env.play.reference.Get<MissionRef>(missionId)), nodes =>
+			{
+				GameplayTests.Spawn(nodes, "guard_assault_l2", Enumerable.Range(0, guards)
+					.Select(i => GameplayTests.Node<EnemyFiringNode>(nodes, "Post" + i, new Vector3(3 * i, 0, 8))).ToArray());
+				for (int i = 0; i < guards; i++)
+					GameplayTests.Node<EnemyFiringNode>(nodes, "Free" + i, new Vector3(3 * i, 0, 12));
+			});
+			TestPrefabs.Use(TestPrefabs.TutorialHUDPath, TestPrefabs.TutorialHUD);
+			return Utils.LoadAndInstantiate(TestPrefabs.TutorialHUDPath).GetComponent<TutorialHUD>().Message;
 		}
 
 		#endregion

@@ -6,7 +6,8 @@ namespace Zenmetor.GameplayUtils
 {
 	/// <summary>
 	/// Shown when the player first enters a room with MIN_ENEMIES or more enemies where sticky
-	/// grenades can be used: throw one.
+	/// grenades can be used: throw one. The room the mission starts in, entered before the hint
+	/// begins, counts as entered when it begins.
 	/// </summary>
 	public class ContextualTutorialStep_Grenade : ContextualTutorialStep, MessagePlayerChangedRoom.ISubscriber
 	{
@@ -27,6 +28,7 @@ namespace Zenmetor.GameplayUtils
 		protected override void SubscribeToSituation()
 		{
 			GameMessenger.Get<MessagePlayerChangedRoom>().Subscribe(this);
+			OnPlayerChangedRoom(GameplayController.CurrentRoom);
 		}
 	}
 }
