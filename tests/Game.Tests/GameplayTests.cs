@@ -206,14 +206,14 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The level HUD's grenade button (the HUD is a scene): the sticky grenade taken in hand and, once it is ready,
-		/// thrown at the unit.
+		/// The level HUD's button of a usable weapon (the HUD is a scene): the weapon (the sticky grenade, the knife, the
+		/// LAW rocket) taken in hand and, once it is ready, thrown at the unit.
 		/// </summary>
-		internal static void ThrowStickyGrenadeAt(Unit target)
+		internal static void ThrowAt(CountableItemType weapon, Unit target)
 		{
 			var usable = GameplayController.PlayerController.GetComponent<PlayerUsableWeaponController>();
 			bool ready = false;
-			usable.StartUsing(CountableItemType.sticky_grenade, () => ready = true);
+			usable.StartUsing(weapon, () => ready = true);
 			TestGame.RunUntil(() => ready, 30);
 			usable.Throw(Camera.main.transform.forward, target, null);
 		}
@@ -606,7 +606,7 @@ namespace Game.Tests
 					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post1", new Vector3(0, 0, 10)),
 						Node<EnemyFiringNode>(nodes, "Post2", new Vector3(3, 0, 10))));
 				Unit target = Enemies[0], beside = Enemies[1];
-				ThrowStickyGrenadeAt(target);
+				ThrowAt(CountableItemType.sticky_grenade, target);
 				Assert.Equal(grenades + 1, inventory.GetCountableItemCount("sticky_grenade"));
 				TestGame.RunUntil(() => recorder.died.Count == 2, 300);
 				Assert.Equal(new[] { target, beside }, recorder.died);

@@ -595,11 +595,7 @@ namespace Game.Tests
 		static void ThrowAt(TutorialElements.ItemType button, CountableItemType weapon, Unit target)
 		{
 			TestPrefabs.Tap(Env.tutorial.hud.Elements.GetFirst(button).gameObject);
-			var usable = GameplayController.PlayerController.GetComponent<PlayerUsableWeaponController>();
-			bool ready = false;
-			usable.StartUsing(weapon, () => ready = true);
-			TestGame.RunUntil(() => ready, 60);
-			usable.Throw(target.aimPoint - GameplayController.PlayerController.Protagonist.aimPoint, target, null);
+			GameplayTests.ThrowAt(weapon, target);
 		}
 
 		/// <summary>
@@ -740,7 +736,7 @@ namespace Game.Tests
 				Assert.Equal(Strings.GetString("LID_CT_USE_GRENADE"), message.gameObject.activeSelf ? message.Label.currentText : null);
 
 				// The grenade button throws it.
-				GameplayTests.ThrowStickyGrenadeAt(GameplayTests.Enemies[0]);
+				GameplayTests.ThrowAt(CountableItemType.sticky_grenade, GameplayTests.Enemies[0]);
 				Assert.Equal(grenades, inventory.GetCountableItemCount("sticky_grenade"));
 				Assert.Null(Env.contextualTutorial.GetActiveTutorial());
 				Assert.False(message.gameObject.activeSelf);
