@@ -481,6 +481,17 @@ namespace Game.Tests
 		}
 
 		/// <summary>
+		/// The room's finish, reached from the given node, and its exit beyond it.
+		/// </summary>
+		internal static void Finish(GameObject nodes, PlayerNode from, Vector3 position, Vector3 exit)
+		{
+			var finish = GameplayTests.Node<PlayerNode>(nodes, "Finish", position);
+			finish.Type = PlayerNode.NodeType.Finish;
+			UnitNode.Connect(from, finish);
+			ConnectionPoint(nodes, RoomConnectionPoint.PointType.Exit, exit);
+		}
+
+		/// <summary>
 		/// A door point of the room's node set, where the loader joins it to the room before or after it.
 		/// </summary>
 		internal static void ConnectionPoint(GameObject nodes, RoomConnectionPoint.PointType type, Vector3 position)
@@ -562,10 +573,7 @@ namespace Game.Tests
 					if (nodes.name == "m05a")
 					{
 						GameplayTests.Spawn(nodes, "guard_assault_l2", GameplayTests.Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 8)));
-						var finish = GameplayTests.Node<PlayerNode>(nodes, "Finish", new Vector3(0, 0, 10));
-						finish.Type = PlayerNode.NodeType.Finish;
-						UnitNode.Connect(nodes.transform.Find("Start").GetComponent<PlayerNode>(), finish);
-						ConnectionPoint(nodes, RoomConnectionPoint.PointType.Exit, new Vector3(0, 0, 12));
+						Finish(nodes, nodes.transform.Find("Start").GetComponent<PlayerNode>(), new Vector3(0, 0, 10), new Vector3(0, 0, 12));
 					}
 					else
 					{

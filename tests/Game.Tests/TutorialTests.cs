@@ -429,8 +429,7 @@ namespace Game.Tests
 				Press(TutorialElements.ItemType.CoverButton, MessageInput.Type.Crouch);
 				Assert.False(GameplayController.PlayerController.PlayerCameraController.isZoomed);
 				WaitForStep(typeof(TutorialStep_Mission_001_Finish), null);
-				Unit last = GameplayTests.Enemies.Single(enemy => enemy != first);
-				GameplayTests.Kill(last, () => GameplayTests.HeadOf(last));
+				KillAll();
 				ContinueFromResult();
 				TestGame.RunUntil(() => Env.tutorial.CurrentStepType == typeof(TutorialStep_After_Mission_001), 120);
 				Assert.Equal(Step.After_Mission_001, Env.play.rules.gameState.TutorialData.GetCurrentStep());
@@ -546,10 +545,7 @@ namespace Game.Tests
 					{
 						GameplayTests.Spawn(nodes, "guard_assault_l2", GameplayTests.Node<EnemyFiringNode>(nodes, "Post1", new Vector3(0, 0, 10)));
 						GameplayTests.Spawn(nodes, "guard_assault_l2", GameplayTests.Node<EnemyFiringNode>(nodes, "Post2", new Vector3(0, 0, 20))).delayAfterStart = 5f;
-						var finish = GameplayTests.Node<PlayerNode>(nodes, "Finish", new Vector3(0, 0, 8));
-						finish.Type = PlayerNode.NodeType.Finish;
-						UnitNode.Connect(nodes.transform.Find("Start").GetComponent<PlayerNode>(), finish);
-						MissionsTests.ConnectionPoint(nodes, RoomConnectionPoint.PointType.Exit, new Vector3(0, 0, 9));
+						MissionsTests.Finish(nodes, nodes.transform.Find("Start").GetComponent<PlayerNode>(), new Vector3(0, 0, 8), new Vector3(0, 0, 9));
 					}
 					else
 					{
@@ -608,12 +604,9 @@ namespace Game.Tests
 			{
 				PlayerNode right = GameplayTests.Node<PlayerNode>(nodes, "Right", new Vector3(3, 0, 0));
 				PlayerNode cover = GameplayTests.Node<PlayerNode>(nodes, "Cover", new Vector3(3, 0, 5));
-				PlayerNode finish = GameplayTests.Node<PlayerNode>(nodes, "Finish", new Vector3(3, 0, 10));
-				finish.Type = PlayerNode.NodeType.Finish;
 				UnitNode.Connect(nodes.transform.Find("Start").GetComponent<PlayerNode>(), right);
 				UnitNode.Connect(right, cover);
-				UnitNode.Connect(cover, finish);
-				MissionsTests.ConnectionPoint(nodes, RoomConnectionPoint.PointType.Exit, new Vector3(3, 0, 12));
+				MissionsTests.Finish(nodes, cover, new Vector3(3, 0, 10), new Vector3(3, 0, 12));
 				GameplayTests.Spawn(nodes, "guard_assault_l1", GameplayTests.Node<EnemyFiringNode>(nodes, "Post1", new Vector3(0, 0, 20)));
 				GameplayTests.Spawn(nodes, "guard_assault_l1", GameplayTests.Node<EnemyFiringNode>(nodes, "Post2", new Vector3(6, 0, 20))).delayAfterStart = 5f;
 			}
