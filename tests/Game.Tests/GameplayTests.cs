@@ -702,6 +702,37 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void AnAlertedGuardOfTheGuardBehaviourShootsThePlayerOutOfCover()
+		{
+			Recorder recorder = null;
+			try
+			{
+				// guard_assault_l1 takes "normal" or "guard" at random: this one only the guard's.
+				recorder = StartMission("Mission_6", nodes =>
+				{
+					Env.play.reference.Get<GuardRef>("guard_assault_l1").behaviour = "guard";
+					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 20)));
+					Node<EnemyFiringNode>(nodes, "Free", new Vector3(5, 0, 20));
+				});
+				var guard = (BaseAIUnit)Enemies[0];
+				Assert.Equal(AIBehaviourType.guard, guard.settings.behaviour_type);
+				Destructible player = GameplayController.PlayerController.Protagonist.destructible;
+
+				// Alerted, in its war state, it fires its shooting sessions at the player.
+				guard.destructible.ReceiveDamage(PlayerGun, new DamageDescription(1f), null);
+				TestGame.RunUntil(() => StateOf(guard).StartsWith("WarState"), 600);
+				float health = player.hp;
+				TestGame.RunUntil(() => player.hp < health, 3600);
+				Assert.False(GameplayController.PlayerController.Protagonist.IsCovering);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				EndMission(recorder);
+			}
+		}
+
 		#endregion
 
 		#region Support drone and traps
