@@ -575,6 +575,12 @@ namespace Game.Tests
 				TestGame.RunUntil(() => UnityEngine.Object.FindObjectOfType<LevelUpDialog>() != null, 5);
 				TestPrefabs.Tap(UnityEngine.Object.FindObjectOfType<LevelUpDialog>().transform.Find("ButtonContinue").gameObject);
 				TestGame.RunUntil(() => Env.tutorial.CurrentStepType == typeof(TutorialStep_Until_After_Mission_006), 120);
+
+				// The menu comes back on the map, whose reorganisation turns to chapter 2 to show Mission_6's node appearing,
+				// the mission that the step waits for.
+				Utils.LoadAndInstantiate(TestPrefabs.MenuPath);
+				TestGame.RunUntil(() => ScreensManager.Exists() && ScreensManager.Instance.GetCurrentScreen().GetComponentsInChildren<MissionNodePlate>()
+					.Any(node => node.Chapter.id == "chapter_2" && node.CurrentMission != null && node.CurrentMission.id == "Mission_6"), 300);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally

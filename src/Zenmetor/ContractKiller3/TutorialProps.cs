@@ -140,9 +140,12 @@ namespace Zenmetor.ContractKiller3
 			get { return !InProgress; }
 		}
 
+		/// <summary>
+		/// The map's chapters open when the tutorial first waits for a mission of the second chapter.
+		/// </summary>
 		public static bool CanUseChapterSelection
 		{
-			get { return !InProgress; }
+			get { return !Before(TutorialData.Step.Until_After_Mission_006); }
 		}
 
 		#endregion
