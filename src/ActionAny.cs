@@ -86,6 +86,10 @@ public class ActionAny : GameAction
         
         foreach (GameAction action in actions)
         {
+            if (actionState != ActionState.Started)
+            {
+                break;
+            }
             action.OnFinish += ActionDone;
             action.Start();
         }
