@@ -45,6 +45,12 @@ public class ActionCallUpdate : GameAction
     {
         base.Resume();
         _run = true;
+        if (actionState == ActionState.Started)
+        {
+            _coroutine.StopCoroutine(_updateCoroutine);
+            _updateCoroutine = HandleUpdate();
+            _coroutine.StartCoroutine(_updateCoroutine);
+        }
     }
 
     public override void Start()
