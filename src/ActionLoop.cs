@@ -8,6 +8,8 @@ public class ActionLoop: GameAction
 	
 	private ActionCreator _actionCreator;
 	
+	private GameAction _waitAction;
+	
 	public ActionLoop(ActionCreator actionCreator)
 	{
 		_actionCreator = actionCreator;
@@ -50,7 +52,9 @@ public class ActionLoop: GameAction
 			// After a child finishes, the next one starts a frame later. A child that finishes
 			// instantly therefore cannot recurse within one frame.
 			var resetMarketView = new ActionWait1Frame ();
+			_waitAction = resetMarketView;
 			resetMarketView.OnFinish += delegate(GameAction obj) {
+				_waitAction = null;
 				StartAction();
 			};	
 	        resetMarketView.Start();
@@ -66,6 +70,12 @@ public class ActionLoop: GameAction
 			_childAction.OnFinish -= Handle_Finish;
 	       	_childAction.Terminate();
 	    }
+		if (_waitAction != null)
+		{
+			var pendingWait = _waitAction;
+			_waitAction = null;
+			pendingWait.Terminate();
+		}
 		base.Release ();
 	}
 	
