@@ -72,6 +72,12 @@ public class ActionWaitFirst: GameAction
 		{
 			action.OnFinish += this.ActionDone;
 			action.Start();
+
+			// A child that finished during its Start has already finished this action.
+			if (actionState != ActionState.Started)
+			{
+				break;
+			}
 		}
 	}
 
