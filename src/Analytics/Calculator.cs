@@ -184,10 +184,10 @@ namespace Analytics
             {
                 switch (currency)
                 {
-                    case CountableItemType.hc: IncreasePlayerRefValue(BASE_SPENT_PER_SESSION_HC, amount); break;
-                    case CountableItemType.sc: IncreasePlayerRefValue(BASE_SPENT_PER_SESSION_SC, amount); break;
-                    case CountableItemType.tc: IncreasePlayerRefValue(BASE_SPENT_PER_SESSION_TC, amount); break;
-                    case CountableItemType.fc: IncreasePlayerRefValue(BASE_SPENT_PER_SESSION_FC, amount); break;
+                    case CountableItemType.hc: IncreasePlayerRefValue(BASE_SPENT_PER_SESSION_HC, (int)amount); break;
+                    case CountableItemType.sc: IncreasePlayerRefValue(BASE_SPENT_PER_SESSION_SC, (int)amount); break;
+                    case CountableItemType.tc: IncreasePlayerRefValue(BASE_SPENT_PER_SESSION_TC, (int)amount); break;
+                    case CountableItemType.fc: IncreasePlayerRefValue(BASE_SPENT_PER_SESSION_FC, (int)amount); break;
                     default: break;
                 }
             }
@@ -195,10 +195,10 @@ namespace Analytics
             {
                 switch (currency)
                 {
-                    case CountableItemType.hc: IncreasePlayerRefValue(WU_SPENT_PER_SESSION_HC, amount); break;
-                    case CountableItemType.sc: IncreasePlayerRefValue(WU_SPENT_PER_SESSION_SC, amount); break;
-                    case CountableItemType.tc: IncreasePlayerRefValue(WU_SPENT_PER_SESSION_TC, amount); break;
-                    case CountableItemType.fc: IncreasePlayerRefValue(WU_SPENT_PER_SESSION_FC, amount); break;
+                    case CountableItemType.hc: IncreasePlayerRefValue(WU_SPENT_PER_SESSION_HC, (int)amount); break;
+                    case CountableItemType.sc: IncreasePlayerRefValue(WU_SPENT_PER_SESSION_SC, (int)amount); break;
+                    case CountableItemType.tc: IncreasePlayerRefValue(WU_SPENT_PER_SESSION_TC, (int)amount); break;
+                    case CountableItemType.fc: IncreasePlayerRefValue(WU_SPENT_PER_SESSION_FC, (int)amount); break;
                     default: break;
                 }
             }
@@ -426,7 +426,7 @@ namespace Analytics
             PlayerPrefs.SetFloat(PLAYER_HEALTH_IN_MISSION, health);
             if (decrease > 0)
             {
-                IncreasePlayerRefValue(PLAYER_HEALTH_DECREASE_IN_ROOM, decrease);
+                IncreasePlayerRefValue(PLAYER_HEALTH_DECREASE_IN_ROOM, Mathf.RoundToInt(decrease));
             }
         }
 
