@@ -41,7 +41,7 @@ public class ComplexExplosion : MonoBehaviour
 				_timeToHideAfterExplosion = timeToHide;
 				// If an earlier explosion is still showing, rewind first so _initialParent is read
 				// back at the original parent, not the grandparent.
-				if (gameObject.activeSelf) {
+				if (gameObject.activeSelf && _initialParent != null) {
 						Rewind ();
 				}
 				_initialParent = gameObject.transform.parent;
