@@ -185,9 +185,18 @@ namespace Compression
                                 }
 
                                 _decompBufferLastPos = 0;
-                                // This assumes a single Read returns the whole block; a short read
-                                // would feed a truncated block to the decompressor.
-                                int red = _input.Read(_compressionBuffer, 0, _header.BlockLen);
+                                // Reads repeatedly until the whole block is in or the input ends,
+                                // since a single Read may return fewer bytes than requested.
+                                int red = 0;
+                                while (red < _header.BlockLen)
+                                {
+                                        int n = _input.Read(_compressionBuffer, red, _header.BlockLen - red);
+                                        if (n <= 0)
+                                        {
+                                                break;
+                                        }
+                                        red += n;
+                                }
 
                                 return _decompressor.Decompress(_compressionBuffer, 0, _decompressionBuffer, 0, red);
                         }
@@ -232,7 +241,16 @@ namespace Compression
                                         // every block.
                                         var inBuffer = new byte[header.BlockLen];
 
-                                        input.Read(inBuffer, 0, header.BlockLen);
+                                        int got = 0;
+                                        while (got < header.BlockLen)
+                                        {
+                                                int n = input.Read(inBuffer, got, header.BlockLen - got);
+                                                if (n <= 0)
+                                                {
+                                                        break;
+                                                }
+                                                got += n;
+                                        }
                                         // The header's uncompressed size is not used; the output
                                         // length comes from the decompressor.
                                         var outSize = decompressor.Decompress(inBuffer, outBuffer);

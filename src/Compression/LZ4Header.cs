@@ -155,8 +155,13 @@ namespace Compression
 		/// <returns></returns>
         public static LZ4Header ReadFromStream(Stream stream, byte[] buffer, LZ4Header header)
         {
-            // A read of fewer than 7 bytes, short of zero, still gets parsed.
-            int red = stream.Read(buffer, 0, MaxHeaderSize);
+            // Reads until the 7 bytes are in or the input ends, since a single Read may return
+            // fewer bytes than requested. A header cut short by the end of input still gets parsed.
+            int red = 0, n;
+            while (red < MaxHeaderSize && (n = stream.Read(buffer, red, MaxHeaderSize - red)) > 0)
+            {
+                red += n;
+            }
             if (red <= 0)
             {
                 // At end of input this returns a header with BlockLen 0 and Type -1 instead of
@@ -182,7 +187,11 @@ namespace Compression
 		{
             var buffer = new byte[MaxHeaderSize];
 			
-            int red = stream.Read(buffer, 0, MaxHeaderSize);
+            int red = 0, n;
+            while (red < MaxHeaderSize && (n = stream.Read(buffer, red, MaxHeaderSize - red)) > 0)
+            {
+                red += n;
+            }
             if (red <= 0)
 			{
                 // Null tells Decode that the input is finished.
