@@ -23,8 +23,8 @@ namespace Compression
                         byte[] _headerBuffer = new byte[LZ4Header.MaxHeaderSize];
                         LZ4Header _header = new LZ4Header();
                         /// <summary>
-                        /// The size matches LZ4Header.MaxCompressSize, which is the largest input
-                        /// chunk the encoder reads.
+                        /// The size matches LZ4Header.MaxCompressSize, which bounds the input
+                        /// chunks the encoder reads.
                         /// </summary>
                         byte[] _decompressionBuffer = new byte[64 * 1024 - 1];
                         byte[] _compressionBuffer = new byte[64 * 1024 - 1];

@@ -21,10 +21,16 @@ namespace Compression
 		    // The writer is never disposed, so the output stream stays open for the caller.
 		    var outWriter = new BinaryWriter(output);
 	    	var compressor = LZ4CompressorFactory.CreateNew();
+		    // Shrink the chunk until its worst-case compressed length also fits the 16-bit header.
+		    var chunkSize = inBuff.Length;
+		    while (chunkSize > 1 && compressor.CalculateMaxCompressedLength(chunkSize) > LZ4Header.MaxCompressSize)
+		    {
+			    chunkSize--;
+		    }
 		    
 			for (;;)
 		    {
-			    var inSize = input.Read(inBuff, 0, inBuff.Length);
+			    var inSize = input.Read(inBuff, 0, chunkSize);
 			    if (inSize == 0)
 			    {
 				    break;
