@@ -262,6 +262,11 @@ namespace DLC
 
     private void ResetIndexInfo()
     {
+      if(_indexInfo != null)
+      {
+        OnLoadFromCacheFinished();
+        OnDownloadingFinished();
+      }
       _indexInfo = null;
     }
 
