@@ -85,10 +85,10 @@ namespace DLC
             
             _packs = new Dictionary<string, IAssetBundlePack>();
 
-            // Takes the text after the last underscore and cuts it at the first slash, so the URL
-            // must contain a slash after that underscore or Remove throws.
+            // Takes the text after the last underscore and cuts it at the first slash, if there is
+            // one after that underscore.
             var config = Env.ids.abTestingReferenceURL.Substring(Env.ids.abTestingReferenceURL.LastIndexOf('_') + 1);
-            config = config.Remove(config.IndexOf('/'));
+            config = config.IndexOf('/') < 0 ? config : config.Remove(config.IndexOf('/'));
             if (config != null)
             {
                 Env.configTag = "c " + config;
