@@ -61,8 +61,8 @@ public class SuperPack
 
     /// <summary>
     /// Reads elements in fixed order: Id, Hash, BasePacks, Size, Scenes. A different order throws.
-    /// An empty BasePacks or Scenes element has no end tag to consume, hence the check before
-    /// ReadEndElement.
+    /// A self-closing BasePacks or Scenes element has no end tag to consume, and one written in
+    /// full has only its end tag, hence the checks before ReadEndElement.
     /// </summary>
     static Record ReadRecord(System.Xml.XmlReader reader)
     {
@@ -80,6 +80,10 @@ public class SuperPack
             while (reader.LocalName == "string");
             reader.ReadEndElement();
         }
+        else if (reader.NodeType == System.Xml.XmlNodeType.EndElement && reader.LocalName == "BasePacks")
+        {
+            reader.ReadEndElement();
+        }
         // Size must be an integer; Int32.Parse throws otherwise.
         record.Size = Int32.Parse(reader.ReadElementString());
         reader.ReadStartElement("Scenes");
@@ -90,6 +94,10 @@ public class SuperPack
                 record.Scenes.Add(reader.ReadElementString("string"));
             }
             while (reader.LocalName == "string");
+            reader.ReadEndElement();
+        }
+        else if (reader.NodeType == System.Xml.XmlNodeType.EndElement && reader.LocalName == "Scenes")
+        {
             reader.ReadEndElement();
         }
         reader.ReadEndElement();
@@ -111,8 +119,8 @@ public class SuperPack
             // A stream without SuperPack, Records or any Record yields an empty manifest rather
             // than an error.
             if (reader == null ||
-                !reader.Read() ||
-                !reader.ReadToNextSibling("SuperPack") ||
+                reader.MoveToContent() != System.Xml.XmlNodeType.Element ||
+                (reader.LocalName != "SuperPack" && !reader.ReadToNextSibling("SuperPack")) ||
                 !reader.ReadToDescendant("Records") ||
                 !reader.ReadToDescendant("Record")
                )
