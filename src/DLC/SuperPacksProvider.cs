@@ -86,6 +86,11 @@ namespace DLC
                     return null;
                 } 
 
+                if (fileBytes == null)
+                {
+                    return null;
+                }
+
                 using(MemoryStream fileStream = new MemoryStream(fileBytes))
                 {
                     var pack = SuperPack.CreateFromXML(fileStream);
