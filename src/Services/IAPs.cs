@@ -136,7 +136,7 @@ namespace Services
 			Receipt receipt = e.Receipt;
 			string sku = receipt.Sku;
 			ItemType type = receipt.Type;
-			Env.androidreceipt.Add(sku, e);
+			Env.androidreceipt[sku] = e;
 			if (e.ResponseOrigin != ResponseOrigin.User && this.iapsState != IAPs.IAPsState.OPENED)
 			{
 				return;
@@ -459,7 +459,7 @@ namespace Services
 			string productId = iap.Get_product_id();
 			IAPs.Transaction newActiveTransaction = new IAPs.Transaction
 			{
-				productId = productId
+				productId = productId.ToLower()
 			};
 			this.activeTransactions.Add(newActiveTransaction);
 			this.buyIAPOperationSequence = new ActionSequence(new GameAction[]
