@@ -343,7 +343,7 @@ namespace Services
 
 				if (vipEvent != null)
 				{
-					reward = vipEvent.rewards.Find(r => r.id == id);
+					reward = vipEvent.rewards.Find(r => r.id == id) ?? reward;
 					int rewardIndex = vipEvent.rewards.IndexOf(reward);
 					if (rewardIndex > 0 && rewardIndex < vipEvent.rewards.Count - 1)
 					{
