@@ -137,7 +137,7 @@ namespace Services
 			{
 				// A mystery box can carry a badge only if none of its contents carries a box badge
 				// itself, so the badge is shown on the content rather than doubled on the box.
-				mboxWithMoreValueTiedToBadge = !(sItemRef as MysteryBoxRef).items.Any(i => IsWithBoxBadge(reference.Get<StoreItemRef>(i.storeItemId)));
+				mboxWithMoreValueTiedToBadge = (sItemRef as MysteryBoxRef).items.Any(i => IsWithBoxBadge(reference.Get<StoreItemRef>(i.storeItemId)));
 			}
 			return craftable && !mboxWithMoreValueTiedToBadge;
 		}
