@@ -307,7 +307,7 @@ namespace Services
                     current = (item as StoreItemRef).item;
 
                 if(current is SupportDroneRef)
-                    current = this.rules.GetCurrentUpgradableLevel<SupportDroneLevelRef>(item);
+                    current = this.rules.GetCurrentUpgradableLevel<SupportDroneLevelRef>(current);
 
                 if(current is WeaponUpgradeRef)
                     current = mainItem;
