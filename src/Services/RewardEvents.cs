@@ -379,10 +379,11 @@ namespace Services
         {
             using (data)
             {
-                // Hashing reads the stream to its end. The data check and parse below then start
-                // from that position, which this code does not rewind.
+                // Hashing reads the stream to its end, so it is rewound before the data check and
+                // parse below.
                 MD5 md5 = new MD5CryptoServiceProvider();
                 byte[] binaryData = md5.ComputeHash(data);
+                data.Position = 0;
                 string md5Hash = HashBytesToString(binaryData);
 
                 // The same file content is not parsed again. The hash is stored only after a parse
@@ -414,6 +415,7 @@ namespace Services
             {
                 MD5 md5 = new MD5CryptoServiceProvider();
                 byte[] binaryData = md5.ComputeHash(data);
+                data.Position = 0;
                 string md5Hash = HashBytesToString(binaryData);
 
                 if (md5Hash != _alertEvents.md5)
