@@ -171,19 +171,24 @@ namespace SettlersEngine
         /// </summary>
         public void Update(T item)
         {
-            // The item must currently be in the queue. It moves by swaps with adjacent list slots
-            // until its left neighbour isn't larger and its right neighbour isn't smaller.
+            // The item must currently be in the queue. It moves by swaps with its parent or child
+            // until its parent isn't larger and no child is smaller.
             int p2 = InnerList.Count;
 
             while ((item.Index - 1 >= 0) && 
-                   (OnCompare(item.Index - 1, item.Index) > 0))
+                   (OnCompare((item.Index - 1) / 2, item.Index) > 0))
             {
-                SwitchElements(item.Index - 1, item.Index);
+                SwitchElements((item.Index - 1) / 2, item.Index);
             }
 
-            while ((item.Index + 1 < p2) && (OnCompare(item.Index + 1, item.Index) < 0))
+            while (true)
             {
-                SwitchElements(item.Index + 1, item.Index);
+                int c = item.Index * 2 + 1;
+                if ((c + 1 < p2) && (OnCompare(c + 1, c) < 0)) c++;
+                if ((c < p2) && (OnCompare(c, item.Index) < 0))
+                    SwitchElements(c, item.Index);
+                else
+                    break;
             }
         }
 
