@@ -51,7 +51,10 @@ public class UIScrollPinchZoom : MonoBehaviour
         if (dragging)
         {
             _gesture.enabled = true;
-            // Once dragging, the gesture stays enabled only while a pinch is in progress.
+        }
+        else
+        {
+            // Once dragging stops, the gesture stays enabled only while a pinch is in progress.
             _gesture.enabled = _gesture.isStarted;
         }
     }
