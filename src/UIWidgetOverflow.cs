@@ -23,8 +23,8 @@ public class UIWidgetOverflow : UIWidget {
     protected override void Awake()
     {
         base.Awake();
-        // With nothing assigned in the inspector, the first UIWidget found from this object
-        // downward, inactive ones included, is used.
+        // With nothing assigned in the inspector, the first UIWidget other than this one found
+        // from this object downward, inactive ones included, is used.
         if (shrinkWidget == null)
         {
             FindWidget(gameObject);
@@ -36,9 +36,13 @@ public class UIWidgetOverflow : UIWidget {
         if (go != null)
         {
             var widgets = go.GetComponentsInChildren<UIWidget>(true);
-            if (widgets.Length > 0)
+            foreach (var w in widgets)
             {
-                shrinkWidget = widgets[0];
+                if (w != this)
+                {
+                    shrinkWidget = w;
+                    break;
+                }
             }
         }
     }
