@@ -28,7 +28,7 @@ namespace Zenmetor.ContractKiller3
                 }
             }
             
-            // This scales damage.damage, not human_damage, which is what GetActualDamage returns.
+            // This scales damage.damage, and with it human_damage, which is what GetActualDamage returns.
             damage.damage *= actual_damage_multiplier;
             
             return base.ReceiveDamage(weapon, damage, hitable);

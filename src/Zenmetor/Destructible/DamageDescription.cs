@@ -4,8 +4,8 @@ namespace Zenmetor.Destructible
 {
 	/// <summary>
 	/// One hit: the base damage, the multipliers for each kind of target and the damage that goes
-	/// through cover. human_damage is fixed when the hit is made, so a later change of damage (such as
-	/// the head-shot scaling in AIDestructible) does not change it.
+	/// through cover. human_damage follows damage, so a later change of damage (a weapon's spread and
+	/// critical hits, the head-shot scaling in AIDestructible) changes it too.
 	/// </summary>
 	public class DamageDescription
 	{
@@ -17,7 +17,7 @@ namespace Zenmetor.Destructible
 		public bool stun;
 		public bool critical;
 
-		public float human_damage { get; private set; }
+		public float human_damage { get { return damage * human_multiplier; } }
 
 		/// <summary>
 		/// With only a damage value every multiplier is 1 and cover does not protect: cover_damage
@@ -33,7 +33,6 @@ namespace Zenmetor.Destructible
 			this.cover_damage = cover_damage < 0f ? damage : cover_damage;
 			this.stun = stun;
 			this.critical = critical;
-			human_damage = damage * human_multiplier;
 		}
 
 		/// <summary>
