@@ -14,6 +14,7 @@ namespace Zenmetor.ContractKiller3.AOps
         private T _value;
         private ManualResetEvent _mre;
         private Action _finished;
+        private volatile bool _computed;
 
         public Future(Func<T> func)
         {
@@ -48,18 +49,14 @@ namespace Zenmetor.ContractKiller3.AOps
         {
             get
             {
-                // Blocks until the worker signals. _mre is published, then IsDone is re-read after
-                // a full barrier. If completion is seen, the event is closed without waiting.
-                if (!IsDone)
+                // Blocks until the worker signals. _mre is published, then the worker's completion
+                // flag is re-read after a full barrier. If completion is seen, it does not wait: the
+                // worker may still set the event, so it is left open.
+                if (!_computed)
                 {
                     _mre = new ManualResetEvent(false);
                     Thread.MemoryBarrier();
-                    if (IsDone)
-                    {
-                        _mre.Close();
-                        _mre = null;
-                    }
-                    else
+                    if (!_computed)
                     {
                         _mre.WaitOne();
                     }
@@ -85,7 +82,7 @@ namespace Zenmetor.ContractKiller3.AOps
                 _mre = null;
             }
 
-            Env.callbackPump.CallOnMainThread(() => LangUtils.InvokeEvent(_finished));
+            Env.callbackPump.CallOnMainThread(RaiseFinished);
         }
 
         private void Worker(object state)
@@ -100,6 +97,7 @@ namespace Zenmetor.ContractKiller3.AOps
             }
             finally
             {
+                _computed = true;
                 // The barrier publishes _value or _except before _mre is read and set.
                 Thread.MemoryBarrier();
                 if (_mre != null)
@@ -111,9 +109,16 @@ namespace Zenmetor.ContractKiller3.AOps
                 Env.callbackPump.CallOnMainThread(() =>
                 {
                     IsDone = true;
-                    LangUtils.InvokeEvent(_finished);
+                    RaiseFinished();
                 });
             }
+        }
+
+        private void RaiseFinished()
+        {
+            Action handlers = _finished;
+            _finished = null;
+            LangUtils.InvokeEvent(handlers);
         }
     }
 }
