@@ -280,9 +280,11 @@ namespace Zenmetor.ContractKiller3
                         double last = 0;
                         if (parent != null)
                         {
-                            // Find returns null if the parent lacks this parameter, and reading
-                            // its value then throws.
-                            last += parent.upgradeParameters.Find(p => p.a_parameter_id == addi.a_parameter_id).a_parameter_value;
+                            // Find returns null if the parent lacks this parameter, which then
+                            // counts as 0.
+                            var parentParam = parent.upgradeParameters.Find(p => p.a_parameter_id == addi.a_parameter_id);
+                            if (parentParam != null)
+                                last += parentParam.a_parameter_value;
                         }
                         // Parameters the upgrade leaves unchanged are left out, and no dialog
                         // opens when nothing changed.
