@@ -81,7 +81,7 @@ namespace Zenmetor.ContractKiller3
             }
 
             targetSkin.bones = targetBones;
-            Transform bone2 = bonesHash[rootBoneName];
+            Transform bone2 = rootBoneName.Length > 0 ? bonesHash[rootBoneName] : null;
             targetSkin.rootBone = bone2;
         }
     }
