@@ -346,7 +346,7 @@ namespace Zenmetor.ContractKiller3
 			{
 				// Sizes a layer that scrolls at the given speed over the collider, so its edges
 				// never come into view.
-				return speed * colliderSize + (speed + 1f) * viewArea;
+				return speed * colliderSize + (1f - speed) * viewArea;
 			}
 			
 			return speed * (2f * viewArea + colliderSize);
