@@ -175,6 +175,8 @@ namespace Zenmetor.ContractKiller3
 
             if (_affectedUnit != null)
             {
+                Reset();
+                _affectedUnit.roomBehaviour.roomChangedEvent -= OnRoomChanged;
                 _affectedUnit.roomBehaviour.roomChangedEvent += OnRoomChanged;
                 if (_affectedUnit.roomBehaviour.CurrentRoom != null)
                 {
