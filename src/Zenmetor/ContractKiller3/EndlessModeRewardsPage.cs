@@ -75,6 +75,7 @@ public class EndlessModeRewardsPage : MonoBehaviour
             {
                 _uiGridTr.DestroyChildren();
                 _commonRewards = null;
+                StopAllCoroutines();
                 StartCoroutine(Fill());
             }
             else
