@@ -90,8 +90,8 @@ namespace Zenmetor.ContractKiller3
 
         public void OnCountableAmountChanged(string id, long amount)
         {
-            // Compares against the store item id while GetAmount uses Item.item.id.
-            if (id == Item.id)
+            // Compares against the countable item id, the same id GetAmount uses.
+            if (id == Item.item.id)
             {
                 Refresh();
             }
