@@ -99,13 +99,14 @@ namespace Zenmetor.ContractKiller3.Game
 			}
 			
 			// Runs after the removal but before the next action starts.
+			GameAction next=currentAction;
 			if(actionCompleted != null)
 			{
 				actionCompleted(prev);
 			}
 
 			
-			if(_actions.Count>0)
+			if(next!=null && next==currentAction)
 			{
 				StartCurrentAction();
 			}
