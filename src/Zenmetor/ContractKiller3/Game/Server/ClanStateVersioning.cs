@@ -50,8 +50,8 @@ namespace Zenmetor.ContractKiller3.Game.Server
         /// </summary>
         public static ClanState ConvertToNewest(ClanState clanState, GameState gameState, IReference reference)
         {
-            string version = clanState.version;
-            // A null version is not a valid dictionary key, so this lookup throws for it.
+            string version = clanState.version ?? VERSION_UNKNOWN;
+            // A null version is treated as unknown, since it is not a valid dictionary key.
             while (Conversions.ContainsKey(version))
             {
                 string toVersion = Conversions[version];
