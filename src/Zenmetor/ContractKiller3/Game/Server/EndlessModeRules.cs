@@ -174,13 +174,15 @@ namespace Zenmetor.ContractKiller3.Game.Server
 				LeaderboardChanged();
 			}
 
-			if (!string.IsNullOrEmpty(ticketID))
+			// A ticket whose floor is no longer reached is ignored and not charged, so the
+			// mission starts from the beginning.
+			if (!string.IsNullOrEmpty(ticketID) && ReachedTicketFloor(_playRules.reference.Get<TicketRef>(ticketID).floor))
 			{
 				var ticket = _playRules.reference.Get<TicketRef>(ticketID);
 				BuyTicket(ticket);
 
-				// Indexer rather than TryGetValue: throws if no high score was recorded for the
-				// ticket floor, so callers are expected to pass CanBuyTicket first.
+				// Indexer rather than TryGetValue: the ticket floor was checked above to hold a
+				// recorded high score.
 				var floorScore = _playRules.gameState.endlessModeHiScorePerFloor[ticket.floor];		
 				// Starting from a ticket credits the stored floor high score as a checkpoint,
 				// without writing ticket scores back.
