@@ -471,30 +471,30 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
 		public void AddSoftCurrency(long amount)
 		{
-			// The sum is computed as a long and then read as unsigned. If adding a positive amount
-			// wraps past long.MaxValue, the wrapped negative reads above long.MaxValue and is
-			// capped there. For example, long.MaxValue + 1 wraps to long.MinValue, which reads as
-			// 2^63 and is capped back to long.MaxValue.
-			this._softCurrency64 = (long)Math.Min((ulong)(this._softCurrency64 + amount), 9223372036854775807uL);
+			// The sum is computed as a long. If adding a positive amount wraps past long.MaxValue,
+			// the wrapped sum is smaller than the old balance and is capped at long.MaxValue.
+			// For example, long.MaxValue + 1 wraps to long.MinValue and is capped back to
+			// long.MaxValue. Negative balances and sums are kept as they are.
+			this._softCurrency64 = (amount > 0L && this._softCurrency64 + amount < this._softCurrency64) ? long.MaxValue : this._softCurrency64 + amount;
 		}
 
 		public void AddHardCurrency(long amount)
 		{
 			// Uses the same wrap-and-cap step as AddSoftCurrency, so a positive overflow stops at
 			// long.MaxValue instead of going negative.
-			this._hardCurrency64 = (long)Math.Min((ulong)(this._hardCurrency64 + amount), 9223372036854775807uL);
+			this._hardCurrency64 = (amount > 0L && this._hardCurrency64 + amount < this._hardCurrency64) ? long.MaxValue : this._hardCurrency64 + amount;
 		}
 
 		public void AddThirdCurrency(long amount)
 		{
 			// Uses the same wrap-and-cap step as AddSoftCurrency.
-			this._thirdCurrency64 = (long)Math.Min((ulong)(this._thirdCurrency64 + amount), 9223372036854775807uL);
+			this._thirdCurrency64 = (amount > 0L && this._thirdCurrency64 + amount < this._thirdCurrency64) ? long.MaxValue : this._thirdCurrency64 + amount;
 		}
 
 		public void AddFourthCurrency(long amount)
 		{
 			// Uses the same wrap-and-cap step as AddSoftCurrency.
-			this._fourthCurrency64 = (long)Math.Min((ulong)(this._fourthCurrency64 + amount), 9223372036854775807uL);
+			this._fourthCurrency64 = (amount > 0L && this._fourthCurrency64 + amount < this._fourthCurrency64) ? long.MaxValue : this._fourthCurrency64 + amount;
 		}
 
 		/// <summary>
