@@ -574,7 +574,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
                     maxBracket = matchedBracket;
                 }
             }
-            // Returns null when no bracket matches, which the leaderboard update dereferences.
+            // Returns null when no bracket matches.
             return maxBracket;
         }
 
@@ -2300,7 +2300,7 @@ namespace Zenmetor.ContractKiller3.Game.Server
 
         public List<PVPEventRewardRef> GetCurrentBracketEventScoreReward(long scorePrev, long scoreCurrent)
         {
-            if (gameState.bracketEventPoints > 0 && !string.IsNullOrEmpty(gameState.PlayerData.CurrentBracketEventBracketRefId))
+            if (scoreCurrent > 0 && !string.IsNullOrEmpty(gameState.PlayerData.CurrentBracketEventBracketRefId))
                 return GetBracketEventRewardsForParticipating(gameState.PlayerData.CurrentBracketEventBracketRefId, scorePrev, scoreCurrent);
             return new List<PVPEventRewardRef>();
         }
@@ -2635,7 +2635,9 @@ namespace Zenmetor.ContractKiller3.Game.Server
                                 if (string.IsNullOrEmpty(gameState.PlayerData.CurrentBracketEventBracketRefId)) {
                                     // The bracket id is fixed on first sight for the event and
                                     // kept until the event leaves the active list.
-                                    gameState.PlayerData.CurrentBracketEventBracketRefId = GetLeaderboardBracketForEvent(gameState.PlayerData.CurrentBracketEventName).id;
+                                    var bracketRef = GetLeaderboardBracketForEvent(gameState.PlayerData.CurrentBracketEventName);
+                                    if (bracketRef != null)
+                                        gameState.PlayerData.CurrentBracketEventBracketRefId = bracketRef.id;
                                 }
                                 currentEventBracketLeaderboard = true;
                                 break;
