@@ -59,8 +59,7 @@ namespace Zenmetor.ContractKiller3
 				}
 				else
 				{
-					SKU.URLs.SubmissionStartupBaseUrl = "http://configs.example/contractkiller3-live/contractkiller3/" + AJavaTools.Properties.GetBuildType() + "/5.0.2";
-					url = SKU.URLs.SubmissionStartupBaseUrl;
+					url = Path.Combine(SKU.URLs.SubmissionStartupBaseUrl, version);
 				}
 				break;
 			case EnvironmentSelectionMode.FOR_SUBMISSION_GOOGLE:
