@@ -302,10 +302,11 @@ namespace Zenmetor.ContractKiller3
             if (sequence != null)
             {
                 var cutsceneIsActive = true;
-                // If the scene can't be played, onComplete may never fire and this loop keeps
-                // waiting.
+                // If the scene can't be played, onComplete may never fire, so the wait is
+                // skipped and the screen, black since loading, is cleared at once.
                 sequence.onComplete += (skipped) => { cutsceneIsActive = false; };
                 if (sequence.IsSceneAvailaibleForPlaying()) { sequence.StartSequence(true); }
+                else { cutsceneIsActive = false; sequence.GetSequence().fadeToBlack.Fade(null, false, 0f); }
 
                 while (cutsceneIsActive)
                     yield return null;
