@@ -96,7 +96,8 @@ public class HintMessage : MonoBehaviour
 			{
 				// Divided by timeScale so the display time runs in real time even when the game is
 				// slowed.
-				_activeTime -= Time.deltaTime / Time.timeScale;
+				if (Time.timeScale > float.Epsilon)
+					_activeTime -= Time.deltaTime / Time.timeScale;
 				if (_activeTime <= 0f)
 					Hide();
 			}
