@@ -315,10 +315,14 @@ namespace Zenmetor.ContractKiller3
                     ShowLeaderboardEntries();
                 }
 
+                ResetScrollViewSize();
                 if (_myEntry != null)
                 {
-                    ResetScrollViewSize();
                     ShowPlayerLeaderboardEntry();
+                }
+                else if (LowPlate != null)
+                {
+                    LowPlate.gameObject.SetActive(false);
                 }
 
                 // An empty helper object placed half a plate height above the target, so the
