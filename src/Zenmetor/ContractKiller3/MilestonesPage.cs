@@ -83,7 +83,7 @@ public class MilestonesPage : MonoBehaviour
 				break;
 		}
 
-		// Ascending by score, which the FindLast searches below depend on.
+		// Ascending by score, which the Find and FindLast searches below depend on.
 		_rewards.Sort((x, y) => x.score.CompareTo(y.score));
 
 		// Destroy all old score lines
@@ -123,9 +123,9 @@ public class MilestonesPage : MonoBehaviour
 
 		// Find rewards next to current score.
         PVPEventRewardRef reward1 = _rewards.FindLast(g => g.score <= pointsEarned); // before
-		// On ascending scores this picks the highest milestone above the points, not the nearest;
-		// with points 50 and milestones 100, 200, reward2 is 200.
-		PVPEventRewardRef reward2 = _rewards.FindLast(g => g.score > pointsEarned); // after
+		// On ascending scores this picks the nearest milestone above the points;
+		// with points 50 and milestones 100, 200, reward2 is 100.
+		PVPEventRewardRef reward2 = _rewards.Find(g => g.score > pointsEarned); // after
 
 		// Interpolate and setup score bar between those
         float progress = 1f;
