@@ -20,7 +20,7 @@ namespace Zenmetor.ContractKiller3.Model
 
 			_valuesPerTierList =
 				RefUtils.HumanListToArray(values_per_tier)
-					.Select(s => float.Parse(s))
+					.Select(s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture))
 					.ToList();
 		}
 
