@@ -78,8 +78,7 @@ namespace Zenmetor.ContractKiller3.Model
         public bool use_only_assigned_enemies;
 
         /// <summary>
-        /// Comma-separated pack ids. CachePacks splits it without a null check, so a chapter with
-        /// no pack_id throws when packs is first read.
+        /// Comma-separated pack ids. CachePacks treats a missing pack_id as no chapter packs.
         /// </summary>
         public string pack_id { get; set; }
 
@@ -188,7 +187,7 @@ namespace Zenmetor.ContractKiller3.Model
         {
             // The chapter's own packs come first. The HashSet drops duplicates, but an empty entry
             // such as "a,,b" stays in the set.
-            var neededPacks = new HashSet<string>(pack_id.Split(",".ToCharArray()));
+            var neededPacks = new HashSet<string>((pack_id ?? "").Split(",".ToCharArray()));
             
             // Find all missions that belong to this chapter.
             
@@ -234,9 +233,9 @@ namespace Zenmetor.ContractKiller3.Model
                     {
                         if(enemyAppearanceRef.chapter_id == id )
                         {
-							// Enemy pack_id is split without a null check, unlike the turret and
-							// drone packs below.
-							meshEnemyPacks.AddRange(enemyAppearanceRef.pack_id.Split(",".ToCharArray()));	
+							// A missing enemy pack_id is split as an empty string, and the empty
+							// entry is skipped below.
+							meshEnemyPacks.AddRange((enemyAppearanceRef.pack_id ?? "").Split(",".ToCharArray()));	
                         }                        
                     }
                     else 
@@ -250,14 +249,14 @@ namespace Zenmetor.ContractKiller3.Model
                             {                                            
                                 if(enemyAppearanceRef.chapter_id == id && enemyAppearanceRef.navmesh_id == roomRef.nav_mesh)
                                 {
-                                    meshEnemyPacks.AddRange(enemyAppearanceRef.pack_id.Split(",".ToCharArray()));
+                                    meshEnemyPacks.AddRange((enemyAppearanceRef.pack_id ?? "").Split(",".ToCharArray()));
                                 }
                             }
                             else
                             {
                                 if(enemyAppearanceRef.chapter_id == id)
                                 {
-                                    meshEnemyPacks.AddRange(enemyAppearanceRef.pack_id.Split(",".ToCharArray()));
+                                    meshEnemyPacks.AddRange((enemyAppearanceRef.pack_id ?? "").Split(",".ToCharArray()));
                                 }
                             }
                         }
@@ -265,7 +264,7 @@ namespace Zenmetor.ContractKiller3.Model
                         {
                             if(enemyAppearanceRef.navmesh_id == roomRef.nav_mesh)
                             {    
-                                meshEnemyPacks.AddRange(enemyAppearanceRef.pack_id.Split(",".ToCharArray()));
+                                meshEnemyPacks.AddRange((enemyAppearanceRef.pack_id ?? "").Split(",".ToCharArray()));
                             }
                         }
                     }
