@@ -34,8 +34,8 @@ namespace Zenmetor.ContractKiller3.Model
 				// the time and values are seperated by ','
 				string[] values = individualFrame.Split(new char[]{','});
 				
-				float keyTime = float.Parse(values[0].Trim());
-				float keyValue = float.Parse(values[1].Trim());
+				float keyTime = float.Parse(values[0].Trim(), System.Globalization.CultureInfo.InvariantCulture);
+				float keyValue = float.Parse(values[1].Trim(), System.Globalization.CultureInfo.InvariantCulture);
 				curve.AddKey(new Keyframe(keyTime, keyValue));
 			}
 			
