@@ -17,7 +17,7 @@ namespace Zenmetor.ContractKiller3.Model
         /// </summary>
         public override void CacheReference(IReference iReference)
         {
-            base.CacheReference(reference);
+            base.CacheReference(iReference);
 
             MakeNullIfEmpty(ref navmesh_id);
             MakeNullIfEmpty(ref chapter_id);
