@@ -134,7 +134,7 @@ public class AIBossPVPRef : EntityRef {
 
         for (int i = 0; i < levelStrings.Length; ++i) {
             BossLevelSettings bls;
-            var floatValues = levelStrings[i].Split(',').Select(s => float.Parse(s)).ToArray();
+            var floatValues = levelStrings[i].Split(',').Select(s => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             // Entries with fewer than three values are dropped, and values past the third are
             // ignored. A non-numeric value makes float.Parse throw.
             if(floatValues.Length >= 3)
