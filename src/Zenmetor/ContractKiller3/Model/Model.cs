@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 namespace Zenmetor.ContractKiller3.Model
 {
@@ -1007,7 +1008,7 @@ namespace Zenmetor.ContractKiller3.Model
 
 		/// <summary>
 		/// Each entry has the form "name|value", for example "_Glow|0.5" gives _Glow -&gt; 0.5. A
-		/// duplicate name throws on Add. The value is parsed with the current culture's float
+		/// duplicate name throws on Add. The value is parsed with the invariant culture's float
 		/// format.
 		/// </summary>
 		public override void CacheReference(IReference iReference)
@@ -1017,21 +1018,21 @@ namespace Zenmetor.ContractKiller3.Model
 			{
 				string pair = mShaderFloatParameters[i];
 				string[] splitPair = pair.Split("|".ToCharArray());
-				mShaderFloatParametersAndValues.Add(splitPair[0], float.Parse(splitPair[1]));
+				mShaderFloatParametersAndValues.Add(splitPair[0], float.Parse(splitPair[1], CultureInfo.InvariantCulture));
 			}
 
 			for (int i = 0; i < smShaderFloatParameters.Count; i++)
 			{
 				string pair = smShaderFloatParameters[i];
 				string[] splitPair = pair.Split("|".ToCharArray());
-				smShaderFloatParametersAndValues.Add(splitPair[0], float.Parse(splitPair[1]));
+				smShaderFloatParametersAndValues.Add(splitPair[0], float.Parse(splitPair[1], CultureInfo.InvariantCulture));
 			}
 
 			for (int i = 0; i < siShaderFloatParameters.Count; i++)
 			{
 				string pair = siShaderFloatParameters[i];
 				string[] splitPair = pair.Split("|".ToCharArray());
-				siShaderFloatParametersAndValues.Add(splitPair[0], float.Parse(splitPair[1]));
+				siShaderFloatParametersAndValues.Add(splitPair[0], float.Parse(splitPair[1], CultureInfo.InvariantCulture));
 			}
 		}
 	}
