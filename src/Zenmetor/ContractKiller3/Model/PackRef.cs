@@ -66,7 +66,7 @@ namespace Zenmetor.ContractKiller3.Model
 			{
 				"="
 			}, StringSplitOptions.RemoveEmptyEntries);
-			this._flags[array[0]] = array[1];
+			this._flags[array[0]] = array.Length > 1 ? array[1] : string.Empty;
 		}
 
 		/// <summary>
