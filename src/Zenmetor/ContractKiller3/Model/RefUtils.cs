@@ -88,7 +88,7 @@ namespace Zenmetor.ContractKiller3.Model{
 
 		public static float GetFloat( IReference reference, string id )
 		{
-			return Single.Parse( GetString( reference, id ) );
+			return Single.Parse( GetString( reference, id ), System.Globalization.CultureInfo.InvariantCulture );
 		}
 
 		public static float GetFloatOrDefault( this IReference reference, string id, float defaultValue )
@@ -96,7 +96,7 @@ namespace Zenmetor.ContractKiller3.Model{
 			var value = GetStringOrDefault( reference, id, null );
 			// Three outcomes: a missing id gives defaultValue, an empty string gives 0, and
 			// anything else is parsed and throws on bad text.
-			return value != null ? value.Length > 0 ? Single.Parse( value ) : 0f : defaultValue;
+			return value != null ? value.Length > 0 ? Single.Parse( value, System.Globalization.CultureInfo.InvariantCulture ) : 0f : defaultValue;
 		}
 
 		public static int GetInt( this IReference reference, string id )
@@ -161,7 +161,7 @@ namespace Zenmetor.ContractKiller3.Model{
 			if ( _floatConvertor == default( Converter< string, float > ) )
 			{
 				_floatConvertor =
-					( string s ) => { return Single.Parse( s.Replace( ',', '.' ) ); };
+					( string s ) => { return Single.Parse( s.Replace( ',', '.' ), System.Globalization.CultureInfo.InvariantCulture ); };
 			}
 
 			return strings.ConvertAll< float >( _floatConvertor ).ToList();
