@@ -214,7 +214,7 @@ namespace Zenmetor.ContractKiller3
 			bool onePVPsceneToPlayForPlayer = HaveSpecialPVPOpponentCutscene();
 			// The bullet camera is skipped when an opponent pre-win scene will play. When it runs,
 			// it receives onDeath, so the unit is destructed inside the sequence and not here.
-			if (onePVPsceneToPlayForPlayer == false && CanStartBulletCamera(unit, weapon))
+			if (onePVPsceneToPlayForPlayer == false && IsBulletCamAvailable() && CanStartBulletCamera(unit, weapon))
 			{
 				BulletCamera seq = (BulletCamera)GetFinalSequence(ObjectiveFinalSequenceType.BulletCamera);
 				seq.Init(hitable, onDeath);
