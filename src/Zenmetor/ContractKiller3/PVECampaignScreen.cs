@@ -746,7 +746,9 @@ namespace Zenmetor.ContractKiller3
             Env.rewardEvents.TryToShowAlert();
             Env.rewardEvents.TryToShowRewards();
 
-            LangUtils.InvokeEvent(_delayedInitAction, this);
+            var delayedInitAction = _delayedInitAction;
+            _delayedInitAction = null;
+            LangUtils.InvokeEvent(delayedInitAction, this);
         }
 
         private MissionNodePlate GetPlate(string missionId)
