@@ -197,8 +197,8 @@ namespace Zenmetor.ContractKiller3
 			Env.gameAnalytics.PROG__MATCH_MAKING(false);
 			Env.netflow.DisableAutoResolver();
 			DialogWait.ShowModal();
-			// The second callback handles insufficient currency: the wait dialog closes and
-			// buttons unblock, while the resolver stays as set here.
+			// The second callback handles insufficient currency: the wait dialog closes,
+			// buttons unblock and the resolver is enabled again.
 			Env.play.TryToFindOpponent(
 				(currency, price, withConversion) =>
 				{
@@ -214,6 +214,7 @@ namespace Zenmetor.ContractKiller3
 				{
 					DialogWait.HideModal();
 					Env.gameAnalytics.PROG__MATCH_MAKING_FAIL(Analytics.Calculator.FindOpponentFailReason.NOT_ENOUGH_MONEY);
+					Env.netflow.EnableAutoResolver();
 					_allButtonsBlocked = false;
 				});
 		}
