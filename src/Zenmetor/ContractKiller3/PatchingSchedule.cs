@@ -128,7 +128,7 @@ namespace Zenmetor.ContractKiller3
 				foreach (var patch in this.patches)
 				{
 					// With a single timing, the patch is ongoing only if that range contains time.
-					// This branch does not move _nextUpdateTime.
+					// Its future start or end can also move _nextUpdateTime.
 					if (patch.timings.Count == 1)
 					{
 						var timing = patch.timings[0];
@@ -136,6 +136,21 @@ namespace Zenmetor.ContractKiller3
 						if (range != null && range.Contains(time))
 						{
 							_ongoingPatches.Add(new OngoingPatch(patch.patchContent, range));
+						}
+						if (range != null)
+						{
+							TimeSpan toStart = range.start - time;
+							TimeSpan toEnd = range.end - time;
+							if (toStart < timeToNextUpdate && toStart > TimeSpan.Zero)
+							{
+								timeToNextUpdate = toStart;
+								_nextUpdateTime = range.start;
+							}
+							else if (toEnd < timeToNextUpdate && toEnd > TimeSpan.Zero)
+							{
+								timeToNextUpdate = toEnd;
+								_nextUpdateTime = range.end;
+							}
 						}
 					}
 					else
