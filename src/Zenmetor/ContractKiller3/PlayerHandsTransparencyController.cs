@@ -11,8 +11,8 @@ namespace Zenmetor.ContractKiller3
 	{
 		private bool _zoomed;
 
-		public Shader shaderOpaque = Shader.Find("CK3/Bumped Specular with RealLights");
-		public Shader shaderTransparent = Shader.Find("CK3/Bumped Specular Transparent with RealLights");
+		public Shader shaderOpaque;
+		public Shader shaderTransparent;
 		public List<Material> Materials = new List<Material>();
 
 		private List<Material> _clonedMaterials = new List<Material>();
@@ -28,6 +28,10 @@ namespace Zenmetor.ContractKiller3
 
 		void Awake()
 		{
+			if (shaderOpaque == null)
+				shaderOpaque = Shader.Find("CK3/Bumped Specular with RealLights");
+			if (shaderTransparent == null)
+				shaderTransparent = Shader.Find("CK3/Bumped Specular Transparent with RealLights");
 			CloneMaterials();
 			GameMessenger.Get<MessageHUDState>().Subscribe(this);
 		}
