@@ -15,17 +15,22 @@ namespace Zenmetor.ContractKiller3
 		private List<Material> _clonedMaterials = new List<Material>();
 		private List<Material> _alwaysTransparentMaterials = new List<Material>();
 
-		public Shader shaderOpaque = Shader.Find("CK3/Bumped Specular with RealLights");
-		public Shader shaderTransparent = Shader.Find("CK3/Bumped Specular Transparent with RealLights");
+		public Shader shaderOpaque;
+		public Shader shaderTransparent;
 
 		private bool _wasInited = false;
 
 		public void Init()
 		{
+			if (shaderOpaque == null)
+				shaderOpaque = Shader.Find("CK3/Bumped Specular with RealLights");
+			if (shaderTransparent == null)
+				shaderTransparent = Shader.Find("CK3/Bumped Specular Transparent with RealLights");
 			CloneMaterials();
 			_player = GameplayController.PlayerController.Protagonist.transform.GetComponent<TransparencyController>();
 			_hands = GameplayController.PlayerController.PlayerCameraController.GetComponentInChildren<PlayerHandsTransparencyController>();
 			_weaponBehaviour = GameplayController.PlayerController.Protagonist.weaponBehaviour as PlayerWeaponBehaviour;
+			_wasInited = true;
 		}
 
 		private void CloneMaterials()
