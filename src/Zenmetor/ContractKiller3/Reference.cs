@@ -148,10 +148,9 @@ namespace Zenmetor.ContractKiller3
         private void DeserializeField(Model.EntityRef entity, string value, string refId, FieldInfo field)
         {
             object attributeValue = DeserializeAttribute(value, field.FieldType, refId);
-            // This checks the input string, not the parsed result, so a value that fails to parse
-            // is stored as null (or the default for value types) instead of throwing as
+            // This checks the parsed result, so a value that fails to parse throws as
             // DeserializeProperty does.
-            if (value != null)
+            if (attributeValue != null)
             {
                 field.SetValue(entity, attributeValue);
             }
