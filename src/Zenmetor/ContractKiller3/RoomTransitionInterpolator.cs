@@ -14,6 +14,7 @@ namespace Zenmetor.ContractKiller3
 		private Room _prevRoom;
 		private float _timeToFinishTransition;
 		private Dictionary<Light, float> _lightsDitionary;
+		private bool _doorClosed;
 
 		
 
@@ -35,10 +36,15 @@ namespace Zenmetor.ContractKiller3
 		{
 			_timeToFinishTransition -= Time.deltaTime;
 			float t = _timeToFinishTransition / TRANSITION_LENGTH;
-			// After the fade the object is only deactivated. The lights keep their last range
-			// until OnDestroy restores it.
+			// After the fade the object is deactivated, or destroyed if a door has closed. The lights
+			// keep their last range until OnDestroy restores it.
 			if (t < 0)
 			{
+				if (_doorClosed)
+				{
+					Destroy(gameObject);
+					return;
+				}
 				gameObject.SetActive(false);
 				return;
 			}
@@ -73,7 +79,8 @@ namespace Zenmetor.ContractKiller3
 		public void OnDoorClosed(Room room)
 		{
 			GameMessenger.UnsubscribeFromAll(this);
-			// Destroys the object only if the fade has already ended when a door closes.
+			_doorClosed = true;
+			// Destroys the object now if the fade has already ended, otherwise when the fade ends.
 			if (_timeToFinishTransition / TRANSITION_LENGTH < 0)
 			{
 				Destroy(gameObject);
