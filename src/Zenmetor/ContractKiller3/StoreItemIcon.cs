@@ -46,7 +46,10 @@ namespace Zenmetor.ContractKiller3
 			CreateIcon(path);
 			// This overload loads synchronously and never polls, so the component is disabled at
 			// once.
-			onIconAvailable.InvokeEvent(Icon.gameObject);
+			if (Icon != null)
+			{
+				onIconAvailable.InvokeEvent(Icon.gameObject);
+			}
 			enabled = false;
 		}
 
