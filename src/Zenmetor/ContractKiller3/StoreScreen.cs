@@ -320,11 +320,11 @@ namespace Zenmetor.ContractKiller3
         {
           return 1;
         }
-        if (p.GetPower(a.id, a as IPowerRef) > p.GetPower(b.id, a as IPowerRef))
+        if (p.GetPower(a.id, a as IPowerRef) > p.GetPower(b.id, b as IPowerRef))
         {
           return -1;
         }
-        if (p.GetPower(a.id, a as IPowerRef) < p.GetPower(b.id, a as IPowerRef))
+        if (p.GetPower(a.id, a as IPowerRef) < p.GetPower(b.id, b as IPowerRef))
         {
           return 1;
         }
