@@ -534,13 +534,11 @@ namespace Zenmetor.ContractKiller3
 			}
 			if (Env.play.rules.IsStoreItemLockedByChapter(item, Env.serverTime.UtcNow))
 			{
-				ChapterRef chapter = null;
-				// The chapter is looked up, and its unlock date registered with the watchdog, only
-				// if the watchdog does not already track it. Otherwise chapter stays null and the
-				// redirect does nothing.
+				ChapterRef chapter = Env.play.reference.Find<ChapterRef>(item.Get_locked_by_chapter());
+				// The chapter is always looked up; its unlock date is registered with the watchdog
+				// only if the watchdog does not already track it.
 				if (!Env.localWatchdog.Contains(item.Get_locked_by_chapter()))
 				{
-					chapter = Env.play.reference.Find<ChapterRef>(item.Get_locked_by_chapter());
 					if (chapter != null)
 					{
 						Env.localWatchdog.AddWatchdogItem(chapter.id, chapter.Get_unlock_date_utc());
