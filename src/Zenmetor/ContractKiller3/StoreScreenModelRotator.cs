@@ -1,5 +1,6 @@
 using Zenmetor.UIAnimation;
 using UnityEngine;
+using System.Linq;
 
 namespace Zenmetor.ContractKiller3
 {
@@ -121,14 +122,14 @@ namespace Zenmetor.ContractKiller3
 
 			// Children are moved out of the loaded object before it is destroyed; only the moved
 			// children survive.
-			foreach (Transform container in GetRotationPivot(modelGameObject))
+			foreach (Transform container in GetRotationPivot(modelGameObject).Cast<Transform>().ToArray())
 			{
 				container.gameObject.PlaceUnder(RotationPivot);
 			}
 			var staticContainer = modelGameObject.transform.FindChild("StaticPivot");
 			if (staticContainer != null)
 			{
-				foreach (Transform container in staticContainer)
+				foreach (Transform container in staticContainer.Cast<Transform>().ToArray())
 				{
 					container.gameObject.PlaceUnder(StaticPivot);
 				}
