@@ -11,8 +11,8 @@ namespace Zenmetor.ContractKiller3
     {
         public Transform TargetTransform;
         public float MinDistance;
-        public Shader shaderOpaque = Shader.Find("CK3/Bumped Specular with RealLights");
-        public Shader shaderTransparent = Shader.Find("CK3/Bumped Specular Transparent with RealLights");
+        public Shader shaderOpaque;
+        public Shader shaderTransparent;
 		
         public List<Material> Materials = new List<Material>();	//materials, that changes transparency mode
         public List<Material> AlwaysTransparentMaterials = new List<Material>();
@@ -36,6 +36,18 @@ namespace Zenmetor.ContractKiller3
         {
             CloneMaterials();
             ClearEffect();
+        }
+
+        private void Awake()
+        {
+            if (shaderOpaque == null)
+            {
+                shaderOpaque = Shader.Find("CK3/Bumped Specular with RealLights");
+            }
+            if (shaderTransparent == null)
+            {
+                shaderTransparent = Shader.Find("CK3/Bumped Specular Transparent with RealLights");
+            }
         }
 
         private void Start()
