@@ -678,7 +678,14 @@ namespace Zenmetor.ContractKiller3
                     method.Invoke(comp, obj);
                 }
                 catch (TargetException) {
-                                           Execute<T>(null, go, funcName, value);
+                                           MethodInfo own = comp.GetType().GetMethod(funcName,
+                                                                                     BindingFlags.Public |
+                                                                                     BindingFlags.NonPublic |
+                                                                                     BindingFlags.Instance);
+                                           if (own != null)
+                                           {
+                                               own.Invoke(comp, obj);
+                                           }
                 }
             }
             return method;
