@@ -14,12 +14,15 @@ namespace Zenmetor.ContractKiller3
 
         public int Compare(Unit x, Unit y)
         {
-            // Compare returns 1 when x is closer and never returns 0, so sorting puts the farthest
-            // units first. Equal distances give an inconsistent order.
+            // Compare returns 1 when x is closer and 0 for equal distances, so sorting puts the farthest
+            // units first.
             if ((x.transform.position - _basePosition).sqrMagnitude < (y.transform.position - _basePosition).sqrMagnitude)
                 return 1;
 
-            return -1;
+            if ((x.transform.position - _basePosition).sqrMagnitude > (y.transform.position - _basePosition).sqrMagnitude)
+                return -1;
+
+            return 0;
         }
     }
 }
