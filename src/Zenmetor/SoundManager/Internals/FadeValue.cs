@@ -62,8 +62,8 @@ namespace Zenmetor.SoundManager.Internals
 			_remainingTime -= deltaTime;
 			if (_remainingTime > 0) {
 				// Example: value 0, target 1, and 0.5 s left after subtracting a 0.1 s frame gives
-				// a step of 0.2.
-				float deltaValue = (_targetValue - value) * (deltaTime / _remainingTime);
+				// a step of 0.1 / 0.6, the share of the 0.6 s that was left before the frame.
+				float deltaValue = (_targetValue - value) * (deltaTime / (_remainingTime + deltaTime));
 				this.value += deltaValue;
 			} else {
 				this.FinalizeFade();
