@@ -293,6 +293,7 @@ namespace Zenmetor.SoundManager.Internals
 			{
 				effect.OnDestroy();
 			}
+			_disposedEffectList.Clear();
 			
 			// Sources and clips are released only when no effect or instance still references this
 			// configuration.
