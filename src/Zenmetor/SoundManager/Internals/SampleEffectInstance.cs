@@ -78,9 +78,9 @@ namespace Zenmetor.SoundManager.Internals
 			_shedulerForDucking.Schedule(0, null, null);
 			// Source is only stopped if this instance still owns it, so it never cuts off a sound
 			// it lost to another owner.
-			if (source != null && source.owner == this)
+			if (_audioSrc != null && _audioSrc.owner == this)
 			{
-				source.Stop(_configuration.timingSettings.fadeOutTime);
+				_audioSrc.Stop(_configuration.timingSettings.fadeOutTime);
 			}
 		}
 
@@ -92,9 +92,9 @@ namespace Zenmetor.SoundManager.Internals
 			set
 			{
 				// The position is always stored so it applies when a source is next obtained.
-				if (source != null && source.owner == this)
+				if (_audioSrc != null && _audioSrc.owner == this)
 				{
-					source.position = value;
+					_audioSrc.position = value;
 				}
 
 				_position = value;
