@@ -96,7 +96,9 @@ namespace Zenmetor.SoundManager.Internals
 			ISoundEffect effect = GetEffect(id);
 			// The effect is always disposed after spawning. The caller receives only the instance.
 			try {
-				effectInstance = effect.SpawnInstance();
+				if (effect != null) {
+					effectInstance = effect.SpawnInstance();
+				}
 			} finally {
 				if (effect != null) {
 					effect.Dispose();
