@@ -1374,6 +1374,16 @@ namespace Game.Tests
 				State.endlessModeLeaderboard = endless.GetEndlessModeLeaderboardName();
 				endless.CheckPoint(700, 5, new List<string>(), Env.serverTime.UtcNow, true, 0);
 				Assert.True(endless.CanBuyTicket(ticket));
+
+				// A run that starts on a new leaderboard wipes the floors' scores first: its ticket is then
+				// neither charged nor used, and the run starts from the first floor.
+				long hc = State.Inventory.HardCurrency;
+				State.endlessModeLeaderboard = "an_earlier_leaderboard";
+				Env.play.endless.StartMission("m_endless_1", ticket);
+				TestGame.RunUntil(() => State.ActiveMissionID == "m_endless_1", 10);
+				Assert.Equal(hc, State.Inventory.HardCurrency);
+				Assert.Equal(0, State.endlessModeFloorFromLastCheckpoint);
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
