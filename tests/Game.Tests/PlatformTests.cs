@@ -85,6 +85,19 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void AManifestWithoutTheXmlDeclarationAndWithEmptyListsWrittenInFullGivesEveryRecord()
+		{
+			string xml = "<SuperPack><Records>"
+				+ "<Record><Id>pack_a</Id><Hash>a1</Hash><BasePacks></BasePacks><Size>10</Size><Scenes><string>room_a</string></Scenes></Record>"
+				+ "<Record><Id>pack_b</Id><Hash>b2</Hash><BasePacks><string>pack_a</string></BasePacks><Size>20</Size><Scenes></Scenes></Record>"
+				+ "</Records></SuperPack>";
+			DLC.SuperPack pack = DLC.SuperPack.CreateFromXML(new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(xml)));
+			Assert.Equal(new[] { "pack_a", "pack_b" }, pack.Records.Select(r => r.Id));
+			Assert.Equal("pack_a", pack.GetPackRecordWithScene("room_a").Id);
+			Assert.Equal(new[] { "pack_a" }, pack.Records[1].BasePacks);
+		}
+
 		#endregion
 
 		#region Graphics quality
