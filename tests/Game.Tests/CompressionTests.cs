@@ -48,6 +48,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void IncompressibleDataStillRoundTrips()
+		{
+			// Random bytes don't compress: a full chunk packs to more than a 16-bit block length holds.
+			var data = new byte[3 * LZ4Header.MaxCompressSize];
+			new Random(7).NextBytes(data);
+			var packed = new MemoryStream();
+			LZ4Encoder.Compress(data, packed);
+
+			Assert.Equal(data, LZ4Decoder.Decode(new MemoryStream(packed.ToArray())));
+		}
+
+		[Fact]
 		public void FileIsCompressedAndChecked()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "lz4-" + Guid.NewGuid().ToString("N"));
