@@ -59,6 +59,28 @@ namespace Game.Tests
 			Assert.Equal(data, LZ4Decoder.Decode(new MemoryStream(packed.ToArray())));
 		}
 
+		/// <summary>Gives at most half of each request, as a network stream may.</summary>
+		class TricklingStream : MemoryStream
+		{
+			public TricklingStream(byte[] bytes) : base(bytes) { }
+
+			public override int Read(byte[] buffer, int offset, int count)
+			{
+				return base.Read(buffer, offset, (count + 1) / 2);
+			}
+		}
+
+		[Fact]
+		public void BothDecodersReadAStreamThatGivesShortReads()
+		{
+			byte[] data = SampleData(2 * LZ4Header.MaxCompressSize + 1234);
+			var packed = new MemoryStream();
+			LZ4Encoder.Compress(data, packed);
+
+			Assert.Equal(data, LZ4Decoder.Decode(new TricklingStream(packed.ToArray())));
+			Assert.Equal(data, ReadToEnd(LZ4Decoder.DecodeStream(new TricklingStream(packed.ToArray()))));
+		}
+
 		[Fact]
 		public void FileIsCompressedAndChecked()
 		{
