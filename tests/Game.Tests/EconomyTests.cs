@@ -306,6 +306,8 @@ namespace Game.Tests
 				Assert.Equal(120, Env.player.GetWeapon("w_sniper_01").damage_value);
 				Assert.Equal(120, Env.play.GetPower(sniper));
 				Assert.Equal(TreeNodePlateState.EARNED, screen.GetPlateForUpgradeId("wu_sniper_01_damage_1").State);
+				// The analytics' session spend on weapon upgrades (hc.sc.tc) counts the 200 sc.
+				Assert.Equal("000000.000200.000000", Analytics.Calculator.WeaponUpgradeSpentPerSession());
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
