@@ -398,6 +398,37 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AStoreItemLockedByAnEarlyUnlockChapterLinksToThatChapterOnTheMapEachTimeItIsViewed()
+		{
+			BootForTheMenu();
+			try
+			{
+				// Chapter 2 opens tomorrow, earlier with its early unlock, and the heavy rifle waits for it.
+				ChapterRef chapter = Env.play.reference.Get<ChapterRef>("chapter_2");
+				chapter.unlock_date_utc = Env.serverTime.UtcNow.AddDays(1);
+				StoreItemRef item = Env.play.reference.Get<StoreItemRef>("si_w_heavy_01");
+				item.locked_by_chapter = chapter.id;
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+				TestPrefabs.OpenMenu<LandingScreen>();
+
+				// Viewed a second time (its plate's view, then its own), its link still opens the map on the chapter.
+				string text;
+				Action redirect;
+				Assert.True(StoreScreenContent.GetRedirectInfo(item, out text, out redirect));
+				Assert.True(StoreScreenContent.GetRedirectInfo(item, out text, out redirect));
+				Assert.Equal(Zenmetor.Localization.Strings.GetString("LID_GO_TO_EARLY_UNLOCK"), text);
+				redirect();
+				PVECampaignScreen map = CampaignShown();
+				Assert.Same(chapter, map.ChapterSelectionPanel.GetComponentInChildren<NGUIControlsLibrary.TabControl>(true).SelectedItem.GetComponent<ChapterSelectionPlate>().Chapter);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
 		public void AMissionsPossibleDropShowsFromItsBriefingAndItsButtonClosesIt()
 		{
 			BootForTheMenu();
