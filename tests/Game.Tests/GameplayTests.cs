@@ -916,6 +916,29 @@ namespace Game.Tests
 			}
 		}
 
+		[Fact]
+		public void KillingTheLastEnemyOfAnEndlessRunWithASniperWinsItWithNoBulletCamera()
+		{
+			Recorder recorder = null;
+			try
+			{
+				recorder = StartMission("m_endless_1", nodes =>
+					Spawn(nodes, "guard_assault_l1", Node<EnemyFiringNode>(nodes, "Post", new Vector3(0, 0, 20))));
+				PlayerWeapon sniper = WeaponConfigurator.CreatePlayerWeaponInstance(new PlayerWeaponDescriptor("w_sniper_01", null),
+					GameplayController.PlayerController.Protagonist);
+				Unit last = Enemies[0];
+
+				last.destructible.ReceiveDamage(sniper, new DamageDescription(500f), null);
+				TestGame.RunUntil(() => recorder.died.Count == 1, 300);
+				Assert.Equal(new[] { ObjectiveResult.AllEnemiesKilled }, recorder.results);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				EndMission(recorder);
+			}
+		}
+
 		internal static PlayerNode BombNode(GameObject nodes, string name, Vector3 position)
 		{
 			PlayerNode node = Node<PlayerNode>(nodes, name, position);
