@@ -79,6 +79,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ShippedReference_ReadsItsDecimalPointsAlikeOnADeviceWhoseLocaleWritesDecimalCommas()
+		{
+			var saved = System.Globalization.CultureInfo.CurrentCulture;
+			try
+			{
+				// A German device, where "1.5" read in the device's format is 15.
+				System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+				// The PvP boss's level "100,1.5,0.5": its power, aiming time and flash time.
+				var level = ParseShipped().Get<AIBossPVPRef>("boss_pvp").boss_sets.Single();
+				Assert.Equal(100f, level.max_power);
+				Assert.Equal(1.5f, level.aiming_time);
+				Assert.Equal(0.5f, level.flash_time);
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.CurrentCulture = saved;
+			}
+		}
+
+		[Fact]
 		public void OverrideFile_ChangesAnAttributeWhileItsTimingIsOn_AndRejectsAnIdTwiceInOneOverride()
 		{
 			// Cleared flags: not the offline proxy, whose server time is the device clock.
