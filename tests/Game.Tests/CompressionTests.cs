@@ -48,6 +48,40 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void IncompressibleDataStillRoundTrips()
+		{
+			// Random bytes don't compress: a full chunk packs to more than a 16-bit block length holds.
+			var data = new byte[3 * LZ4Header.MaxCompressSize];
+			new Random(7).NextBytes(data);
+			var packed = new MemoryStream();
+			LZ4Encoder.Compress(data, packed);
+
+			Assert.Equal(data, LZ4Decoder.Decode(new MemoryStream(packed.ToArray())));
+		}
+
+		/// <summary>Gives at most half of each request, as a network stream may.</summary>
+		class TricklingStream : MemoryStream
+		{
+			public TricklingStream(byte[] bytes) : base(bytes) { }
+
+			public override int Read(byte[] buffer, int offset, int count)
+			{
+				return base.Read(buffer, offset, (count + 1) / 2);
+			}
+		}
+
+		[Fact]
+		public void BothDecodersReadAStreamThatGivesShortReads()
+		{
+			byte[] data = SampleData(2 * LZ4Header.MaxCompressSize + 1234);
+			var packed = new MemoryStream();
+			LZ4Encoder.Compress(data, packed);
+
+			Assert.Equal(data, LZ4Decoder.Decode(new TricklingStream(packed.ToArray())));
+			Assert.Equal(data, ReadToEnd(LZ4Decoder.DecodeStream(new TricklingStream(packed.ToArray()))));
+		}
+
+		[Fact]
 		public void FileIsCompressedAndChecked()
 		{
 			string folder = Path.Combine(Path.GetTempPath(), "lz4-" + Guid.NewGuid().ToString("N"));

@@ -398,6 +398,37 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AStoreItemLockedByAnEarlyUnlockChapterLinksToThatChapterOnTheMapEachTimeItIsViewed()
+		{
+			BootForTheMenu();
+			try
+			{
+				// Chapter 2 opens tomorrow, earlier with its early unlock, and the heavy rifle waits for it.
+				ChapterRef chapter = Env.play.reference.Get<ChapterRef>("chapter_2");
+				chapter.unlock_date_utc = Env.serverTime.UtcNow.AddDays(1);
+				StoreItemRef item = Env.play.reference.Get<StoreItemRef>("si_w_heavy_01");
+				item.locked_by_chapter = chapter.id;
+				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
+				TestPrefabs.OpenMenu<LandingScreen>();
+
+				// Viewed a second time (its plate's view, then its own), its link still opens the map on the chapter.
+				string text;
+				Action redirect;
+				Assert.True(StoreScreenContent.GetRedirectInfo(item, out text, out redirect));
+				Assert.True(StoreScreenContent.GetRedirectInfo(item, out text, out redirect));
+				Assert.Equal(Zenmetor.Localization.Strings.GetString("LID_GO_TO_EARLY_UNLOCK"), text);
+				redirect();
+				PVECampaignScreen map = CampaignShown();
+				Assert.Same(chapter, map.ChapterSelectionPanel.GetComponentInChildren<NGUIControlsLibrary.TabControl>(true).SelectedItem.GetComponent<ChapterSelectionPlate>().Chapter);
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				TestGame.Quit();
+			}
+		}
+
+		[Fact]
 		public void AMissionsPossibleDropShowsFromItsBriefingAndItsButtonClosesIt()
 		{
 			BootForTheMenu();
@@ -1374,6 +1405,16 @@ namespace Game.Tests
 				State.endlessModeLeaderboard = endless.GetEndlessModeLeaderboardName();
 				endless.CheckPoint(700, 5, new List<string>(), Env.serverTime.UtcNow, true, 0);
 				Assert.True(endless.CanBuyTicket(ticket));
+
+				// A run that starts on a new leaderboard wipes the floors' scores first: its ticket is then
+				// neither charged nor used, and the run starts from the first floor.
+				long hc = State.Inventory.HardCurrency;
+				State.endlessModeLeaderboard = "an_earlier_leaderboard";
+				Env.play.endless.StartMission("m_endless_1", ticket);
+				TestGame.RunUntil(() => State.ActiveMissionID == "m_endless_1", 10);
+				Assert.Equal(hc, State.Inventory.HardCurrency);
+				Assert.Equal(0, State.endlessModeFloorFromLastCheckpoint);
+				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally
 			{
