@@ -409,15 +409,15 @@ namespace Game.Tests
 				StoreItemRef item = Env.play.reference.Get<StoreItemRef>("si_w_heavy_01");
 				item.locked_by_chapter = chapter.id;
 				TestPrefabs.Use(TestPrefabs.MenuPath, TestPrefabs.Menu);
-				TestPrefabs.OpenMenu<LandingScreen>();
+				StoreScreen store = TestPrefabs.OpenStore(TestPrefabs.OpenMenu<LandingScreen>(), item.category_id);
 
-				// Viewed a second time (its plate's view, then its own), its link still opens the map on the chapter.
-				string text;
-				Action redirect;
-				Assert.True(StoreScreenContent.GetRedirectInfo(item, out text, out redirect));
-				Assert.True(StoreScreenContent.GetRedirectInfo(item, out text, out redirect));
-				Assert.Equal(Zenmetor.Localization.Strings.GetString("LID_GO_TO_EARLY_UNLOCK"), text);
-				redirect();
+				// Viewed a second time, its redirect button still opens the map on the chapter.
+				GameObject plate = store.GetComponentsInChildren<BaseItemPlate>().Single(p => p.Item == item).gameObject;
+				TestPrefabs.Tap(plate);
+				TestPrefabs.Tap(plate);
+				var weapon = (StoreScreenContentWeapon)store.GetCurrentStoreScreenContent();
+				Assert.True(weapon.RedirectButton.activeSelf);
+				TestPrefabs.Tap(weapon.RedirectButton);
 				PVECampaignScreen map = CampaignShown();
 				Assert.Same(chapter, map.ChapterSelectionPanel.GetComponentInChildren<NGUIControlsLibrary.TabControl>(true).SelectedItem.GetComponent<ChapterSelectionPlate>().Chapter);
 				Assert.Equal(0, EngineHost.ExceptionCount);
