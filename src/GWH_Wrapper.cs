@@ -40,7 +40,6 @@ public class GWH_Wrapper
         if (!GWalletHelper.IsSubscriptionRecommendationAvailable())
             return false;
 
-       //fix for KAMEK-34272
         if (CustomAndroidUtils.isGameLoaded && processingSub.Count > 0)
         {
             // Maps the short id to the store SKU so it can be compared with the full ids held in

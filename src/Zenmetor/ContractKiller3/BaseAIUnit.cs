@@ -330,7 +330,7 @@ public class BaseAIUnit: Unit, MessageShotOccured.ISubscriber, MessageUnitBorn.I
         _weapon[_schizophrenia_index].gameObject.SetActive(true);
         _weapon[_schizophrenia_index].MountTo(Mount);
         _weapon[_schizophrenia_index].TargetDestructible = GameplayController.PlayerController.Protagonist.destructible;
-        _weapon[_schizophrenia_index].FinishReloading(); // GDPROT-304: stop reloading before changing grip
+        _weapon[_schizophrenia_index].FinishReloading(); // stop reloading before changing grip
 
         // Needs model, so it must only be called after Activate has assigned it.
         bool driveBullets = settings.behaviour_type == AIBehaviourType.guard && settings.weapon_grip == AIHumanoidWeaponGrip.AssaultRifle;

@@ -190,7 +190,7 @@ namespace Zenmetor.ContractKiller3.Model
         /// </summary>
         public bool tutorial;
         /// <summary>
-        /// Trial mission #449
+        /// Trial mission
         /// </summary>
         public bool block_cva;
         /// <summary>
@@ -198,11 +198,11 @@ namespace Zenmetor.ContractKiller3.Model
         /// </summary>
         public bool extra_dlc;
         /// <summary>
-        /// How much intel the player earns on the mission, #430
+        /// How much intel the player earns on the mission
         /// </summary>
         public int intel;
         /// <summary>
-        /// Maximum intel required to play this mission, #430
+        /// Maximum intel required to play this mission
         /// </summary>
         public int intel_required;
         /// <summary>
