@@ -11,7 +11,7 @@ namespace Zenmetor.ContractKiller3
         protected override float GetActualDamage(DamageDescription damage)
         {
             // Stun hits deal no actual damage.
-            return damage.stun ? (float)0.0 : damage.human_damage;
+            return damage.stun ? 0f : damage.human_damage;
         }
 
 		public override DamageResult ReceiveDamage(IWeapon weapon, DamageDescription damage, Hitable hitable)

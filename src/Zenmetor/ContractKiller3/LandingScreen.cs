@@ -370,7 +370,7 @@ namespace Zenmetor.ContractKiller3
                 UnityEngine.GameObject thirdCurrencyIcon = ScreensManager.Instance.TopBoard.ThirdCurrencyIcon;
                 UnityEngine.Vector3 v = transform.InverseTransformPoint(this.ThirdCurrencyIcon.transform.position);
                 UnityEngine.Vector3 position = transform.InverseTransformPoint(thirdCurrencyIcon.transform.position);
-                float maxDelay = UnityEngine.Mathf.Min(new float[] { 1f / UnityEngine.Mathf.Max((float) (crystals - 1f), (float) 1f) });
+                float maxDelay = UnityEngine.Mathf.Min(new float[] { 1f / UnityEngine.Mathf.Max(crystals - 1f, 1f) });
                 // With a fraction, the loop rounds up. For example, 3.5 gives 4 icons, i = 0..3.
                 for (int i = 0; i < crystals; i++)
                 {

@@ -78,7 +78,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
         {
             // The bonus is always applied to the base level value, so repeated calls replace
             // rather than stack; for example damage 10 with effect 0.5 gives 15.
-            _healValue = (float)_lvlRef.damage * ( 1 + effect );
+            _healValue = _lvlRef.damage * ( 1 + effect );
         }
     }
 }

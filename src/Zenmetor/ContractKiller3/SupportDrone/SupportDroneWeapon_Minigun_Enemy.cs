@@ -44,7 +44,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
         {
             base.ApplyBonusEffect( effect );
             // Both the bullet damage and the direct player damage scale by the same bonus.
-            _enemyDamage = (float)_lvlRef.damage * ( 1 + effect );
+            _enemyDamage = _lvlRef.damage * ( 1 + effect );
         }
     }
 }

@@ -58,7 +58,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
 
         public override void ApplyBonusEffect( float effect )
         {
-            _damage = new DamageDescription( (float)_lvlRef.damage * ( 1 + effect ) );
+            _damage = new DamageDescription( _lvlRef.damage * ( 1 + effect ) );
         }
     }
 }

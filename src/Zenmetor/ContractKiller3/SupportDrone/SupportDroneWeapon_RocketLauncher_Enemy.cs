@@ -102,7 +102,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
             float _coverMultiplier = _ref.rocket_cover_damage_multiplier;
             // Only the main damage takes the bonus; cover damage stays at the multiplier times the
             // unscaled level damage.
-            _damage = new DamageDescription( (float)_lvlRef.damage * ( 1 + effect ), 1.0f, 1.0f, 1.0f, _coverMultiplier * (float)_lvlRef.damage, false );
+            _damage = new DamageDescription( _lvlRef.damage * ( 1 + effect ), 1.0f, 1.0f, 1.0f, _coverMultiplier * _lvlRef.damage, false );
         }
     }
 }

@@ -90,7 +90,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
         {
             // Cover damage and the type multipliers fall back to DamageDescription's single-value
             // defaults here.
-            _damage = new DamageDescription( (float)_lvlRef.damage * ( 1 + effect ) );
+            _damage = new DamageDescription( _lvlRef.damage * ( 1 + effect ) );
         }
     }
 }

@@ -50,7 +50,7 @@ namespace Zenmetor.ContractKiller3.SupportDrone
         public override void ApplyBonusEffect( float effect )
         {
             // Computed from the base level value each time, so bonuses do not compound.
-            _shieldEffect = (float)_lvlRef.damage * ( 1 + effect );
+            _shieldEffect = _lvlRef.damage * ( 1 + effect );
         }
     }
 }
