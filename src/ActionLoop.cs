@@ -72,9 +72,8 @@ public class ActionLoop: GameAction
 	    }
 		if (_waitAction != null)
 		{
-			var pendingWait = _waitAction;
+			_waitAction.Terminate();
 			_waitAction = null;
-			pendingWait.Terminate();
 		}
 		base.Release ();
 	}

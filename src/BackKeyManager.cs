@@ -342,8 +342,7 @@ public class BackKeyManager
 	public bool CheckSidePanel()
 	{
 		object[] array = GameObject.FindObjectsOfType(typeof(GameObject));
-		object[] array2 = array;
-		GameObject[] array3 = array2 as GameObject[];
+		GameObject[] array3 = array as GameObject[];
 		foreach (GameObject gameObject in array3)
 		{
 			if (gameObject.name.Contains("SidePanel"))

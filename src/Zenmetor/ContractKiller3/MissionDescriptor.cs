@@ -282,8 +282,7 @@ namespace Zenmetor.ContractKiller3
 		{
 			if (this.IsPVP || this.IsChallenge || this.IsClanWarDuel)
 			{
-				UpgradableType upgradableType2 = upgradableType;
-				switch (upgradableType2)
+				switch (upgradableType)
 				{
 				case UpgradableType.ai:
 					return this.Ref.ai_level;

@@ -48,10 +48,9 @@ namespace Zenmetor.ContractKiller3.Model
 			{
 				";"
 			}, StringSplitOptions.RemoveEmptyEntries);
-			string[] array2 = array;
-			for (int i = 0; i < array2.Length; i++)
+			for (int i = 0; i < array.Length; i++)
 			{
-				string pair = array2[i];
+				string pair = array[i];
 				this.ParsePair(pair);
 			}
 		}
@@ -100,10 +99,9 @@ namespace Zenmetor.ContractKiller3.Model
 				{
 					","
 				}, StringSplitOptions.RemoveEmptyEntries);
-				string[] array = locales;
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < locales.Length; i++)
 				{
-					string existedLocale = array[i];
+					string existedLocale = locales[i];
 					if (existedLocale == locale)
 					{
 						return true;
