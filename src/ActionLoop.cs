@@ -51,13 +51,13 @@ public class ActionLoop: GameAction
 		} else {
 			// After a child finishes, the next one starts a frame later. A child that finishes
 			// instantly therefore cannot recurse within one frame.
-			var resetMarketView = new ActionWait1Frame ();
-			_waitAction = resetMarketView;
-			resetMarketView.OnFinish += delegate(GameAction obj) {
+			var nextFrameWait = new ActionWait1Frame ();
+			_waitAction = nextFrameWait;
+			nextFrameWait.OnFinish += delegate(GameAction obj) {
 				_waitAction = null;
 				StartAction();
 			};	
-	        resetMarketView.Start();
+	        nextFrameWait.Start();
 		}
 	}
 	

@@ -374,15 +374,15 @@ namespace Zenmetor.ContractKiller3
                 // With a fraction, the loop rounds up. For example, 3.5 gives 4 icons, i = 0..3.
                 for (int i = 0; i < crystals; i++)
                 {
-                    float num3 = i * maxDelay;
+                    float startDelay = i * maxDelay;
                     UnityEngine.GameObject icon = UnityEngine.Object.Instantiate(thirdCurrencyIcon) as UnityEngine.GameObject;
                     Utils.PlaceUnder(icon, transform);
-                    icon.AddComponent<Zenmetor.UIAnimation.UIAnimationMoveAbsolute>().Setup(v, position, num3 + 0.1f, 0.8f, Zenmetor.UIAnimation.Interpolators.EasingType.ExponentialOut).Play();
-                    icon.AddComponent<Zenmetor.UIAnimation.UIAnimationScaleAbsolute>().Setup(1.25f, 1f, num3 + 0.1f, 0.8f, Zenmetor.UIAnimation.Interpolators.EasingType.CircularOut).Play();
-                    icon.AddComponent<Zenmetor.UIAnimation.UIAnimationAlpha>().Setup(0f, 1f, num3, 0.2f, Zenmetor.UIAnimation.Interpolators.EasingType.Linear).Play();
+                    icon.AddComponent<Zenmetor.UIAnimation.UIAnimationMoveAbsolute>().Setup(v, position, startDelay + 0.1f, 0.8f, Zenmetor.UIAnimation.Interpolators.EasingType.ExponentialOut).Play();
+                    icon.AddComponent<Zenmetor.UIAnimation.UIAnimationScaleAbsolute>().Setup(1.25f, 1f, startDelay + 0.1f, 0.8f, Zenmetor.UIAnimation.Interpolators.EasingType.CircularOut).Play();
+                    icon.AddComponent<Zenmetor.UIAnimation.UIAnimationAlpha>().Setup(0f, 1f, startDelay, 0.2f, Zenmetor.UIAnimation.Interpolators.EasingType.Linear).Play();
                     // The fade-out starts 0.7 s after each icon's start and destroys the clone at
                     // the end, so no copies are left behind.
-                    icon.AddComponent<Zenmetor.UIAnimation.UIAnimationAlpha>().Setup(1f, 0f, 0f, 0.2f, Zenmetor.UIAnimation.Interpolators.EasingType.Linear).SetDelayBeforeStart(num3 + 0.7f).SetOnFinish(() => UnityEngine.Object.Destroy(icon)).Play();
+                    icon.AddComponent<Zenmetor.UIAnimation.UIAnimationAlpha>().Setup(1f, 0f, 0f, 0.2f, Zenmetor.UIAnimation.Interpolators.EasingType.Linear).SetDelayBeforeStart(startDelay + 0.7f).SetOnFinish(() => UnityEngine.Object.Destroy(icon)).Play();
                 }
             }
         }
@@ -471,10 +471,10 @@ namespace Zenmetor.ContractKiller3
                     this._countOfClanWarFightLogMails = (response.messages == null) ? 0 : response.messages.Count<zenmetor.Gluon.MailMessage>(m => !m.isRead && (m.subject == "ClanWars_Defender"));
                     // All three unread kinds count toward the badge, which shows only when the
                     // social button is unlocked.
-                    bool flag2 = (((this._countOfBattleLogMails + this._countOfChallengeLogMails) + this._countOfClanWarFightLogMails) > 0) && !this.SocialButton.IsLocked();
-                    this.SocialBadge.SetActive(flag2);
+                    bool showSocialBadge = (((this._countOfBattleLogMails + this._countOfChallengeLogMails) + this._countOfClanWarFightLogMails) > 0) && !this.SocialButton.IsLocked();
+                    this.SocialBadge.SetActive(showSocialBadge);
                     this.SocialBadgeLabel.nonLocalizedText = (this._countOfBattleLogMails + this._countOfChallengeLogMails + this._countOfClanWarFightLogMails).ToString();
-                    if (flag2)
+                    if (showSocialBadge)
                     {
                         // The battle-log dialog opens once for new defence or clan-war attacks, or
                         // for challenge mail in the first mail reply after launch.
