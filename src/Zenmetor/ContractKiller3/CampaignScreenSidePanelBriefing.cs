@@ -82,7 +82,7 @@ namespace Zenmetor.ContractKiller3
 
         public static CampaignScreenSidePanel Create(PVECampaignScreen parentScreen)
         {
-            return CampaignScreenSidePanel.Create(parentScreen, "GUI/Menu/Prefabs/Map/CampaignScreenSidePanelBriefing");
+            return CampaignScreenSidePanel.Create(parentScreen, PREFAB_PATH);
         }
 
         public override Vector2 GetSize()

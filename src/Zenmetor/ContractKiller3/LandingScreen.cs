@@ -207,7 +207,7 @@ namespace Zenmetor.ContractKiller3
             this._framesBeforeInit = 0;
             if (TutorialProps.InProgress)
             {
-                this._framesBeforeInit = 5;
+                this._framesBeforeInit = FRAMES_BEFORE_INIT_IN_TUTORIAL;
             }
             this.BaseUpgradeButton.SetEnabled(!TutorialProps.BaseUpgradeLockedOnScreen);
             if (this.BaseUpgradeUnavailableAnimation != null)

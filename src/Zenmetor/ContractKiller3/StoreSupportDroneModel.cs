@@ -19,8 +19,7 @@ namespace Zenmetor.ContractKiller3
             if (this.RotationPivot != null)
             {
                 Gizmos.color = Color.yellow;
-                // Written as a literal, so it must be kept equal to GIZMO_SPHERE_RADIUS.
-                Gizmos.DrawSphere(this.RotationPivot.position, 0.04f);
+                Gizmos.DrawSphere(this.RotationPivot.position, GIZMO_SPHERE_RADIUS);
             }
         }
     }

@@ -53,7 +53,7 @@ namespace Zenmetor.ContractKiller3
 			// One arrow is created per child of ArrowsPositions; with no positions set, the list
 			// stays empty and Select and ToggleArrows do nothing.
 			_arrows = new List<UISprite>(8);
-			Object arrowPrefab = Utils.Load("GUI/Menu/Prefabs/ParameterArrow");
+			Object arrowPrefab = Utils.Load(ARROW_RESOURCE_PATH);
 			if (ArrowsPositions != null)
 			{
 				foreach (Transform position in ArrowsPositions)
@@ -93,11 +93,11 @@ namespace Zenmetor.ContractKiller3
 			from.x += FROM_ORIGIN * Mathf.Sin(angle * Mathf.Deg2Rad);
 			from.y -= FROM_ORIGIN * Mathf.Cos(angle * Mathf.Deg2Rad);
 			Vector3 right = from;
-			right.x += 0.14f * Mathf.Sin((angle + 30f) * Mathf.Deg2Rad);
-			right.y -= 0.14f * Mathf.Cos((angle + 30f) * Mathf.Deg2Rad);
+			right.x += GIZMO_LINE_LENGTH * Mathf.Sin((angle + 30f) * Mathf.Deg2Rad);
+			right.y -= GIZMO_LINE_LENGTH * Mathf.Cos((angle + 30f) * Mathf.Deg2Rad);
 			Vector3 left = from;
-			left.x += 0.14f * Mathf.Sin((angle - 30f) * Mathf.Deg2Rad);
-			left.y -= 0.14f * Mathf.Cos((angle - 30f) * Mathf.Deg2Rad);
+			left.x += GIZMO_LINE_LENGTH * Mathf.Sin((angle - 30f) * Mathf.Deg2Rad);
+			left.y -= GIZMO_LINE_LENGTH * Mathf.Cos((angle - 30f) * Mathf.Deg2Rad);
 			Gizmos.DrawLine(right, from);
 			Gizmos.DrawLine(left, from);
 			Gizmos.DrawLine(right, left);
