@@ -51,13 +51,13 @@ public class ActionLoop: GameAction
 		} else {
 			// After a child finishes, the next one starts a frame later. A child that finishes
 			// instantly therefore cannot recurse within one frame.
-			var resetMarketView = new ActionWait1Frame ();
-			_waitAction = resetMarketView;
-			resetMarketView.OnFinish += delegate(GameAction obj) {
+			var nextFrameWait = new ActionWait1Frame ();
+			_waitAction = nextFrameWait;
+			nextFrameWait.OnFinish += delegate(GameAction obj) {
 				_waitAction = null;
 				StartAction();
 			};	
-	        resetMarketView.Start();
+	        nextFrameWait.Start();
 		}
 	}
 	
@@ -72,9 +72,8 @@ public class ActionLoop: GameAction
 	    }
 		if (_waitAction != null)
 		{
-			var pendingWait = _waitAction;
+			_waitAction.Terminate();
 			_waitAction = null;
-			pendingWait.Terminate();
 		}
 		base.Release ();
 	}
