@@ -29,20 +29,20 @@ namespace Services
         /// </summary>
         public float supplyPercent { get { return (float)_suppliedCheckedCount / (float)_cachedGenerationCap; } }
         public double supplyRestoreSpeed { get { return _baseDescriptor.tc_generation_per_hour; } }
-        public double supplyCap { get { return (double)_cachedGenerationCap; } }
+        public double supplyCap { get { return _cachedGenerationCap; } }
         public double maxVaultForSupply { get { return _cachedVaultCap; } }
         public bool full { get { return _suppliedCheckedCount >= _cachedGenerationCap; } }
-        public bool isVaultFull { get { return (double)_cachedVaultCap <= Env.play.rules.gameState.Inventory.ThirdCurrency; } }
+        public bool isVaultFull { get { return _cachedVaultCap <= Env.play.rules.gameState.Inventory.ThirdCurrency; } }
         /// <summary>
         /// Collection needs a positive supply and a vault below its cap.
         /// </summary>
-        public bool canCollect { get { return _suppliedCheckedCount > 0 && (double)_cachedVaultCap > Env.play.rules.gameState.Inventory.ThirdCurrency; } }
+        public bool canCollect { get { return _suppliedCheckedCount > 0 && _cachedVaultCap > Env.play.rules.gameState.Inventory.ThirdCurrency; } }
 
 
         public override void StartUp()
         {
             base.StartUp();
-            _suppliedCheckedCount = (double)Env.play.rules.gameState.PlayerData.SupplyCountNew;
+            _suppliedCheckedCount = Env.play.rules.gameState.PlayerData.SupplyCountNew;
             UpdateBaseDescriptor();
         }
 
@@ -151,15 +151,15 @@ namespace Services
 
             // Cache once for better performance
             _cachedGenerationCap = Env.play.rules.GetSupplyCap();
-            _cachedGenerationSpeed = (double)Env.play.rules.GetSupplyGenerationSpeed();
-            _cachedVaultCap = (double)_baseDescriptor.vault_cap;
+            _cachedGenerationSpeed = Env.play.rules.GetSupplyGenerationSpeed();
+            _cachedVaultCap = _baseDescriptor.vault_cap;
             
             GameMessenger.Get<MessageBaseUpgraded>().Send();
         }
 
         public void UpdateSupplyCount()
         {
-            _suppliedCheckedCount = (double)Env.play.rules.gameState.PlayerData.SupplyCountNew;
+            _suppliedCheckedCount = Env.play.rules.gameState.PlayerData.SupplyCountNew;
             _timeFromLastCheck = float.MaxValue;
         }
     }

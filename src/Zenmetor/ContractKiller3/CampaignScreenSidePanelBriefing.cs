@@ -219,19 +219,19 @@ namespace Zenmetor.ContractKiller3
             {
                 RewardPlate.CreatePlate(ref num, this.RewardPlatesPositions, "GUI/Menu/Prefabs/XPRewardPlate", rewardRef.xp);
             }
-            if (rewardRef.sc > (long)0)
+            if (rewardRef.sc > 0)
             {
                 RewardPlate.CreatePlate(ref num, this.RewardPlatesPositions, "GUI/Menu/Prefabs/SCRewardPlate", rewardRef.sc);
             }
-            if (rewardRef.tc > (long)0)
+            if (rewardRef.tc > 0)
             {
                 RewardPlate.CreatePlate(ref num, this.RewardPlatesPositions, "GUI/Menu/Prefabs/TCRewardPlate", rewardRef.tc);
             }
-            if (rewardRef.hc > (long)0)
+            if (rewardRef.hc > 0)
             {
                 RewardPlate.CreatePlate(ref num, this.RewardPlatesPositions, "GUI/Menu/Prefabs/HCRewardPlate", rewardRef.hc);
             }
-            if (rewardRef.fc > (long)0)
+            if (rewardRef.fc > 0)
             {
                 RewardPlate.CreatePlate(ref num, this.RewardPlatesPositions, "GUI/Menu/Prefabs/FCRewardPlate", rewardRef.fc);
             }
