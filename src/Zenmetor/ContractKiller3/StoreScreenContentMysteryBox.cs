@@ -247,7 +247,7 @@ namespace Zenmetor.ContractKiller3
 			_focusPlatePosition = 0.5f;
 			// The smooth focus eases in on the won plate from the current spin speed. Once it
 			// settles, only the centred plate stays visible.
-			yield return StartCoroutine(FocusOn(storeItemId, speed, true, 3f, false));
+			yield return StartCoroutine(FocusOn(storeItemId, speed, true, FOCUS_DAMPING, false));
 			ItemName.gameObject.SetActive(false);
 			ItemDescription.gameObject.SetActive(false);
 			ToggleCongratulationBundle(true);
@@ -290,7 +290,7 @@ namespace Zenmetor.ContractKiller3
 			// placed under animMysteryItems, by index in reward order. More rewards than slots
 			// would index past the array.
 			string storeItemId = rewards[0].Key;
-			yield return StartCoroutine(FocusOn(storeItemId, speed, false, 3f, true));
+			yield return StartCoroutine(FocusOn(storeItemId, speed, false, FOCUS_DAMPING, true));
 			ToggleOnlyCenteredItemVIsible(true);
 			((Component)animBundle).gameObject.SetActive(true);
 			ToggleCongratulationBundle(true);
@@ -411,27 +411,27 @@ namespace Zenmetor.ContractKiller3
 			float speed = 0f;
 			// Ramp-up: speed grows by 10000/s, so it reaches 3700 in about 0.37 s, then holds max
 			// speed for 0.1 s more before Stop appears.
-			float delayAfterMaxSpeed = 0.1f;
+			float delayAfterMaxSpeed = DELAY_AFTER_MAX_SPEED;
 			while (delayAfterMaxSpeed > 0f)
 			{
 				ScrollView.MoveRelative(new Vector3(UnityEngine.Time.deltaTime * speed, 0f, 0f));
-				if (speed < 3700f)
+				if (speed < MAX_SPEED)
 				{
-					speed += UnityEngine.Time.deltaTime * 10000f;
+					speed += UnityEngine.Time.deltaTime * ACCELERATION;
 				}
 				else
 				{
-					speed = 3700f;
+					speed = MAX_SPEED;
 					delayAfterMaxSpeed -= UnityEngine.Time.deltaTime;
 				}
 				yield return nextFrame;
 			}
 			_stopped = false;
 			ToggleStopButton(true);
-			float delayAfterStop = 0.1f;
+			float delayAfterStop = DELAY_AFTER_STOP;
 			// If the player never presses Stop, it triggers by itself after 120 s. The spin
 			// continues for 0.1 s after stopping.
-			float autoStopCountdown = 120f;
+			float autoStopCountdown = AUTO_STOP_COUNTDOWN;
 			while (delayAfterStop > 0f)
 			{
 				autoStopCountdown -= UnityEngine.Time.deltaTime;
@@ -448,10 +448,10 @@ namespace Zenmetor.ContractKiller3
 			}
 			// Speed never goes above 3700, so this slow-down loop does not run. The reveal starts
 			// at full speed.
-			while (speed > 3700f)
+			while (speed > MAX_SPEED_AFTER_STOP)
 			{
 				ScrollView.MoveRelative(new Vector3(UnityEngine.Time.deltaTime * speed, 0f, 0f));
-				speed -= UnityEngine.Time.deltaTime * 3000f;
+				speed -= UnityEngine.Time.deltaTime * DEACCELERATION;
 				yield return nextFrame;
 			}
 			List<StoreItemRef> craftPartRewards = new List<StoreItemRef>();
@@ -588,7 +588,7 @@ namespace Zenmetor.ContractKiller3
 			bool focused = false;
 			float maxSpeed = 0f;
 			float maxDist = 0f;
-			float timeoutTime = 3.5f;
+			float timeoutTime = FOCUS_MAX_TIME;
 			while (!focused)
 			{
 				if (focusedPlate == null)
