@@ -15,7 +15,7 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// Clans and clan wars: contributions with their daily limit, the hex war field, its pre-filling, the war season
-	/// and its end's reward, the clans screen, the rank rules and a promotion from a member's profile. The offline build is in no clan
+	/// and its end's reward, the clans screen, the rank rules, a promotion and a refused kick from a member's profile. The offline build is in no clan
 	/// (clans live on the server), so each test gives the booted game a clan made by ClanRules.CreateClan, as the clan
 	/// sync would, with the local player "me" as its leader.
 	/// </summary>
@@ -586,6 +586,35 @@ namespace Game.Tests
 				Assert.Equal(ClanMemberState.Rank.Officer, Env.clan.rules.GetMember("m1").rank);
 				Assert.Equal(1, refreshed);
 				Assert.Empty(UnityEngine.Object.FindObjectsOfType<StandardDialog>());
+				Assert.Equal(0, EngineHost.ExceptionCount);
+			}
+			finally
+			{
+				Quit();
+			}
+		}
+
+		[Fact]
+		public void AKickFromAMembersProfileThatTheServerRefusesShowsItsWarningAndTurnsTheAutoResolverOnAgain()
+		{
+			Boot();
+			try
+			{
+				ClanState clan = NewClan(Member("m1", ClanMemberState.Rank.Member));
+				PlayerProfileDialog profile = PlayerProfileDialog.Create(Env.clan.rules.GetMember("m1"), clan, () => { });
+				profile.KickButton.GetComponent<UIButton>().OnClick();
+				StandardDialog notification = Assert.Single(UnityEngine.Object.FindObjectsOfType<StandardDialog>());
+				// Before the Yes, the lead goes to m1, whom the server then can't kick.
+				Env.clan.rules.SetRankInClan("m1", ClanMemberState.Rank.ClanLeader);
+				notification.ButtonYes.GetComponent<UIEventTrigger>().OnClick();
+				string refusal = Zenmetor.Localization.Strings.GetString("LID_LEADER_CANT_BE_KICKED");
+				TestGame.RunUntil(() => UnityEngine.Object.FindObjectsOfType<StandardDialog>().Any(d => d.Text.currentText == refusal), 5);
+				Assert.NotNull(Env.clan.rules.GetMember("m1"));
+
+				// With the auto resolver on again, a command that gets no reply is asked again.
+				ServerTests.UnknownCmd cmd = Env.cgs.Send(new ServerTests.UnknownCmd());
+				EngineHost.RunFrame();
+				Assert.Equal(CmdState.PendingForStart, cmd.state);
 				Assert.Equal(0, EngineHost.ExceptionCount);
 			}
 			finally

@@ -355,6 +355,7 @@ namespace Zenmetor.ContractKiller3
 								Env.clan.KickFromClan(_playerInfo.playerId, (status) =>
 									{
 										DialogWait.HideModal();
+										Env.netflow.EnableAutoResolver();
 
 										switch (status)
 										{
@@ -374,7 +375,6 @@ namespace Zenmetor.ContractKiller3
 											case RemoveFromClanCmdResponse.Status.Success:
 												Env.gameAnalytics.clanAnalytics.MemberKickedOut();
 												GameMessenger.Get<MessageClanChanged>().Send();
-												Env.netflow.EnableAutoResolver();
 												_refreshOutMemberList.InvokeEvent(); 
 												Destroy();
 												break;
