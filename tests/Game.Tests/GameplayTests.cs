@@ -215,6 +215,8 @@ namespace Game.Tests
 			bool ready = false;
 			usable.StartUsing(weapon, () => ready = true);
 			TestGame.RunUntil(() => ready, 30);
+			// A grenade in hand draws its arc; the other weapons draw none.
+			Assert.Equal(weapon == CountableItemType.sticky_grenade, UnityEngine.Object.FindObjectOfType<Zenmetor.ContractKiller3.HUD.BallisticTrajectory>() != null);
 			usable.Throw(Camera.main.transform.forward, target, null);
 		}
 

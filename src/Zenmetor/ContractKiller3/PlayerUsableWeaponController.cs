@@ -204,7 +204,7 @@ namespace Zenmetor.ContractKiller3
 			_currentThrowableWeapon = GetPlayerWeapon(inputType);
 			_currentThrowableWeapon.Prepare(onPrepareComplete, firstWeapon);
 			if (_currentThrowableWeapon is GrenadeWeapon)
-				_trajectory.Hide();
+				_trajectory.Show();
 			else
 				_trajectory.Hide();
 		}

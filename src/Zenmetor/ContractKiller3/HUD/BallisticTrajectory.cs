@@ -32,6 +32,11 @@ namespace Zenmetor.ContractKiller3.HUD
 			return gameObject.activeSelf;
 		}
 
+		public void Show()
+		{
+			gameObject.SetActive(true);
+		}
+
 		public void Hide()
 		{
 			gameObject.SetActive(false);
