@@ -29,7 +29,7 @@ namespace Game.Tests
 		/// <summary>
 		/// Records what the gameplay tells everyone.
 		/// </summary>
-		class Recorder : GameplayLoadedMessage.ISubscriber, MessageUnitDied.ISubscriber, MessageObjectiveResult.ISubscriber,
+		internal class Recorder : GameplayLoadedMessage.ISubscriber, MessageUnitDied.ISubscriber, MessageObjectiveResult.ISubscriber,
 			MessageBombPlanted.ISubscriber, MessageShotOccured.ISubscriber, MessageSupportDroneWeaponShooting.ISubscriber,
 			MessageMissionTimeRemaining.ISubscriber
 		{

@@ -1033,7 +1033,7 @@ namespace Game.Tests
 		/// <summary>
 		/// Finds an opponent through the PvP panel's server search and duels it: the matchup screen's
 		/// attack starts the duel on the server and then the level (GoToPvPOpponent), where the player
-		/// shoots the boss or gives up; returns the answer to findOpponent.
+		/// shoots the boss or, once the boss's drone has fired a burst, gives up; returns the answer to findOpponent.
 		/// </summary>
 		static Cmd_findOpponent.Response Duel(bool win)
 		{
@@ -1056,11 +1056,22 @@ namespace Game.Tests
 			}), PvpBoss, boss =>
 			{
 				// The bot's support drone (the player's, mirrored) comes into the level with the boss.
-				Assert.Contains(GameplayTests.Enemies, unit => unit is SupportDrone && ((SupportDrone)unit).owner == boss);
+				SupportDrone drone = (SupportDrone)Assert.Single(GameplayTests.Enemies, unit => unit is SupportDrone && ((SupportDrone)unit).owner == boss);
 				if (win)
 					ShootTheBoss(boss);
 				else
+				{
+					// A hit alerts the boss and its drone, whose minigun then fires a burst at the player: its 10
+					// rounds, a shot each. Then the player gives up.
+					Weapon minigun = (Weapon)Assert.Single(drone.weapons);
+					var recorder = new GameplayTests.Recorder();
+					GameplayTests.FireAt(() => boss.aimPoint, () => boss.destructible.hp < boss.destructible.maxHP, 300);
+					TestGame.RunUntil(() => recorder.ShotsOf(minigun).Count > 0, 600);
+					GameplayTests.RunFor(2f);
+					GameMessenger.UnsubscribeFromAll(recorder);
+					Assert.Equal(10, recorder.ShotsOf(minigun).Count);
 					Forfeit(boss);
+				}
 			});
 			TestGame.RunUntil(() => State.ActiveDuelData == null, 900);
 			ContinueFromDuelResult<ResultPVPDialog>("ButtonContinue", win);

@@ -28,10 +28,8 @@ namespace Zenmetor.ContractKiller3.SupportDrone
 
         public override void MakeShotToTarget( Vector3 target, float damageMultiplier )
         {
+            // The Player version resets the cooldown, spins the barrels and fires the one shot.
             base.MakeShotToTarget( target, damageMultiplier );
-            // Cooldown is reset first through the Player version, but its barrel spin and extra
-            // shot are skipped by calling MakeShot directly.
-            base.MakeShot( target - firingPosition, damageMultiplier );
 
             // The protagonist is looked up lazily and then cached.
             if ( _player == null )
