@@ -101,6 +101,8 @@ namespace Zenmetor.ContractKiller3
         public AnimationCurve recoilCurve;
         public Action ShotOccured;
         public Action<bool> SetShooting;
+        private Action _scopeShotOccured;
+        private Action<bool> _scopeSetShooting;
 
         protected float _lastUpdateTime;
         protected float _damageValue;
@@ -205,6 +207,8 @@ namespace Zenmetor.ContractKiller3
             // 1st person scope view.
             if (HudScope != null)
             {
+                ShotOccured -= _scopeShotOccured;
+                SetShooting -= _scopeSetShooting;
                 UnityEngine.Object.DestroyImmediate(HudScope);
             }
             HudScope = Utils.LoadAndInstantiate(descriptor.hud_scope);
@@ -237,9 +241,9 @@ namespace Zenmetor.ContractKiller3
                 scopeShooting.Init(descriptor.fire_type, current_fire_rate, Mathf.Max(descriptor.delay_before_start_shooting,
                     descriptor.charges_per_second > 0 ? descriptor.max_charges / descriptor.charges_per_second : 0));
                 // The lambdas read zoomMode when they run, not when they are subscribed. They are
-                // added on every SetDescriptor call.
-                ShotOccured += () => scopeShooting.ShotOccured(zoomMode);
-                SetShooting += (isShooting) => scopeShooting.SetShooting(isShooting, zoomMode);
+                // removed with their scope when SetDescriptor is called again.
+                ShotOccured += _scopeShotOccured = () => scopeShooting.ShotOccured(zoomMode);
+                SetShooting += _scopeSetShooting = (isShooting) => scopeShooting.SetShooting(isShooting, zoomMode);
             }
             have_scope = descriptor.have_scope;
 
