@@ -149,6 +149,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void DefaultBinaryReference_ThatCantBeOpenedFailsItsReadingOperation()
+		{
+			// No binary export stands beside the game.
+			Zenmetor.AOps.IFunc<Reference> read = ReferenceReader.ReadDefaultOfflineBinaryOp();
+			Assert.True(read.isFinished);
+			Assert.IsType<InvalidOperationException>(read.exception);
+		}
+
+		[Fact]
 		public void BinaryConfig_ReadsIntoTheSameRefsAsItsXmlTwin()
 		{
 			const string xml = "<?xml version=\"1.0\" encoding=\"utf-8\"?><reference><table id=\"t\">" +

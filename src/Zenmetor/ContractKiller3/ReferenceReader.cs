@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using Zenmetor.AOps;
 using Zenmetor.AOps.Coroutines;
+using Zenmetor.AOps.StubOperation;
 
 namespace Zenmetor.ContractKiller3
 {
@@ -54,11 +55,13 @@ namespace Zenmetor.ContractKiller3
 
 		/// <summary>
 		/// The stream is disposed as soon as table parsing completes, before post-load processing
-		/// and refresh run.
+		/// and refresh run. A binary file that can't be opened fails the operation.
 		/// </summary>
 		public static IFunc<Reference> ReadDefaultOfflineBinaryOp()
 		{
 			Stream data = ReadDefaultOfflineBinary();
+			if (data == null)
+				return AssertOperation.Check(false, "The binary reference can't be opened").ToFunc(_ => (Reference)null);
 			var reference = new BinaryReference();
 			return reference.ParseTables(data)
 				.Do(_ => data.Dispose())
