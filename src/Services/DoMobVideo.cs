@@ -82,14 +82,12 @@ namespace Services
         }
 
         /// <summary>
-        /// Closing restores sound and hides the wait dialog; VideoFinishedAction runs twice on this
-        /// path, once inside OnOfferwallClosed and again here.
+        /// Closing restores sound and hides the wait dialog; OnOfferwallClosed also runs
+        /// VideoFinishedAction, once.
         /// </summary>
         private void OnFailToLoad()
         {
             OnOfferwallClosed();
-            if (VideoFinishedAction != null)
-                VideoFinishedAction();
         }
 
         private void OnOfferwallClosed()
